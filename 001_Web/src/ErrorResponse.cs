@@ -1,0 +1,5 @@
+public class ErrorResponse
+{
+    public int Code {get; set;}
+    public string Message {get; set;}
+}

@@ -1,0 +1,6 @@
+namespace rbx2017.Web.Middleware
+{
+    public class ErrorMiddleware
+    {
+    }
+}

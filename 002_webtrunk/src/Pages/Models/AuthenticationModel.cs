@@ -1,0 +1,69 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.VisualBasic;
+using System;
+using web_trunk.Enums;
+using web_trunk.Services;
+using web_trunk.Services.Internal;
+using web_trunk.Sessions;
+using web_trunk.Web.Framework.Roblox;
+using web_trunk.Web.Services;
+
+namespace web_trunk.Pages.Models
+{
+    public class AuthenticationModel : PageModel
+    {
+        // simple props
+        public string username { get; set; }
+        public long userId { get; set; }
+        public long? CurrentRobux { get; set; }
+
+        public bool bIsAuthenticated { get; set; } = false;
+
+        public string ThumbnailImageUrl { get; set; }
+
+        public string HeadshotImageUrl { get; set; }
+
+
+        // returns if the cookie exists.
+        public bool Setup(string userCookie)
+        {
+            // login
+            UserData Account = UserService.TakeUser(userCookie);
+
+            var currency = EconomyFramework.GetRobuxFromUserCookie(userCookie);
+            CurrentRobux = 0;
+
+            // login failed, or if another case scenario exists, the user will not be logged in.
+            if (Account == null)
+            {
+                return false;
+            }
+
+            username = Account.username;
+            userId = Account.id;
+            bIsAuthenticated = true;
+            ThumbnailImageUrl = $"{Configuration.BaseUrl}/Thumbs/Asset.ashx?userId={userId}";
+            HeadshotImageUrl = $"{Configuration.BaseUrl}/Thumbs/Avatar.ashx?x=150&y=150&userId={userId}";
+
+            return true;
+        }
+
+        // login to unified using a auth token that the user has
+        public IActionResult OnGet()
+        {
+            var Token = HttpContext.Request.Query["Token"].ToString();
+            var ReturnUrl = HttpContext.Request.Query["ReturnUrl"].ToString();
+
+            try
+            {
+                LoginController.LoginWithToken(Token);
+                return new OkObjectResult(new LoginReturnJSON(Success: true, ReturnUrl: ReturnUrl));
+            } catch(Exception)
+            {
+                return StatusCode(401, new ProblemDetails { Detail = "Invalid Token specified", Status = 401 });
+            }
+        }
+    }
+}

@@ -1,0 +1,208 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Npgsql;
+using System;
+using System.Linq;
+using web_trunk.Enums;
+using web_trunk.Objects;
+using web_trunk.Services;
+using web_trunk.Services.Internal;
+using web_trunk.Web.Framework.Models;
+using web_trunk.Web.Framework.Roblox;
+using web_trunk.Web.Services;
+
+namespace web_trunk.Pages.Models
+{
+    public class AvatarModel : PageModel
+    {
+        public AuthenticationModel AuthModel = new AuthenticationModel();
+
+        async void SetResults(long userId)
+        {
+            object appearance = await new RobloxApiFramework { ControllerContext = new ControllerContext { HttpContext = HttpContext } }.RCC_GetCharacterAppearanceLatest(userId, 1818);
+            string results = (appearance as OkObjectResult)?.Value as string ?? "";
+
+            var sd = new { Url = "", State = "", final = false };
+
+            if (results.Contains(Configuration.BaseUrl + "/asset/?userId="))
+            {
+                sd = new
+                {
+                    Url = Configuration.BaseUrl + "/asset/?userId=" + userId + "&t=" + UserService.GetPlayerThumbnailHash(userId),
+                    State = AssetThumbnailState.InReview.ToString(),
+                    final = false
+                };
+            }
+            else
+            {
+                sd = new
+                {
+                    Url = Configuration.BaseUrl + "/notfound",
+                    State = AssetThumbnailState.Failed.ToString(),
+                    final = true
+                };
+            }
+
+
+            Response.Redirect($"{sd.Url}");
+        }
+
+        public IActionResult OnGet(long userId)
+        {
+            try
+            {
+                SetResults(userId);
+
+                AuthModel.Setup(this.Request.Cookies[".ROBLOSECURITY"]);
+            }
+
+            catch (Exception)
+            {
+                Response.Redirect("https://www.revival.example/opps");
+            }
+
+            return Page();
+        }
+
+        public string HeadHexColor
+        {
+            get
+            {
+                string ColourCode = "";
+                using (var Con = SqlDatabase.Connection())
+                {
+                    Con.Open();
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    {
+                        Command.Parameters.AddWithValue("userid", -1);
+                        var sqlReader = Command.ExecuteReader();
+                        while (sqlReader.Read())
+                        {
+                            ColourCode = ColourCode + "<BrickColor Red=\"" + BodyColorModel.Colors[(int)sqlReader["HeadColour"]].RGBValue[0] + "\" Green=\"" + BodyColorModel.Colors[(int)sqlReader["HeadColour"]].RGBValue[1] + "\" Blue=\"" + BodyColorModel.Colors[(int)sqlReader["HeadColour"]].RGBValue[2] + "\"/>";
+                        }
+                    }
+                }
+                return ColourCode;
+            }
+        }
+
+        public string LeftLegHexColor
+        {
+            get
+            {
+                string ColourCode = "";
+                using (var Con = SqlDatabase.Connection())
+                {
+                    Con.Open();
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    {
+                        Command.Parameters.AddWithValue("userid", -1);
+                        var sqlReader = Command.ExecuteReader();
+                        while (sqlReader.Read())
+                        {
+                            ColourCode = ColourCode + "<BrickColor Red=\"" + BodyColorModel.Colors[(int)sqlReader["LeftLeg"]].RGBValue[0] + "\" Green=\"" + BodyColorModel.Colors[(int)sqlReader["LeftLeg"]].RGBValue[1] + "\" Blue=\"" + BodyColorModel.Colors[(int)sqlReader["LeftLeg"]].RGBValue[2] + "\"/>";
+                        }
+                    }
+                }
+                return ColourCode;
+            }
+        }
+
+        public string LeftArmHexColor
+        {
+            get
+            {
+                string ColourCode = "";
+                using (var Con = SqlDatabase.Connection())
+                {
+                    Con.Open();
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    {
+                        Command.Parameters.AddWithValue("userid", -1);
+                        var sqlReader = Command.ExecuteReader();
+                        while (sqlReader.Read())
+                        {
+                            ColourCode = ColourCode + "<BrickColor Red=\"" + BodyColorModel.Colors[(int)sqlReader["LeftArm"]].RGBValue[0] + "\" Green=\"" + BodyColorModel.Colors[(int)sqlReader["LeftArm"]].RGBValue[1] + "\" Blue=\"" + BodyColorModel.Colors[(int)sqlReader["LeftArm"]].RGBValue[2] + "\"/>";
+                        }
+                    }
+                }
+                return ColourCode;
+            }
+        }
+
+        public string RightLegHexColor
+        {
+            get
+            {
+                string ColourCode = "";
+                using (var Con = SqlDatabase.Connection())
+                {
+                    Con.Open();
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    {
+                        Command.Parameters.AddWithValue("userid", -1);
+                        var sqlReader = Command.ExecuteReader();
+                        while (sqlReader.Read())
+                        {
+                            ColourCode = ColourCode + "<BrickColor Red=\"" + BodyColorModel.Colors[(int)sqlReader["RightLeg"]].RGBValue[0] + "\" Green=\"" + BodyColorModel.Colors[(int)sqlReader["RightLeg"]].RGBValue[1] + "\" Blue=\"" + BodyColorModel.Colors[(int)sqlReader["RightLeg"]].RGBValue[2] + "\"/>";
+                        }
+                    }
+                }
+                return ColourCode;
+            }
+        }
+
+        public string RightArmHexColor
+        {
+            get
+            {
+                string ColourCode = "";
+                using (var Con = SqlDatabase.Connection())
+                {
+                    Con.Open();
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    {
+                        Command.Parameters.AddWithValue("userid", -1);
+                        var sqlReader = Command.ExecuteReader();
+                        while (sqlReader.Read())
+                        {
+                            ColourCode = ColourCode + "<BrickColor Red=\"" + BodyColorModel.Colors[(int)sqlReader["RightArm"]].RGBValue[0] + "\" Green=\"" + BodyColorModel.Colors[(int)sqlReader["RightArm"]].RGBValue[1] + "\" Blue=\"" + BodyColorModel.Colors[(int)sqlReader["RightArm"]].RGBValue[2] + "\"/>";
+                        }
+                    }
+                }
+                return ColourCode;
+            }
+        }
+
+        public string TorsoHexColor
+        {
+            get
+            {
+                string ColourCode = "";
+                using (var Con = SqlDatabase.Connection())
+                {
+                    Con.Open();
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    {
+                        Command.Parameters.AddWithValue("userid", -1);
+                        var sqlReader = Command.ExecuteReader();
+                        while (sqlReader.Read())
+                        {
+                            ColourCode = ColourCode + "<BrickColor Red=\"" + BodyColorModel.Colors[(int)sqlReader["Torso"]].RGBValue[0] + "\" Green=\"" + BodyColorModel.Colors[(int)sqlReader["Torso"]].RGBValue[1] + "\" Blue=\"" + BodyColorModel.Colors[(int)sqlReader["Torso"]].RGBValue[2] + "\"/>";
+                        }
+                    }
+                }
+                return ColourCode;
+            }
+        }
+
+        public object OwnedAssets
+        {
+            get
+            {
+                return new object();
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Options;
+using web_trunk.Services.Internal;
+
+namespace web_trunk.Pages.Models;
+
+public class CatalogModel : PageModel
+{
+    public AuthenticationModel AuthModel = new AuthenticationModel();
+
+    public void OnGet()
+    {
+        AuthModel.Setup(this.Request.Cookies[AuthenticationService.Roblosecurity]);
+    }
+}

@@ -1,0 +1,90 @@
+using Microsoft.AspNetCore.Mvc;
+using web_trunk.Web.Framework.CtlSupport;
+using Npgsql;
+using web_trunk.Web.Framework.Website;
+using web_trunk.Web.Controllers;     
+using web_trunk.Web.Services;
+using web_trunk.Web.Framework;
+
+namespace web_trunk.Web.Framework.Roblox
+{
+    [ApiController]
+    [Route("/")]
+    public class AssetFramework : ControllerBase
+    {
+        public static object GetAssetInfoById(long assetId)
+        {
+            return new OkResult();
+        }
+
+        public static async Task<bool> DoesAssetExist(long assetId)
+        {
+            return true;
+        }
+
+        public static async Task<object> GetUserOwnedAssets(long userId)
+        {
+            return true;
+        }
+
+        public static string GetAssetThumbnailImage(long assetId)
+        {
+            return "/Thumbs/Asset.ashx?assetId=" + assetId + "&width=256&height=256";
+        }
+
+        public static async Task SaveAssetRender(long assetId, string base64)
+        {
+            return;
+        }
+
+        [HttpGet("asset")]
+        public IActionResult AssetDelivery(long? Id, long? assetversionid, long? serverplaceid, long? version)
+        {
+            var filepath = "Content/Assets/0.png";
+            var mimeType = "image/png";
+            if (Id.HasValue)
+            {
+                filepath = $"Content/Assets/{Id}.png";
+            }
+            byte[] imageArray = System.IO.File.ReadAllBytes(filepath);
+            return File(imageArray, mimeType);
+        }
+
+        public static async Task<long> CreateAsset(IFormFile file, string name, string description, int assettype, long creatorid, long? robuxprice, string creatortype, bool isforSale, bool isLimited, bool isLimitedUnique, int? remaining)
+        {
+            long AssetId = 500000001; // Some magic number offset to ensure no assetids collide with the catalog
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM assets;";
+            NpgsqlCommand cmd2 = new NpgsqlCommand(query, conn);
+            var results = cmd2.ExecuteReader();
+            while (results.Read())
+            {
+                AssetId = long.Parse(results["id"].ToString()) + 1;
+            }
+            string query2;
+            query2 = "insert into assets (id,name,description,price,assettype,creatorid,createdat,updatedat,isforsale,islimited,islimitedunique,remaining,creatortype) VALUES (@id,@name,@description,@price,@assettype,@creatorid,@createdat,@updatedat,@isforsale,@islimited,@islimitedunique,@remaining,@creatortype);";
+            NpgsqlCommand cmd3 = new NpgsqlCommand(query2, conn);
+            cmd3.Parameters.AddWithValue("@id", AssetId);
+            cmd3.Parameters.AddWithValue("@name", name);
+            cmd3.Parameters.AddWithValue("@description",description);
+            cmd3.Parameters.AddWithValue("@price", robuxprice.HasValue ? robuxprice.Value : DBNull.Value);
+            cmd3.Parameters.AddWithValue("@creatorid",creatorid);
+            cmd3.Parameters.AddWithValue("@createdat",DateTime.Now);
+            cmd3.Parameters.AddWithValue("@updatedat",DateTime.Now);
+            cmd3.Parameters.AddWithValue("@isforsale", isforSale);
+            cmd3.Parameters.AddWithValue("@islimited", isLimited);
+            cmd3.Parameters.AddWithValue("@islimitedunique",isLimitedUnique);
+            cmd3.Parameters.AddWithValue("@assettype", assettype);
+            if (isLimitedUnique && remaining.HasValue)
+            {
+                cmd3.Parameters.AddWithValue("@remaining", remaining.Value);
+            } else
+            {
+                cmd3.Parameters.AddWithValue("@remaining", DBNull.Value);
+            }
+            cmd3.Parameters.AddWithValue("@creatortype", creatortype);
+            cmd3.ExecuteNonQuery();
+            return AssetId;
+        }
+    }
+}

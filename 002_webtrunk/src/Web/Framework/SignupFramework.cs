@@ -1,0 +1,115 @@
+using Microsoft.AspNetCore.Antiforgery;
+using Microsoft.AspNetCore.Mvc;
+using Npgsql;
+using web_trunk.Web.Framework.Website;
+using web_trunk.Web.Controllers;
+using web_trunk.Web.Services;
+using web_trunk.Managers;
+using web_trunk.Configuration;
+using Microsoft.AspNetCore.DataProtection;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Microsoft.Extensions.Configuration;
+using System.Threading.Tasks;
+
+namespace web_trunk.Web.Framework
+{
+    [ApiController]
+    [Route("/api/v1/users")]
+    public class SignupFramework : ControllerBase
+    {
+        [HttpGet("checkifinvalidusernameforcsignup")]
+        public IActionResult IsUsernameValid(string username)
+        {
+            try
+            {
+                if (!FilteringFramework.IsTaken(username).Result && username.Length >= 3 && username.Length <= 20)
+                {
+                    return Ok(new { isValid = true });
+                }
+                else
+                {
+                    return Ok(new { isValid = false });
+                }
+            } catch
+            {
+                return Ok(new {isValid = false});
+            }
+           
+        }
+
+
+
+        [HttpGet("{userId:long}")]
+        public ActionResult<object> GetUserById(long userId)
+        {
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM users WHERE id = @userId";
+            NpgsqlCommand cmd = new NpgsqlCommand(query,conn);
+            cmd.Parameters.AddWithValue("userId",userId);
+            var response = cmd.ExecuteReader();
+            while (response.Read()) 
+            {
+                return Ok(new
+                {
+                    userId = response["id"],
+                    membershipType = "OutrageousBuildersClub",
+                    username = response["username"],
+                    blurb = response["blurb"],
+                    status = response["status"],
+                    PlaceVisits = 25,
+                    created = response["joindate"],
+                    IsBanned = false,
+                });
+            }
+
+            return NoContent();
+        }
+
+        [HttpGet("authenticated")]
+        public ActionResult<object> GetAuthenticatedUser()
+        {
+            try
+            {
+                var userId = (long)UserFramework.GetUserIdFromCookie(HttpContext.Request.Headers["Cookie"]);
+                var conn = DatabaseFramework.connection;
+                string query = "SELECT * FROM users WHERE id = @userId";
+                NpgsqlCommand cmd = new NpgsqlCommand(query, conn);
+                cmd.Parameters.AddWithValue("userId", userId);
+                var response = cmd.ExecuteReader();
+                while (response.Read())
+                {
+                    return Ok(new
+                    {
+                        id = response["id"],
+                        name = response["username"],
+                        displayName = response["username"],
+                    });
+                }
+                return Unauthorized();
+            } catch
+            {
+                return Unauthorized();
+            }
+        }
+
+        [HttpPost("signup")]
+        public async Task<IActionResult> Signup(
+            [FromForm] string username, [FromForm] string password, [FromForm] int gender = 1)
+        {
+            return Ok(new
+            {
+                Success = false,
+                Message = ""
+            });
+        }
+
+        [ValidateAntiForgeryToken]
+        [HttpPost("validate")]
+        public ActionResult<object> ValidateCaptcha(
+            [FromForm] string response)
+        {
+            return Ok();
+        }
+    }
+}

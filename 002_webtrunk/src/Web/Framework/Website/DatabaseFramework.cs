@@ -1,0 +1,96 @@
+using Npgsql;
+using System.Collections.Generic;
+using static System.Net.Mime.MediaTypeNames;
+
+
+namespace web_trunk.Web.Framework.Website
+{
+    public static partial class DatabaseFramework
+    {
+        static SemaphoreSlim mutex = new SemaphoreSlim(1, 1);
+
+        public static void AcquireConnectionMutex(string debugReason)
+        {
+            mutex.Wait();
+        }
+
+        public static void ReleaseConnectionMutex()
+        {
+            mutex.Release();
+        }
+
+        public static NpgsqlConnection connection
+        {
+            get
+            {
+                AcquireConnectionMutex(nameof(connection));
+                try
+                {
+                    var conn = new NpgsqlConnection(connectionString);
+                    conn.Open();
+                    return conn;
+                }
+                catch
+                {
+                    ReleaseConnectionMutex();
+                    throw;
+                }
+            }
+        }
+
+        public static NpgsqlConnection unsafeConnection
+        {
+            get
+            {
+                var conn = new NpgsqlConnection(connectionString);
+                conn.Open();
+                return conn;
+            }
+        }
+
+        public static List<string> tableNames { get; set; }
+        public static Dictionary<string, List<string>> tableToColumnMap { get; set; }
+
+
+
+
+        public static void Configure(string databaseConnectionString)
+        {
+            connectionString = databaseConnectionString;
+
+            // Register tables
+            {
+                var conn = connection;
+                var query = "SELECT tablename::text FROM pg_tables WHERE schemaname != 'pg_catalog' AND tablename != 'pg_subscription_rel'";
+                var cmd = new NpgsqlCommand(query, conn);
+                var reader = cmd.ExecuteReader();
+                tableNames = new List<string>();
+                tableToColumnMap = new Dictionary<string, List<string>>();
+                while (reader.Read())
+                {
+                    tableNames.Add(reader.GetString(0));
+                }
+            }
+
+            // Register columns 
+            foreach (var tableName in tableNames)
+            {
+                var conn = connection;
+                var query = "SELECT * FROM information_schema.columns WHERE table_name = @tableName";
+                var cmd = new NpgsqlCommand(query, conn);
+                cmd.Parameters.AddWithValue("@tableName", tableName);
+                var reader = cmd.ExecuteReader();
+                var colList = new List<string>();
+                while (reader.Read())
+                {
+                    colList.Add(reader.GetString(3));
+                }
+                tableToColumnMap[tableName] = colList;
+            }
+
+            Console.WriteLine(@"[DATABASE]: Successfully Established Connection To DB");
+
+            return;
+        }
+    }
+}

@@ -1,0 +1,179 @@
+using Microsoft.AspNetCore.Mvc;
+using System.Text.Json;
+using Npgsql;
+using web_trunk.Web.Controllers;
+using web_trunk.Web.Services;
+using Microsoft.AspNetCore.Authentication;
+using System.Security.Policy;
+using System.Net;
+using System.Runtime.Intrinsics.Arm;
+
+
+namespace web_trunk.Web.Framework.Website
+{
+    public class UserFramework : ControllerBase
+    {
+        public static object GetAllUserFeeds()
+        {
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM users_feeds ORDER BY ID DESC LIMIT 100";
+            NpgsqlCommand cmd = new NpgsqlCommand(query,conn);
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                var query11 = "SELECT * FROM users WHERE id = @id";
+                NpgsqlCommand cmd11 = new NpgsqlCommand(query11, conn);
+                cmd11.Parameters.AddWithValue("@id", long.Parse(reader["senderid"].ToString()));
+                var reader11 = cmd11.ExecuteReader();
+                long UserBibliL;
+                long NumberFollowsL;
+                long NumberFollowingsL;
+                long UserPresenceTypeL;
+                string UserLastLocationL;
+                bool VerifiedBadgeL;
+                while (reader11.Read())
+                {
+                    UserBibliL = long.Parse(reader11["id"].ToString());
+                    NumberFollowsL = long.Parse(reader11["numberfollows"].ToString());
+                    NumberFollowingsL = long.Parse(reader11["numberfollowings"].ToString());
+                    UserPresenceTypeL = long.Parse(reader11["currentuserpresence"].ToString());
+                    UserLastLocationL = reader11["currentplacename"].ToString();
+                    VerifiedBadgeL = bool.Parse(reader11["isbuildersclubmember"].ToString());
+                    
+                    return new OkObjectResult( new
+                    {
+                        UserBiblioteca=UserBibliL,
+                        NumberFollows=NumberFollowsL,
+                        NumberFollowings=NumberFollowingsL,
+                        userPresence=UserPresenceTypeL,
+                        lastLocation=UserLastLocationL,
+                        verifiedBadge=VerifiedBadgeL,
+                        postedon=reader["timestamp"],
+                        postedText=reader["status"],
+                        playerToken=reader["senderid"],
+                        Username=reader["senderusername"]
+                    });
+                }
+                return new NotFoundResult();
+            }
+            return new NoContentResult();
+        }
+        public static object ReturnErrorCodeStatus(int code = 0, string message = "Unauthorized")
+        {
+            return new OkObjectResult(new
+            {
+                Code = code,
+                Message = message,
+            });
+        }
+
+        public static object GetUserIdFromCookie(string Cookie)
+        {
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM sessions WHERE cookie = @cookie";
+            NpgsqlCommand cmd = new NpgsqlCommand(query,conn);
+            cmd.Parameters.AddWithValue("@cookie", Cookie);
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                long id = long.Parse(reader["userid"].ToString());
+                conn.Close();
+                return id;
+            }
+            return new NotFoundResult();
+        }
+        public static object GetUserIdByTicket(string ticket)
+        {
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM authtickets WHERE authticket = @cookie";
+            NpgsqlCommand cmd = new NpgsqlCommand(query, conn);
+            cmd.Parameters.AddWithValue("@cookie", ticket);
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                long id = long.Parse(reader["userid"].ToString());
+                conn.Close();
+                return id;
+            }
+            return new NotFoundResult();
+        }
+
+        public static string GetUsernameByUserId(long userId)
+        {
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM users WHERE id = @id";
+            NpgsqlCommand cmd = new NpgsqlCommand(query, conn);
+            cmd.Parameters.AddWithValue("@id", userId);
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                string username = reader["username"].ToString();
+                conn.Close();
+                return username;
+            }
+            return "[ Deleted ]";
+        }
+
+        public static string GetJoinDateByUserId(long userId)
+        {
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM users WHERE id = @id";
+            NpgsqlCommand cmd = new NpgsqlCommand(query, conn);
+            cmd.Parameters.AddWithValue("@id", userId);
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                string username = reader["joindate"].ToString();
+                conn.Close();
+                return username;
+            }
+            return "[ Deleted ]";
+        }
+        public static long GetAccountAgeFromUserId(long PlayerUserID)
+        {
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM users WHERE id = @id";
+            NpgsqlCommand cmd = new NpgsqlCommand(query, conn);
+            cmd.Parameters.AddWithValue("@id", PlayerUserID);
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                string username = reader["joindate"].ToString();
+                conn.Close();
+                return ((DateTime.UtcNow - Convert.ToDateTime(username)).Days);
+            }
+            return 1;
+        }
+
+        public static string GetUserMembership(long userId)
+        {
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM users WHERE id = @id";
+            NpgsqlCommand cmd = new NpgsqlCommand(query,conn);
+            cmd.Parameters.AddWithValue("@id", userId);
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                string membership = reader["accounttype"].ToString();
+                return membership;
+            }
+            conn.Close();
+            return "Account Type not found";
+        }
+        public static bool DoesSessionExist(string cookie)
+        {
+            var conn = DatabaseFramework.connection;
+            string query = "SELECT * FROM sessions WHERE cookie = @cookie";
+            NpgsqlCommand cmd = new NpgsqlCommand(query, conn);
+            cmd.Parameters.AddWithValue("@cookie", cookie);
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                conn.Close();
+                return true;
+            }
+            conn.Close();
+            return false;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace web_trunk.Pages.Models;
+
+public class BuildUploadModel : PageModel
+{
+    public AuthenticationModel AuthModel;
+    public void OnGet()
+    {
+    }
+}

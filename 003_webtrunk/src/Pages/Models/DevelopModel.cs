@@ -1,0 +1,9 @@
+namespace web_trunk.Pages.Models;
+
+public class DevelopModel : PageModel
+{
+    public AuthenticationModel AuthModel;
+    public void OnGet()
+    {
+    }
+}

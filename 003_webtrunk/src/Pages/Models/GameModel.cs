@@ -1,0 +1,52 @@
+using System.Collections.Concurrent;
+using web_trunk.Web.Framework.Utilities;
+
+namespace web_trunk.Pages.Models;
+
+public class GameModel : PageModel
+{
+    public AuthenticationModel AuthModel;
+    public dynamic assetInfo { get; set; }
+    public string creatorUsername { get; set; }
+    public string formattedCreationDate { get; set; }
+    public string formattedUpdateDate { get; set; }
+    public bool IsMobile { get; set; }
+    public async Task<IActionResult> OnGet(long assetId)
+    {
+        AuthReturn authReturn = await AuthModel.FetchUserData(UnifiedAuthType.OnlyWebsite);
+        if (authReturn.IsRedirect)
+        {
+            return authReturn.ActionResult;
+        }
+
+        var userAgent = HttpContext.Request.Headers["User-Agent"].ToString().ToLower();
+        IsMobile = userAgent.Contains("mobile") || userAgent.Contains("android") || userAgent.Contains("iphone");
+
+        assetInfo = DatabaseConns.AssetData.FetchAssetInfoFromDatabase(assetId);
+        var creationDate = assetInfo.creation_date;
+        var updatedDate = assetInfo.updated_date;
+        var userInfo = DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(assetInfo.creator_id);
+
+        creatorUsername = userInfo.username;
+        formattedCreationDate = DateUtilities.OnFormatDate(creationDate);
+        formattedUpdateDate = DateUtilities.OnFormatDate(updatedDate);
+
+        return Page();
+    }
+
+    public string GetGameImage(long assetId)
+    {
+        var physicalPath = Path.Combine(Startup.webAppRootDir, DirectoryTrunk.thumbnailMappingsDirectory, $"{assetId}.txt");
+        try 
+		{
+			using (StreamReader SampleFile = System.IO.File.OpenText(physicalPath))
+			{
+				return SampleFile.ReadLine();
+			}
+		}
+		catch 
+		{
+			return "/assets/places/null.png";
+		}
+    }
+}

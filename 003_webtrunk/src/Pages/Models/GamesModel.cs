@@ -1,0 +1,9 @@
+namespace web_trunk.Pages.Models;
+
+public class GamesModel : PageModel
+{
+    public AuthenticationModel AuthModel;
+    public void OnGet()
+    {
+    }
+}

@@ -1,0 +1,109 @@
+using Microsoft.AspNetCore.Html;
+using web_trunk.Web.Framework.Utilities;
+using web_trunk.Web.Framework.Website;
+
+namespace web_trunk.Pages.Models;
+
+public class ProfileModel : PageModel
+{
+    public AuthenticationModel AuthModel;
+    public async static Task<string> GetProfileHtmlStatus(long uid)
+    {
+        bool online = await DatabaseConns.WebSocketService.IsUserOnline(uid);
+        if (online)
+        {
+            return "icon_online";
+        }
+        else
+        {
+            return "icon_offline";
+        }
+    }
+    public string username { get; set; }
+    public string userBio { get; set; }
+    public long? FriendsCount { get; set; }
+    public long? FollowersCount { get; set; }
+    public long? FollowingsCount { get; set; }
+    public string ThumbnailImageUrl { get; set; }
+    public string HeadshotImageUrl { get; set; }
+    public long UserId { get; set; }
+    public string JoinDate { get; set; }
+    public string MembershipHtml { get; set; }
+    public string ProfileIconStatus { get; set; }
+    public bool isOnline { get; set; }
+    public bool isOwnProfile { get; set; }
+    public bool recievingFriendRequest { get; set; }
+    public bool sentFriendRequest { get; set; }
+    public bool canSendFriendRequest { get; set; }
+    public List<long> newest9Friends { get; set; } = new List<long>();
+    public long? placeId { get; set; }
+    public string placeName { get; set; }
+    public dynamic wearingAssets 
+    {
+        get 
+        {
+            return APIServices.FetchUserService.FetchBodyAssets(UserId).GetAwaiter().GetResult();
+        }
+    }
+    public bool IsFriend { get; set; }
+    public string GetMembershipHtml(long userId) => APIServices.FetchUserService.GetMembershipHtml(userId);
+
+    public async Task<IActionResult> OnGet(long userId)
+    {
+        AuthReturn authReturn = await AuthModel.FetchUserData(UnifiedAuthType.OnlyWebsite);
+        if (authReturn.IsRedirect)
+        {
+            return authReturn.ActionResult;
+        }
+
+        isOwnProfile = userId == AuthModel.userInfo.id;
+
+        UserData userq = DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(userId);
+        username = userq.username;
+        userBio = userq.blurb;
+        this.UserId = userId;
+        JoinDate = userq.creation_date?.ToString("MM/dd/yyyy");
+        bool isCurrentFriend = await DatabaseConns.FriendData.IsCurrentlyFriends(userId, AuthModel.userInfo.id);
+        if (!isOwnProfile && isCurrentFriend)
+        {
+            this.IsFriend = true;
+        }
+
+        FriendsCount = await DatabaseConns.FriendData.FetchFriendCountFromDatabase(userId);
+        this.FollowersCount = 0;
+        this.FollowingsCount = 0;
+
+        this.MembershipHtml = GetMembershipHtml(userId);
+        this.ProfileIconStatus = await GetProfileHtmlStatus(userId);
+
+        if (HttpContext.Session.GetString("SessionId")==null)
+            this.isOnline = false;
+        else
+            this.isOnline = await DatabaseConns.WebSocketService.IsUserOnline((long)AuthModel.userInfo.id);
+
+        if (isOwnProfile == false)
+        {
+            recievingFriendRequest = await DatabaseConns.FriendData.CheckFriendRequestSent(userId, AuthModel.userInfo.id);
+            if (recievingFriendRequest)
+            {
+                ViewData["NewMessages"] = true;
+            }
+            sentFriendRequest = await DatabaseConns.FriendData.CheckFriendRequestSent(AuthModel.userInfo.id, userId);
+            canSendFriendRequest = await DatabaseConns.FriendData.CheckIfCanSendFriendRequest(AuthModel.userInfo.id, userId);
+        }
+
+        newest9Friends = await DatabaseConns.FriendData.FetchNewest9FriendsFromDatabase(userId);
+        var pl = await DatabaseConns.FriendData.IsUserInGame(userId, this.AuthModel.userInfo.id);
+        if (pl != null)
+        {
+            var assetData = DatabaseConns.AssetData.FetchAssetInfoFromDatabase((long)pl);
+            this.placeId = (long)pl;
+            this.placeName = (string)assetData.name;
+        }
+
+        // Prevent ViewData["NewMessages"] from staying
+        ViewData["NewMessages"] = DatabaseConns.PersonalMessages.FetchNewCountFromDatabase((long)AuthModel.userInfo.id) > 0;
+
+        return Page();
+    }
+}

@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace web_trunk.Web.Enums
+{
+    public class AssetVotesResponse
+    {
+        public long upVotes { get; set; }
+        public long downVotes { get; set; }
+    }
+}

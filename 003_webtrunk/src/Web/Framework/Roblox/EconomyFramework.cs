@@ -1,0 +1,156 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.IdentityModel.Tokens;
+using Npgsql;
+using System;
+using System.Net;
+using System.Net.Http;
+using web_trunk.Web.Framework.Models;
+using static web_trunk.Web.ConfigClass;
+using Dapper;
+using System.Linq;
+
+namespace web_trunk.Web.Framework.Roblox
+{
+    [ApiController]
+    [Route("/api/v1")]
+    public class EconomyFramework : ControllerBase
+    {
+        [HttpGet("user/currency")]
+        public async Task<object> JSON_GetUserCurrency()
+        {
+            using var conn = Database.GetConnection();
+
+            if (!Request.Cookies.TryGetValue(Configuration.GetCookieName(), out var cookie))
+            {
+                return BadRequest(new ErrorResponse { Code = 401, Message = "Unauthenticated request" });
+            }
+
+            var currentRobux = await conn.ExecuteScalarAsync<int>(@"
+        SELECT current_robux
+        FROM user_currency
+        WHERE cookie = @cookie
+        LIMIT 1
+    ", new { cookie });
+
+            return new { robux = currentRobux };
+        }
+
+        public static bool DoesUserHaveEnoughRobuxToPurchase(long userId, long assetId)
+        {
+            using var conn = Database.GetConnection();
+
+            var asset = conn.QueryFirstOrDefault(@"
+        SELECT *
+        FROM asset_configuration
+        WHERE asset_id = @Id
+        LIMIT 1
+    ", new { Id = assetId });
+
+            var currentRobux = conn.ExecuteScalar<long>(@"
+        SELECT current_robux
+        FROM user_currency
+        WHERE user_id = @Id
+    ", new { Id = userId });
+
+            return (asset.priceRobux <= currentRobux);
+        }
+
+        public static async Task<bool> DoesUserOwnAsset(long userId, long assetId)
+        {
+            using var conn = Database.GetConnection();
+
+            var ownedAssets = await conn.QueryAsync(@"
+        SELECT asset_id
+        FROM user_owned_assets 
+        WHERE user_id = @Id", new { Id = userId });
+
+            return ownedAssets.Any(owned => (long)owned.asset_id == assetId);
+        }
+
+
+        public static async Task GiveSellerCurrencyForItem(double amountToAdd, long sellerId)
+        {
+            using var conn = Database.GetConnection();
+
+            await conn.ExecuteAsync(@"
+        UPDATE user_currency
+        SET current_robux = current_robux + @Amount
+        WHERE user_id = @SellerId
+    ", new { Amount = amountToAdd, SellerId = sellerId });
+        }
+
+        public static async Task<bool> PurchaseItem(long userId, long assetId, long amountToRemove)
+        {
+            using var conn = Database.GetConnection();
+
+            var totalRobux = await conn.ExecuteScalarAsync<int>(@"
+        SELECT current_robux 
+        FROM user_currency 
+        WHERE user_id = @Id
+    ", new { Id = userId });
+
+            if (DoesUserHaveEnoughRobuxToPurchase(userId, assetId))
+            {
+                // Update both assets and currency in one transaction
+                using var transaction = conn.BeginTransaction();
+
+                await conn.ExecuteAsync(@"
+            UPDATE user_currency 
+            SET current_robux = current_robux - @Amount, 
+                robux_spent = robux_spent + @Amount
+            WHERE user_id = @Id
+        ", new { Amount = amountToRemove, Id = userId }, transaction);
+
+                await conn.ExecuteAsync(@"
+            INSERT INTO user_owned_assets (asset_id, user_id) 
+            VALUES (@AssetId, @UserId)
+        ", new { AssetId = assetId, UserId = userId }, transaction);
+
+                await transaction.CommitAsync();
+                return true;
+            }
+
+            return false;
+        }
+
+        public static long GetRobuxFromUserCookie(string Cookie)
+        {
+            using var conn = Database.GetConnection();
+
+            // Honestly, it just never returns null unless not found, this is fine.
+            var result = conn.QueryFirstOrDefault(@"
+        SELECT current_robux
+        FROM user_currency
+        WHERE cookie = @cookie
+        LIMIT 1
+    ", new { cookie = Cookie });
+
+            if (result == null)
+            {
+                // User doesn't exist in the database, this should never be possible but handle it anyway.
+                return 0;
+            }
+            return result.current_robux;
+        }
+
+        public static long GetRobuxFromUserId(long userId)
+        {
+            using var conn = Database.GetConnection();
+
+            // Honestly, it just never returns null unless not found, this is fine.
+            var result = conn.QueryFirstOrDefault(@"
+        SELECT current_robux
+        FROM user_currency
+        WHERE user_id = @id
+        LIMIT 1
+    ", new { id = userId });
+            if (result == null)
+            {
+                // User doesn't exist in the database, this should never be possible but handle it anyway.
+                return 0;
+            }
+            return (long)result.current_robux;
+        }
+    }
+}

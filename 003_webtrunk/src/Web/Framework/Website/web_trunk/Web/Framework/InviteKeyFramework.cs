@@ -1,0 +1,54 @@
+using Microsoft.AspNetCore.Mvc;
+using Npgsql;
+
+namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
+{
+
+    public class LoginRequest {
+        public string username { get; set; }
+        public string password { get; set; }
+    }
+
+    /// <summary>
+    /// Key is scoped to a single user and can be created by anyone.
+    /// </summary>
+
+    public class InviteKeyFramework : ControllerBase {
+        /// <summary>
+        /// Creates an invite key for a user.
+        /// </summary>
+        /// <param name="creatorId">Id of user who created the invite key.</param>
+        /// <returns>New invite key.</returns>
+        public static string GenerateInviteKey(long creatorId)
+        {
+            Guid InviteKey = Guid.NewGuid();
+            using var conn = App.ConnectionPool.OpenConnection();
+            using var cmd = new NpgsqlCommand("INSERT INTO \"InviteKeys\" (\"Key\", \"CreatorId\", \"IsValid\") VALUES (@Key, @CreatorId, @IsValid);", conn);
+            cmd.Parameters.AddWithValue("@Key", InviteKey.ToString());
+            cmd.Parameters.AddWithValue("CreatorId", creatorId);
+            cmd.Parameters.AddWithValue("IsValid", true);
+            cmd.ExecuteNonQuery();
+            return InviteKey.ToString();
+        }
+
+        /// <summary>
+        /// Gets if a user's invite key is valid.
+        /// </summary>
+        /// <param name="key">Invite key from user.</param>
+        /// <returns>Boolean.</returns>
+        static public async Task<bool> IsInviteKeyValid(string key)
+        {
+            var results = await UserFramework.FetchAll("SELECT 1 FROM \"InviteKeys\" WHERE \"Key\" = @key AND \"IsValid\" = true;", "key", key);
+            return results.Count() > 0;
+        }
+
+        /// <summary>
+        /// Set an invite key as used.
+        /// </summary>
+        /// <param name="key">Invite key.</param>
+        static public async Task SetInviteKeyUsed(string key, long usedBy)
+        {
+            var rowMotified = await UserFramework.execute("UPDATE \"InviteKeys\" SET \"IsValid\" = @IsValid, \"UsedById\" = @UsedById WHERE \"Key\" = @Key;", "IsValid", false, "UsedById", usedBy, "Key", key);
+        }
+    }
+}

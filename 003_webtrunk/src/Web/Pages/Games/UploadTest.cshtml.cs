@@ -1,0 +1,14 @@
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+
+namespace web_trunk.Web.Pages.Games
+{
+    public class UploadTest : PageModel
+    {
+      
+        public void OnGet()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using web_trunk.Framework.Rendering;
+
+namespace web_trunk.Pages.Models;
+
+public class CatalogModel : PageModel
+{
+    public AuthenticationModel AuthModel;
+    public IActionResult OnGet()
+    {    
+        AuthModel = new AuthenticationModel();
+        
+        AuthModel.Setup(Request.Cookies[SessionHandler.IdentityName]);
+        
+        return Page();
+    }
+}

@@ -1,0 +1,27 @@
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using web_trunk.Framework.Rendering;
+using web_trunk.Web.Framework.Models;
+using web_trunk.Web.Framework.Roblox;
+using web_trunk.Web.Framework.DraraRel;
+
+namespace web_trunk.Pages.Models;
+
+public class MoreResultsCached : PageModel
+{
+    public AuthenticationModel AuthModel;
+    public object GameList;
+    
+    public async Task OnGet()
+    {
+        AuthModel = new AuthenticationModel();
+        
+        AuthModel.Setup(Request.Cookies[SessionHandler.IdentityName]);
+        
+        GameList = DbFunctions.FetchAllInventoryItemsAsPlace(AuthModel.userId);
+    }
+
+    public string GetGameImage(long assetId)
+    {
+        return $"https://www.game-portal.example/asset/?id={assetId}&width=768&height=432&aspect=true";
+    }
+}

@@ -1,0 +1,17 @@
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using web_trunk.Framework.Rendering;
+
+namespace web_trunk.Pages.Models;
+
+public class NewPlaceModel : PageModel
+{
+    public AuthenticationModel AuthModel;
+
+    public void OnGet()
+    {
+        AuthModel = new AuthenticationModel();
+        
+        AuthModel.Setup(Request.Cookies[SessionHandler.IdentityName]);
+    }
+}

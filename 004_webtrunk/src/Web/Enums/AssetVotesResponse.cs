@@ -1,0 +1,7 @@
+namespace web_trunk.Web.Enums;
+
+public class AssetVotesResponse
+{
+    public long upVotes { get; set; }
+    public long downVotes { get; set; }
+}

@@ -1,0 +1,203 @@
+using Microsoft.AspNetCore.Mvc;
+using Npgsql;
+using web_trunk.Web.Framework.Models;
+
+namespace web_trunk.Web.Framework.Website;
+
+[ApiController]
+[Route("/")]
+public class CatalogFramework : ControllerBase
+{
+    public static Dictionary<long, long> currentAssetsBeingPurchased = new();
+
+    public static async Task<IEnumerable<object>> GetCatalogAssetsByPage(
+        int limit,
+        long pageNumber = 1
+    )
+    {
+        return (
+            await GenericFramework.ReturnSortedDataFromDatabase(
+                "SELECT * FROM assets",
+                "AND isForSale = 1",
+                "created",
+                limit,
+                pageNumber
+            )
+        ).Select(
+            (x) =>
+                new
+                {
+                    AssetId = (long)x.id,
+                    Name = (string)x.name,
+                    AssetTypeId = (int)x.type,
+                    Creator = new
+                    {
+                        CreatorType = 0,
+                        CreatorTargetId = 1,
+                        Name = "Roblox",
+                    },
+                    Price = (long)x.robuxPrice,
+                    LowestPrice = (long)x.robuxPrice,
+                    LastUpdated = ((DateTime)x.lastUpdated).ToString("MM/dd/yyyy"),
+                }
+        );
+    }
+
+    public static long CountCatalogAssets()
+    {
+        return (long)GenericFramework.CountFromTable("assets", "AND isForSale = 1");
+    }
+
+    public static async Task<object> GetUserInventoryForAssetType(int assetType, long userId)
+    {
+        return (
+            await GenericFramework.ReturnSortedDataFromDatabase(
+                "SELECT * FROM assets",
+                $"AND ownerUserId = {userId} AND type = {assetType}",
+                "created",
+                -1,
+                1,
+                false
+            )
+        ).Select((x) => new { AssetId = (long)x.id, Name = (string)x.name, IsForSale = false });
+    }
+
+    [HttpGet("catalog/meta-data")]
+    public ActionResult<object> ReturnCatalogMetadata()
+    {
+        return new
+        {
+            Spotlight = new
+            {
+                AssetId = 1,
+                ImageUrl = $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
+                Name = "cool",
+            },
+        };
+    }
+
+    [HttpGet("catalog/search-options")]
+    public ActionResult<object> ReturnCatalogSearchOptions()
+    {
+        return new
+        {
+            MaxPrice = GenericFramework.GetMaxValueFromTable("assets", "robuxPrice", "isForSale=1"),
+        };
+    }
+
+    [HttpGet("catalog/items")]
+    public async Task<object> ReturnCatalogItems(string Keyword, long PageNumber = 1)
+    {
+        return await GenericFramework.ReturnSortedDataFromDatabase(
+            "SELECT * FROM assets",
+            $"AND name LIKE '{Keyword?.Replace("'", "''")}'",
+            "created",
+            -1,
+            PageNumber
+        );
+    }
+
+    [HttpPost("api/item.ashx")]
+    public async Task<object> BuyItem(
+        string rqtype,
+        long productID,
+        long expectedCurrency,
+        long expectedPrice,
+        long expectedSellerID,
+        string userAssetID
+    )
+    {
+        long buyerUserId = await RequestFramework.GetAuthenticatedUserIdFromCookies(Request);
+        if (currentAssetsBeingPurchased.ContainsKey(productID))
+        {
+            this.Response.StatusCode = 403;
+            return new { errorMsg = "You already own this asset." };
+        }
+        currentAssetsBeingPurchased.Add(productID, buyerUserId);
+        GenericFramework.ArgumentedConnection((conn) =>
+        {
+            // give item, take money
+            NpgsqlCommand cmdAssetByUserId = new NpgsqlCommand(
+                "SELECT robuxPrice, ownerUserId, type FROM assets WHERE id = @productID"
+            );
+            cmdAssetByUserId.Parameters.AddWithValue("productID", productID);
+            cmdAssetByUserId.Connection = conn;
+            NpgsqlDataReader readerAssetByUserId = cmdAssetByUserId.ExecuteReader();
+            long buyerOriginalBalance = UserFramework.GetBalance(buyerUserId);
+
+            if (readerAssetByUserId.Read())
+            {
+                long assetPrice = (long)readerAssetByUserId["robuxPrice"];
+                long sellerUserId = (long)readerAssetByUserId["ownerUserId"];
+                int assetType = (int)readerAssetByUserId["type"];
+
+                if (expectedSellerID != sellerUserId)
+                {
+                    this.Response.StatusCode = 403;
+                    currentAssetsBeingPurchased.Remove(productID);
+                    return;
+                }
+                long sellerOriginalBalance = UserFramework.GetBalance(sellerUserId);
+
+                if (!(expectedCurrency == 1 && buyerOriginalBalance >= assetPrice))
+                {
+                    this.Response.StatusCode = 403;
+                    currentAssetsBeingPurchased.Remove(productID);
+                    return;
+                }
+                readerAssetByUserId.Close();
+
+                UserFramework.SetBalance(buyerUserId, buyerOriginalBalance - assetPrice);
+                UserFramework.SetBalance(sellerUserId, sellerOriginalBalance + assetPrice);
+
+                GenericFramework.Insert(
+                    $"INSERT INTO assets (type, name, ownerUserId, isForSale, robuxPrice) VALUES ({assetType}, {productID}, {buyerUserId}, 0, 0)",
+                    conn
+                );
+            }
+            else
+            {
+                this.Response.StatusCode = 403;
+                currentAssetsBeingPurchased.Remove(productID);
+                return;
+            }
+        });
+        currentAssetsBeingPurchased.Remove(productID);
+        return new { Status = 0 };
+    }
+
+    [HttpGet("/users/inventory/list-json")]
+    public async Task<object> ListUserInventoryJson(
+        int assetTypeId,
+        int itemsPerPage,
+        int pageNumber,
+        string sortOrder,
+        long userId
+    )
+    {
+        return (
+            await GenericFramework.ReturnSortedDataFromDatabase(
+                "SELECT * FROM assets",
+                $"AND ownerUserId = {userId} AND type = {assetTypeId}",
+                "created",
+                -1,
+                1,
+                false
+            )
+        ).Select(
+            (x) =>
+                new
+                {
+                    assetId = (long)x.id,
+                    name = (string)x.name,
+                    assetTypeId = (int)x.type,
+                    created = ((DateTime)x.created).ToString(),
+                    updated = ((DateTime)x.updated).ToString(),
+                    instanceId = 1,
+                    serialNumber = (int?)null,
+                    status = (string?)null,
+                    description = "olololol",
+                }
+        );
+    }
+}

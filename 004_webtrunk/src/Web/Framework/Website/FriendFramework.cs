@@ -1,0 +1,670 @@
+using Microsoft.AspNetCore.Mvc;
+using Npgsql;
+
+namespace web_trunk.Web.Framework.Website;
+
+[ApiController]
+[Route("/")]
+public class FriendFramework : Controller
+{
+    public static readonly int FriendCap = 100;
+
+    public List<long> currentIdsSendingRequest;
+
+    [HttpPost("api/friends/sendfriendrequest")]
+    public async Task<object> SendFriendRequest()
+    {
+        dynamic bodyObject = await RequestFramework.ParseBodyAsJson(Request);
+        long myUserId = await RequestFramework.GetAuthenticatedUserIdFromCookies(Request);
+        long recipientId = long.Parse((string)bodyObject["recipientUserId"]);
+
+        if (
+            await IsFriendRequestPending(myUserId, recipientId)
+            || await IsReceivingFriendRequest(myUserId, recipientId)
+            || await IsFriendsWithUser(myUserId, recipientId)
+            || await IsUserAtMaxFriends(myUserId)
+        )
+        {
+            Response.StatusCode = 400;
+            return new { status = "Unable to send friend request" };
+        }
+        // find outgoing cell
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", myUserId);
+                return cmd;
+            }
+        );
+        long outgoingId = 0;
+        while (reader.Read())
+        {
+            try
+            {
+                outgoingId = UserFramework.UnpackFriendColumn(
+                    (long[])reader["friendRequestsOutbound"]
+                )[0];
+            }
+            catch { }
+        }
+        reader.Close();
+
+        // find inbound cell
+        var reader2 = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", recipientId);
+                return cmd;
+            }
+        );
+        long inboundId = 0;
+        while (reader2.Read())
+        {
+            try
+            {
+                var ids = UserFramework.UnpackFriendColumn(
+                    (long[])reader2["friendRequestsInbound"]
+                );
+                if (ids.Count > 0)
+                    inboundId = ids[0];
+            }
+            catch { }
+        }
+        reader2.Close();
+
+        if (inboundId == 0)
+        {
+            var reader3 = await GenericFramework.RetryReaderAsync(
+                "SELECT * FROM friends WHERE friendRequestsInbound[1] = 0 LIMIT 1",
+                (e) => e
+            );
+            while (reader3.Read())
+            {
+                try
+                {
+                    inboundId = (long)reader3["userId"];
+                }
+                catch { }
+            }
+        }
+
+        // if we can insert a friend request... do that
+        if (outgoingId == 0 && inboundId == 0)
+        {
+            // insert friend row...
+            await InsertFriendRowForUserId(myUserId);
+            await InsertFriendRowForUserId(recipientId);
+            await Task.Delay(10);
+        }
+        for (int i = 99; i > 0; --i)
+        {
+            try
+            {
+                await GenericFramework.Update(
+                    "UPDATE friends SET friendRequestsOutbound[@i] = @friendId WHERE userId = @userId",
+                    (conn) =>
+                    {
+                        var cmd = new NpgsqlCommand(
+                            "UPDATE friends SET friendRequestsOutbound[@i] = @friendId WHERE userId = @userId"
+                        );
+                        cmd.Parameters.AddWithValue("userId", myUserId);
+                        // this gets inserted on [i-1]
+                        cmd.Parameters.AddWithValue("i", i);
+                        cmd.Parameters.AddWithValue("friendId", recipientId + 1);
+                        cmd.Connection = conn;
+                        return cmd;
+                    }
+                );
+                break;
+            }
+            catch
+            {
+                // try again if this fails...
+            }
+        }
+
+        for (int i = 99; i > 0; --i)
+        {
+            try
+            {
+                await GenericFramework.Update(
+                    "UPDATE friends SET friendRequestsInbound[@i] = @friendId WHERE userId = @userId",
+                    (conn) =>
+                    {
+                        var cmd = new NpgsqlCommand(
+                            "UPDATE friends SET friendRequestsInbound[@i] = @friendId WHERE userId = @userId",
+                            conn
+                        );
+                        cmd.Parameters.AddWithValue("userId", recipientId);
+                        cmd.Parameters.AddWithValue("i", i);
+                        // ids are stored shifted by one, since zero marks an empty slot
+                        cmd.Parameters.AddWithValue("friendId", myUserId + 1);
+                        return cmd;
+                    }
+                );
+                break;
+            }
+            catch
+            {
+                // try again if this fails...
+            }
+        }
+
+        return new { status = (string)null };
+    }
+
+    [HttpPost("api/friends/acceptfriendrequest")]
+    public async Task<object> AcceptFriendRequest()
+    {
+        dynamic bodyObject = await RequestFramework.ParseBodyAsJson(Request);
+        long myUserId = await RequestFramework.GetAuthenticatedUserIdFromCookies(Request);
+        long recipientId = long.Parse((string)bodyObject["recipientUserId"]);
+
+        // remove outbound/inbound friend requests from other place... step 1...
+        // add as friend on my end, step 2
+
+        long otherOutgoingId = 0;
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", recipientId);
+                return cmd;
+            }
+        );
+        while (reader.Read())
+        {
+            otherOutgoingId = UserFramework.UnpackFriendColumn(
+                (long[])reader["friendRequestsOutbound"]
+            )[0];
+        }
+
+        long inboundId = 0;
+        var reader2 = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", myUserId);
+                return cmd;
+            }
+        );
+        while (reader2.Read())
+        {
+            inboundId = UserFramework.UnpackFriendColumn(
+                (long[])reader2["friendRequestsInbound"]
+            )[0];
+        }
+
+        long myFriendsCount = 0;
+        var reader3 = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", myUserId);
+                return cmd;
+            }
+        );
+        while (reader3.Read())
+        {
+            myFriendsCount = UserFramework
+                .UnpackFriendColumn((long[])reader3["userFriends"])
+                .Where((x) => x > 0)
+                .Count();
+        }
+        if (myFriendsCount >= FriendCap)
+        {
+            Response.StatusCode = 401;
+            return new { status = "Cannot accept friend request: you have too many friends." };
+        }
+
+        long otherFriendsCount = 0;
+        var reader4 = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", recipientId);
+                return cmd;
+            }
+        );
+        while (reader4.Read())
+        {
+            otherFriendsCount = UserFramework
+                .UnpackFriendColumn((long[])reader4["userFriends"])
+                .Where((x) => x > 0)
+                .Count();
+        }
+        if (otherFriendsCount >= FriendCap)
+        {
+            Response.StatusCode = 401;
+            return new { status = "Cannot accept friend request: they have too many friends." };
+        }
+
+        if (otherOutgoingId != inboundId || (inboundId == 0 && otherOutgoingId == 0))
+        {
+            Response.StatusCode = 400;
+            return new { status = "No friend request to accept." };
+        }
+        // remove friend request
+
+        await GenericFramework.Update(
+            "UPDATE friends SET friendRequestsInbound[1] = 0 WHERE userId = @userId",
+            (conn) =>
+            {
+                var cmd = new NpgsqlCommand(
+                    "UPDATE friends SET friendRequestsInbound[1] = 0 WHERE userId = @userId"
+                );
+                cmd.Parameters.AddWithValue("userId", myUserId);
+                cmd.Connection = conn;
+                return cmd;
+            }
+        );
+
+        await GenericFramework.Update(
+            "UPDATE friends SET friendRequestsOutbound[1] = 0 WHERE userId = @userId",
+            (conn) =>
+            {
+                var cmd = new NpgsqlCommand(
+                    "UPDATE friends SET friendRequestsOutbound[1] = 0 WHERE userId = @userId"
+                );
+                cmd.Parameters.AddWithValue("userId", recipientId);
+                cmd.Connection = conn;
+                return cmd;
+            }
+        );
+
+        // finally, insert as friend
+        for (int i = 99; i > 0; --i)
+        {
+            try
+            {
+                await GenericFramework.Update(
+                    "UPDATE friends SET userFriends[@i] = @friendId WHERE userId = @userId",
+                    (conn) =>
+                    {
+                        var cmd = new NpgsqlCommand(
+                            "UPDATE friends SET userFriends[@i] = @friendId WHERE userId = @userId",
+                            conn
+                        );
+                        cmd.Parameters.AddWithValue("userId", myUserId);
+                        cmd.Parameters.AddWithValue("i", i);
+                        cmd.Parameters.AddWithValue("friendId", recipientId + 1);
+                        return cmd;
+                    }
+                );
+                break;
+            }
+            catch
+            {
+                // try again
+            }
+        }
+
+        for (int i = 99; i > 0; --i)
+        {
+            try
+            {
+                await GenericFramework.Update(
+                    "UPDATE friends SET userFriends[@i] = @friendId WHERE userId = @userId",
+                    (conn) =>
+                    {
+                        var cmd = new NpgsqlCommand(
+                            "UPDATE friends SET userFriends[@i] = @friendId WHERE userId = @userId",
+                            conn
+                        );
+                        cmd.Parameters.AddWithValue("userId", recipientId);
+                        cmd.Parameters.AddWithValue("i", i);
+                        cmd.Parameters.AddWithValue("friendId", myUserId + 1);
+                        return cmd;
+                    }
+                );
+                break;
+            }
+            catch
+            {
+                // try again
+            }
+        }
+
+        return new { status = (string)null };
+    }
+
+    [HttpPost("api/friends/removefriend")]
+    public async Task<object> RemoveFriend()
+    {
+        long myUserId = await RequestFramework.GetAuthenticatedUserIdFromCookies(Request);
+        dynamic bodyObject = await RequestFramework.ParseBodyAsJson(Request);
+        long recipientId = long.Parse((string)bodyObject["recipientUserId"]);
+
+        await GenericFramework.Update(
+            "UPDATE friends SET userFriends = array_replace(userFriends, @id, 0::bigint) WHERE userId = @userId",
+            (conn) =>
+            {
+                var cmd = new NpgsqlCommand(
+                    "UPDATE friends SET userFriends = array_replace(userFriends, @id, 0::bigint) WHERE userId = @userId",
+                    conn
+                );
+                cmd.Parameters.AddWithValue("userId", myUserId);
+                cmd.Parameters.AddWithValue("id", recipientId + 1);
+                return cmd;
+            }
+        );
+
+        await GenericFramework.Update(
+            "UPDATE friends SET userFriends = array_replace(userFriends, @id, 0::bigint) WHERE userId = @userId",
+            (conn) =>
+            {
+                var cmd = new NpgsqlCommand(
+                    "UPDATE friends SET userFriends = array_replace(userFriends, @id, 0::bigint) WHERE userId = @userId",
+                    conn
+                );
+                cmd.Parameters.AddWithValue("userId", recipientId);
+                cmd.Parameters.AddWithValue("id", myUserId + 1);
+                return cmd;
+            }
+        );
+
+        return new { status = (string)null };
+    }
+
+    [HttpGet("users/friends/list-json")]
+    public async Task<object> ListJsonFriends(
+        int currentPage,
+        string friendsType,
+        int imgHeight,
+        int imgWidth,
+        int pageSize,
+        long userId
+    )
+    {
+        var friends = await GetUserFriendsByPage(userId, currentPage + 1, pageSize);
+        var d = (await UserFramework.NewFriendsForUserFromManyIds(friends)).Where(
+            (x) => x != RequestFramework.EmptyUser
+        );
+        return new { friends = d.ToList(), hasNextPage = d.Count() >= 20 };
+    }
+
+    [HttpGet("search/users/avatar")]
+    public object UserAvatarSearch(bool isHeadshot, [FromQuery] IEnumerable<long> userIds)
+    {
+        return userIds.Select(
+            (x) =>
+                new
+                {
+                    AvatarUrl = $"{Config.baseUrl}/Thumbs/Avatar.ashx?x=100&y=100&userId={x}",
+                    AvatarState = "Complete",
+                    TargetId = x,
+                }
+        );
+    }
+
+    [HttpGet("search/users/results")]
+    public async Task<object> UserResults(string keyword, int maxRows, int startIndex)
+    {
+        return new
+        {
+            UserSearchResults = (
+                await GenericFramework.ReturnSortedDataFromDatabase(
+                    "SELECT * FROM users",
+                    $"AND username LIKE '%{keyword?.Replace("'", "''")}%'",
+                    "userId",
+                    20,
+                    startIndex
+                )
+            )
+                .Cast<dynamic?>()
+                .Where((x) => x != null)
+                .Select(
+                    (x) =>
+                        new
+                        {
+                            UserName = RequestFramework.GetSubDomain(x["userProfileUrl"]),
+                            UserId = x["userId"],
+                            FullName = x["statusText"],
+                            Description = x["statusText"],
+                        }
+                )
+                .ToList(),
+        };
+    }
+
+    [HttpGet("search/users/metadata")]
+    public object SearchMetaData(string keyword)
+    {
+        return new { Keyword = keyword, IsUserItemsFeatureEnabled = true };
+    }
+
+    [HttpGet("users/friends")]
+    public RedirectResult RedirectUsersNoIdFriends()
+    {
+        var userId = RequestFramework.GetAuthenticatedUserIdFromCookies(Request).Result;
+        return Redirect($"/users/{(userId != null ? userId.ToString() : "")}/friends");
+    }
+
+    public static async Task<bool> IsFriendRequestPending(long userId, long recipientId)
+    {
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", userId);
+                return cmd;
+            }
+        );
+        while (reader.Read())
+        {
+            var ids = UserFramework
+                .UnpackFriendColumn((long[])reader["friendRequestsOutbound"])
+                .ToList();
+            foreach (var id in ids)
+            {
+                if (id - 1 == recipientId)
+                    return true;
+            }
+        }
+        return false;
+    }
+
+    public static async Task<bool> IsReceivingFriendRequest(long userIdRecieving, long senderId)
+    {
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", userIdRecieving);
+                return cmd;
+            }
+        );
+        while (reader.Read())
+        {
+            var ids = UserFramework
+                .UnpackFriendColumn((long[])reader["friendRequestsInbound"])
+                .ToList();
+            foreach (var id in ids)
+            {
+                if (id - 1 == senderId)
+                    return true;
+            }
+        }
+        return false;
+    }
+
+    public static async Task InsertFriendRowForUserId(long userId)
+    {
+        await GenericFramework.Insert(
+            "INSERT INTO friends (userId, userFriends, friendRequestsInbound, friendRequestsOutbound) VALUES (@userId, ARRAY[0],ARRAY[0],ARRAY[0])",
+            (conn) =>
+            {
+                var cmd = new NpgsqlCommand(
+                    "INSERT INTO friends (userId, userFriends, friendRequestsInbound, friendRequestsOutbound) VALUES (@userId, ARRAY[0],ARRAY[0],ARRAY[0])",
+                    conn
+                );
+                cmd.Parameters.AddWithValue("userId", userId);
+                return cmd;
+            }
+        );
+    }
+
+    public static async Task<bool> IsFriendsWithUser(long userId, long targetId)
+    {
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", userId);
+                return cmd;
+            }
+        );
+        while (reader.Read())
+        {
+            var ids = UserFramework.UnpackFriendColumn((long[])reader["userFriends"]).ToList();
+            foreach (var id in ids)
+            {
+                if (id - 1 == targetId)
+                    return true;
+            }
+        }
+        return false;
+    }
+
+    public static async Task<int> GetUserFriendCount(long userId)
+    {
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", userId);
+                return cmd;
+            }
+        );
+        while (reader.Read())
+        {
+            return UserFramework
+                .UnpackFriendColumn((long[])reader["userFriends"])
+                .Where((x) => x > 0)
+                .Count();
+        }
+        return 0;
+    }
+
+    public static async Task<long> GetUserFriendRequestCount(long userId)
+    {
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", userId);
+                return cmd;
+            }
+        );
+        while (reader.Read())
+        {
+            return UserFramework
+                .UnpackFriendColumn((long[])reader["friendRequestsInbound"])
+                .Where((x) => x > 0)
+                .Count();
+        }
+        return 0;
+    }
+
+    public static async Task<long[]> GetUserFriends(long userId)
+    {
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", userId);
+                return cmd;
+            }
+        );
+        var friends = new List<long>();
+        while (reader.Read())
+        {
+            friends.AddRange(UserFramework.UnpackFriendColumn((long[])reader["userFriends"]));
+        }
+        return friends.ToArray();
+    }
+
+    public static async Task<long[]> GetUserFriendsByPage(long userId, int pageNumber, int limit)
+    {
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", userId);
+                return cmd;
+            }
+        );
+        var friends = new List<long>();
+        while (reader.Read())
+        {
+            var x = UserFramework.UnpackFriendColumn((long[])reader["userFriends"]);
+            var index = (pageNumber - 1) * limit;
+            if (x.Count > index && index >= 0)
+            {
+                return x.Skip((pageNumber - 1) * limit).Take(limit).ToArray();
+            }
+        }
+        return friends.ToArray();
+    }
+
+    public static async Task<IEnumerable<long>> GetUserFriendRequestsByPage(
+        long userId,
+        int pageNumber,
+        int limit
+    )
+    {
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", userId);
+                return cmd;
+            }
+        );
+        var friends = new List<long>();
+        while (reader.Read())
+        {
+            var x = UserFramework.UnpackFriendColumn((long[])reader["friendRequestsInbound"]);
+            var index = (pageNumber - 1) * limit;
+            if (x.Count > index && index >= 0)
+            {
+                return x.Skip(index).Take(limit).ToArray();
+            }
+        }
+        return friends.ToArray();
+    }
+
+    public static List<long> GetNewest9Friends(long userId)
+    {
+        return new List<long>() { 1, 1, 1, 1, 1, 1, 1, 1, 1 };
+    }
+
+    public static async Task<bool> IsUserAtMaxFriends(long userId)
+    {
+        var reader = await GenericFramework.RetryReaderAsync(
+            "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
+            (cmd) =>
+            {
+                cmd.Parameters.AddWithValue("userId", userId);
+                return cmd;
+            }
+        );
+        while (reader.Read())
+        {
+            try
+            {
+                return UserFramework
+                    .UnpackFriendColumn((long[])reader["userFriends"])
+                    .Where((x) => x > 0)
+                    .Count() >= FriendFramework.FriendCap;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+        return false;
+    }
+}

@@ -1,0 +1,40 @@
+using Dapper;
+using Microsoft.AspNetCore.Mvc;
+using NpgsqlTypes;
+using web_trunk.Schemas;
+
+namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework;
+
+public class InviteKeyFramework : ControllerBase
+{
+    public static string GenerateInviteKey(long creatorId)
+    {
+        var connection = ConfigManager.GetDatabase.CreateConnection();
+        string key = Guid.NewGuid().ToString();
+        connection.Execute(/*lang=sql*/ @"INSERT INTO inviteKeys
+            (inviteKeyUUID, created, used, usedby, createdby) VALUES (:key, :created, :used, :usedby, :createdby);", 
+        new {key, created = DateTime.Now, used = false, usedby = (long?)null, createdby = creatorId});
+        ConfigManager.GetDatabase.ReturnConnection(connection);
+        return key;
+    }
+
+    public static async Task<bool> IsInviteKeyValid(string key)
+    {
+        var connection = ConfigManager.GetDatabase.CreateConnection();
+
+        var results = await connection.ExecuteScalarAsync<long>(/*lang=sql*/ @"SELECT inviteKeyID FROM invitekeys WHERE inviteKeyUUID = :key AND used = false", new {key});
+
+        ConfigManager.GetDatabase.ReturnConnection(connection);
+
+        return results > 0;
+    }
+
+    public static async Task SetInviteKeyUsed(string key, long usedBy)
+    {
+        var connection = ConfigManager.GetDatabase.CreateConnection();
+
+        await connection.ExecuteAsync(/*lang=sql*/ @"UPDATE inviteKeys SET usedby = :usedBy, used = true WHERE inviteKeyUUID = :key", new {key, usedBy});
+
+        ConfigManager.GetDatabase.ReturnConnection(connection);
+    }
+}

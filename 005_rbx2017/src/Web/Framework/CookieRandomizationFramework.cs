@@ -1,0 +1,20 @@
+using System.Collections.Concurrent;
+using System.Security.Cryptography;
+using Microsoft.AspNetCore.Mvc;
+
+namespace rbx2017.Web.Framework;
+
+[ApiController]
+[Route("/")]
+public class CookieRandomizationFramework : ControllerBase
+{
+    public static string GenerateCookie()
+    {
+        const string firstCookie = "_|WARNING:-DO-NOT-SHARE-THIS.--Sharing-this-will-allow-someone-to-log-in-as-you-and-to-steal-your-ROBUX-and-items.|_";
+        const string secondCookie = "COOKIE_SUFFIX_PLACEHOLDER";
+
+        var chars = "ABCD1234567890";
+
+        return $"{firstCookie}{new string(Enumerable.Repeat(chars, 10).Select(s => s[RandomNumberGenerator.GetInt32(s.Length)]).ToArray())}{secondCookie}";
+    }
+}

@@ -1,0 +1,68 @@
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.AspNetCore.Mvc;
+using rbx2017.PageModels;
+using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+
+namespace rbx2017.Web.Framework;
+
+public class LoginController : ControllerBase
+{   
+    [HttpGet("account/signupredir")]
+    public IActionResult SignupRedirect() => Redirect("/newlogin" + Request.QueryString);
+
+    [HttpPost("NewLogin")]
+    [ValidateAntiForgeryToken]
+    public async Task<ActionResult> Login([FromForm] string username, [FromForm] string password, [FromForm] string submitLogin, [FromForm] string ReturnUrl)
+    {
+        using var database = DatabaseFramework.connection;
+
+        var sqlResult = CSharpSQL.SQL.Selecter.Build()
+        .text(@"username, password, id FROM ""{table}"" WHERE ""{src}"" = @username")
+        .table("Users")
+        .compile("username")
+        .Result(database, r => new LoginRequest(r.GetString(0), r.GetString(1), r.GetInt64(2)), ("@username", username));
+
+        if (sqlResult == null)
+            return Redirect("/");
+
+        if (FilteringController.IsFiltered(username, password) ||
+            !BCrypt.Net.BCrypt.Verify(password, sqlResult.Value.password))
+        { 
+            return Redirect("/");
+        }
+
+        if (username.Length == 0 || password.Length == 0)
+        { 
+            return Redirect("/");
+        }
+
+        var BytesOfNewCookie = RandomNumberGenerator.GetBytes(1024);
+
+        byte[] b1 = SHA256.Create().ComputeHash(BytesOfNewCookie),
+        b2 = SHA256.Create().ComputeHash(BytesOfNewCookie);
+
+        var CookieShaEncoded = Encoding.UTF8.GetString(b1);
+        var SessionKey = Encoding.UTF8.GetString(b2);
+
+        var CookieAndMetadata = $"_moonwalkerhelgdsgasdgsadygasfgyasf{CookieShaEncoded[..Random.Shared.Next(CookieShaEncoded.Length)]}{CookieShaEncoded}";
+
+        database.BasicInsert("Sessions", new() {
+            { "userId", sqlResult.Value.id},
+            { "key", SessionKey },
+            { "deviceId", Ulid.NewUlid(DateTimeOffset.Now).ToString()},
+            { "IspCountryCode", HttpContext.Connection.LocalIpAddress!.ToString().Split(":")[0] },
+            { "Cookie", CookieAndMetadata},
+            { "ipaddr", HttpContext.Connection.RemoteIpAddress!.ToString().Split(":")[0]}
+        });
+
+        HttpOnPost.recievingCookies.Add(CookieAndMetadata);
+
+        HttpContext.Response.Cookies.Append(".HBCOOK", CookieAndMetadata);
+
+        return Redirect("/Login/NormalMobileLogin.aspx");
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using Microsoft.AspNetCore.Mvc;
+
+namespace web_trunk.Web.Framework.Website;
+public class CookieRandomizationFramework : ControllerBase
+{
+    public static string GenerateCookie()
+    {
+        const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
+        return new string(
+        Enumerable.Repeat(chars, RandomNumberGenerator.GetInt32(712, 924))
+          .Select(String => String[RandomNumberGenerator.GetInt32(String.Length)])
+          .ToArray());
+    }
+
+    public static string GenerateAuthTicket()
+    {
+        const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
+        return new string(
+        Enumerable.Repeat(chars, RandomNumberGenerator.GetInt32(50, 100))
+          .Select(String => String[RandomNumberGenerator.GetInt32(String.Length)])
+          .ToArray());
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Dapper;
+using Microsoft.AspNetCore.Mvc;
+
+namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
+{
+    public class InviteKeyFramework : ControllerBase
+    {
+        public static string GenerateInviteKey(long creatorId)
+        {
+            string inviteKey = "Elrodor-" + Guid.NewGuid().ToString().Replace("-", "");
+            DatabaseFramework.connection.ExecuteAsync(
+                "INSERT INTO user_invite_key (invite_key, creator_id) VALUES (:key, :creator)",
+                new { key = inviteKey, creator = creatorId });
+            return inviteKey;
+        }
+
+        public static async Task<bool> IsInviteKeyValid(string key)
+        {
+            var result = await DatabaseFramework.connection.QueryAsync(
+                "SELECT * FROM user_invite_key WHERE invite_key = :key AND used = false",
+                new { key });
+            return result.Any();
+        }
+
+        public static async Task SetInviteKeyUsed(string key, long usedBy)
+        {
+            await DatabaseFramework.connection.ExecuteAsync(
+                "UPDATE user_invite_key SET used = true, used_by = :usedby WHERE invite_key = :key",
+                new { key, usedby = usedBy });
+        }
+    }
+}

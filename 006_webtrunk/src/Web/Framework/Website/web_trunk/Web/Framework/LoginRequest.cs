@@ -1,0 +1,11 @@
+using Dapper;
+using Microsoft.AspNetCore.Mvc;
+
+namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
+{
+    public class LoginRequest
+    {
+        public string username { get; set; } = "";
+        public string password { get; set; } = "";
+    }
+}
