@@ -2,14 +2,14 @@ using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Pages.Models;
 
-public class IndexModel : PageModel
+public partial class IndexModel
 {
-    public IActionResult OnGet()
+    private IActionResult OnGet003()
     {
         if (GlobalObjects.sandboxId != null) // this website is a sandbox
         {
-            return Redirect(Constants.roblox_website + "/IDE");
+            return Redirect(Web.Settings.BaseUrl + "/IDE");
         }
-        return Redirect(Constants.roblox_website + "/home");
+        return Redirect(Web.Settings.BaseUrl + "/home");
     }
 }

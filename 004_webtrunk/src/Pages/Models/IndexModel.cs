@@ -3,9 +3,9 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 
 namespace web_trunk.Pages.Models;
 
-public class IndexModel : PageModel
+public partial class IndexModel
 {
-    public IActionResult OnGet()
+    private IActionResult OnGet004()
     {
         return new RedirectResult("/home");
     }

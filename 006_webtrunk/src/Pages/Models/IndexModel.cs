@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace web_trunk.Pages.Models
 {
-    public class IndexModel : PageModel
+    public partial class IndexModel : PageModel
     {
         public IActionResult OnGet()
         {

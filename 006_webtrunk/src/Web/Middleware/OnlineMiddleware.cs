@@ -17,7 +17,7 @@ namespace web_trunk.Web.Middleware
         public async Task Invoke(HttpContext context)
         {
             var cookie = context.Request.Cookies[".ROBLOSECURITY"];
-            if (UserFramework.DoesSessionExist(cookie))
+            if (UserFramework.DoesSessionExist(cookie ?? ""))
             {
 
                 var now = DateTime.UtcNow;
@@ -25,11 +25,11 @@ namespace web_trunk.Web.Middleware
                 DateTime parsedOnline = DateTime.ParseExact(onlineAt, "yyyy-MM-dd HH:mm:ss.ffffffzzz", null);
 
                 DatabaseFramework.connection.Execute(
-                    "UPDATE users SET online_at = :time WHERE id = :uid",
+                    "UPDATE users SET lastonline = :time WHERE id = :uid",
                     new
                     {
                         time = parsedOnline,
-                        uid = UserFramework.GetUserIdFromCookie(cookie).user_id
+                        uid = (long)UserFramework.GetUserIdFromCookie(cookie)
                     }
                 );
             }

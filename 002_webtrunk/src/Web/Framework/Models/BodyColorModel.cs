@@ -9,7 +9,7 @@ public class BrickColorInfoModel
     public int[] RGBValue { get; set; }
 }
 
-public class BodyColorModel
+public partial class BodyColorModel
 {
     public static BrickColorInfoModel[] Colors { get; set; } =
     {

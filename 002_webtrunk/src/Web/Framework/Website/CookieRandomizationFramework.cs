@@ -1,13 +1,12 @@
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
-using web_trunk.Web.Services;
 
 namespace web_trunk.Web.Framework.Website
 {
-    public class CookieRandomizationFramework : ControllerBase
+    public partial class CookieRandomizationFramework
     {
-        public static string GenerateCookie()
+        private static string GenerateCookie002()
         {
             var wordHtmlTags = new string[2] { "<span class=\"word\">", "</span>" };
             var database = DatabaseFramework.connection;
@@ -24,7 +23,7 @@ namespace web_trunk.Web.Framework.Website
             return "Randomization Required! If you don't enter these words, your computer won't know the Password: <br />" + GeneratedText + "<br /><br />Hint: These four words work together like the final key in a multi-layered puzzle. Only when all pieces come together does everything unlock!";
         }
 
-        public static string GenerateAuthTicket()
+        private static string GenerateAuthTicket002()
         {
             var ticket = new HttpContextAccessor().HttpContext.Request.Headers["Cookie"];
             var database = DatabaseFramework.connection;

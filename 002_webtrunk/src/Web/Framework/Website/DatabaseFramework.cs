@@ -8,6 +8,7 @@ namespace web_trunk.Web.Framework.Website
     public static partial class DatabaseFramework
     {
         static SemaphoreSlim mutex = new SemaphoreSlim(1, 1);
+        static string connectionString;
 
         public static void AcquireConnectionMutex(string debugReason)
         {
@@ -30,10 +31,9 @@ namespace web_trunk.Web.Framework.Website
                     conn.Open();
                     return conn;
                 }
-                catch
+                finally
                 {
                     ReleaseConnectionMutex();
-                    throw;
                 }
             }
         }

@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using System.Text.Json;
 using Npgsql;
-using web_trunk.Web.Controllers;
-using web_trunk.Web.Services;
 using Microsoft.AspNetCore.Authentication;
 using System.Security.Policy;
 using System.Net;
@@ -11,7 +9,7 @@ using System.Runtime.Intrinsics.Arm;
 
 namespace web_trunk.Web.Framework.Website
 {
-    public class UserFramework : ControllerBase
+    public partial class UserFramework : ControllerBase
     {
         public static object GetAllUserFeeds()
         {
@@ -58,7 +56,7 @@ namespace web_trunk.Web.Framework.Website
             }
             return new NoContentResult();
         }
-        public static object ReturnErrorCodeStatus(int code = 0, string message = "Unauthorized")
+        private static object ReturnErrorCodeStatus002(int code = 0, string message = "Unauthorized")
         {
             return new OkObjectResult(new
             {
@@ -67,7 +65,7 @@ namespace web_trunk.Web.Framework.Website
             });
         }
 
-        public static object GetUserIdFromCookie(string Cookie)
+        private static object GetUserIdFromCookie002(string Cookie)
         {
             var conn = DatabaseFramework.connection;
             string query = "SELECT * FROM sessions WHERE cookie = @cookie";
@@ -82,7 +80,7 @@ namespace web_trunk.Web.Framework.Website
             }
             return new NotFoundResult();
         }
-        public static object GetUserIdByTicket(string ticket)
+        private static object GetUserIdByTicket002(string ticket)
         {
             var conn = DatabaseFramework.connection;
             string query = "SELECT * FROM authtickets WHERE authticket = @cookie";
@@ -145,7 +143,7 @@ namespace web_trunk.Web.Framework.Website
             return 1;
         }
 
-        public static string GetUserMembership(long userId)
+        private static string GetUserMembership002(long userId)
         {
             var conn = DatabaseFramework.connection;
             string query = "SELECT * FROM users WHERE id = @id";
@@ -160,7 +158,7 @@ namespace web_trunk.Web.Framework.Website
             conn.Close();
             return "Account Type not found";
         }
-        public static bool DoesSessionExist(string cookie)
+        private static bool DoesSessionExist002(string cookie)
         {
             var conn = DatabaseFramework.connection;
             string query = "SELECT * FROM sessions WHERE cookie = @cookie";

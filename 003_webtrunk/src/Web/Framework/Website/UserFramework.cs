@@ -2,30 +2,30 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
+using Dapper;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using web_trunk.Web.Framework.Logging;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Services;
 
 namespace web_trunk.Web.Framework.Website
 {
-    public class UserFramework : ControllerBase
+    public partial class UserFramework
     {
-        public static async Task<bool> DoesUserExist(long assetId) {
+        private static async Task<bool> DoesUserExist003(long assetId) {
 
             //Attempt to get the asset itself
-            IEnumerable<dynamic> result = await NpgsqlDatabase.RunQuery("SELECT * FROM users WHERE userid = @assetId LIMIT 1", new Dictionary<string, dynamic>() { { "assetId", assetId } });
+            IEnumerable<dynamic> result = await DatabaseFramework.connection.QueryAsync("SELECT * FROM users WHERE userid = @assetId LIMIT 1", new Dictionary<string, dynamic>() { { "assetId", assetId } });
 
 
             return result.Count() != 0;
 
         }
 
-        public static bool IsLoggedIn(HttpRequest request) {
+        private static bool IsLoggedIn003(HttpRequest request) {
             // Get the Roblox Authentication Cookie
             bool CookieError;
             string cookie = CookieService.GetAuthCookie(request, out CookieError);
@@ -33,17 +33,17 @@ namespace web_trunk.Web.Framework.Website
                 return false;
 
 
-            if (SessionService.ExistsSession(cookie))
+            if (DoesSessionExist(cookie))
                 return true;
             else
                 return false;
 
         }
 
-        public static object GetAllUserFeeds() {
+        private static object GetAllUserFeeds003() {
             return new object();
         }
-        public static object ReturnErrorCodeStatus(int code = 0, string message = "Unauthorized")
+        private static object ReturnErrorCodeStatus003(int code = 0, string message = "Unauthorized")
         {
             var error = new
             {
@@ -57,13 +57,13 @@ namespace web_trunk.Web.Framework.Website
             return error;
         }
 
-        public static object GetUserIdFromCookie(string Cookie)
+        private static object GetUserIdFromCookie003(string Cookie)
         {
             return true;
         }
         public static async Task<bool> IsOnline(long uid)
         {
-            IEnumerable<dynamic> data = await NpgsqlDatabase.RunQuery("SELECT lastonline FROM users WHERE userid = @uid LIMIT 1", new Dictionary<string, dynamic>() { { "uid", uid } });
+            IEnumerable<dynamic> data = await DatabaseFramework.connection.QueryAsync("SELECT lastonline FROM users WHERE id = @uid LIMIT 1", new Dictionary<string, dynamic>() { { "uid", uid } });
             DateTime lastonline = Convert.ToDateTime(data.FirstOrDefault().lastonline);
             return (lastonline > DateTime.Now.AddMinutes(-3));
         }
@@ -71,13 +71,13 @@ namespace web_trunk.Web.Framework.Website
 
         public static bool IsOnlineNonAsync(long uid)
         {
-            IEnumerable<dynamic> data = NpgsqlDatabase.RunQueryNonAsync("SELECT lastonline FROM users WHERE userid = @uid LIMIT 1", new Dictionary<string, dynamic>() { { "uid", uid } });
+            IEnumerable<dynamic> data = DatabaseFramework.connection.Query("SELECT lastonline FROM users WHERE id = @uid LIMIT 1", new Dictionary<string, dynamic>() { { "uid", uid } });
             DateTime lastonline = Convert.ToDateTime(data.FirstOrDefault().lastonline);
             return (lastonline > DateTime.Now.AddMinutes(-3));
         }
         
 
-        public static long GetUserIdByTicket(string ticket)
+        private static long GetUserIdByTicket003(string ticket)
         {
             int pos = ticket.IndexOf("&");
             string urltoken = ticket.Substring(0, pos);
@@ -85,10 +85,10 @@ namespace web_trunk.Web.Framework.Website
             return playerUserId;
         }
 
-        public static string GetUsernameByUserId(long userId) {
+        private static string GetUsernameByUserId003(long userId) {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", userId);
-            IEnumerable<dynamic> UsernameOfUser = NpgsqlDatabase.RunQueryNonAsync("SELECT username FROM users WHERE userid=@UserID", dict);
+            IEnumerable<dynamic> UsernameOfUser = DatabaseFramework.connection.Query("SELECT username FROM users WHERE userid=@UserID", dict);
             return UsernameOfUser.FirstOrDefault().username;
         }
 
@@ -96,17 +96,17 @@ namespace web_trunk.Web.Framework.Website
         {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", userId);
-            IEnumerable<dynamic> desc = NpgsqlDatabase.RunQueryNonAsync("SELECT description FROM users WHERE userid=@UserID", dict);
+            IEnumerable<dynamic> desc = DatabaseFramework.connection.Query("SELECT description FROM users WHERE id=@UserID", dict);
             if (desc.Count() == 0)
                 return "Default Description";
             return desc.FirstOrDefault().description;
         }
 
-        public static string GetJoinDateByUserId(long userId)
+        private static string GetJoinDateByUserId003(long userId)
         {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", userId);
-            DateTime result = (DateTime)NpgsqlDatabase.RunQueryNonAsync("SELECT joindate FROM users WHERE userid=@UserID", dict).FirstOrDefault().joindate;
+            DateTime result = (DateTime)DatabaseFramework.connection.Query("SELECT joindate FROM users WHERE userid=@UserID", dict).FirstOrDefault().joindate;
             if (result.Ticks == 0)
                 return "Unknown";
             return result.ToString();
@@ -116,7 +116,7 @@ namespace web_trunk.Web.Framework.Website
         {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", userId);
-            return NpgsqlDatabase.RunQueryNonAsync("SELECT status FROM users WHERE userid=@UserID", dict).FirstOrDefault().status;
+            return DatabaseFramework.connection.Query("SELECT status FROM users WHERE id=@UserID", dict).FirstOrDefault().status;
         }
 
 
@@ -124,7 +124,7 @@ namespace web_trunk.Web.Framework.Website
         {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", userId);
-            DateTime result = (DateTime)NpgsqlDatabase.RunQueryNonAsync("SELECT lastonline FROM users WHERE userid=@UserID", dict).FirstOrDefault().lastonline;
+            DateTime result = (DateTime)DatabaseFramework.connection.Query("SELECT lastonline FROM users WHERE id=@UserID", dict).FirstOrDefault().lastonline;
             if (result.Ticks == 0)
                 return "Unknown";
 
@@ -148,12 +148,12 @@ namespace web_trunk.Web.Framework.Website
                 return result.ToLocalTime().ToString();
         }
 
-        public static long GetAccountAgeFromUserId(long PlayerUserID) {
+        private static long GetAccountAgeFromUserId003(long PlayerUserID) {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", PlayerUserID);
 
 
-            DateTime result = (DateTime)NpgsqlDatabase.RunQueryNonAsync("SELECT joindate FROM users WHERE userid=@UserID", dict).FirstOrDefault().joindate;
+            DateTime result = (DateTime)DatabaseFramework.connection.Query("SELECT joindate FROM users WHERE userid=@UserID", dict).FirstOrDefault().joindate;
             if (result.Ticks == 0)
                 return 0;
 
@@ -178,11 +178,11 @@ namespace web_trunk.Web.Framework.Website
         //  1 = Builders club, can buy up to 1k currency
         //  2 = Turbo builders club, can buy up to 2.5k curreny
         //  3 = Outrageous builders club, can buy up to 5k currency
-        public static string GetUserMembership(long userId)
+        private static string GetUserMembership003(long userId)
         {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", userId);
-            IEnumerable<dynamic> membership = NpgsqlDatabase.RunQueryNonAsync("SELECT `membershipLevel` FROM users WHERE userid=@UserID", dict);
+            IEnumerable<dynamic> membership = DatabaseFramework.connection.Query("SELECT `membershipLevel` FROM users WHERE userid=@UserID", dict);
             if (membership.Count() == 0)
                 return "Memberships not supported!";
 
@@ -203,11 +203,11 @@ namespace web_trunk.Web.Framework.Website
             }
 
         }
-        public static int GetUserMembershipInt(long userId)
+        private static int GetUserMembershipInt003(long userId)
         {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", userId);
-            IEnumerable<dynamic> membership = NpgsqlDatabase.RunQueryNonAsync("SELECT `membershipLevel` FROM users WHERE userid=@UserID", dict);
+            IEnumerable<dynamic> membership = DatabaseFramework.connection.Query("SELECT `membershipLevel` FROM users WHERE userid=@UserID", dict);
             if (membership.Count() == 0)
                 return 0;
 
@@ -216,9 +216,9 @@ namespace web_trunk.Web.Framework.Website
             return membershipLevel;
         }
 
-        public static bool DoesSessionExist(string cookie)
+        private static bool DoesSessionExist003(string cookie)
         {
-            return SessionService.ExistsSession(cookie);
+            return DoesSessionExist(cookie);
         }
     }
 

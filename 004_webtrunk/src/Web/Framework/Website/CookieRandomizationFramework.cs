@@ -3,11 +3,11 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace web_trunk.Web.Framework.Website;
 
-public class CookieRandomizationFramework : ControllerBase
+public partial class CookieRandomizationFramework
 {
-    public static string GenerateCookie()
+    private static string GenerateCookie004()
         => "_|WARNING:-DO-NOT-SHARE-THIS.--Sharing-this-will-allow-someone-to-log-in-as-you-and-to-steal-your-ROBUX-and-items.|_" +
            Guid.NewGuid().ToString().ToUpper().Replace("-", ""); // GUID DOESN'T HAVE 'Z'.
 
-    public static string GenerateAuthTicket() => RandomNumberGenerator.GetInt32(999999, 100000000) + "";
+    private static string GenerateAuthTicket004() => RandomNumberGenerator.GetInt32(999999, 100000000) + "";
 }

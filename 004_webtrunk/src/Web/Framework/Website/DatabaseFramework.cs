@@ -2,22 +2,22 @@ using Npgsql;
 
 namespace web_trunk.Web.Framework.Website;
 
-public static class DatabaseFramework
+public static partial class DatabaseFramework
 {
     static NpgsqlConnection _connection;
     static Mutex conn_mutex = new Mutex();
 
-    public static void AcquireConnectionMutex(string debugReason)
+    private static void AcquireConnectionMutex004(string debugReason)
     {
         conn_mutex.WaitOne();
     }
 
-    public static void ReleaseConnectionMutex()
+    private static void ReleaseConnectionMutex004()
     {
         conn_mutex.ReleaseMutex();
     }
 
-    public static NpgsqlConnection connection
+    private static NpgsqlConnection connection004
     {
         get
         {
@@ -26,15 +26,12 @@ public static class DatabaseFramework
         }
     }
 
-    public static NpgsqlConnection unsafeConnection
+    private static NpgsqlConnection unsafeConnection004
     {
         get { return _connection; }
     }
 
-    public static List<string> tableNames { get; set; }
-    public static Dictionary<string, List<string>> tableToColumnMap { get; set; }
-
-    public static void Configure(string databaseConnectionString)
+    private static void Configure004(string databaseConnectionString)
     {
         _connection = new NpgsqlConnection(databaseConnectionString);
         _connection.Open();

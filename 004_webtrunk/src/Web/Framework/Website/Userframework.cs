@@ -1,16 +1,15 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
-using web_trunk.Database;
 using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Web.Framework.Website;
 
-public class UserFramework : ControllerBase
+public partial class UserFramework
 {
     public static async Task<bool> DoesUserExist(long assetId)
     {
-        await using var con = DatabaseManager.GetConnection();
+        await using var con = DatabaseFramework.connection;
         await using var cmd = new NpgsqlCommand("SELECT Id FROM Users WHERE Id=@id", con);
         cmd.Parameters.AddWithValue("id", assetId);
 
@@ -24,16 +23,16 @@ public class UserFramework : ControllerBase
     /// <returns>True if logged in, false if not logged in</returns>
     public static bool IsLoggedIn(HttpRequest request) => request.Cookies[".ROBLOSECURITY"] != null && DoesSessionExist(request.Cookies[".ROBLOSECURITY"]);
 
-    public static dynamic GetAllUserFeeds()
+    private static dynamic GetAllUserFeeds004()
     {
         return null;
     }
 
     public static dynamic ReturnErrorCodeStatus(int code = 0, string message = "Unauthorized")
     {
-        return new
+        return new ErrorResponse
         {
-            code, message
+            Code = code, Message = message
         };
     }
 
@@ -42,34 +41,32 @@ public class UserFramework : ControllerBase
         if (string.IsNullOrEmpty(Cookie))
             return ReturnErrorCodeStatus();
 
-        using var con = DatabaseManager.GetConnection();
+        using var con = DatabaseFramework.connection;
         using var command = new NpgsqlCommand("SELECT Id FROM sessions WHERE Key=@cookie AND Expiration > NOW()", con);
-        con.Open();
         command.Parameters.AddWithValue("cookie", Cookie);
-        var reader = command.ExecuteReader();
+        var result = command.ExecuteScalar();
 
-        return reader.HasRows ? Convert.ToInt64(command.ExecuteScalar()) : ReturnErrorCodeStatus();
+        return result != null ? Convert.ToInt64(result) : ReturnErrorCodeStatus();
     }
 
-    public static async Task<bool> IsOnline(long uid)
+    private static async Task<bool> IsOnline004(long uid)
         =>
             (await PlayerFramework.GetServerForPlayer(uid))?.Success ==
             true; // Could probably query database LastOnline, but how would that work if they're in studio?
 
     public static long GetUserIdByTicket(string ticket)
     {
-        using var con = DatabaseManager.GetConnection();
+        using var con = DatabaseFramework.connection;
         using var cmd = new NpgsqlCommand("SELECT Id FROM Sessions WHERE AuthTicket=@authTicket", con);
         cmd.Parameters.AddWithValue("authTicket", ticket);
-        con.Open();
-        var reader = cmd.ExecuteReader();
+        var result = cmd.ExecuteScalar();
 
-        return reader.HasRows ? Convert.ToInt64(cmd.ExecuteScalar()) : 0;
+        return result != null ? Convert.ToInt64(result) : 0;
     }
 
-    public static string GetUsernameByUserId(long userId)
+    private static string GetUsernameByUserId004(long userId)
     {
-        using var con = DatabaseManager.GetConnection();
+        using var con = DatabaseFramework.connection;
         using var cmd = new NpgsqlCommand("SELECT Username FROM Users WHERE Id=@userId", con);
         cmd.Parameters.AddWithValue("userId", userId);
         con.Open();
@@ -78,9 +75,9 @@ public class UserFramework : ControllerBase
         return reader.HasRows ? (string)cmd.ExecuteScalar() : null;
     }
 
-    public static string GetUserDescriptionByUserId(long userId)
+    private static string GetUserDescriptionByUserId004(long userId)
     {
-        using var con = DatabaseManager.GetConnection();
+        using var con = DatabaseFramework.connection;
         using var cmd = new NpgsqlCommand("SELECT Description FROM Users WHERE Id=@userId", con);
         cmd.Parameters.AddWithValue("userId", userId);
         con.Open();
@@ -89,9 +86,9 @@ public class UserFramework : ControllerBase
         return reader.HasRows ? (string)cmd.ExecuteScalar() : null;
     }
 
-    public static string GetJoinDateByUserId(long userId)
+    private static string GetJoinDateByUserId004(long userId)
     {
-        using var con = DatabaseManager.GetConnection();
+        using var con = DatabaseFramework.connection;
         using var cmd = new NpgsqlCommand("SELECT Joindate FROM Users WHERE Id=@userId", con);
         cmd.Parameters.AddWithValue("userId", userId);
         con.Open();
@@ -102,9 +99,9 @@ public class UserFramework : ControllerBase
             : null;
     }
 
-    public static int GetUserAccountStatusInt(long userId)
+    private static int GetUserAccountStatusInt004(long userId)
     {
-        var con = DatabaseManager.GetConnection();
+        var con = DatabaseFramework.connection;
 
         using var cmd = new NpgsqlCommand("SELECT AccountStatus FROM Users WHERE Id=@userId", con);
         cmd.Parameters.AddWithValue("userId", userId);
@@ -115,9 +112,9 @@ public class UserFramework : ControllerBase
         return reader.HasRows ? (int)cmd.ExecuteScalar() : -1;
     }
 
-    public static string GetLastOnlineByUserId(long userId, bool format = true)
+    private static string GetLastOnlineByUserId004(long userId, bool format = true)
     {
-        var con = DatabaseManager.GetConnection();
+        var con = DatabaseFramework.connection;
 
         using var cmd = new NpgsqlCommand("SELECT LastActive FROM Users WHERE Id=@userId", con);
         cmd.Parameters.AddWithValue("userId", userId);
@@ -133,9 +130,9 @@ public class UserFramework : ControllerBase
     /// <summary>
     /// Gets the total days the user has been signed up for. 
     /// </summary>
-    public static long GetAccountAgeFromUserId(long PlayerUserID)
+    private static long GetAccountAgeFromUserId004(long PlayerUserID)
     {
-        var con = DatabaseManager.GetConnection();
+        var con = DatabaseFramework.connection;
 
         using var cmd = new NpgsqlCommand("select AccountAge from Users where Id=@userId", con);
         cmd.Parameters.AddWithValue("userId", PlayerUserID);
@@ -147,35 +144,32 @@ public class UserFramework : ControllerBase
 
     public static string GetUserMembership(long userId)
     {
-        var con = DatabaseManager.GetConnection();
+        using var con = DatabaseFramework.connection;
 
         var cmd = new NpgsqlCommand("select Membership from Users where Id=@userId", con);
         cmd.Parameters.AddWithValue("userId", userId);
-        con.Open();
-        var reader = cmd.ExecuteReader();
+        var result = cmd.ExecuteScalar();
 
-        return reader.HasRows ? ((MembershipType)Convert.ToInt32(cmd.ExecuteScalar())).ToString() : "None";
+        return result != null ? ((MembershipType)Convert.ToInt32(result)).ToString() : "None";
     }
 
     public static int GetUserMembershipInt(long userId)
     {
-        using var con = DatabaseManager.GetConnection();
+        using var con = DatabaseFramework.connection;
 
         using var cmd = new NpgsqlCommand("select Membership from Users where Id=@userId", con);
         cmd.Parameters.AddWithValue("userId", userId);
-        con.Open();
-        var reader = cmd.ExecuteReader();
+        var result = cmd.ExecuteScalar();
 
-        return reader.HasRows ? Convert.ToInt32(cmd.ExecuteScalar()) : 0;
+        return result != null ? Convert.ToInt32(result) : 0;
     }
 
     public static bool DoesSessionExist(string cookie)
     {
-        var con = DatabaseManager.GetConnection();
+        using var con = DatabaseFramework.connection;
 
         using var cmd = new NpgsqlCommand("select Id from Sessions where Key=@key", con);
         cmd.Parameters.AddWithValue("key", cookie);
-        con.Open();
         var reader = cmd.ExecuteReader();
 
         return reader.HasRows;

@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using Microsoft.AspNetCore.Mvc;
 
 namespace web_trunk.Web.Framework.Website;
-public class CookieRandomizationFramework : ControllerBase
+public partial class CookieRandomizationFramework : ControllerBase
 {
     public static string GenerateCookie()
     {

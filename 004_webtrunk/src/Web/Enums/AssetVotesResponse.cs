@@ -1,7 +1,0 @@
-namespace web_trunk.Web.Enums;
-
-public class AssetVotesResponse
-{
-    public long upVotes { get; set; }
-    public long downVotes { get; set; }
-}

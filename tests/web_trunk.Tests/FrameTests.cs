@@ -1,0 +1,64 @@
+using System.Net;
+
+namespace web_trunk.Tests;
+
+[Collection("web_trunk")]
+public class FrameTests(WebTrunk site)
+{
+    [Fact]
+    public async Task IndexShowsVisitorsThePageSendsSessionsHomeAndAnswersTheApiHost()
+    {
+        var page = await site.Browser().GetAsync("/");
+        Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+        Assert.Contains("/NewLogin", await page.Content.ReadAsStringAsync());
+
+        var (_, cookie) = WebTrunk.UserWithSession();
+        var home = await site.Browser(cookie).GetAsync("/");
+        Assert.Equal("/home", home.Headers.Location?.OriginalString);
+
+        var api = await site.Browser(host: "api.localhost").GetStringAsync("/");
+        Assert.Equal("{\"success\":true,\"data\":\"OK\"}", api);
+    }
+
+    [Fact]
+    public async Task DoubledSlashesAreRedirectedToTheSingleSlashPath()
+    {
+        var response = await site.Browser().GetAsync("/catalog//items?x=1");
+        Assert.Equal(HttpStatusCode.MovedPermanently, response.StatusCode);
+        Assert.Equal("http://localhost/catalog/items?x=1", response.Headers.Location?.OriginalString);
+    }
+
+    [Fact]
+    public async Task ABrowsers404GoesToTheErrorPageAndAGameClientsDoesNot()
+    {
+        var (_, cookie) = WebTrunk.UserWithSession();
+        var browser = await site.Browser(cookie).GetAsync("/no/such/page");
+        Assert.Equal("/request-error?code=404", browser.Headers.Location?.OriginalString);
+
+        var client = await site.GameClient().GetAsync("/no/such/page");
+        Assert.Equal(HttpStatusCode.NotFound, client.StatusCode);
+    }
+
+    [Fact]
+    public async Task StatusUpdatesPastTheLimitAnswer429()
+    {
+        var (_, cookie) = WebTrunk.UserWithSession();
+        var browser = site.Browser(cookie);
+        browser.DefaultRequestHeaders.Add("X-Forwarded-For", "198.51.100.7");
+        HttpResponseMessage response = null;
+        for (var i = 0; i < 11; i++)
+            response = await browser.PostAsync("/home/updatestatus", new StringContent("{}"));
+        Assert.Equal((HttpStatusCode)429, response.StatusCode);
+        Assert.Equal("{\"code\":429,\"message\":\"Too Many Requests\"}", await response.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task ARequestWithALiveSessionStampsTheUserOnline()
+    {
+        var (id, cookie) = WebTrunk.UserWithSession();
+        WebTrunk.Scalar<object>("UPDATE users SET lastonline = now() - interval '1 day' WHERE id = @id", ("id", id));
+        await site.Browser(cookie).GetAsync("/");
+        var stamped = WebTrunk.Scalar<DateTime>("SELECT lastonline FROM users WHERE id = @id", ("id", id));
+        Assert.True(stamped > DateTime.Now.AddMinutes(-1));
+    }
+}

@@ -1,0 +1,50 @@
+using System.Net.Http.Headers;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Npgsql;
+
+namespace web_trunk.Tests;
+
+// The program started through its own Program, against the database in appsettings.json.
+public class WebTrunk : WebApplicationFactory<Program>
+{
+    public const string ConnectionString = "Host=localhost;Username=postgres;Password=postgres;Database=web_trunk;Pooling=false";
+
+    public HttpClient Browser(string cookie = null, string host = "localhost")
+    {
+        var client = CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false, HandleCookies = false, BaseAddress = new Uri($"http://{host}") });
+        if (cookie != null)
+            client.DefaultRequestHeaders.Add("Cookie", $".ROBLOSECURITY={cookie}");
+        return client;
+    }
+
+    public HttpClient GameClient()
+    {
+        var client = Browser();
+        client.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue("Roblox", "WinInet"));
+        client.DefaultRequestHeaders.Add("Requester", "Client");
+        return client;
+    }
+
+    public static T Scalar<T>(string sql, params (string, object)[] args)
+    {
+        using var conn = new NpgsqlConnection(ConnectionString);
+        conn.Open();
+        using var cmd = new NpgsqlCommand(sql, conn);
+        foreach (var (name, value) in args)
+            cmd.Parameters.AddWithValue(name, value);
+        return (T)cmd.ExecuteScalar();
+    }
+
+    // A user with a live session, as the log-in stores it; returns (id, cookie).
+    public static (long id, string cookie) UserWithSession(string name = null)
+    {
+        name ??= "u" + Guid.NewGuid().ToString("N")[..10];
+        var id = Scalar<long>("INSERT INTO users (username) VALUES (@n) RETURNING id", ("n", name));
+        var cookie = Guid.NewGuid().ToString("N");
+        Scalar<object>("INSERT INTO sessions (id, key, expiration) VALUES (@id, @k, now() + interval '1 day')", ("id", id), ("k", cookie));
+        return (id, cookie);
+    }
+}
+
+[CollectionDefinition("web_trunk")]
+public class WebTrunkCollection : ICollectionFixture<WebTrunk> { }
