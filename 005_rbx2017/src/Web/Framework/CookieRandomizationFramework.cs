@@ -6,7 +6,7 @@ namespace rbx2017.Web.Framework;
 
 [ApiController]
 [Route("/")]
-public class CookieRandomizationFramework : ControllerBase
+public partial class CookieRandomizationFramework : ControllerBase
 {
     public static string GenerateCookie()
     {

@@ -517,7 +517,7 @@ public class GameController : ControllerBase
         
         if (!originGameExists || !destinationGameExists)
         {
-            return Forbid();
+            return StatusCode(403);
         }
         
         return Ok();
@@ -581,7 +581,7 @@ public class GameController : ControllerBase
     public ActionResult UploadErrorFileToGrid(string filename)
     {
         using var file = System.IO.File.Create("log/" + Path.GetFileName(filename) + ".dmp");
-        Request.Body.CopyTo(file);
+        Request.Body.CopyToAsync(file).Wait();
         return Ok();
     }
 

@@ -21,7 +21,7 @@ public class LoginController : ControllerBase
         using var database = DatabaseFramework.connection;
 
         var sqlResult = CSharpSQL.SQL.Selecter.Build()
-        .text(@"username, password, id FROM ""{table}"" WHERE ""{src}"" = @username")
+        .text(@"username, password, userid FROM ""{table}"" WHERE ""{src}"" = @username")
         .table("Users")
         .compile("username")
         .Result(database, r => new LoginRequest(r.GetString(0), r.GetString(1), r.GetInt64(2)), ("@username", username));
@@ -45,8 +45,8 @@ public class LoginController : ControllerBase
         byte[] b1 = SHA256.Create().ComputeHash(BytesOfNewCookie),
         b2 = SHA256.Create().ComputeHash(BytesOfNewCookie);
 
-        var CookieShaEncoded = Encoding.UTF8.GetString(b1);
-        var SessionKey = Encoding.UTF8.GetString(b2);
+        var CookieShaEncoded = Convert.ToHexString(b1);
+        var SessionKey = Convert.ToHexString(b2);
 
         var CookieAndMetadata = $"_moonwalkerhelgdsgasdgsadygasfgyasf{CookieShaEncoded[..Random.Shared.Next(CookieShaEncoded.Length)]}{CookieShaEncoded}";
 
@@ -55,7 +55,7 @@ public class LoginController : ControllerBase
             { "key", SessionKey },
             { "deviceId", Ulid.NewUlid(DateTimeOffset.Now).ToString()},
             { "IspCountryCode", HttpContext.Connection.LocalIpAddress!.ToString().Split(":")[0] },
-            { "Cookie", CookieAndMetadata},
+            { "cookie", CookieAndMetadata},
             { "ipaddr", HttpContext.Connection.RemoteIpAddress!.ToString().Split(":")[0]}
         });
 

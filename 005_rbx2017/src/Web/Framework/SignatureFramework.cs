@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace rbx2017.Web.Framework;
 
-public class SignatureFramework : ControllerBase
+public partial class SignatureFramework : ControllerBase
 {
     public static void Setup()
     {

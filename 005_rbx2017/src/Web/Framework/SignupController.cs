@@ -32,7 +32,7 @@ public class SignupController : ControllerBase
     {
         using var database = DatabaseFramework.connection;
 
-        var user = database.BasicSelect<Models.SignupIndex>("*", $@"""id"" = @id", new Dictionary<string, object?>() { { "@id", userId } });
+        var user = database.BasicSelect<Models.SignupIndex>("*", $@"""userid"" = @id", new Dictionary<string, object?>() { { "@id", userId } });
 
         if (user.Count == 0)
             return NotFound();
@@ -89,7 +89,7 @@ public class SignupController : ControllerBase
             {"password", BCrypt.Net.BCrypt.HashPassword(password)},
             {"banReason", "none"},
             {"membership", 0},
-            {"createdAt", DateTime.UtcNow},
+            {"joinDate", DateTime.UtcNow},
             {"banned", false},
             {"bcOnlyAssets", false},
             {"fastlogin_lastip", "https://127.0.0.1"},

@@ -22,14 +22,19 @@ public class UserFramework : ControllerBase
     { 
         string userId;;
 
-        foreach (var cookie in Cookie.Split("; "))
+        foreach (var cookie in (Cookie ?? "").Split("; "))
         {
             var split = cookie.Split('=');
             if (split.Length < 2) continue;
 
-            userId = split[1];
+            userId = CSharpSQL.SQL.Selecter.Build()
+            .text(@"""{column}"" FROM ""{table}"" WHERE ""{src}"" = @cookie")
+            .column("userId")
+            .table("Sessions")
+            .compile("cookie")
+            .Result(new Models.ConnectionProviderArray().Connect(), r => r.GetInt64(0).ToString(), ("@cookie", split[1]));
             
-            if (UserFramework.DoesSessionExist(cookie) && long.TryParse(userId, out var id)) return id;
+            if (UserFramework.DoesSessionExist(split[1]) && long.TryParse(userId, out var id)) return id;
         }
 
         return null;

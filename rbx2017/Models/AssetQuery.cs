@@ -1,0 +1,6 @@
+namespace rbx2017.Models;
+
+public class AssetQuery
+{
+    public long id { get; set; }
+}

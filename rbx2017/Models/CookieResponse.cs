@@ -1,0 +1,6 @@
+namespace rbx2017.Models;
+
+public class CookieResponse
+{
+    public string Cookie { get; set; }
+}
