@@ -1,8 +1,12 @@
 using web_trunk.Web;
+using web_trunk.Web.Framework.Roblox;
 using web_trunk.Web.Framework.Website;
 using web_trunk.Web.Middleware;
 
 var builder = WebApplication.CreateBuilder(args);
+// the secrets the setup step makes (see README)
+builder.Configuration.AddJsonFile("Keys/settings.json", optional: true);
+builder.Configuration.AddEnvironmentVariables();
 
 foreach (var setting in typeof(Settings).GetProperties())
 {
@@ -12,12 +16,18 @@ foreach (var setting in typeof(Settings).GetProperties())
 }
 
 DatabaseFramework.Configure(builder.Configuration.GetConnectionString("Database"));
+SignatureFramework.Setup();
 
+builder.Services.AddHttpContextAccessor();
 builder.Services.AddControllers();
 builder.Services.AddRazorPages();
+builder.Services.AddDistributedMemoryCache();
+builder.Services.AddSession();
 
 var app = builder.Build();
 
+app.UseStaticFiles();
+app.UseSession();
 app.UseMiddleware<ErrorMiddleware>();
 app.UseMiddleware<PathMiddleware>();
 app.UseMiddleware<RateLimitMiddleware>();

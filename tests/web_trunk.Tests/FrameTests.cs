@@ -21,6 +21,31 @@ public class FrameTests(WebTrunk site)
     }
 
     [Fact]
+    public async Task TheErrorPageShowsWhatErrorModelSetsForTheCode()
+    {
+        var (_, cookie) = WebTrunk.UserWithSession();
+        var browser = site.Browser(cookie);
+
+        var forbidden = await browser.GetStringAsync("/request-error?code=403");
+        Assert.Contains("You are forbidden to access /request-error", forbidden);
+        Assert.Contains("/assets/error/not_found.jpg", forbidden);
+
+        var notFound = await browser.GetStringAsync("/request-error?code=404");
+        Assert.Contains("The content you are looking for cannot be found.", notFound);
+
+        var unlisted = await browser.GetAsync("/request-error?code=418");
+        Assert.Equal(HttpStatusCode.OK, unlisted.StatusCode);
+        Assert.Contains("Error 418", await unlisted.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task VisitorsAreSentToTheIndexFromPagesNotOpenToThem()
+    {
+        var response = await site.Browser().GetAsync("/request-error?code=404");
+        Assert.Equal("/", response.Headers.Location?.OriginalString);
+    }
+
+    [Fact]
     public async Task DoubledSlashesAreRedirectedToTheSingleSlashPath()
     {
         var response = await site.Browser().GetAsync("/catalog//items?x=1");

@@ -1,5 +1,9 @@
+using System.Net;
 using System.Net.Http.Headers;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 
 namespace web_trunk.Tests;
@@ -8,6 +12,34 @@ namespace web_trunk.Tests;
 public class WebTrunk : WebApplicationFactory<Program>
 {
     public const string ConnectionString = "Host=localhost;Username=postgres;Password=postgres;Database=web_trunk;Pooling=false";
+
+    // the repository's web_trunk folder, where the setup step put its keys
+    public static readonly string Folder = Path.Combine(FindRoot(AppContext.BaseDirectory), "web_trunk");
+
+    static string FindRoot(string dir) => File.Exists(Path.Combine(dir, "web.sln")) ? dir : FindRoot(Path.GetDirectoryName(dir));
+
+    public WebTrunk()
+    {
+        Environment.SetEnvironmentVariable("Settings__FilesDirectory", Folder);
+        Environment.SetEnvironmentVariable("Settings__RccPath", Path.Combine(Folder, "../stubs/RCCService/bin/Debug/net10.0/RCCService"));
+    }
+
+    // the test server gives no remote address; the log-in reads it
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+        => builder.ConfigureServices(services => services.AddSingleton<IStartupFilter, LoopbackClient>());
+
+    class LoopbackClient : IStartupFilter
+    {
+        public Action<IApplicationBuilder> Configure(Action<IApplicationBuilder> next) => app =>
+        {
+            app.Use((context, nextMiddleware) =>
+            {
+                context.Connection.RemoteIpAddress ??= IPAddress.Loopback;
+                return nextMiddleware(context);
+            });
+            next(app);
+        };
+    }
 
     public HttpClient Browser(string cookie = null, string host = "localhost")
     {

@@ -2,7 +2,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Npgsql;
 using web_trunk.Services.Internal;
-using web_trunk.Sessions;
+using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Pages.Models;
 
@@ -20,9 +20,8 @@ public class AdmiModel : PageModel
         }
 
         NpgsqlDataReader sqlReader = null;
-        using (var Con = SqlDatabase.Connection())
+        using (var Con = DatabaseFramework.connection)
         {
-            Con.Open();
             using (var Command = new NpgsqlCommand("SELECT * FROM authentication_tickets WHERE ticket = @ticket LIMIT 1;", Con))
             {
                 Command.Parameters.AddWithValue("ticket", Request.Cookies[AuthenticationService.Roblosecurity]);
@@ -47,9 +46,8 @@ public class AdmiModel : PageModel
     public IActionResult OnPost()
     {
         NpgsqlDataReader sqlReader = null;
-        using (var Con = SqlDatabase.Connection())
+        using (var Con = DatabaseFramework.connection)
         {
-            Con.Open();
             using (var Command = new NpgsqlCommand("SELECT * FROM authentication_tickets WHERE ticket = @ticket LIMIT 1", Con))
             {
                 Command.Parameters.AddWithValue("ticket", Request.Cookies[AuthenticationService.Roblosecurity]);

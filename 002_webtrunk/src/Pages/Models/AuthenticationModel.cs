@@ -3,16 +3,12 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.VisualBasic;
 using System;
-using web_trunk.Enums;
-using web_trunk.Services;
 using web_trunk.Services.Internal;
-using web_trunk.Sessions;
 using web_trunk.Web.Framework.Roblox;
-using web_trunk.Web.Services;
 
 namespace web_trunk.Pages.Models
 {
-    public class AuthenticationModel : PageModel
+    public partial class AuthenticationModel : PageModel
     {
         // simple props
         public string username { get; set; }
@@ -33,7 +29,7 @@ namespace web_trunk.Pages.Models
             UserData Account = UserService.TakeUser(userCookie);
 
             var currency = EconomyFramework.GetRobuxFromUserCookie(userCookie);
-            CurrentRobux = 0;
+            CurrentRobux = Convert.ToInt64(currency);
 
             // login failed, or if another case scenario exists, the user will not be logged in.
             if (Account == null)
@@ -44,14 +40,14 @@ namespace web_trunk.Pages.Models
             username = Account.username;
             userId = Account.id;
             bIsAuthenticated = true;
-            ThumbnailImageUrl = $"{Configuration.BaseUrl}/Thumbs/Asset.ashx?userId={userId}";
-            HeadshotImageUrl = $"{Configuration.BaseUrl}/Thumbs/Avatar.ashx?x=150&y=150&userId={userId}";
+            ThumbnailImageUrl = $"{Web.Settings.BaseUrl}/Thumbs/Asset.ashx?userId={userId}";
+            HeadshotImageUrl = $"{Web.Settings.BaseUrl}/Thumbs/Avatar.ashx?x=150&y=150&userId={userId}";
 
             return true;
         }
 
         // login to unified using a auth token that the user has
-        public IActionResult OnGet()
+        private IActionResult OnGet002()
         {
             var Token = HttpContext.Request.Query["Token"].ToString();
             var ReturnUrl = HttpContext.Request.Query["ReturnUrl"].ToString();

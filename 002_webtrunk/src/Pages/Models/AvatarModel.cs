@@ -10,11 +10,12 @@ using web_trunk.Services;
 using web_trunk.Services.Internal;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Roblox;
+using web_trunk.Web.Framework.Website;
 using web_trunk.Web.Services;
 
 namespace web_trunk.Pages.Models
 {
-    public class AvatarModel : PageModel
+    public partial class AvatarModel
     {
         public AuthenticationModel AuthModel = new AuthenticationModel();
 
@@ -25,11 +26,11 @@ namespace web_trunk.Pages.Models
 
             var sd = new { Url = "", State = "", final = false };
 
-            if (results.Contains(Configuration.BaseUrl + "/asset/?userId="))
+            if (results.Contains(Web.Settings.BaseUrl + "/asset/?userId="))
             {
                 sd = new
                 {
-                    Url = Configuration.BaseUrl + "/asset/?userId=" + userId + "&t=" + UserService.GetPlayerThumbnailHash(userId),
+                    Url = Web.Settings.BaseUrl + "/asset/?userId=" + userId + "&t=" + UserService.GetPlayerThumbnailHash(userId),
                     State = AssetThumbnailState.InReview.ToString(),
                     final = false
                 };
@@ -38,7 +39,7 @@ namespace web_trunk.Pages.Models
             {
                 sd = new
                 {
-                    Url = Configuration.BaseUrl + "/notfound",
+                    Url = Web.Settings.BaseUrl + "/notfound",
                     State = AssetThumbnailState.Failed.ToString(),
                     final = true
                 };
@@ -48,7 +49,7 @@ namespace web_trunk.Pages.Models
             Response.Redirect($"{sd.Url}");
         }
 
-        public IActionResult OnGet(long userId)
+        private IActionResult OnGet002(long userId)
         {
             try
             {
@@ -65,12 +66,12 @@ namespace web_trunk.Pages.Models
             return Page();
         }
 
-        public string HeadHexColor
+        private string HeadHexColor002
         {
             get
             {
                 string ColourCode = "";
-                using (var Con = SqlDatabase.Connection())
+                using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
                     using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
@@ -87,12 +88,12 @@ namespace web_trunk.Pages.Models
             }
         }
 
-        public string LeftLegHexColor
+        private string LeftLegHexColor002
         {
             get
             {
                 string ColourCode = "";
-                using (var Con = SqlDatabase.Connection())
+                using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
                     using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
@@ -109,12 +110,12 @@ namespace web_trunk.Pages.Models
             }
         }
 
-        public string LeftArmHexColor
+        private string LeftArmHexColor002
         {
             get
             {
                 string ColourCode = "";
-                using (var Con = SqlDatabase.Connection())
+                using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
                     using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
@@ -131,12 +132,12 @@ namespace web_trunk.Pages.Models
             }
         }
 
-        public string RightLegHexColor
+        private string RightLegHexColor002
         {
             get
             {
                 string ColourCode = "";
-                using (var Con = SqlDatabase.Connection())
+                using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
                     using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
@@ -153,12 +154,12 @@ namespace web_trunk.Pages.Models
             }
         }
 
-        public string RightArmHexColor
+        private string RightArmHexColor002
         {
             get
             {
                 string ColourCode = "";
-                using (var Con = SqlDatabase.Connection())
+                using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
                     using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
@@ -175,12 +176,12 @@ namespace web_trunk.Pages.Models
             }
         }
 
-        public string TorsoHexColor
+        private string TorsoHexColor002
         {
             get
             {
                 string ColourCode = "";
-                using (var Con = SqlDatabase.Connection())
+                using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
                     using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
@@ -197,7 +198,7 @@ namespace web_trunk.Pages.Models
             }
         }
 
-        public object OwnedAssets
+        private object OwnedAssets002
         {
             get
             {

@@ -6,11 +6,11 @@ using web_trunk.Services.Internal;
 
 namespace web_trunk.Pages.Models;
 
-public class CatalogModel : PageModel
+public partial class CatalogModel : PageModel
 {
     public AuthenticationModel AuthModel = new AuthenticationModel();
 
-    public void OnGet()
+    private void OnGet002()
     {
         AuthModel.Setup(this.Request.Cookies[AuthenticationService.Roblosecurity]);
     }

@@ -4,17 +4,14 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Npgsql;
 using System;
 using System.Linq;
-using web_trunk.Pages.Scripts;
-using web_trunk.Services;
 using web_trunk.Services.Internal;
-using web_trunk.Sessions;
 using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Pages.Models;
 
-public class ErrorModel : PageModel
+public partial class ErrorModel : PageModel
 {
-    public static readonly long[] whitelistedStatusCodes = { 404, 401, 403, 400, 200, 500 };
+    private static readonly long[] whitelistedStatusCodes002 = { 404, 401, 403, 400, 200, 500 };
 
 
     public AuthenticationModel AuthModel = new AuthenticationModel();
@@ -28,7 +25,7 @@ public class ErrorModel : PageModel
     public string error_image { get; set; }
 
 
-    public void OnGet(long code)
+    private void OnGet002(long code)
     {
         if (whitelistedStatusCodes.Contains(code))
         {

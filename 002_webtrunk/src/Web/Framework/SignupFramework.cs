@@ -2,10 +2,6 @@ using Microsoft.AspNetCore.Antiforgery;
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
-using web_trunk.Web.Controllers;
-using web_trunk.Web.Services;
-using web_trunk.Managers;
-using web_trunk.Configuration;
 using Microsoft.AspNetCore.DataProtection;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -41,7 +37,7 @@ namespace web_trunk.Web.Framework
 
 
         [HttpGet("{userId:long}")]
-        public ActionResult<object> GetUserById(long userId)
+        private ActionResult<object> GetUserById002(long userId)
         {
             var conn = DatabaseFramework.connection;
             string query = "SELECT * FROM users WHERE id = @userId";
@@ -71,7 +67,7 @@ namespace web_trunk.Web.Framework
         {
             try
             {
-                var userId = (long)UserFramework.GetUserIdFromCookie(HttpContext.Request.Headers["Cookie"]);
+                var userId = (long)UserFramework.GetUserIdFromCookie(HttpContext.Request.Cookies[".ROBLOSECURITY"]);
                 var conn = DatabaseFramework.connection;
                 string query = "SELECT * FROM users WHERE id = @userId";
                 NpgsqlCommand cmd = new NpgsqlCommand(query, conn);
@@ -94,7 +90,7 @@ namespace web_trunk.Web.Framework
         }
 
         [HttpPost("signup")]
-        public async Task<IActionResult> Signup(
+        private async Task<IActionResult> Signup002(
             [FromForm] string username, [FromForm] string password, [FromForm] int gender = 1)
         {
             return Ok(new
@@ -106,7 +102,7 @@ namespace web_trunk.Web.Framework
 
         [ValidateAntiForgeryToken]
         [HttpPost("validate")]
-        public ActionResult<object> ValidateCaptcha(
+        private ActionResult<object> ValidateCaptcha002(
             [FromForm] string response)
         {
             return Ok();

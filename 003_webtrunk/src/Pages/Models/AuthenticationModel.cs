@@ -2,26 +2,21 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Npgsql;
-using static web_trunk.Web.ConfigClass;
+using web_trunk.Framework.Rendering;
+using web_trunk.Web.Framework.Website;
 using Dapper;
 using web_trunk.Web.Framework;
 using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Pages.Models
 {
-    public class AuthenticationModel : PageModel
+    public partial class AuthenticationModel
     {
-        public string username { get; set; }
-        public long userId { get; set; }
-        public long? CurrentRobux { get; set; }
         public string AbbreviatedRobux { get; set; }
-        public bool bIsAuthenticated { get; set; }
-        public string ThumbnailImageUrl { get; set; }
-        public string HeadshotImageUrl { get; set; }
 
-        public bool Setup(string userCookie)
+        private bool Setup003(string userCookie)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
 
             var result = conn.QueryFirstOrDefault(@"
         SELECT id, username
@@ -71,9 +66,9 @@ namespace web_trunk.Pages.Models
 
         public IActionResult OnGet()
         {
-            if (HttpContext.Request.Cookies.ContainsKey(Configuration.GetCookieName()))
+            if (HttpContext.Request.Cookies.ContainsKey(SessionHandler.IdentityName))
             {
-                var CookieValue = HttpContext.Request.Cookies[Configuration.GetCookieName()];
+                var CookieValue = HttpContext.Request.Cookies[SessionHandler.IdentityName];
                 if (Setup(CookieValue) != true)
                 {
                     return LocalRedirect("/");

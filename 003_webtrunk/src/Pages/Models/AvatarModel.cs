@@ -1,11 +1,11 @@
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Website;
+using web_trunk.Pages.Models.APIs;
 
 namespace web_trunk.Pages.Models;
 
-public class AvatarModel : PageModel
+public partial class AvatarModel
 {
-    public AuthenticationModel AuthModel;
     // body colors
     public string HeadHexColor { get; private set; }
     public string LeftLegHexColor { get; private set; }

@@ -1,9 +1,8 @@
 namespace web_trunk.Pages.Models;
 
-public class CatalogModel : PageModel
+public partial class CatalogModel
 {
-    public AuthenticationModel AuthModel;
-    public IActionResult OnGet()
+    private IActionResult OnGet003()
     {
         AuthReturn authReturn = AuthModel.FetchUserData(UnifiedAuthType.OnlyWebsite).GetAwaiter().GetResult();
         if (authReturn.IsRedirect)

@@ -5,5 +5,7 @@ public class DevelopModel : PageModel
     public AuthenticationModel AuthModel;
     public void OnGet()
     {
+        AuthModel = new AuthenticationModel();
+        AuthModel.Setup(Request.Cookies[".ROBLOSECURITY"] ?? "");
     }
 }

@@ -2,7 +2,7 @@ using System.Net;
 
 namespace web_trunk.Pages.Models;
 
-public class ErrorModel : PageModel
+public partial class ErrorModel
 {
     public static readonly long[] whitelistedStatusCodes =
     {
@@ -14,12 +14,6 @@ public class ErrorModel : PageModel
         (long)HttpStatusCode.GatewayTimeout,
         (long)HttpStatusCode.InternalServerError
     };
-
-    public AuthenticationModel AuthModel;
-    public long error_code { get; set; }
-    public string error_title { get; set; }
-    public string error_message { get; set; }
-    public string error_image { get; set; }
 
     public void OnGet(long code)
     {

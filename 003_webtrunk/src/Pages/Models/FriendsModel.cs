@@ -1,8 +1,10 @@
+using web_trunk.Pages.Models.APIs;
+
 namespace web_trunk.Pages.Models;
 
-public class FriendsModel : PageModel
+public partial class FriendsModel : PageModel
 {
-    public AuthenticationModel AuthModel;
+    public AuthenticationModel AuthModel = new();
     public string username { get; set; }
     public long? UserId { get; set; }
 

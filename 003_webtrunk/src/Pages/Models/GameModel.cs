@@ -1,17 +1,12 @@
 using System.Collections.Concurrent;
 using web_trunk.Web.Framework.Utilities;
+using web_trunk.Pages.Models.APIs;
 
 namespace web_trunk.Pages.Models;
 
-public class GameModel : PageModel
+public partial class GameModel
 {
-    public AuthenticationModel AuthModel;
-    public dynamic assetInfo { get; set; }
-    public string creatorUsername { get; set; }
-    public string formattedCreationDate { get; set; }
-    public string formattedUpdateDate { get; set; }
-    public bool IsMobile { get; set; }
-    public async Task<IActionResult> OnGet(long assetId)
+    private async Task<IActionResult> OnGet003(long assetId)
     {
         AuthReturn authReturn = await AuthModel.FetchUserData(UnifiedAuthType.OnlyWebsite);
         if (authReturn.IsRedirect)
@@ -34,7 +29,7 @@ public class GameModel : PageModel
         return Page();
     }
 
-    public string GetGameImage(long assetId)
+    private string GetGameImage003(long assetId)
     {
         var physicalPath = Path.Combine(Startup.webAppRootDir, DirectoryTrunk.thumbnailMappingsDirectory, $"{assetId}.txt");
         try 

@@ -1,9 +1,8 @@
 namespace web_trunk.Pages.Models;
 
-public class GamesModel : PageModel
+public partial class GamesModel
 {
-    public AuthenticationModel AuthModel;
-    public void OnGet()
+    private void OnGet003()
     {
     }
 }

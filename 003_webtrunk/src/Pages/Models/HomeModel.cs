@@ -3,23 +3,18 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Pages.Models;
 
-public class HomeModel : PageModel
+public partial class HomeModel
 {
-    public AuthenticationModel AuthModel;
-    public dynamic Feeds;
-    public List<long> newest9Friends { get; set; } = new List<long>();
-    public long? FriendCount { get; set; }
-    public string MembershipHtml { get; set; }
 
-    public async Task<long> GetFriendCount(long userId)
+    private async Task<long> GetFriendCount003(long userId)
     {
         var friendCount = await DatabaseConns.FriendData.FetchFriendCountFromDatabase(userId);
         return friendCount;
     }
 
-    public string GetMembershipHtml(long userId) => FetchUserService.GetMembershipHtml(userId);
+    private string GetMembershipHtml003(long userId) => FetchUserService.GetMembershipHtml(userId);
 
-    public async Task<IActionResult> OnGet(long code)
+    private async Task<IActionResult> OnGet003(long code)
     {
         AuthReturn authReturn = await AuthModel.FetchUserData(UnifiedAuthType.OnlyWebsite);
         if (authReturn.IsRedirect)

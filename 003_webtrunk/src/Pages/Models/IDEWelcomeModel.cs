@@ -1,12 +1,11 @@
+using web_trunk.Pages.Models.APIs;
+
 namespace web_trunk.Pages.Models;
 
-public class IDEWelcomeModel : PageModel
+public partial class IDEWelcomeModel
 {
-    public AuthenticationModel AuthModel;
-    public string username { get; set; }
-    public long? UserId { get; set; }
 
-    public IActionResult OnGet()
+    private IActionResult OnGet003()
     {
         if (GlobalObjects.sandboxId == null) // this website is not a sandbox
         {

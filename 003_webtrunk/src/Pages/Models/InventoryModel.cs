@@ -1,12 +1,10 @@
+using web_trunk.Pages.Models.APIs;
+
 namespace web_trunk.Pages.Models;
 
-public class InventoryModel : PageModel
+public partial class InventoryModel
 {
-    public AuthenticationModel AuthModel;
-    public string username { get; set; }
-    public long? UserId { get; set; }
-
-    public void OnGet(long userId)
+    private void OnGet003(long userId)
     {
         UserData authUserReturn = DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(userId);
         this.username = authUserReturn.username;

@@ -1,17 +1,11 @@
+using web_trunk.Pages.Models.APIs;
 using web_trunk.Web.Framework.Utilities;
 
 namespace web_trunk.Pages.Models;
 
-public class ItemModel : PageModel
+public partial class ItemModel
 {
-    public AuthenticationModel AuthModel;
-    public dynamic assetInfo { get; set; }
-    public string purchaseButtonText { get; set; }
-    public string creatorUsername { get; set; }
-    public string imageUrl { get; set; }
-    public string robuxTextAmount { get; set; }
-    public long robuxLongAmount { get; set; }
-    public string SetupPurchaseButtonText()
+    private string SetupPurchaseButtonText003()
     {
         switch (assetInfo.asset_type)
         {
@@ -29,7 +23,7 @@ public class ItemModel : PageModel
         return purchaseButtonText;
     }
 
-    public async Task<IActionResult> OnGet(long assetId)
+    private async Task<IActionResult> OnGet003(long assetId)
     {
         AuthReturn authReturn = await AuthModel.FetchUserData(UnifiedAuthType.OnlyWebsite);
         if (authReturn.IsRedirect)

@@ -1,18 +1,19 @@
+using web_trunk.Pages.Models.APIs;
+
 namespace web_trunk.Pages.Models;
 
-public class MoreResultsCached : PageModel
+public partial class MoreResultsCached
 {
-    public AuthenticationModel AuthModel;
     public dynamic GameList;
-    public async Task OnGet()
+    private async Task OnGet003()
     {
         var assetData = DatabaseConns.AssetData.FetchData();
         GameList = await assetData;
     }
 
-    public string GetGameImage(long assetId)
+    private string GetGameImage003(long assetId)
     {
-        var physicalPath = Startup.webAppRootDir + DataConstants.thumbnailMappingsDirectory + $"/{assetId}.txt";
+        var physicalPath = Web.Settings.WebPath + Web.Settings.ThumbnailsPath + $"/{assetId}.txt";
         try 
 		{
 			using (StreamReader SampleFile = System.IO.File.OpenText(physicalPath))

@@ -3,10 +3,9 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Pages.Models;
 
-public class NewLoginModel : PageModel
+public partial class NewLoginModel
 {
-    public UserFramework UserController;
-    public IActionResult OnGet()
+    private IActionResult OnGet003()
     {
         UserController = new UserFramework();
         UserController.AuthenticateUserForWebsite();

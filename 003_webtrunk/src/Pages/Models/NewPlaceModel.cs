@@ -1,9 +1,8 @@
 namespace web_trunk.Pages.Models;
 
-public class NewPlaceModel : PageModel
+public partial class NewPlaceModel
 {
-    public AuthenticationModel AuthModel;
-    public void OnGet()
+    private void OnGet003()
     {
     }
 }

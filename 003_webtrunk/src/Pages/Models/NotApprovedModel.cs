@@ -1,9 +1,8 @@
 namespace web_trunk.Pages.Models;
 
-public class NotApprovedModel : PageModel
+public partial class NotApprovedModel
 {
-    public AuthenticationModel AuthModel;
-    public void OnGet()
+    private void OnGet003()
     {
     }
 }

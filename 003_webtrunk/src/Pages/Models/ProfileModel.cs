@@ -1,12 +1,13 @@
 using Microsoft.AspNetCore.Html;
 using web_trunk.Web.Framework.Utilities;
 using web_trunk.Web.Framework.Website;
+using web_trunk.Pages.Models.APIs;
 
 namespace web_trunk.Pages.Models;
 
 public class ProfileModel : PageModel
 {
-    public AuthenticationModel AuthModel;
+    public AuthenticationModel AuthModel = new();
     public async static Task<string> GetProfileHtmlStatus(long uid)
     {
         bool online = await DatabaseConns.WebSocketService.IsUserOnline(uid);
@@ -59,6 +60,7 @@ public class ProfileModel : PageModel
         isOwnProfile = userId == AuthModel.userInfo.id;
 
         UserData userq = DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(userId);
+        if (userq == null) return NotFound();
         username = userq.username;
         userBio = userq.blurb;
         this.UserId = userId;

@@ -1,9 +1,8 @@
 namespace web_trunk.Pages.Models;
 
-public class SettingsModel : PageModel
+public partial class SettingsModel
 {
-    public AuthenticationModel AuthModel;
-    public void OnGet()
+    private void OnGet003()
     {
     }
 }

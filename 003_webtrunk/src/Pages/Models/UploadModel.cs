@@ -2,10 +2,9 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Pages.Models;
 
-public class UploadModel : PageModel
+public partial class UploadModel
 {
-    public AuthenticationModel AuthModel;
-    public void OnGet()
+    private void OnGet003()
     {
     }
 }

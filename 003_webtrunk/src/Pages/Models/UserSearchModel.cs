@@ -1,10 +1,8 @@
 namespace web_trunk.Pages.Models;
 
-public class UserSearchModel : PageModel
+public partial class UserSearchModel
 {
-    public AuthenticationModel AuthModel;
-    public string word => Request.Query["Keyword"];
-    public void OnGet(string keyword)
+    private void OnGet003(string keyword)
     {
         HttpContext.Items["EnableBackground"] = true;
     }

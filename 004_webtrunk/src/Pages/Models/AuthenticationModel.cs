@@ -7,26 +7,18 @@ using web_trunk.Framework.Rendering;
 using web_trunk.Web.Enums;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Roblox;
-using web_trunk.Web.Framework.DraraRel;
 
 namespace web_trunk.Pages.Models;
 
-public class AuthenticationModel : PageModel
+public partial class AuthenticationModel
 {
-    public string? username { get; set; }
-    public long userId { get; set; }
 
     // user data
-    public long? CurrentRobux { get; set; }
-    public string AbbreviatedRobux { get; set; }
 
     // cached, last updated user's auth info
-    public bool bIsAuthenticated { get; set; }
     
-    public string ThumbnailImageUrl { get; set; }
-    public string HeadshotImageUrl { get; set; }
     
-    public bool Setup(string userCookie)
+    private bool Setup004(string userCookie)
     {
         var _userId = SessionHandler.GetUserIdFromSession(userCookie);
         
@@ -53,7 +45,7 @@ public class AuthenticationModel : PageModel
         return true;
     }
 
-    public IActionResult OnGet()
+    private IActionResult OnGet004()
     {
         // check if we got auth
         if (!SessionHandler.TryAuthenticateSession(Request, Response, new SingleSignOnOptions

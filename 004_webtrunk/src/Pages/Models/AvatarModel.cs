@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Roblox;
-using web_trunk.Web.Framework.DraraRel;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using web_trunk.Framework.Rendering;
@@ -11,21 +10,22 @@ namespace web_trunk.Pages.Models
 {
     public partial class AvatarModel : PageModel
     {
-        public AuthenticationModel AuthModel;
         
+        // the user's body colours (brick colour numbers) the hexadecimal strings below are made of
+        private BodyColors bodyColorInfo;
+
         // Properties for body colors as hexadecimal strings
-        public string HeadHexColor => BodyColorModel.Colors[bodyColorInfo.HeadColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
-        public string LeftLegHexColor => BodyColorModel.Colors[bodyColorInfo.LeftLegColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
-        public string LeftArmHexColor => BodyColorModel.Colors[bodyColorInfo.LeftArmColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
-        public string RightLegHexColor => BodyColorModel.Colors[bodyColorInfo.RightLegColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
-        public string RightArmHexColor => BodyColorModel.Colors[bodyColorInfo.RightArmColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
-        public string TorsoHexColor => BodyColorModel.Colors[bodyColorInfo.TorsoColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
+        private string HeadHexColor004 => BodyColorModel.Colors[bodyColorInfo.HeadColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
+        private string LeftLegHexColor004 => BodyColorModel.Colors[bodyColorInfo.LeftLegColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
+        private string LeftArmHexColor004 => BodyColorModel.Colors[bodyColorInfo.LeftArmColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
+        private string RightLegHexColor004 => BodyColorModel.Colors[bodyColorInfo.RightLegColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
+        private string RightArmHexColor004 => BodyColorModel.Colors[bodyColorInfo.RightArmColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
+        private string TorsoHexColor004 => BodyColorModel.Colors[bodyColorInfo.TorsoColor].RGBValue.Select(i => i.ToString("X02")).Aggregate((a, b) => a + b);
 
         // Available body colors and wearing assets
-        public IEnumerable<object> OwnedAssets => Database.FetchAllOwnedAssets(AuthModel!.userId, 8);
-        public long[] WearingAssets { get; private set; }
+        private IEnumerable<object> OwnedAssets004 => DbFunctions.FetchAllOwnedAssets(AuthModel!.userId, 8);
 
-        public async Task<IActionResult> OnGet(int assetType = 8)
+        private async Task<IActionResult> OnGet004(int assetType = 8)
         {
             var userSession = SessionHandler.FetchSession(Request, Response);
             

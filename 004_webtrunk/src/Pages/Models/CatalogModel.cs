@@ -4,9 +4,8 @@ using web_trunk.Framework.Rendering;
 
 namespace web_trunk.Pages.Models;
 
-public class CatalogModel : PageModel
+public partial class CatalogModel
 {
-    public AuthenticationModel AuthModel;
     public IActionResult OnGet()
     {    
         AuthModel = new AuthenticationModel();

@@ -5,22 +5,15 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 
 namespace web_trunk.Pages.Models;
 
-public class ErrorModel : PageModel
+public partial class ErrorModel
 {
         // just returns this code
-        public static readonly long[] whitelistedStatusCodes =
+        private static readonly long[] whitelistedStatusCodes004 =
         {
             404
         };
         
-        public AuthenticationModel AuthModel;
-
-        public long error_code { get; set; }
-        public string error_title { get; set; }
-        public string error_message { get; set; }
-        public string error_image { get; set; }
-        
-        public void OnGet(long code)
+        private void OnGet004(long code)
         {
             if (code == 405)
             {

@@ -5,13 +5,9 @@ using web_trunk.Web.Framework.Roblox;
 
 namespace web_trunk.Pages.Models;
 
-public class FriendsModel : PageModel
+public partial class FriendsModel
 {
-    public AuthenticationModel AuthModel;
-    public string? username { get; set; }
-    public long? UserId { get; set; }
-
-    public async Task<IActionResult> OnGet(long userId)
+    private async Task<IActionResult> OnGet004(long userId)
     {
         var userSession = SessionHandler.FetchSession(Request, Response);
         

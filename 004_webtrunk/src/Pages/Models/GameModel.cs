@@ -2,11 +2,10 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using web_trunk.Framework.Rendering;
 using web_trunk.Web.Framework.Roblox;
-using web_trunk.Web.Framework.DraraRel;
 
 namespace web_trunk.Pages.Models;
 
-public class GameModel : PageModel
+public partial class GameModel : PageModel
 {
     public AuthenticationModel AuthModel;
     public dynamic? assetInfo { get; set; }
@@ -38,7 +37,7 @@ public class GameModel : PageModel
         if (assetInfo == null)
             return new NotFoundResult();
         
-        creatorUsername = (string) DbFunctions.FetchUserDataValue(assetInfo.creator, "name")!;
+        creatorUsername = (string) DbFunctions.FetchUserDataValue(assetInfo.creator, "username")!;
 
         if (assetInfo.placeVersion < 1)
         {
@@ -70,6 +69,6 @@ public class GameModel : PageModel
         if (assetInfo.moderationStatus != 1)
             return "reviewing-large";
 
-        return $"https://www.game-portal.example/asset/?id={assetInfo.id}&width=768&height=432&aspect=true";
+        return $"{Web.Settings.BaseUrl}/asset/?id={assetInfo.id}&width=768&height=432&aspect=true";
     }
 }

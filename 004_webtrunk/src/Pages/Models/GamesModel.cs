@@ -3,7 +3,7 @@ using web_trunk.Framework.Rendering;
 
 namespace web_trunk.Pages.Models;
 
-public class GamesModel : PageModel
+public partial class GamesModel : PageModel
 {
     public AuthenticationModel AuthModel;
 

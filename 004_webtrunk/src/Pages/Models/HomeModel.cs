@@ -4,20 +4,14 @@ using Newtonsoft.Json;
 using web_trunk.Framework.Rendering;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Roblox;
-using web_trunk.Web.Framework.Rendering;
 
 namespace web_trunk.Pages.Models;
 
-public class HomeModel : PageModel
+public partial class HomeModel
 {
-    public AuthenticationModel AuthModel;
-
-    public object Feeds;
-    
-    public string MembershipHtml { get; set; }
 
 
-    public string GetMembershipHtml(long userId)
+    private string GetMembershipHtml004(long userId)
     {
         switch ((int)DbFunctions.FetchUserDataValue(userId, "membership")!)
         {
@@ -32,7 +26,7 @@ public class HomeModel : PageModel
         }
     }
     
-    public async Task<IActionResult> OnGet(long code)
+    private async Task<IActionResult> OnGet004(long code)
     {
         if (!SessionHandler.TryAuthenticateSession(Request, Response, new SingleSignOnOptions
             {

@@ -4,13 +4,9 @@ using web_trunk.Framework.Rendering;
 
 namespace web_trunk.Pages.Models;
 
-public class InventoryModel : PageModel
+public partial class InventoryModel
 {
-    public AuthenticationModel AuthModel;
-    
-    public string? username { get; set; }
-    public long? UserId { get; set; }
-    public void OnGet(long userId)
+    private void OnGet004(long userId)
     {
         AuthModel = new AuthenticationModel();        
         AuthModel.Setup(Request.Cookies[SessionHandler.IdentityName]);

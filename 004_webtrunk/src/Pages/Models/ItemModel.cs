@@ -2,10 +2,11 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using web_trunk.Framework.Rendering;
 using web_trunk.Web.Framework.Roblox;
+using web_trunk.Web.Framework.Utilities;
 
 namespace web_trunk.Pages.Models;
 
-public class ItemModel : PageModel
+public partial class ItemModel : PageModel
 {
     public AuthenticationModel AuthModel;
     public dynamic? assetInfo { get; set; }
@@ -37,7 +38,7 @@ public class ItemModel : PageModel
             creatorUsername = (string) DbFunctions.FetchGroupDataValue(assetInfo.creator, "groupName")!;
         } else
         {
-            creatorUsername = (string) DbFunctions.FetchUserDataValue(assetInfo.creator, "name")!;
+            creatorUsername = (string) DbFunctions.FetchUserDataValue(assetInfo.creator, "username")!;
         }
         
         if (assetInfo.Data != null)

@@ -2,14 +2,12 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using web_trunk.Framework.Rendering;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Roblox;
-using web_trunk.Web.Framework.DraraRel;
 
 namespace web_trunk.Pages.Models;
 
-public class MoreResultsCached : PageModel
+public partial class MoreResultsCached : PageModel
 {
     public AuthenticationModel AuthModel;
-    public object GameList;
     
     public async Task OnGet()
     {

@@ -6,7 +6,7 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Pages.Models;
 
-public class NewLoginModel : PageModel
+public partial class NewLoginModel : PageModel
 {
     public UserFramework UserController;
     public IActionResult OnGet()

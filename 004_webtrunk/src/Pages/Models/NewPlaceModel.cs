@@ -4,7 +4,7 @@ using web_trunk.Framework.Rendering;
 
 namespace web_trunk.Pages.Models;
 
-public class NewPlaceModel : PageModel
+public partial class NewPlaceModel : PageModel
 {
     public AuthenticationModel AuthModel;
 

@@ -3,7 +3,7 @@ using web_trunk.Framework.Rendering;
 
 namespace web_trunk.Pages.Models;
 
-public class NotApprovedModel : PageModel
+public partial class NotApprovedModel : PageModel
 {
     public AuthenticationModel AuthModel;
     

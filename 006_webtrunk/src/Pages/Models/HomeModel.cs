@@ -5,7 +5,7 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Pages.Models
 {
-    public class HomeModel : PageModel
+    public partial class HomeModel : PageModel
     {
         public long? FriendCount { get; set; }
         public string MembershipHtml {  get; set; }
@@ -44,7 +44,7 @@ namespace web_trunk.Pages.Models
                 var output = UserFramework.GetAllUserFeeds();
                 dynamic dyn = output;
 
-                object result = await dyn;
+                object result = dyn;
                 Feeds = result;
                 MembershipHtml = GetMembershipHtml((long)AuthModel.userId);
                 FriendCount = await GetFriendCount((long)AuthModel.userId);

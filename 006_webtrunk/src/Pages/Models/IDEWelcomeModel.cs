@@ -8,7 +8,7 @@ using Npgsql;
 
 namespace web_trunk.Pages.Models
 {
-    public class IDEWelcomeModel : PageModel
+    public partial class IDEWelcomeModel : PageModel
     {
         public string username { get; set; }
         public long? UserId { get; set; }

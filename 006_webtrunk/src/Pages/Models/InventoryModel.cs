@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace web_trunk.Pages.Models
 {
-    public class InventoryModel : PageModel
+    public partial class InventoryModel : PageModel
     {
         public AuthenticationModel AuthModel;
         public string username { get; set; }

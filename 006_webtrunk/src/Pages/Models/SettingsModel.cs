@@ -8,7 +8,7 @@ using Npgsql;
 
 namespace web_trunk.Pages.Models
 {
-    public class SettingsModel : PageModel
+    public partial class SettingsModel : PageModel
     {
         public AuthenticationModel AuthModel;
 

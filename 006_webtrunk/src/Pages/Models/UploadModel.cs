@@ -8,7 +8,7 @@ using Npgsql;
 
 namespace web_trunk.Pages.Models
 {
-    public class UploadModel : PageModel
+    public partial class UploadModel : PageModel
     {
         public AuthenticationModel AuthModel;
 

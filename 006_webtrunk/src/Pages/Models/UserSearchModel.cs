@@ -5,7 +5,7 @@ using Npgsql;
 
 namespace web_trunk.Pages.Models
 {
-    public class UserSearchModel : PageModel
+    public partial class UserSearchModel : PageModel
     {
         public string word { get; private set; } = "";
 

@@ -29,13 +29,13 @@ namespace web_trunk.Web.Framework
         }
         public static string GetGameAuthTicket(HttpRequest NewRequest)
         {
-            long userId = UserFramework.GetUserIdFromCookie(NewRequest.Cookies[".ROBLOSECURITY"]).user_id;
+            long userId = (long)UserFramework.GetUserIdFromCookie(NewRequest.Cookies[".ROBLOSECURITY"]);
             var ExistingTicket = GameFramework.GameAuthTickets.Values.FirstOrDefault(ticket => ticket.userId == userId);
             if (ExistingTicket != null)
             {
                 return ExistingTicket.ticket;
             }
-            var key = CookieRandomizationFramework.GenerateAuthTicket();
+            var key = new web_trunk.Web.Services.JsonWebToken(Settings.JWTKey).CreateToken(userId);
             GameFramework.GameAuthTickets.Add(userId, new GameAuthTicket()
             {
                 userId = userId,
@@ -47,7 +47,8 @@ namespace web_trunk.Web.Framework
         {
             var userId = UserFramework.GetUserIdByTicket(authTicket);
             var sessionCheck = DatabaseFramework.connection
-                .QuerySingleOrDefaultAsync("SELECT * FROM user_sessions WHERE user_id = :id", new { id = userId }).Result;
+                .QuerySingleOrDefaultAsync("SELECT key AS session_id FROM sessions WHERE id = :id", new { id = userId }).Result;
+
 
             if (sessionCheck != null)
             {

@@ -1,44 +1,39 @@
 using Microsoft.AspNetCore.Mvc;
-using web_trunk.Web.Framework.CtlSupport;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
-using web_trunk.Web.Controllers;     
-using web_trunk.Web.Services;
 using web_trunk.Web.Framework;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    [ApiController]
-    [Route("/")]
-    public class AssetFramework : ControllerBase
+    public partial class AssetFramework : ControllerBase
     {
-        public static object GetAssetInfoById(long assetId)
+        private static object GetAssetInfoById002(long assetId)
         {
             return new OkResult();
         }
 
-        public static async Task<bool> DoesAssetExist(long assetId)
+        private static async Task<bool> DoesAssetExist002(long assetId)
         {
             return true;
         }
 
-        public static async Task<object> GetUserOwnedAssets(long userId)
+        private static async Task<object> GetUserOwnedAssets002(long userId)
         {
             return true;
         }
 
-        public static string GetAssetThumbnailImage(long assetId)
+        private static string GetAssetThumbnailImage002(long assetId)
         {
             return "/Thumbs/Asset.ashx?assetId=" + assetId + "&width=256&height=256";
         }
 
-        public static async Task SaveAssetRender(long assetId, string base64)
+        private static async Task SaveAssetRender002(long assetId, string base64)
         {
             return;
         }
 
         [HttpGet("asset")]
-        public IActionResult AssetDelivery(long? Id, long? assetversionid, long? serverplaceid, long? version)
+        private IActionResult AssetDelivery002(long? Id, long? assetversionid, long? serverplaceid, long? version)
         {
             var filepath = "Content/Assets/0.png";
             var mimeType = "image/png";
@@ -50,7 +45,7 @@ namespace web_trunk.Web.Framework.Roblox
             return File(imageArray, mimeType);
         }
 
-        public static async Task<long> CreateAsset(IFormFile file, string name, string description, int assettype, long creatorid, long? robuxprice, string creatortype, bool isforSale, bool isLimited, bool isLimitedUnique, int? remaining)
+        private static async Task<long> CreateAsset002(IFormFile file, string name, string description, int assettype, long creatorid, long? robuxprice, string creatortype, bool isforSale, bool isLimited, bool isLimitedUnique, int? remaining)
         {
             long AssetId = 500000001; // Some magic number offset to ensure no assetids collide with the catalog
             var conn = DatabaseFramework.connection;

@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Mvc;
-using web_trunk.Web.Framework.CtlSupport;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
 using web_trunk.Web.Controllers;     
@@ -7,9 +6,9 @@ using web_trunk.Web.Services;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    public class BrickColorConversionFramework
+    public partial class BrickColorConversionFramework
     {
-        public static string ConvertRgbToHex(int[] RGB)
+        private static string ConvertRgbToHex002(int[] RGB)
         {
             var red = string.Format("{0:X2}", Convert.ToInt32(RGB[0]));
             var green = string.Format("{0:X2}", Convert.ToInt32(RGB[1]));
@@ -17,7 +16,7 @@ namespace web_trunk.Web.Framework.Roblox
             return red+green+blue;
         }
 
-        public static object ConvertBrickColorIdToRgb(object brickColorId)
+        private static object ConvertBrickColorIdToRgb002(object brickColorId)
         {
             return new
             {

@@ -7,25 +7,19 @@ using System.Linq;
 using System.Net;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using web_trunk.Enums;
 using web_trunk.Pages.Models;
-using web_trunk.Roblox;
 using web_trunk.Services;
 using web_trunk.Services.Internal;
-using web_trunk.Sessions;
-using web_trunk.Web.Framework.Attributes;
 using web_trunk.Web.Framework.Models;
-using web_trunk.Web.Services;
+using web_trunk.Web.Framework.Website;
 using System.Threading.Tasks;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    [ApiController]
-    [Route("/api/v1")]
-    public class EconomyFramework : ControllerBase
+    public partial class EconomyFramework
     {
         [HttpGet("user/currency")]
-        public async Task<object> JSON_GetUserCurrency()
+        private async Task<object> JSON_GetUserCurrency002()
         {
             if (Request.Headers.TryGetValue("Cookie", out var cookieValue))
             {
@@ -43,7 +37,7 @@ namespace web_trunk.Web.Framework.Roblox
 
         }
 
-        public static bool DoesUserHaveEnoughRobuxToPurchase(
+        private static bool DoesUserHaveEnoughRobuxToPurchase002(
             long userId,
             long assetId)
         {
@@ -59,10 +53,10 @@ namespace web_trunk.Web.Framework.Roblox
             return asset.price_robux <= user.currency_robux;
         }
 
-        public static async Task<bool> DoesUserOwnAsset(long userId, long assetId)
+        private static async Task<bool> DoesUserOwnAsset002(long userId, long assetId)
         {
             NpgsqlDataReader sqlReader = null;
-            using (var Con = SqlDatabase.Connection())
+            using (var Con = DatabaseFramework.connection)
             {
                 Con.Open();
                 using (var Command = new NpgsqlCommand("SELECT 1 FROM user_inventory WHERE assetid = @assetid AND userid = @userid AND bIsSaleable = @bIsSaleable LIMIT 1;", Con))
@@ -85,7 +79,7 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<object> PurchaseItem(
+        private static async Task<object> PurchaseItem002(
             long userId,
             long assetId,
             long amountToRemove
@@ -120,7 +114,7 @@ namespace web_trunk.Web.Framework.Roblox
                 robux -= amountToRemove;
 
                 // update user's currency
-                using (var Con = SqlDatabase.Connection())
+                using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
                     using (var Command = new NpgsqlCommand("UPDATE authentication_tickets SET currency_robux = @currency_robux WHERE userid = @userid;", Con))
@@ -132,7 +126,7 @@ namespace web_trunk.Web.Framework.Roblox
                 }
 
                 // update user's inventory
-                using (var Con = SqlDatabase.Connection())
+                using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
                     using (var Command = new NpgsqlCommand("INSERT INTO user_inventory (userid, assetid, bIsSaleable, bIsDeviceSecurityFeatureKey) VALUES (@userid, @assetid, @bIsSaleable, @bIsDeviceSecurityFeatureKey);", Con))
@@ -157,13 +151,13 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static object GetRobuxFromUserCookie(string Cookie)
+        private static object GetRobuxFromUserCookie002(string Cookie)
         {
             rbx_user user = UserController.GetUserByCookie(Cookie).Result;
             return user.currency_robux;
         }
 
-        public static long GetRobuxFromUserId(long userId)
+        private static long GetRobuxFromUserId002(long userId)
         {
             rbx_user user = UserController.GetUserById(userId).Result;
             return user.currency_robux;

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
 using System.Data;
-using web_trunk.Roblox;
 using web_trunk.Enums;
 using web_trunk.Objects;
 using web_trunk.Services;
@@ -19,7 +18,7 @@ namespace web_trunk.Web.Framework.Roblox
 {
     [ApiController]
     [Route("/")]
-    public class RobloxApiFramework : ControllerBase
+    public partial class RobloxApiFramework : ControllerBase
     {
         public static Dictionary<string, int> CurrentGameServerPorts = new Dictionary<string, int>();
 
@@ -30,7 +29,7 @@ namespace web_trunk.Web.Framework.Roblox
         public async Task<object> RCC_GetCharacterAppearanceLatest(long userId, long placeId)
         {
             string CharacterAppearanceData =
-                $"{Configuration.BaseUrl}/asset/?userId={userId}&t={web_trunk.Services.Internal.UserService.GetPlayerThumbnailHash(userId)}";
+                $"{Settings.BaseUrl}/asset/?userId={userId}&t={web_trunk.Services.Internal.UserService.GetPlayerThumbnailHash(userId)}";
 
             // for old website to compatibility we just return the object at root
             if (Request.Path.ToUriComponent().Contains("avatar-fetch"))
@@ -49,7 +48,7 @@ namespace web_trunk.Web.Framework.Roblox
                     scales = AvatarService.GetScales(userId)
                 };
 
-            if(Configuration.EmulateLegacyCharacter)
+            if(Settings.EmulateLegacyCharacter)
             {
                 // we just don't add the asset URL
                 return Ok($@"
@@ -77,7 +76,7 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpGet("/Asset/BodyColors.ashx")]
-        public async Task<IActionResult> RCC_GetBodyColours(long userId, string guid)
+        private async Task<IActionResult> RCC_GetBodyColours002(long userId, string guid)
         {
             if (!Response.Headers.ContainsKey("Roblox-GUID"))
             {
@@ -90,7 +89,7 @@ namespace web_trunk.Web.Framework.Roblox
         // ***** LUA API ******
 
         [HttpGet("/v1.1/game-start-info")]
-        public ActionResult<object> ReturnGameStartInfo(long universeId)
+        private ActionResult<object> ReturnGameStartInfo002(long universeId)
         {
             if (RobloxServices.DisableRobloxAPIs)
             {
@@ -130,9 +129,9 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpGet("GetAllowedMD5Hashes")]
-        public ActionResult<object> RCC_ReturnMD5Hashes(string apiKey)
+        private ActionResult<object> RCC_ReturnMD5Hashes002(string apiKey)
         {
-            if (apiKey != null && !Configuration.DebugMode)
+            if (apiKey != null && !Settings.DebugMode)
             {
                 return Problem("Invalid API Key specified");
             }
@@ -141,9 +140,9 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpGet("GetAllowedSecurityVersions")]
-        public ActionResult<object> RCC_ReturnAllowedSecurityVersions(string apiKey)
+        private ActionResult<object> RCC_ReturnAllowedSecurityVersions002(string apiKey)
         {
-            if (apiKey != null && !Configuration.DebugMode)
+            if (apiKey != null && !Settings.DebugMode)
             {
                 return Problem("Invalid API Key specified");
             }
@@ -156,13 +155,13 @@ namespace web_trunk.Web.Framework.Roblox
         [HttpPost("/v1.0/SequenceStatistics/BatchAddToSequencesV2")]
         [HttpPost("v1.0/MultiIncrement")]
         [HttpPost("/game/report-stats")]
-        public ActionResult<object> TelemetryRccFunctions()
+        private ActionResult<object> TelemetryRccFunctions002()
         {
             return NoContent();
         }
 
         [HttpPost("user/multi-following-exists")]
-        public ActionResult<object> ReturnMultiFollowing()
+        private ActionResult<object> ReturnMultiFollowing002()
         {
             return Ok();
         }
@@ -170,15 +169,15 @@ namespace web_trunk.Web.Framework.Roblox
         //****** Persistence Web API ************
 
         [HttpGet("Persistence/GetBlobUrl.ashx")]
-        public string GetBlobUrl(long placeid, long userid)
+        private string GetBlobUrl002(long placeid, long userid)
         {
-            return $"{Configuration.BaseUrl}/asset/?id=" + placeid;
+            return $"{Settings.BaseUrl}/asset/?id=" + placeid;
         }
 
         [HttpGet("latency-measurements/get-servers-to-ping")]
-        public string ReturnServersToPing()
+        private string ReturnServersToPing002()
         {
-            return $"{Configuration.BaseUrl}/game/latency-measurements/get-servers-to-ping";
+            return $"{Settings.BaseUrl}/game/latency-measurements/get-servers-to-ping";
         }
 
         [HttpGet("GetAllowedSecurityKeys")]
@@ -194,13 +193,13 @@ namespace web_trunk.Web.Framework.Roblox
             return "True";
         }
         [HttpPost("persistence/set")]
-        public void SetDataStore()
+        private void SetDataStore002()
         {
 
         }
 
         [HttpGet("Game/LuaWebService/HandleSocialRequest.ashx")]
-        public IActionResult HandleSocialRequest(string method, long playerId, long groupId)
+        private IActionResult HandleSocialRequest002(string method, long playerId, long groupId)
         {
             if (method == "IsInGroup")
             {
@@ -218,15 +217,15 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpPost("/game/load-place-info")]
-        public object LoadPlaceInfo()
+        private object LoadPlaceInfo002()
         {
             return Ok();
         }
 
-        public static bool DoesAuthTicketExist(string ticket)
+        private static bool DoesAuthTicketExist002(string ticket)
         {
             NpgsqlDataReader sqlReader = null;
-            using (var Con = SqlDatabase.Connection())
+            using (var Con = Website.DatabaseFramework.connection)
             {
                 Con.Open();
                 using (var Command = new NpgsqlCommand("SELECT * FROM authentication_tickets WHERE ticket = @ticket LIMIT 1;", Con))
@@ -247,7 +246,7 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpGet("/Game/Join.ashx")]
-        public ActionResult<object> RetrieveJoinScript(string ticket, string jobId, long placeId)
+        private ActionResult<object> RetrieveJoinScript002(string ticket, string jobId, long placeId)
         {
             if (jobId == null)
                 return Content("--THIS CLIENT WAS KICKED\r\n--ERROR: THE GAME SESSION ID WAS INVALID OR UNSPECIFIED");
@@ -255,23 +254,23 @@ namespace web_trunk.Web.Framework.Roblox
             if (!DoesAuthTicketExist(ticket))
                 return Content("--THIS CLIENT WAS KICKED\r\n--ERROR: THE AUTH TICKET WAS INVALID");
 
-            return this.Lua(story: web_trunk.Pages.Scripts.ClientAppSettings.GetGameBillboardDisplayCorrected(Configuration.BaseUrl, ticket, jobId, "none", placeId), "NewClientAppSettings");
+            return this.Lua(story: web_trunk.Pages.Scripts.ClientAppSettings.GetGameBillboardDisplayCorrected(Settings.BaseUrl, ticket, jobId, "none", placeId), "NewClientAppSettings");
         }
 
         [HttpGet("gametransactions/getpendingtransactions")]
-        public ActionResult<object> ReturnPendingTransactions(long PlaceId, long PlayerId)
+        private ActionResult<object> ReturnPendingTransactions002(long PlaceId, long PlayerId)
         {
             return Ok();
         }
 
         [HttpGet("userblock/getblockedusers")]
-        public ActionResult<object> ReturnBlockedUsers(long userId, int page)
+        private ActionResult<object> ReturnBlockedUsers002(long userId, int page)
         {
             return Ok();
         }
 
         [HttpGet("game-auth/getauthticket")]
-        public string GetGuestAuthTicket()
+        private string GetGuestAuthTicket002()
         {
             return Generators.GenerateString(27);
         }
@@ -293,7 +292,7 @@ namespace web_trunk.Web.Framework.Roblox
                 {
                     authTicket = Generators.GenerateString(27);
 
-                    using (var Con = SqlDatabase.Connection())
+                    using (var Con = Website.DatabaseFramework.connection)
                     {
                         Con.Open();
                         using (var Command = new NpgsqlCommand("INSERT INTO authentication_tickets (ticket, userid, ipaddress, expiration) VALUES (@ticket, @userid, @ipaddress, @expiration);", Con))
@@ -317,19 +316,19 @@ namespace web_trunk.Web.Framework.Roblox
 
         [HttpPost("/Game/PlaceLauncher.ashx")]
         [HttpGet("/Game/PlaceLauncher.ashx")]
-        public async Task<object> GetPlaceLauncherForClient(string ticket, long placeId)
+        private async Task<object> GetPlaceLauncherForClient002(string ticket, long placeId)
         {
             return new
             {
                 jobId = "some_fake_job_id",
                 status = 2,
-                joinScriptUrl = $"{Configuration.BaseUrl}/game/join.ashx?ticket={ticket}&jobId=some_job_id&placeId={placeId}"
+                joinScriptUrl = $"{Settings.BaseUrl}/game/join.ashx?ticket={ticket}&jobId=some_job_id&placeId={placeId}"
             };
         }
 
         [HttpGet("/Login/Negotiate.ashx")]
         [HttpPost("/Login/Negotiate.ashx")]
-        public ActionResult<string> NegotiateAuthentication(string suggest)
+        private ActionResult<string> NegotiateAuthentication002(string suggest)
         {
             try
             {
@@ -346,33 +345,33 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpGet("Login/RequestAuth.ashx")]
-        public string RequestAuthForStudio()
+        private string RequestAuthForStudio002()
         {
-            return $"{Configuration.BaseUrl}/game/GetCurrentUser.ashx";
+            return $"{Settings.BaseUrl}/game/GetCurrentUser.ashx";
         }
 
         [HttpGet("game/GetCurrentUser.ashx")]
-        public ActionResult<object> ReturnCurrentUserId()
+        private ActionResult<object> ReturnCurrentUserId002()
         {
             // this endpoint used for Roblox Studio (if logged in and also team create)
             return Ok(net.addr.subspace.rbx4j.models.authentication.StudioAuthenticationCheckModel.NotAuthenticated());
         }
 
         [HttpGet("my/settings/json")]
-        public ActionResult<object> ReturnSettingsJson()
+        private ActionResult<object> ReturnSettingsJson002()
         {
             // this endpoint used for performance metrics in roblox studio 
             return Ok();
         }
 
         [HttpPost("/game/validate-machine")]
-        public string ValidateMachine()
+        private string ValidateMachine002()
         {
             return "true";
         }
 
         [HttpGet("universes/validate-place-join")]
-        public ActionResult<object> ValidatePlaceJoin(long originPlaceId, long destinationPlaceId)
+        private ActionResult<object> ValidatePlaceJoin002(long originPlaceId, long destinationPlaceId)
         {
             // the clone places are not implemented, so joining them is refused
 
@@ -396,7 +395,7 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpPost("moderation/v2/filtertext")]
-        public ActionResult<object> FilterText_ChatFilterFunction()
+        private ActionResult<object> FilterText_ChatFilterFunction002()
         {
             return Ok();
         }
@@ -405,10 +404,10 @@ namespace web_trunk.Web.Framework.Roblox
         public bool ReturnIfUserHasAsset(long userId, long assetId)
         {
             NpgsqlDataReader sqlReader = null;
-            using (var Con = SqlDatabase.Connection())
+            using (var Con = Website.DatabaseFramework.connection)
             {
-                Con.Open();
-                using (var Command = new NpgsqlCommand("SELECT 1 FROM user_inventory WHERE assetid = @assetid AND userid = @userid AND bIsSaleable = @bIsSaleable LIMIT 1;", Con))
+                using (var Command = new NpgsqlCommand("SELECT 1 FROM assets WHERE id = @assetid AND owneruserid = @userid AND @bIsSaleable LIMIT 1;", Con))
+
                 {
                     Command.Parameters.AddWithValue("assetid", assetId);
                     Command.Parameters.AddWithValue("userid", userId);
@@ -436,7 +435,7 @@ namespace web_trunk.Web.Framework.Roblox
 
         [HttpGet("device/initialize")]
         [HttpPost("device/initialize")]
-        public object InitializeForMobile()
+        private object InitializeForMobile002()
         {
             Response.Headers.Add("Set-Cookie", ".ROBLOSECURITY=<device-session-cookie>");
             return new
@@ -451,11 +450,11 @@ namespace web_trunk.Web.Framework.Roblox
         [HttpGet("install/GetInstallerCdns.ashx")]
         public string ReturnInstallerCdns()
         {
-            return Configuration.BaseUrl;
+            return Settings.BaseUrl;
         }
 
         [HttpGet("/install/unsupported.aspx")]
-        public bool IsSupported()
+        private bool IsSupported002()
         {
             return false;
         }
@@ -493,7 +492,7 @@ namespace web_trunk.Web.Framework.Roblox
             return Content(Template.ReturnTemplate("BootstrapperSettingsDefault.json"), "application/json");
         }
 
-        [HttpGet("/Setting/Get/WindowsBootstrapperSettings/")]
+        [HttpGet("/Setting/Get/WindowsStudioBootstrapperSettings/")]
         [HttpGet("/Setting/QuietGet/WindowsStudioBootstrapperSettings/")]
         public ActionResult<object> RetrieveStudioBootstrapperFFlags()
         {
@@ -507,11 +506,11 @@ namespace web_trunk.Web.Framework.Roblox
             return Content(Template.ReturnTemplate("AndroidAppSettingsDefault.json"), "application/json");
         }
 
-        [HttpGet("/Setting/Get/WindowsBootstrapperSettings/")]
+        [HttpGet("/Setting/Get/RCCService/")]
         [HttpGet("/Setting/QuietGet/RCCService/")]
         public ActionResult<object> RetrieveRCCServiceFFlags(string apiKey)
         {
-            if (apiKey != null && !Configuration.DebugMode)
+            if (apiKey != null && !Settings.DebugMode)
             {
                 return Problem("Invalid API Key specified");
             }
@@ -523,13 +522,17 @@ namespace web_trunk.Web.Framework.Roblox
         public ActionResult UploadErrorFileToGrid(string filename)
         {
             // crash dumps from the grid are uploaded here
+            Directory.CreateDirectory(Settings.GridDumpsPath);
+            using (var dump = System.IO.File.Create(Path.Combine(Settings.GridDumpsPath, Path.GetFileName(filename))))
+                Request.Body.CopyToAsync(dump).Wait();
             return Ok();
         }
 
         [HttpGet("/game/players/{id:long}")]
-        public ActionResult<object> RetrieveChatFilterStatusForPlayer(string apiKey = "")
+        private ActionResult<object> RetrieveChatFilterStatusForPlayer002(string apiKey = "")
         {
-            if (apiKey != null && !Configuration.DebugMode)
+            if (apiKey != null && !Settings.DebugMode)
+
             {
                 return Problem("Invalid API Key specified");
             }

@@ -7,9 +7,9 @@ using web_trunk.Services;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    public class SignatureFramework : ControllerBase
+    public partial class SignatureFramework : ControllerBase
     {
-        public static string SignJsonResponseForClientFromPrivateKey(
+        private static string SignJsonResponseForClientFromPrivateKey002(
             object JSONToSign)
         {
             return SignStringResponseForClientFromPrivateKey(
@@ -18,12 +18,12 @@ namespace web_trunk.Web.Framework.Roblox
                     .ToString());
         }
 
-        public static string SignStringResponseForClientFromPrivateKey(
+        private static string SignStringResponseForClientFromPrivateKey002(
             string stringToSign,
             bool bUseRbxSig = false)
         {
 
-            if (Configuration.ShouldUseRBXSigFunction || bUseRbxSig)
+            if (Settings.ShouldUseRBXSigFunction || bUseRbxSig)
             {
                 return RSA4096.SignBytes(
                     Encoding.UTF8.GetBytes(stringToSign));
@@ -33,7 +33,7 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static void Setup()
+        private static void Setup002()
         {
             try
             {
@@ -46,9 +46,10 @@ namespace web_trunk.Web.Framework.Roblox
                 RSA4096.InitializeKeySet(KeySet);
             } catch (Exception)
             {
-                if(!Configuration.OnlineStatus)
+                if(!Settings.OnlineStatus)
                 {
-                    Configuration.OnlineStatus = true;
+                    Settings.OnlineStatus = true;
+
                     RSA4096.TriggerAbnormalSetup();
                 } else
                 {

@@ -8,9 +8,9 @@ using web_trunk.Services.Internal;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    public class SoapFramework : ControllerBase
+    public partial class SoapFramework
     {
-        public static async Task<string?> PostToRcc(string URL, string XML, string SOAPAction)
+        private static async Task<string?> PostToRcc002(string URL, string XML, string SOAPAction)
         {
             try
             {
@@ -30,13 +30,13 @@ namespace web_trunk.Web.Framework.Roblox
 
                     return SignatureFramework.SignStringResponseForClientFromPrivateKey(
                         $@"<SOAP-ENV:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:SOAP-ENC=""http://schemas.xmlsoap.org/soap/encoding/"" xmlns:SOAP-ENV=""http://schemas.xmlsoap.org/soap/envelope/"">
-<SOAP-ENV:Body><BaseUrl>{Configuration.BaseUrl}</BaseUrl></SOAP-ENV:Body></SOAP-ENV:Envelope>
+<SOAP-ENV:Body><BaseUrl>{Settings.BaseUrl}</BaseUrl></SOAP-ENV:Body></SOAP-ENV:Envelope>
     ");
                 }
 
 
                 int port = networkPort - 53640;
-                string DesiredServer = Configuration.ServerIP + ":" + port;
+                string DesiredServer = Settings.ServerIP + ":" + port;
 
                 Console.WriteLine("SERVER IP: " + DesiredServer);
 
@@ -56,7 +56,7 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task PostToRccGS(string URL, string XML, string SOAPAction)
+        private static async Task PostToRccGS002(string URL, string XML, string SOAPAction)
         {
             try
             {
@@ -66,7 +66,7 @@ namespace web_trunk.Web.Framework.Roblox
                 Console.WriteLine($"URL: {URL}, Port: {networkPort}");
 
                 int port = networkPort - 53640;
-                string DesiredServer = Configuration.ServerIP + ":" + port;
+                string DesiredServer = Settings.ServerIP + ":" + port;
 
                 Console.WriteLine($"DesiredServerIP: {DesiredServer}, Port: {port}");
 
@@ -148,7 +148,7 @@ namespace web_trunk.Web.Framework.Roblox
             return System.IO.File.ReadAllText(cacheUrl);
         }
 
-        public static async Task<string> RequestAssetRender(long assetId, int jobExpiration, string jobName)
+        private static async Task<string> RequestAssetRender002(long assetId, int jobExpiration, string jobName)
         {
             // add to current cam in dictionary
             Status.JobExpiration.Add(jobName, (DateTimeOffset.Now.AddSeconds(jobExpiration).ToUnixTimeMilliseconds()));
@@ -194,7 +194,7 @@ namespace web_trunk.Web.Framework.Roblox
             return System.IO.File.ReadAllText(cacheUrl);
         }
 
-        public static async Task<string?> StartGameServer(
+        private static async Task<string?> StartGameServer002(
             int mainRCCPort,
             int networkServerPort,
             long placeId,
@@ -213,14 +213,14 @@ namespace web_trunk.Web.Framework.Roblox
                 .0625,
                 mainRCCPort - 53640,
                 placeId,
-                $"{Configuration.BaseUrl}/game/placelauncher.ashx?ticket",
+                $"{Settings.BaseUrl}/game/placelauncher.ashx?ticket",
                 jobExpiration,
                 jobId,
                 "AlRoblox Database",
                 MaxPlayers);
 
             await PostToRccGS(
-                URL: Configuration.RCCIP + mainRCCPort,
+                URL: Settings.RCCIP + mainRCCPort,
                 XML: payload,
                 SOAPAction: "OpenGame");
 
@@ -241,7 +241,7 @@ namespace web_trunk.Web.Framework.Roblox
             }
 
             await PostToRccGS(
-                URL: Configuration.RCCIP + RobloxApiFramework.CurrentGameServerPorts[JobId],
+                URL: Settings.RCCIP + RobloxApiFramework.CurrentGameServerPorts[JobId],
                 XML: GenerateXMLRequest.GenerateExecuteScript(Script, ScriptName, JobId),
                 SOAPAction: "ExecuteJob");
 

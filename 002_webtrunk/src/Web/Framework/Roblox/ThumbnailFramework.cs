@@ -4,19 +4,16 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.StaticFiles;
 using web_trunk.Enums;
 using web_trunk.Pages.Scripts;
-using web_trunk.Roblox;
 using web_trunk.Services;
 using web_trunk.Services.Internal;
-using web_trunk.Sessions;
 using web_trunk.Web.Services;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    [Route("/")]
-    public class ThumbnailFramework : ControllerBase
+    public partial class ThumbnailFramework
     {
         [HttpGet("Thumbs/gameicon.ashx")]
-        public ActionResult<object> ReturnGameIcon(long? placeId)
+        private ActionResult<object> ReturnGameIcon002(long? placeId)
         {
             return this.JSON(new
             {
@@ -27,7 +24,7 @@ namespace web_trunk.Web.Framework.Roblox
                     {
                         targetId = 0,
                         state = GameIconState.Completed.ToString(),
-                        imageUrl = $"{Configuration.BaseUrl}/asset/?id=7194603"
+                        imageUrl = $"{Settings.BaseUrl}/asset/?id=7194603"
                     },
                 },
                 errors = new[]
@@ -42,19 +39,19 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpGet("Thumbs/Avatar.ashx")]
-        public IActionResult ReturnAvatarThumbnailForClient(int? x, int? y, long userId)
+        private IActionResult ReturnAvatarThumbnailForClient002(int? x, int? y, long userId)
         {
-            return Content($"{Configuration.BaseUrl}/game/Assetthumbnail-getjson");
+            return Content($"{Settings.BaseUrl}/game/Assetthumbnail-getjson");
         }
 
         [HttpGet("asset-thumbnail/json")]
-        public ActionResult<object> ReturnJsonAssetThumbnailInfo(long? assetId)
+        private ActionResult<object> ReturnJsonAssetThumbnailInfo002(long? assetId)
         {
             return this.JSON(new
             {
                 targetId = 0,
                 state = AssetThumbnailState.Completed.ToString(),
-                imageUrl = $"{Configuration.BaseUrl}/asset/?id={assetId}",
+                imageUrl = $"{Settings.BaseUrl}/asset/?id={assetId}",
                 final = true,
             });
         }

@@ -1,19 +1,15 @@
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
-using web_trunk.Web.Controllers;
-using web_trunk.Web.Services;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using static web_trunk.Web.Framework.Roblox.AssetFramework;
 
 namespace web_trunk.Web.Framework.Website
 {
-    [ApiController]
-    [Route("/admin/")]
-    public partial class AdminFramework : Controller
+    public partial class AdminFramework
     {
-        public static bool IsStaff(long userId)
+        private static bool IsStaff002(long userId)
         {
             var response = UserFramework.GetUserMembership(userId);
             if(response == "Administrator")
@@ -26,7 +22,7 @@ namespace web_trunk.Web.Framework.Website
         }
         
         [HttpPost("asset/create")]
-        public async Task<IActionResult> UploadAsset([FromForm] IFormFile file, [FromForm] string name, [FromForm] string description, [FromForm] int assettype, [FromForm] long? creatorid, [FromForm] long? robuxprice, [FromForm] string creatortype, [FromForm] bool isForSale, [FromForm] bool isLimited, [FromForm] bool isLimitedUnique, [FromForm] int? remaining)
+        private async Task<IActionResult> UploadAsset002([FromForm] IFormFile file, [FromForm] string name, [FromForm] string description, [FromForm] int assettype, [FromForm] long? creatorid, [FromForm] long? robuxprice, [FromForm] string creatortype, [FromForm] bool isForSale, [FromForm] bool isLimited, [FromForm] bool isLimitedUnique, [FromForm] int? remaining)
         {
             string fileExtension;
             switch(assettype) 
@@ -57,7 +53,7 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpGet("asset/types")]
-        public Dictionary<int, string> GetAssetTypes()
+        private Dictionary<int, string> GetAssetTypes002()
         {
             return AssetTypes;
         }

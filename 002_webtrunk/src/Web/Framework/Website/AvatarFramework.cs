@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Mvc;
-using web_trunk.Web.Framework.CtlSupport;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
 using web_trunk.Web.Controllers;     
@@ -14,11 +13,9 @@ using web_trunk.Web.Framework.Roblox;
 
 namespace web_trunk.Web.Framework.Website
 {
-    [ApiController]
-    [Route("/My/")]
-    public class AvatarFramework : Controller
+    public partial class AvatarFramework
     {
-        public static async Task<bool> SaveUserAvatarStatic(string Base64, string RenderType, long userId, string username)
+        private static async Task<bool> SaveUserAvatarStatic002(string Base64, string RenderType, long userId, string username)
         {
             HttpClient client = new HttpClient();
             var httpRes = await client.GetAsync($"https://t0.velvotor.example/v1.1/{RenderType}?userId={userId}&username={username}&configuration={Base64}&renderFromSource=true");
@@ -31,7 +28,7 @@ namespace web_trunk.Web.Framework.Website
             }
 
         }
-        public async Task<bool> SaveUserAvatar(string Base64, string RenderType, long userId, string username)
+        private async Task<bool> SaveUserAvatar002(string Base64, string RenderType, long userId, string username)
         {
             HttpClient client = new HttpClient();
             var httpRes = await client.GetAsync($"https://t0.velvotor.example/v1.1/{RenderType}?userId={userId}&username={username}&configuration={Base64}");
@@ -45,32 +42,32 @@ namespace web_trunk.Web.Framework.Website
             
         }
         [HttpPost("Character.aspx")]
-        public async Task<object> ChangeUserAvatar()
+        private async Task<object> ChangeUserAvatar002()
         {
             return Ok();
         }
 
-        public static async Task SetPlayerAvatarType(long userId, string avatarType)
+        private static async Task SetPlayerAvatarType002(long userId, string avatarType)
         {
             return;
         }
 
 
-        public static async Task<object> GetUserWearingAssets(long userId)
+        private static async Task<object> GetUserWearingAssets002(long userId)
         {
             return true;
         }
 
-        public static async Task<object> GetPlayerBodyColors(long userId)
+        private static async Task<object> GetPlayerBodyColors002(long userId)
         {
             return new OkResult();
         }
-        public static async Task SetPlayerBodyColor(long userId, string bodyType, int bodyColor)
+        private static async Task SetPlayerBodyColor002(long userId, string bodyType, int bodyColor)
         {
             return;
         }
 
-        public static string GetPlayerAvatarType(long userId)
+        private static string GetPlayerAvatarType002(long userId)
         {
             var conn = DatabaseFramework.connection;
             string query = "SELECT * FROM users WHERE id = @userid";
@@ -84,7 +81,7 @@ namespace web_trunk.Web.Framework.Website
             return "Deleted";
         }
 
-        public static async Task InsertAvatarRowInDatabaseForUser(long userId, string avatarType = "R6")
+        private static async Task InsertAvatarRowInDatabaseForUser002(long userId, string avatarType = "R6")
         {
             var conn = DatabaseFramework.connection;
             string query = "INSERT INTO users_avatar_status (userid, legs, leftarm, rightarm, head, torso) VALUES (@userid,@legs,@leftarm,@rightarm,@head,@torso)";
@@ -99,20 +96,20 @@ namespace web_trunk.Web.Framework.Website
             return;
         }
 
-        public static string GetUserAvatarImage(long userId)
+        private static string GetUserAvatarImage002(long userId)
         {
             return "https://t0.velvotor.example/v1.1/AvatarRender?userId=" + userId + "";
         }
 
-        public static string GetUserHeadshotImage(long userId)
+        private static string GetUserHeadshotImage002(long userId)
         {
             return "https://t0.velvotor.example/v1.1/HeadShot?userId=" + userId + "";
         }
-        public string Convertctl100ToNormalAvatarType(string ctl100AvatarType)
+        private string Convertctl100ToNormalAvatarType002(string ctl100AvatarType)
         {
             return ctl100AvatarType;
         }
-        public object Convertctl100ToNormalBodyTypeColor(string ctl100BodyType)
+        private object Convertctl100ToNormalBodyTypeColor002(string ctl100BodyType)
         {
             return ctl100BodyType;
         }

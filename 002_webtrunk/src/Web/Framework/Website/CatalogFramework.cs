@@ -1,39 +1,35 @@
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
-using web_trunk.Web.Controllers;     
-using web_trunk.Web.Services;
 
 namespace web_trunk.Web.Framework.Website
 {
-    [ApiController]
-    [Route("/")]
-    public class CatalogFramework : Controller
+    public partial class CatalogFramework
     {
         public static async Task<object> GetAllCatalogAssets()
         {
             return new OkResult();
         }
         [HttpGet("catalog/meta-data")]
-        public ActionResult<object> ReturnCatalogMetadata()
+        private ActionResult<object> ReturnCatalogMetadata002()
         {
             return Ok();
         }
 
         [HttpGet("catalog/search-options")]
-        public ActionResult<object> ReturnCatalogSearchOptions()
+        private ActionResult<object> ReturnCatalogSearchOptions002()
         {
             return Ok();
         }
 
         [HttpGet("catalog/items")]
-        public async Task<object> ReturnCatalogItems()
+        private async Task<object> ReturnCatalogItems002()
         {
             return Ok();
         }
 
         [HttpPost("api/item.ashx")]
-        public async Task<object> BuyItem(string rqtype, long productID, long expectedCurrency, long expectedPrice, long expectedSellerID, string userAssetID)
+        private async Task<object> BuyItem002(string rqtype, long productID, long expectedCurrency, long expectedPrice, long expectedSellerID, string userAssetID)
         {
             return Ok();
         }

@@ -29,6 +29,8 @@ namespace web_trunk.Web.Framework.Website
                 {
                     var conn = new NpgsqlConnection(connectionString);
                     conn.Open();
+                    // closed when the request that opened it ends: most callers never close it
+                    new HttpContextAccessor().HttpContext?.Response.RegisterForDispose(conn);
                     return conn;
                 }
                 finally

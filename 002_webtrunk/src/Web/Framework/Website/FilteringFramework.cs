@@ -1,16 +1,12 @@
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
-using web_trunk.Web.Controllers;     
-using web_trunk.Web.Services;
 
 namespace web_trunk.Web.Framework.Website
 {
-    public class FilteringFramework : ControllerBase
+    public partial class FilteringFramework
     {
-        public static string[] ClientFilteredWords;
-        public static string[] WebFilteredWords;
-        public static bool IsFiltered(string Text, string? Password = null)
+        private static bool IsFiltered002(string Text, string? Password = null)
         {
             foreach (var Possible in ClientFilteredWords)
             {
@@ -22,12 +18,12 @@ namespace web_trunk.Web.Framework.Website
             return false;
         }
 
-        public static async Task<bool> IsTaken(string username)
+        private static async Task<bool> IsTaken002(string username)
         {
             return false;
         }
 
-        public static string FilterString(string Text)
+        private static string FilterString002(string Text)
         {
             string[] Filtered = Text.Split(" ");
             string TempString = "";

@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Mvc;
-using web_trunk.Web.Framework.CtlSupport;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
 using web_trunk.Web.Controllers;     
@@ -7,9 +6,9 @@ using web_trunk.Web.Services;
 
 namespace web_trunk.Web.Framework.Website
 {
-    public class GameFramework : ControllerBase
+    public partial class GameFramework
     {
-        public static async Task<object> GetAllGames()
+        private static async Task<object> GetAllGames002()
         {
             return new OkResult();
         }

@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
-using web_trunk.Web.Controllers;
-using web_trunk.Web.Services;
 using Konscious.Security.Cryptography;
 using Microsoft.AspNetCore.Authentication;
 using System.Security.Cryptography;
@@ -14,11 +12,11 @@ using Microsoft.Extensions.Options;
 
 namespace web_trunk.Web.Framework.Website
 {
-    public class LoginFramework : ControllerBase
+    public partial class LoginFramework
     {
         [HttpOptions("authentication/logout")]
         [HttpPost("authentication/logout")]
-        public IActionResult LogoutAndRefresh()
+        private IActionResult LogoutAndRefresh002()
         {
             try
             {
@@ -51,7 +49,7 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpGet("account/signupredir")]
-        public IActionResult SignupRedirect()
+        private IActionResult SignupRedirect002()
         {
             HttpContext.Response.StatusCode = 303;
             HttpContext.Response.Headers.Add("Location", "/sign-up/");
@@ -59,7 +57,7 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpGet("login")]
-        public IActionResult LoginRedirect()
+        private IActionResult LoginRedirect002()
         {
             HttpContext.Response.StatusCode = 303;
             HttpContext.Response.Headers.Add("Location", "/Login/Default.aspx");
@@ -68,7 +66,7 @@ namespace web_trunk.Web.Framework.Website
 
         [HttpGet("my/avatar")]
         [HttpGet("my/character")]
-        public IActionResult AvatarRedirect()
+        private IActionResult AvatarRedirect002()
         {
             HttpContext.Response.StatusCode = 303;
             HttpContext.Response.Headers.Add("Location", "/Character.aspx");
@@ -77,7 +75,7 @@ namespace web_trunk.Web.Framework.Website
 
         [ValidateAntiForgeryToken]
         [HttpPost("NewLogin")]
-        public async Task<ActionResult> Login(
+        private async Task<ActionResult> Login002(
             [FromForm] string username, [FromForm] string password, [FromForm] string submitLogin, [FromForm] string ReturnUrl)
         {
             try

@@ -1,17 +1,13 @@
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
 using web_trunk.Web.Framework.Website;
-using web_trunk.Web.Controllers;
-using web_trunk.Web.Services;
 
 namespace web_trunk.Web.Framework.Website
 {
-    [ApiController]
-    [Route("/")]
-    public class SocialFramework : ControllerBase
+    public partial class SocialFramework
     {
         [HttpPost("/home/updatestatus")]
-        public async Task<object> UpdateFeed()
+        private async Task<object> UpdateFeed002()
         {
             long userId = (long)UserFramework.GetUserIdFromCookie(HttpContext.Request.Headers["Cookie"]);
             var conn = DatabaseFramework.connection;

@@ -20,7 +20,7 @@ namespace web_trunk.Web.Framework.Website
             while (reader.Read())
             {
                 var query11 = "SELECT * FROM users WHERE id = @id";
-                NpgsqlCommand cmd11 = new NpgsqlCommand(query11, conn);
+                NpgsqlCommand cmd11 = new NpgsqlCommand(query11, DatabaseFramework.connection);
                 cmd11.Parameters.AddWithValue("@id", long.Parse(reader["senderid"].ToString()));
                 var reader11 = cmd11.ExecuteReader();
                 long UserBibliL;

@@ -2,16 +2,9 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Pages.Models.Admi;
 
-public class AdmiModel : PageModel
+public partial class AdmiModel
 {
-    public string username { get; set; }
-    public long userId { get; set; }
-    public string inviteKey { get; set; }
-    public bool isGenerating { get; set; }
-    public string userHeadshotUrl { get; set; }
-    public AuthenticationModel AuthModel { get; set; } = new();
-
-    public IActionResult OnGet()
+    private IActionResult OnGet003()
     {
         AuthReturn authReturn = AuthModel.FetchUserData(UnifiedAuthType.OnlyWebsite).GetAwaiter().GetResult();
         if (authReturn.IsRedirect)
@@ -26,7 +19,7 @@ public class AdmiModel : PageModel
         return Page();
     }
 
-    public IActionResult OnPost()
+    private IActionResult OnPost003()
     {
         AuthReturn authReturn = AuthModel.FetchUserData(UnifiedAuthType.OnlyWebsite).GetAwaiter().GetResult();
         if (authReturn.IsRedirect)

@@ -6,14 +6,11 @@ using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Processing;
 using SixLabors.ImageSharp.Formats.Png;
 using SixLabors.ImageSharp.Formats.Jpeg;
-using web_trunk.Web.Framework.Configuration;
 using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    [ApiController]
-    [Route("/")]
-    public class AssetFramework : ControllerBase
+    public partial class AssetFramework : ControllerBase
     {
         public static string GetAssetTypeFromId(long assetType)
         {
@@ -33,7 +30,7 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
 
-        public static string GetRenderTypeForAsset(AssetType assetType)
+        private static string GetRenderTypeForAsset003(AssetType assetType)
         {
             switch (assetType)
             {
@@ -50,9 +47,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static object GetAssetInfoById(long assetId) 
+        private static object GetAssetInfoById003(long assetId) 
         {
-            using var conn = App.ConnectionPool.OpenConnection();
+            using var conn = DatabaseFramework.connection;
             using var cmd = new NpgsqlCommand("SELECT \"Name\", \"AssetType\", \"CreatorId\", \"CreatorType\", \"AmountOfFavorites\", \"LatestAvatarVersion\", \"Description\", \"IsForSale\", \"IsLimited\", \"IsLimitedUnique\", \"SerialNumber\", \"PartSize\" FROM \"Assets\" WHERE \"AssetId\" = @AssetId", conn)
             {
                 Parameters = { new NpgsqlParameter("@AssetId", assetId) }
@@ -115,7 +112,7 @@ namespace web_trunk.Web.Framework.Roblox
                 return new {
                     TargetId = assetId,
                     ProductType = "User Product",
-                    ProductId = AppSettings.AutoIncrementMe,
+                    ProductId = assetId,
                     AssetId = assetId,
                     Name,
                     AssetTypeId = AssetTypeId,
@@ -140,9 +137,9 @@ namespace web_trunk.Web.Framework.Roblox
             return null;
         }
 
-        public static string GetAssetThumbnailImage(long assetId) 
+        private static string GetAssetThumbnailImage003(long assetId) 
         {
-            using var conn = App.ConnectionPool.OpenConnection();
+            using var conn = DatabaseFramework.connection;
             using var cmd = new NpgsqlCommand("SELECT \"ImageId\" FROM \"Assets\" WHERE \"AssetId\" = @AssetId;", conn)
             {
                 Parameters = { new NpgsqlParameter("@AssetId", assetId) }
@@ -156,12 +153,12 @@ namespace web_trunk.Web.Framework.Roblox
 
         public static async Task<bool> DoesAssetExist(long assetId)
         {
-            var results = await UserFramework.FetchAll("SELECT 1 FROM \"Assets\" WHERE \"AssetId\" = @AssetId;", "AssetId", assetId);
+            var results = await UserFramework.FetchAll("SELECT 1 FROM assets WHERE id = @AssetId;", "AssetId", assetId);
             return results.Count() > 0;
         }
 
         public static async Task<object?> GetUserOwnedAssets(long userId) {
-            var UserOwnedAssests = await UserFramework.FetchAll($"SELECT \"AssetId\", \"AssetName\", \"AssetType\" FROM \"Inventory\" WHERE \"UserId\" = @UserId;", "UserId", userId);
+            var UserOwnedAssests = await UserFramework.FetchAll("SELECT id, name, type FROM assets WHERE owneruserid = @UserId;", "UserId", userId);
             if (UserOwnedAssests.Count() > 0) {
                 var FixedUserOwnedAssets = new {
                     AssetId = -1,
@@ -175,12 +172,12 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         public static async Task<object?> DoesUserOwnAsset(long userId, long assetId) {
-            var results = await UserFramework.FetchAll($"SELECT 1 FROM \"Inventory\" WHERE \"AssetId\" = @AssetId AND \"UserId\" = @UserId;", "UserId", userId, "AssetId", assetId);
+            var results = await UserFramework.FetchAll("SELECT 1 FROM assets WHERE owneruserid = @UserId AND (id = @AssetId OR name = @AssetId::text);", "UserId", userId, "AssetId", assetId);
             return results.Count() != 0 ? results : null;
         }
 
         [HttpGet("asset")]
-        public IActionResult AssetDelivery(
+        private IActionResult AssetDelivery003(
             long? Id,
             long? assetversionid,
             long? serverplaceid,
@@ -191,7 +188,7 @@ namespace web_trunk.Web.Framework.Roblox
                 return StatusCode(500);
 
             // Find the asset in the database
-            using var conn = App.ConnectionPool.OpenConnection();
+            using var conn = DatabaseFramework.connection;
             using var cmd = new NpgsqlCommand("SELECT * FROM \"Assets\" WHERE \"AssetId\" = @AssetId;", conn);
             cmd.Parameters.AddWithValue("@AssetId", Id);
             using var reader = cmd.ExecuteReader();
@@ -203,7 +200,7 @@ namespace web_trunk.Web.Framework.Roblox
                 var result = results[0]!.ToArray();
 
                 string extension = string.Empty;
-                string filePath = AppSettings.PublishedAssetsFolder + "/" + Id;
+                string filePath = Settings.AssetsPath + "/" + Id;
                 byte[] FileBytes;
                 switch ((long)result[2]!) {
                     case (long)AssetType.Place:
@@ -229,8 +226,8 @@ namespace web_trunk.Web.Framework.Roblox
 
                 if (result[2] is (long)AssetType.image) {
                     string fileContents = System.Text.Encoding.Default.GetString(FileBytes);
-                    string path1 = AppSettings.FrameworkDirectory + "/Roblox/BabyJail/Storefront/" + (string)result[8]!;
-                    string path2 = AppSettings.FrameworkDirectory + "/Roblox/BabyJail/Storefront/IMG_0159.jpg";
+                    string path1 = Settings.WebPath + "/Roblox/BabyJail/Storefront/" + (string)result[8]!;
+                    string path2 = Settings.WebPath + "/Roblox/BabyJail/Storefront/IMG_0159.jpg";
                     fileContents = fileContents.Replace(path1, path2);
                     FileBytes = System.Text.Encoding.ASCII.GetBytes(fileContents);
                 }
@@ -246,7 +243,7 @@ namespace web_trunk.Web.Framework.Roblox
             return StatusCode(404);
         }
 
-        public static async Task<byte[]> DownloadFileAsync(string url)
+        private static async Task<byte[]> DownloadFileAsync003(string url)
         {
             using HttpClient httpClient = new HttpClient();
             HttpResponseMessage response = await httpClient.GetAsync(url);
@@ -259,10 +256,10 @@ namespace web_trunk.Web.Framework.Roblox
             throw new Exception($"Failed to download file. Status code: {response.StatusCode}");
         }
 
-        public static async Task SaveAssetRender(long assetId, string base64)
+        private static async Task SaveAssetRender003(long assetId, string base64)
         {
 
-            string filePath = AppSettings.RenderedAssetsFolder + assetId + ".png";
+            string filePath = Settings.ThumbnailsPath + assetId + ".png";
             byte[] data = Convert.FromBase64String(base64);
             try
             {
@@ -277,7 +274,7 @@ namespace web_trunk.Web.Framework.Roblox
                 Console.WriteLine("error:" + e.Message);
             }
 
-            filePath = AppSettings.RenderedAssetsFolder + assetId;
+            filePath = Settings.ThumbnailsPath + assetId;
             using (var image = SixLabors.ImageSharp.Image.Load(filePath + ".png"))
             {
                 var pngFile = filePath + ".png";
@@ -292,10 +289,10 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
         
-        public static async Task SavePlaceRender(long assetId, string base64)
+        private static async Task SavePlaceRender003(long assetId, string base64)
         {
 
-            string filePath = AppSettings.RenderedPlacesFolder + assetId + ".png";
+            string filePath = Settings.ThumbnailsPath + assetId + ".png";
             byte[] data = Convert.FromBase64String(base64);
             try
             {
@@ -311,7 +308,7 @@ namespace web_trunk.Web.Framework.Roblox
                 Console.WriteLine("error:" + e.Message);
             }
 
-            filePath = AppSettings.RenderedPlacesFolder + assetId;
+            filePath = Settings.ThumbnailsPath + assetId;
             using (var image = SixLabors.ImageSharp.Image.Load(filePath + ".png"))
             {
                 var pngFile = filePath + ".png";
@@ -326,7 +323,7 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<long> CreateAsset(IFormFile file, string name, string description, int assettype, long creatorid, long? robuxprice, string creatortype, bool isforSale, bool isLimited, bool isLimitedUnique, int? remaining)
+        private static async Task<long> CreateAsset003(IFormFile file, string name, string description, int assettype, long creatorid, long? robuxprice, string creatortype, bool isforSale, bool isLimited, bool isLimitedUnique, int? remaining)
         {
             long resultUploadAsset = -1;
             var filepath = SixLabors.ImageSharp.Image.Load<SixLabors.ImageSharp.PixelFormats.Rgba32>(file.OpenReadStream()); // only images can go through
@@ -339,7 +336,7 @@ namespace web_trunk.Web.Framework.Roblox
                         filepath.Mutate(context => context.Resize(180, 180));
                     }
 
-                    using var conn = new NpgsqlConnection(AppSettings.ConnectionString);
+                    using var conn = DatabaseFramework.connection;
                     conn.Open();
                     var assetId = new Random().Next();
                     var fileName = file.FileName.Split('.');
@@ -354,7 +351,7 @@ namespace web_trunk.Web.Framework.Roblox
                     var base64 = Convert.ToBase64String(bArray);
                     var path = String.Empty;
                 
-                    path = AppSettings.PublishedAssetsFolder + "/" + imageId + '.' + fileName[fileName.Length-1];
+                    path = Settings.AssetsPath + "/" + imageId + '.' + fileName[fileName.Length-1];
                     filepath.Save(path);
 
                     if (base64.Length <= 0) {
@@ -396,7 +393,7 @@ namespace web_trunk.Web.Framework.Roblox
                 }
 
                 while (resultUploadAsset == -1) {
-                    using var conn = new NpgsqlConnection(AppSettings.ConnectionString);
+                    using var conn = DatabaseFramework.connection;
                     conn.Open();
                     var assetId = new Random().Next();
                     var fileName = file.FileName.Split('.');
@@ -409,7 +406,7 @@ namespace web_trunk.Web.Framework.Roblox
                     }
                     var base64 = Convert.ToBase64String(bArray);
                     var path = String.Empty;
-                    path = AppSettings.PublishedAssetsFolder + "/" + assetId + ".rbxmx";
+                    path = Settings.AssetsPath + "/" + assetId + ".rbxmx";
                     filepath.Save(path);
 
                     if (base64.Length <= 0) {

@@ -2,14 +2,14 @@ using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    public class BrickColorConversionFramework
+    public partial class BrickColorConversionFramework
     {
-        public static string ConvertRgbToHex(int[] RGB)
+        private static string ConvertRgbToHex003(int[] RGB)
         {
             return "#" + RGB[0].ToString("X2") + RGB[1].ToString("X2") + RGB[2].ToString("X2");
         }
 
-        public static Object? ConvertBrickColorIdToRgb(Object brickColorId)
+        private static Object? ConvertBrickColorIdToRgb003(Object brickColorId)
         {
             switch (brickColorId)
             {

@@ -6,22 +6,20 @@ using System;
 using System.Net;
 using System.Net.Http;
 using web_trunk.Web.Framework.Models;
-using static web_trunk.Web.ConfigClass;
+using web_trunk.Web.Framework.Website;
 using Dapper;
 using System.Linq;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    [ApiController]
-    [Route("/api/v1")]
-    public class EconomyFramework : ControllerBase
+    public partial class EconomyFramework
     {
         [HttpGet("user/currency")]
-        public async Task<object> JSON_GetUserCurrency()
+        private async Task<object> JSON_GetUserCurrency003()
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
 
-            if (!Request.Cookies.TryGetValue(Configuration.GetCookieName(), out var cookie))
+            if (!Request.Cookies.TryGetValue(".ROBLOSECURITY", out var cookie))
             {
                 return BadRequest(new ErrorResponse { Code = 401, Message = "Unauthenticated request" });
             }
@@ -36,9 +34,9 @@ namespace web_trunk.Web.Framework.Roblox
             return new { robux = currentRobux };
         }
 
-        public static bool DoesUserHaveEnoughRobuxToPurchase(long userId, long assetId)
+        private static bool DoesUserHaveEnoughRobuxToPurchase003(long userId, long assetId)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
 
             var asset = conn.QueryFirstOrDefault(@"
         SELECT *
@@ -56,9 +54,9 @@ namespace web_trunk.Web.Framework.Roblox
             return (asset.priceRobux <= currentRobux);
         }
 
-        public static async Task<bool> DoesUserOwnAsset(long userId, long assetId)
+        private static async Task<bool> DoesUserOwnAsset003(long userId, long assetId)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
 
             var ownedAssets = await conn.QueryAsync(@"
         SELECT asset_id
@@ -69,9 +67,9 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
 
-        public static async Task GiveSellerCurrencyForItem(double amountToAdd, long sellerId)
+        private static async Task GiveSellerCurrencyForItem003(double amountToAdd, long sellerId)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
 
             await conn.ExecuteAsync(@"
         UPDATE user_currency
@@ -80,9 +78,9 @@ namespace web_trunk.Web.Framework.Roblox
     ", new { Amount = amountToAdd, SellerId = sellerId });
         }
 
-        public static async Task<bool> PurchaseItem(long userId, long assetId, long amountToRemove)
+        private static async Task<bool> PurchaseItem003(long userId, long assetId, long amountToRemove)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
 
             var totalRobux = await conn.ExecuteScalarAsync<int>(@"
         SELECT current_robux 
@@ -114,9 +112,9 @@ namespace web_trunk.Web.Framework.Roblox
             return false;
         }
 
-        public static long GetRobuxFromUserCookie(string Cookie)
+        private static long GetRobuxFromUserCookie003(string Cookie)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
 
             // Honestly, it just never returns null unless not found, this is fine.
             var result = conn.QueryFirstOrDefault(@"
@@ -134,9 +132,9 @@ namespace web_trunk.Web.Framework.Roblox
             return result.current_robux;
         }
 
-        public static long GetRobuxFromUserId(long userId)
+        private static long GetRobuxFromUserId003(long userId)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
 
             // Honestly, it just never returns null unless not found, this is fine.
             var result = conn.QueryFirstOrDefault(@"

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
-using web_trunk.Configuration;
 using web_trunk.Services;
 using web_trunk.Web.Controllers;
 using web_trunk.Web.Framework.Http;
@@ -11,8 +10,6 @@ using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Services;
 
 namespace web_trunk.Web.Framework.Roblox;
-[ApiController]
-[Route("/")]
 public partial class RobloxApiFramework : ControllerBase {
     #region Setup
     // Our dictionary which contains all our join tickets.
@@ -28,30 +25,30 @@ public partial class RobloxApiFramework : ControllerBase {
 
     [HttpGet("/Asset/CharacterFetch.ashx")]
     [HttpGet("/v1.1/avatar-fetch")]
-    public async Task<object> GetCharacterAppearance(long userId, long placeId = 0) {
+    private async Task<object> GetCharacterAppearance003(long userId, long placeId = 0) {
         switch (placeId) {
             case 900213085:
             case 255015493:
                 return
-                    $"https://assetgame.roblox.com/Asset/?id=8613336301&mock_allabouteve={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8612861335&mock_allabouteve={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8613014821&mock_allabouteve={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8613003986&mock_allabouteve={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8613008665&mock_allabouteve={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8612839392&mock_allabouteve={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8613006598&mock_allabouteve={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}";
+                    $"https://assetgame.roblox.com/Asset/?id=8613336301&mock_allabouteve={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8612861335&mock_allabouteve={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8613014821&mock_allabouteve={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8613003986&mock_allabouteve={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8613008665&mock_allabouteve={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8612839392&mock_allabouteve={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=8613006598&mock_allabouteve={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}";
         }
 
-        if (ConfigSettings.StaffUsers.Contains(userId)) {
+        if (Settings.StaffUsers.Contains(userId)) {
             return
-                $"https://assetgame.roblox.com/Asset/?id=10631534201&mock_confident={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631498396&mock_confident={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631498968&mock_confident={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631501150&mock_confident={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631503480&mock_confident={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631510781&mock_confident={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631520978&mock_confident={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}";
+                $"https://assetgame.roblox.com/Asset/?id=10631534201&mock_confident={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631498396&mock_confident={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631498968&mock_confident={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631501150&mock_confident={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631503480&mock_confident={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631510781&mock_confident={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|http://www.roblox.com/asset/?id=10631520978&mock_confident={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}";
         }
 
         var idList = await PlayerStatus.GetWornAssetIdsAsync(userId);
 
 
         return
-            $"https://assetgame.roblox.com/Asset/?id=22327702129&mock_underscore={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|"+
-            $"http://www.roblox.com/asset/?id=22332571094&mock_underscore={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|" +
-            $"http://www.roblox.com/asset/?id=22332567630&mock_underscore={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|" +
-            $"http://www.roblox.com/asset/?id=22332564582&mock_underscore={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|" +
-            $"http://www.roblox.com/asset/?id=22332566640&mock_underscore={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|" +
-            $"http://www.roblox.com/asset/?id=22332561605&mock_underscore={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}|" +
-            $"http://www.roblox.com/asset/?id=22332569608&mock_underscore={Configuration.Configuration.HostedUrl}/Asset/BodyColors.ashx?userId={userId}&" +
+            $"https://assetgame.roblox.com/Asset/?id=22327702129&mock_underscore={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|"+
+            $"http://www.roblox.com/asset/?id=22332571094&mock_underscore={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|" +
+            $"http://www.roblox.com/asset/?id=22332567630&mock_underscore={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|" +
+            $"http://www.roblox.com/asset/?id=22332564582&mock_underscore={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|" +
+            $"http://www.roblox.com/asset/?id=22332566640&mock_underscore={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|" +
+            $"http://www.roblox.com/asset/?id=22332561605&mock_underscore={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}|" +
+            $"http://www.roblox.com/asset/?id=22332569608&mock_underscore={Settings.BaseUrl}/Asset/BodyColors.ashx?userId={userId}&" +
             string.Join('&', idList.Select((id, i) => $"accoutrement{i + 1}={id}"));
     }
     
@@ -65,11 +62,11 @@ public partial class RobloxApiFramework : ControllerBase {
     #region MD5 System
     [HttpGet("GetAllowedMD5Hashes")]
     public ActionResult<object> RCC_ReturnMD5Hashes(string apiKey) {
-        if (apiKey != Configuration.Configuration.RCCServiceArbiterPassword) {
+        if (apiKey != Settings.SecurityRCCApiKey) {
             return StatusCode(404);
         }
         
-        if (Configuration.Configuration.ByfronSecurity) {
+        if (Settings.ByfronSecurity) {
             List<string> MD5Hashes = new List<string>();
             MD5Hashes.Add("version-e540bad670474334");
             MD5Hashes.Add("version-d52b4fff84954c03");
@@ -429,10 +426,10 @@ public partial class RobloxApiFramework : ControllerBase {
 
     [HttpGet("GetAllowedSecurityVersions")]
     public object RCC_ReturnAllowedSecurityVersions(string apiKey) {
-        if (apiKey != Configuration.Configuration.RCCServiceArbiterPassword) {
+        if (apiKey != Settings.SecurityRCCApiKey) {
             return StatusCode(403);
         }
-        if (Configuration.Configuration.ByfronSecurity) {
+        if (Settings.ByfronSecurity) {
             return new {
                 data = new[] {
                     new {
@@ -467,7 +464,7 @@ public partial class RobloxApiFramework : ControllerBase {
     [HttpGet("pe")]
     [HttpPost("pe")]
     public StatusCodeResult PeTelemtry() {
-        var statusCode = Configuration.Configuration.Closed ? 403 : 200;
+        var statusCode = Settings.Closed ? 403 : 200;
         return StatusCode(statusCode);
     }
     #endregion
@@ -476,7 +473,7 @@ public partial class RobloxApiFramework : ControllerBase {
 
     #region FollowingAlgorithmAPI
     [HttpPost("user/multi-following-exists")]
-    public ActionResult<object> ReturnMultiFollowing() {
+    private ActionResult<object> ReturnMultiFollowing003() {
         return "{" +
                "\"userFollowings\": [" +
                "{" +
@@ -490,14 +487,14 @@ public partial class RobloxApiFramework : ControllerBase {
 
     #region PersistenceApi
     [HttpGet("Persistence/GetBlobUrl.ashx")]
-    public string GetBlobUrl(long placeid, long userid) {
+    private string GetBlobUrl003(long placeid, long userid) {
         return $"https://assetgame.roblox.com/asset/?id=824402819087469&userId={userid}";
     }
     #endregion
 
     #region LatencyMeasurementAPI
     [HttpGet("latency-measurements/get-servers-to-ping")]
-    public string ReturnServersToPing()
+    private string ReturnServersToPing003()
     {
         return "203.0.113.18";
     }
@@ -505,25 +502,28 @@ public partial class RobloxApiFramework : ControllerBase {
 
     #region ChatApi
     [HttpGet("/Game/ChatFilter.ashx")]
-    public string RCC_GetChatFilter() {
+    private string RCC_GetChatFilter003() {
         return "true";
     }
     #endregion
 
     #region PresenceApi
     [HttpGet("Game/ClientPresence.ashx")]
-    public void ClientPresence() {
+    public void ClientPresence(string action, long placeId, long userId) {
+        if (action == "connect") Website.GameFramework.CurrentPlayersInGame[userId] = placeId;
+        if (action == "disconnect") Website.GameFramework.CurrentPlayersInGame.Remove(userId);
         return;
     }
     
     [HttpPost("/presence/register-game-presence")]
     public void RegisterGamePresence(long visitorId, long placeId, string gameId, string locationType) {
-        
+        Website.GameFramework.CurrentPlayersInGame[visitorId] = placeId;
         return;
     }
     
     [HttpPost("/presence/register-absence")]
     public void RegisterGamePresenceAbsence(long visitorId) {
+        Website.GameFramework.CurrentPlayersInGame.Remove(visitorId);
         return;
     }
     #endregion
@@ -531,7 +531,7 @@ public partial class RobloxApiFramework : ControllerBase {
     #region CurrencyApi
    
     [HttpGet("currency/balance")]
-    public ActionResult<object> GetUserBalanceClient() {
+    private ActionResult<object> GetUserBalanceClient003() {
         return "{\"robux\": 1000000}";
     }
     #endregion
@@ -539,11 +539,11 @@ public partial class RobloxApiFramework : ControllerBase {
     #region DataStore2API
 
     [HttpPost("persistence/getV2")]
-    public async Task<object> GetDataStore(long placeId, string type, string scope) {
+    private async Task<object> GetDataStore003(long placeId, string type, string scope) {
         IEnumerable<dynamic> values;
         switch (type) {
             case "LevelDB.1.GlobalDataStore":
-                using (var cmd = Database.NewCommand()) {
+                using (var cmd = Website.DatabaseFramework.connection.CreateCommand()) {
                     cmd.CommandText = "SELECT key_name, value FROM datastore_table WHERE datastore = @scope";
                     cmd.Parameters.AddWithValue("scope", scope);
                     values = await cmd.ExecuteReaderListAsync(reader =>
@@ -554,7 +554,7 @@ public partial class RobloxApiFramework : ControllerBase {
                 }
                 break;
             case "LevelDB.2.OrderedDataStore":
-                using (var cmd = Database.NewCommand()) {
+                using (var cmd = Website.DatabaseFramework.connection.CreateCommand()) {
                     cmd.CommandText = "SELECT key_name, value FROM datastore_table WHERE datastore = @scope";
                     cmd.Parameters.AddWithValue("scope", scope);
                     values = await cmd.ExecuteReaderListAsync(reader =>
@@ -580,7 +580,7 @@ public partial class RobloxApiFramework : ControllerBase {
     }
 
     [HttpPost("persistence/set")]
-    public async Task<object> SetDataStore(long placeId, string key, string type, string scope,
+    private async Task<object> SetDataStore003(long placeId, string key, string type, string scope,
         string target, int? valueLength) {
         Stream file = Request.Body;
         switch (type) {
@@ -589,14 +589,14 @@ public partial class RobloxApiFramework : ControllerBase {
                 string value;
                 using (var reader = new StreamReader(file))
                     value = Uri.UnescapeDataString(reader.ReadToEnd());
-                using (var tran = Database.BeginTransaction()) {
-                    using (var cmd = Database.NewCommand(tran)) {
+                using (var tran = Website.DatabaseFramework.connection.BeginTransaction()) {
+                    using (var cmd = new NpgsqlCommand("", tran.Connection, tran)) {
                         cmd.CommandText = "SELECT value FROM datastore_table WHERE datastore = @scope AND key_name = @name";
                         cmd.Parameters.AddWithValue("scope", scope);
                         cmd.Parameters.AddWithValue("name", name);
                         var currentValue = await cmd.ExecuteScalarAsync(r => r.GetString(0));
                         if (currentValue == value) return new { data = value };
-                        using var cmd2 = Database.NewCommand(tran);
+                        using var cmd2 = new NpgsqlCommand("", tran.Connection, tran);
                         if (currentValue != null) {
                             cmd2.CommandText = "UPDATE datastore_table SET value = @value WHERE datastore = @scope AND key_name = @name";
                         } else {
@@ -616,14 +616,14 @@ public partial class RobloxApiFramework : ControllerBase {
                 string value;
                 using (var reader = new StreamReader(file))
                     value = reader.ReadToEnd();
-                using (var tran = Database.BeginTransaction()) {
-                    using (var cmd = Database.NewCommand(tran)) {
+                using (var tran = Website.DatabaseFramework.connection.BeginTransaction()) {
+                    using (var cmd = new NpgsqlCommand("", tran.Connection, tran)) {
                         cmd.CommandText = "SELECT value FROM datastore_table WHERE datastore = @scope AND key_name = @name";
                         cmd.Parameters.AddWithValue("scope", scope);
                         cmd.Parameters.AddWithValue("name", name);
                         var currentValue = await cmd.ExecuteScalarAsync(r => r.GetString(0));
                         if (currentValue == value) return value;
-                        using var cmd2 = Database.NewCommand(tran);
+                        using var cmd2 = new NpgsqlCommand("", tran.Connection, tran);
                         if (currentValue != null) {
                             cmd2.CommandText =
                                 "UPDATE datastore_table SET value = @value WHERE datastore = @scope AND key_name = @name";
@@ -649,8 +649,8 @@ public partial class RobloxApiFramework : ControllerBase {
 
     #region FriendApi
     [HttpGet("user/get-friendship-count")]
-    public async Task<object> GetFriendshipCount(long userId) {
-        using var cmd = Database.NewCommand();
+    private async Task<object> GetFriendshipCount003(long userId) {
+        using var cmd = Website.DatabaseFramework.connection.CreateCommand();
         cmd.CommandText = "SELECT COUNT(*) FROM friendship_table WHERE (userid = @userid OR fuserid = @userid) AND type = @type";
         cmd.Parameters.AddWithValue("userid", userId);
         cmd.Parameters.AddWithValue("type", FriendshipPair.FriendStatus.Friends);
@@ -671,6 +671,10 @@ public partial class RobloxApiFramework : ControllerBase {
         if (method == "IsFriendsWith") {
             return Ok(await GameRelationService.AreFriends(userId, playerId));
         }
+        if (method == "GetFriendCount") {
+            return Ok(await Website.FriendFramework.GetUserFriendCount(playerId));
+        }
+
         
         return new JsonResult(new { success = true, data = new object() });
     }
@@ -678,7 +682,7 @@ public partial class RobloxApiFramework : ControllerBase {
     #endregion
 
     [HttpPost("/game/load-place-info")]
-    public object LoadPlaceInfo() {
+    private object LoadPlaceInfo003() {
         return new {
         };
     }
@@ -686,11 +690,11 @@ public partial class RobloxApiFramework : ControllerBase {
     #region GetJoinScript
 
     [HttpGet("/game/Join.ashx")]
-    public ActionResult<object> RetrieveJoinScript(string joinTicket) {
+    private ActionResult<object> RetrieveJoinScript003(string joinTicket) {
         var workingTicket = currentJoinTickets.Values.FirstOrDefault(joinTicketClient => joinTicketClient.Username == joinTicket);
         if (workingTicket == null) return StatusCode(500);
 
-        var baseUrl = Configuration.Configuration.HostedUrl;
+        var baseUrl = Settings.BaseUrl;
 		
         return "{\"ClientPort\":0,\"MachineAddress\":\"" + baseUrl + "\",\"ServerPort\":53640,\"PingUrl\":\"\",\"PingInterval\":120,\"ClientTicket\":\"" + joinTicket + "\",\"GameId\":\"" + workingTicket.CurrentJobId + "\",\"PlaceId\":" + workingTicket.PlaceId + ",\"BaseUrl\":\"" + baseUrl + "\",\"UserName\":\"" + workingTicket.ClientName + "\",\"DisplayName\":\"" + workingTicket.ClientName + "\",\"SeleniumTestMode\": false, \"UserId\":" + workingTicket.ClientId + ",\"RobloxLocale\":\"en_us\",\"GameLocale\":\"en_us\",\"SuperSafeChat\":false,\"CharacterAppearance\":\"" + baseUrl + "/v1.1/avatar-fetch?UserId=" + workingTicket.ClientId + "&PlaceId=" + workingTicket.PlaceId + "\",\"ChatStyle\":\"ClassicAndBubble\",\"VendorId\":0,\"ScreenShotInfo\":\"\",\"VideoInfo\":\"\", \"GameChatType\":1, \"MembershipType\":0, \"AccountAge\":0, \"Characters\":[], \"FollowUserId\": 0,\"CreatorId\":" + workingTicket.soldBy + "}";
     }
@@ -702,7 +706,7 @@ public partial class RobloxApiFramework : ControllerBase {
 
 
     [HttpGet("gametransactions/getpendingtransactions")]
-    public ActionResult<object> ReturnPendingTransactions(long PlaceId, long PlayerId) {
+    private ActionResult<object> ReturnPendingTransactions003(long PlaceId, long PlayerId) {
         return StatusCode(200);
     }
 
@@ -711,7 +715,7 @@ public partial class RobloxApiFramework : ControllerBase {
     #region FriendsApi
 
     [HttpGet("userblock/getblockedusers")]
-    public ActionResult<object> ReturnBlockedUsers(long userId, int page) {
+    private ActionResult<object> ReturnBlockedUsers003(long userId, int page) {
         return Ok(new object());
     }
 
@@ -720,7 +724,7 @@ public partial class RobloxApiFramework : ControllerBase {
 
     #region ClientScripts
 
-    public static bool DoesAuthTicketExist(string ticket) {
+    private static bool DoesAuthTicketExist003(string ticket) {
         return currentJoinTickets.Any(t => t.Value.Username == ticket);
     }
 
@@ -729,7 +733,7 @@ public partial class RobloxApiFramework : ControllerBase {
     public async Task<object> GetPlaceLauncherForClient(long placeId) {
         string machineType = Request.Query["machineType"];
         long ticketUserId;
-        var authenticationTicket = new JsonWebToken(Configuration.Configuration.JWTKey).ValidateToken(Request.Headers.Authorization);
+        var authenticationTicket = new JsonWebToken(Settings.JWTKey).ValidateToken(Request.Headers.Authorization);
         switch (machineType) {
             case "RSM":
             case "FMI":
@@ -738,8 +742,8 @@ public partial class RobloxApiFramework : ControllerBase {
                     string? generationResult = await GenerateJoinScript();
                     return generationResult != null ? new {
                         status = 2,
-                        joinScriptUrl = Configuration.Configuration.HostedUrl + "/game/join-session/" + generationResult,
-                        authenticationUrl = Configuration.Configuration.HostedUrl + "/Login/Negotiate.ashx",
+                        joinScriptUrl = Settings.BaseUrl + "/game/Join.ashx?joinTicket=" + generationResult,
+                        authenticationUrl = Settings.BaseUrl + "/Login/Negotiate.ashx",
                         authenticationTicket = authenticationTicket!.ToString()!
                     } : new {
                         status = 6,
@@ -784,8 +788,8 @@ public partial class RobloxApiFramework : ControllerBase {
             string? generationResult = await GenerateJoinScript(ticketUserId);
             return generationResult != null ? new {
                 status = 2,
-                joinScriptUrl = Configuration.Configuration.HostedUrl + "/game/join-session/" + generationResult,
-                authenticationUrl = Configuration.Configuration.HostedUrl + "/Login/Negotiate.ashx",
+                joinScriptUrl = Settings.BaseUrl + "/game/Join.ashx?joinTicket=" + generationResult,
+                authenticationUrl = Settings.BaseUrl + "/Login/Negotiate.ashx",
                 authenticationTicket = authenticationTicket!.ToString()!
             } :  new {
                 status = 6,
@@ -804,7 +808,7 @@ public partial class RobloxApiFramework : ControllerBase {
 
     [HttpGet("/Login/Negotiate.ashx")]
     [HttpPost("/Login/Negotiate.ashx")]
-    public ActionResult<string> NegotiateAuthentication(string suggest) {
+    private ActionResult<string> NegotiateAuthentication003(string suggest) {
         return suggest;
     }
     #endregion
@@ -818,7 +822,7 @@ public partial class RobloxApiFramework : ControllerBase {
     }
 
     [HttpGet("login/RequestAuth.ashx")]
-    public string RequestAuthForStudio() {
+    private string RequestAuthForStudio003() {
         var ip = Request.Headers.TryGetAndParse("X-Real-IP");
         if (ip == null) return "abc123abc123 ";
         var ticket = StudioAuthenticationService.GetTicketForIP((IPAddress)ip);
@@ -830,7 +834,7 @@ public partial class RobloxApiFramework : ControllerBase {
 
     [HttpGet("game/GetCurrentUser.ashx")]
     public ActionResult<object> ReturnCurrentUserId() {
-        return $"{new JsonWebToken(Configuration.Configuration.JWTKey).ValidateToken(Request.Headers.Authorization)?.UserId}";
+        return $"{new JsonWebToken(Settings.JWTKey).ValidateToken(Request.Headers.Authorization)?.UserId}";
     }
     #endregion
 
@@ -844,7 +848,7 @@ public partial class RobloxApiFramework : ControllerBase {
     #region ValidateMachine
 
     [HttpPost("/game/validate-machine")]
-    public string ValidateMachine() {
+    private string ValidateMachine003() {
         return "{\"success\":true}";
     }
     [HttpGet("game/validate-place-join")]
@@ -860,7 +864,7 @@ public partial class RobloxApiFramework : ControllerBase {
         public ActionResult<object> FilterText_Old() {
         string message;
         using (StreamReader sr = new StreamReader(Request.Body))
-            message = sr.ReadToEnd();
+            message = sr.ReadToEndAsync().Result;
         
         using (StreamReader sr2 = new StreamReader("Content/Configuration/swearWords.json")) {
             string swearWordsJson = sr2.ReadToEnd();
@@ -884,14 +888,14 @@ public partial class RobloxApiFramework : ControllerBase {
     
     #region Asset Ownership
     [HttpGet("ownership/hasasset")]
-    public async Task<bool> ReturnIfUserHasAsset(long assetId)
+    private async Task<bool> ReturnIfUserHasAsset003(long assetId)
     {
         if (DoesAuthTicketExist(Request.Headers.Authorization))
         {
             return true;
         }
 
-        var val = new JsonWebToken(Configuration.Configuration.JWTKey).ValidateToken(Request.Headers.Authorization);
+        var val = new JsonWebToken(Settings.JWTKey).ValidateToken(Request.Headers.Authorization);
         if (val is null) return false;
 
         return await GameOwnershipService.OwnsAsset(assetId, val.UserId);
@@ -901,7 +905,7 @@ public partial class RobloxApiFramework : ControllerBase {
     
     #region ProductApi
     [HttpGet("marketplace/productinfo")]
-    public object GetProductInfoMPS(long assetId) {
+    private object GetProductInfoMPS003(long assetId) {
         return null;
     }
     #endregion
@@ -909,7 +913,7 @@ public partial class RobloxApiFramework : ControllerBase {
     #region MobileApi
     [HttpGet("device/initialize")]
     [HttpPost("device/initialize")]
-    public object InitializeForMobile() {
+    private object InitializeForMobile003() {
         return new {
             status = 4 // not supported
         };
@@ -924,7 +928,7 @@ public partial class RobloxApiFramework : ControllerBase {
     public ActionResult<object> FilterText_ChatFilterFunction() {
         string message;
         using (StreamReader sr = new StreamReader(Request.Body))
-            message = sr.ReadToEnd();
+            message = sr.ReadToEndAsync().Result;
         
         return new {
             success = true,
@@ -936,7 +940,7 @@ public partial class RobloxApiFramework : ControllerBase {
     #region InstallerApi
 
     [HttpGet("install/GetInstallerCdns.ashx")]
-    public string ReturnInstallerCdns() {
+    private string ReturnInstallerCdns003() {
         return  "[\n  \"c0.rbxcdn.com\",\n  \"c1.rbxcdn.com\",\n  \"c2.rbxcdn.com\",\n  \"c3.rbxcdn.com\",\n  \"c4.rbxcdn.com\",\n  \"c5.rbxcdn.com\",\n  \"c6.rbxcdn.com\",\n  \"c7.rbxcdn.com\"\n]";
     }
     [HttpGet("/install/unsupported.aspx")]
@@ -946,7 +950,7 @@ public partial class RobloxApiFramework : ControllerBase {
 
 
     [HttpGet("/install/setup.ashx")]
-    public async Task<IActionResult> ReturnSetup() {
+    private async Task<IActionResult> ReturnSetup003() {
         var wc = new HttpClient();
         var val = await wc.GetByteArrayAsync("https://setup.rbxcdn.com/version-b15e5d9f98bf4dbd-RobloxPlayerLauncher.exe");
         return File(val, "application/octet-stream", "RobloxPlayerLauncher.exe");
@@ -958,7 +962,7 @@ public partial class RobloxApiFramework : ControllerBase {
     
     #region Api Framework
     [HttpGet("GetCurrentClientVersionUpload")]
-    public ActionResult<object> ReturnCurrentClientVersion(string binaryType) {
+    private ActionResult<object> ReturnCurrentClientVersion003(string binaryType) {
         return $"Roblox {binaryType} Version-b15e5d9f98bf4dbd";
     }
     #endregion
@@ -1023,8 +1027,8 @@ public partial class RobloxApiFramework : ControllerBase {
                                 RCCServiceController.rccs.Last().SendData(new {
                                     Mode = "SetFastFlags",
                                     Flags = globalDict,
-                                    Version = Configuration.Configuration.RCCVersion,
-                                    ApiKey = Configuration.Configuration.RCCServiceArbiterPassword
+                                    Version = Settings.RCCVersion,
+                                    ApiKey = Settings.SecurityRCCApiKey
                                 });
                                 RCCServiceController.ExecuteOrder(new Order {
                                     jobID = $"{RCCServiceController.rccs.Last().ClientVersion}-{new Random().Next(1000000, 9999999)}",
@@ -1052,8 +1056,8 @@ public partial class RobloxApiFramework : ControllerBase {
                     RCCServiceController.rccs.Last().SendData(new {
                         Mode = "SetFastFlags",
                         Flags = jsonAppSettings.Value<JObject>("applicationSettings"),
-                        Version = Configuration.Configuration.RCCVersion,
-                        ApiKey = Configuration.Configuration.RCCServiceArbiterPassword
+                        Version = Settings.RCCVersion,
+                        ApiKey = Settings.SecurityRCCApiKey
                     });
                     RCCServiceController.ExecuteOrder(new Order {
                         jobID = $"{RCCServiceController.rccs.Last().ClientVersion}-{new Random().Next(1000000, 9999999)}",
@@ -1087,7 +1091,7 @@ public partial class RobloxApiFramework : ControllerBase {
     }
 
     [HttpPost("/Error/Grid.ashx")]
-    public ActionResult UploadErrorFileToGrid(string filename) {
+    private ActionResult UploadErrorFileToGrid003(string filename) {
         return File("FileName", "application/octet-stream", filename);
     }
 
@@ -1095,8 +1099,8 @@ public partial class RobloxApiFramework : ControllerBase {
 
     #region FilteringApi
     [HttpGet("/game/players/{id:long}")]
-    public ActionResult<object> RetrieveChatFilterStatusForPlayer(long id) {
-        var userId = new JsonWebToken(Configuration.Configuration.JWTKey).ValidateToken(Request.Headers.Authorization)?.UserId;
+    private ActionResult<object> RetrieveChatFilterStatusForPlayer003(long id) {
+        var userId = new JsonWebToken(Settings.JWTKey).ValidateToken(Request.Headers.Authorization)?.UserId;
         return @$"{{""ChatFilter"": {(userId == id).ToString().ToLower()} }}";
     }
     #endregion
@@ -1104,7 +1108,8 @@ public partial class RobloxApiFramework : ControllerBase {
     #region ProxyApi
 
     [HttpGet("/users/{id:long}/canmanage/{placeId:long}")]
-    public ActionResult<object> ReturnCanManage(long id, long placeId) {
+    private ActionResult<object> ReturnCanManage003(long id, long placeId) {
+
         return "{\"success\": true,\"canManage\": false}";
     }
 

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Http;
 
 using web_trunk.Web.Framework.Roblox;
-using web_trunk.Configuration;
 
 namespace web_trunk.Web.Framework.Roblox;
 
@@ -14,7 +13,8 @@ public partial class SignatureFramework : ControllerBase {
     private static RSAParameters parameters;
 
     public static void Setup() {
-        using var sr = new StreamReader(System.IO.File.OpenRead($"{Configuration.Configuration.FilesDirectory}/Keys/PrivateKey.pem"));
+        using var sr = new StreamReader(System.IO.File.OpenRead($"{Settings.FilesDirectory}/Keys/PrivateKey.pem"));
+
         string privateKeyText = sr.ReadToEnd();
         byte[] PrivateKey = DecodePEMKey(privateKeyText);
 

@@ -8,7 +8,6 @@ using System.IO;
 using web_trunk.Web.Framework.Models;
 using Newtonsoft.Json;
 using System;
-using static web_trunk.Web.ConfigClass;
 using Microsoft.AspNetCore.Mvc.Razor;
 using Microsoft.IdentityModel.Tokens;
 using Dapper;
@@ -16,9 +15,9 @@ using web_trunk.Web.Framework;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    public class SoapFramework : ControllerBase
+    public partial class SoapFramework
     {
-        public static async Task<string> PostToRcc(string URL, string XML, string SOAPAction)
+        private static async Task<string> PostToRcc003(string URL, string XML, string SOAPAction)
         {
             using (HttpClient httpClient = new HttpClient())
             {
@@ -37,7 +36,7 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
 
-        public static async Task PostToRccGS(string URL, string XML, string SOAPAction)
+        private static async Task PostToRccGS003(string URL, string XML, string SOAPAction)
         {
             using (HttpClient httpClient = new HttpClient())
             {
@@ -54,9 +53,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
 
         }
-        public static async Task<string> RequestPlayerRender(string AvatarType, long userId, string BaseUrl, long JobExpiration, string JobName)
+        private static async Task<string> RequestPlayerRender003(string AvatarType, long userId, string BaseUrl, long JobExpiration, string JobName)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -196,9 +195,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<object> RequestPlayer3DRender(long userId, int jobExpiration, string jobName)
+        private static async Task<object> RequestPlayer3DRender003(long userId, int jobExpiration, string jobName)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -275,9 +274,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<string> RequestAssetRender(long assetId, int jobExpiration, string jobName)
+        private static async Task<string> RequestAssetRender003(long assetId, int jobExpiration, string jobName)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -372,9 +371,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<string> RequestImageRender(long assetId, int jobExpiration, string jobName, AssetType assetType)
+        private static async Task<string> RequestImageRender003(long assetId, int jobExpiration, string jobName, AssetType assetType)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -525,9 +524,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<string> RequestMeshRender(long assetId, int jobExpiration, string jobName, AssetType assetType)
+        private static async Task<string> RequestMeshRender003(long assetId, int jobExpiration, string jobName, AssetType assetType)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -579,9 +578,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<string> RequestBodyPartRender(long assetId, int jobExpiration, string jobName, AssetType BodyPartType)
+        private static async Task<string> RequestBodyPartRender003(long assetId, int jobExpiration, string jobName, AssetType BodyPartType)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -716,9 +715,9 @@ namespace web_trunk.Web.Framework.Roblox
             return assetId.ToString();
         }
 
-        public static async Task<string> RequestGearRender(long assetId, int jobExpiration, string jobName)
+        private static async Task<string> RequestGearRender003(long assetId, int jobExpiration, string jobName)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -819,9 +818,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<string> RequestHeadRender(long assetId, int jobExpiration, string jobName)
+        private static async Task<string> RequestHeadRender003(long assetId, int jobExpiration, string jobName)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -920,9 +919,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<string> RequestClothingRender(long assetId, int jobExpiration, string jobName, string renderType)
+        private static async Task<string> RequestClothingRender003(long assetId, int jobExpiration, string jobName, string renderType)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -1125,9 +1124,9 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        public static async Task<string> RequestPlaceRender(long assetId, int jobExpiration, string jobName)
+        private static async Task<string> RequestPlaceRender003(long assetId, int jobExpiration, string jobName)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             int randomPort = new Random().Next(49800, 59800);
 
             using (Process p = new Process())
@@ -1224,7 +1223,7 @@ namespace web_trunk.Web.Framework.Roblox
 
         public static async Task<string> StartGameServer(int mainRCCPort, int networkServerPort, long placeId, int jobExpiration, string jobId, int MaxPlayers = 30)
         {
-            string path = Path.Combine(Directory.GetCurrentDirectory(), Configuration.GetRCCServiceExecutable());
+            string path = Path.Combine(Directory.GetCurrentDirectory(), Settings.RccPath);
             var rccService = Process.Start(new ProcessStartInfo(path, $"-Console -Port {mainRCCPort.ToString()} -PlaceId {placeId.ToString()} -PreferredPort {networkServerPort.ToString()} -Visits {placeId.ToString()} -MaximumPlayers {MaxPlayers.ToString()} -PreferredPlayers {MaxPlayers.ToString()} -JobId {jobId} -Expiry {jobExpiration.ToString()} -VerboseLogging")
             {
                 RedirectStandardOutput = true

@@ -9,10 +9,10 @@ using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Processing;
 using System.IO;
 using web_trunk.Web.Framework.Roblox;
-using static web_trunk.Web.ConfigClass;
 using System.Net.Http;
 
 using web_trunk.Web.Framework.Models;
+using web_trunk.Web.Framework.Website;
 using System;
 using Npgsql;
 
@@ -22,10 +22,9 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    [Route("/")]
-    public class ThumbnailFramework : ControllerBase
+    public partial class ThumbnailFramework
     {
-        public static async Task<string> GetResizedImageFromBase64(string base64, int newX, int newY)
+        private static async Task<string> GetResizedImageFromBase64003(string base64, int newX, int newY)
         {
             string assetTypeLogo = base64;
             byte[] imageBytes = Convert.FromBase64String(assetTypeLogo);
@@ -41,9 +40,9 @@ namespace web_trunk.Web.Framework.Roblox
 
         // Thumbs/gameicon.ashx
         [HttpGet("Thumbs/gameicon.ashx")]
-        public ActionResult<object> ReturnGameIcon(long? placeId)
+        private ActionResult<object> ReturnGameIcon003(long? placeId)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
             var result = conn.QueryFirstOrDefault(
                 "SELECT game_icon FROM universes WHERE root_place_id = @Id LIMIT 1",
                 new { Id = placeId }
@@ -56,9 +55,9 @@ namespace web_trunk.Web.Framework.Roblox
 
         // Thumbs/Avatar.ashx
         [HttpGet("Thumbs/Avatar.ashx")]
-        public IActionResult ReturnAvatarThumbnailForClient(int? x, int? y, long userId)
+        private IActionResult ReturnAvatarThumbnailForClient003(int? x, int? y, long userId)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
             var result = conn.QueryFirstOrDefault(
                 "SELECT thumbnail_image FROM users WHERE id = @Id LIMIT 1",
                 new { Id = userId }
@@ -71,9 +70,9 @@ namespace web_trunk.Web.Framework.Roblox
 
         // thumbs/asset.ashx
         [HttpGet("thumbs/asset.ashx")]
-        public IActionResult ReturnAssetThumbnailForClient(int? x, int? y, long assetid)
+        private IActionResult ReturnAssetThumbnailForClient003(int? x, int? y, long assetid)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
             var result = conn.QueryFirstOrDefault(
                 "SELECT thumbnail_final FROM asset WHERE id = @Id LIMIT 1",
                 new { Id = assetid }
@@ -86,9 +85,9 @@ namespace web_trunk.Web.Framework.Roblox
 
         // /asset-thumbnail/json
         [HttpGet("asset-thumbnail/json")]
-        public ActionResult<object> ReturnJsonAssetThumbnailInfo(long? assetId)
+        private ActionResult<object> ReturnJsonAssetThumbnailInfo003(long? assetId)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
             var result = conn.QueryFirstOrDefault(
                 "SELECT id, state FROM asset WHERE id = @Id LIMIT 1",
                 new { Id = assetId }
@@ -104,9 +103,9 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpGet("avatar-thumbnail-3d/json")]
-        public ActionResult<object> Get3DBaseInfo(long userId)
+        private ActionResult<object> Get3DBaseInfo003(long userId)
         {
-            using var conn = Database.GetConnection();
+            using var conn = DatabaseFramework.connection;
             var result = conn.QueryFirstOrDefault(
                 "SELECT thumbnail_3d_render FROM users WHERE id = @Id LIMIT 1",
                 new { Id = userId }

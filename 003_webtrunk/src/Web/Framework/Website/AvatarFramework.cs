@@ -9,21 +9,20 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Dapper;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Services;
 
 namespace web_trunk.Web.Framework.Website
 {
-    [ApiController]
-    [Route("/My/")]
-    public class AvatarFramework : Controller
+    public partial class AvatarFramework
     {
-        public static async Task SetPlayerAvatarType(long userId, string avatarType) {
-            await NpgsqlDatabase.RunQuery("UPDATE user_avatars SET playeravatartype=@avatarType WHERE userid=@userId", new Dictionary<string, dynamic>() { { "avatarType", avatarType ?? "" }, { "userId", userId } });
+        private static async Task SetPlayerAvatarType003(long userId, string avatarType) {
+            await DatabaseFramework.connection.QueryAsync("UPDATE user_avatars SET playeravatartype=@avatarType WHERE userid=@userId", new Dictionary<string, dynamic>() { { "avatarType", avatarType ?? "" }, { "userId", userId } });
         }
 
-        public static async Task<long[]> GetUserWearingAssets(long userId) {
-            IEnumerable<dynamic> assets = await NpgsqlDatabase.RunQuery("SELECT * FROM user_avatars WHERE userid=@userId", new Dictionary<string, dynamic>() { { "userId", userId } });
+        private static async Task<long[]> GetUserWearingAssets003(long userId) {
+            IEnumerable<dynamic> assets = await DatabaseFramework.connection.QueryAsync("SELECT * FROM user_avatars WHERE userid=@userId", new Dictionary<string, dynamic>() { { "userId", userId } });
 
             long[] assetIds = new long[200];
             foreach(long asset in assets) {
@@ -32,8 +31,8 @@ namespace web_trunk.Web.Framework.Website
             return assetIds;
         }
 
-        public static async Task<BodyColors> GetPlayerBodyColors(long userId) {
-            IEnumerable<dynamic> data = await NpgsqlDatabase.RunQuery("SELECT bodycolors FROM user_avatars WHERE userid=@userId LIMIT 1", new Dictionary<string, dynamic>() { { "userId", userId } });
+        private static async Task<BodyColors> GetPlayerBodyColors003(long userId) {
+            IEnumerable<dynamic> data = await DatabaseFramework.connection.QueryAsync("SELECT bodycolors FROM user_avatars WHERE userid=@userId LIMIT 1", new Dictionary<string, dynamic>() { { "userId", userId } });
 
             Dictionary<string, dynamic> data2 = new Dictionary<string, dynamic>();
             foreach (var item in data)
@@ -43,33 +42,33 @@ namespace web_trunk.Web.Framework.Website
             return new BodyColors(data2, null);
         }
 
-        public static async Task SetPlayerBodyColor(long userId, string bodyType, int bodyColor) {
+        private static async Task SetPlayerBodyColor003(long userId, string bodyType, int bodyColor) {
             if (!Regex.IsMatch(bodyType ?? "", "^[A-Za-z_]+$"))
                 return;
-            await NpgsqlDatabase.RunQuery($"UPDATE user_avatars SET {bodyType}=@bodyColor WHERE userid=@userId", new Dictionary<string, dynamic>() { { "bodyColor", bodyColor }, { "userId", userId } });
+            await DatabaseFramework.connection.QueryAsync($"UPDATE user_avatars SET {bodyType}=@bodyColor WHERE userid=@userId", new Dictionary<string, dynamic>() { { "bodyColor", bodyColor }, { "userId", userId } });
         }
 
-        public static string GetPlayerAvatarType(long userId) {
-            IEnumerable<dynamic> data = NpgsqlDatabase.RunQueryNonAsync("SELECT playeravatartype FROM user_avatars where userid = @userId", new Dictionary<string, dynamic>() { { "userId", userId } });
+        private static string GetPlayerAvatarType003(long userId) {
+            IEnumerable<dynamic> data = DatabaseFramework.connection.Query("SELECT playeravatartype FROM user_avatars where userid = @userId", new Dictionary<string, dynamic>() { { "userId", userId } });
             return data.FirstOrDefault().playeravatartype;
         }
 
-        public static async Task InsertAvatarRowInDatabaseForUser(long userId, string avatarType = "R15") {
+        private static async Task InsertAvatarRowInDatabaseForUser003(long userId, string avatarType = "R15") {
 
 
-            int buy = (bool)Boolean.Parse(ConfigHandler.Prop.MarkafterAvatarSave) ? 101592521 : 16;
+            int buy = (bool)Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 16;
             int waist = 1532467;
-            int torso = (bool)Boolean.Parse(ConfigHandler.Prop.MarkafterAvatarSave) ? 101592521 : 27;
-            int larm = (bool)Boolean.Parse(ConfigHandler.Prop.MarkafterAvatarSave) ? 101592521 : 23;
+            int torso = (bool)Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 27;
+            int larm = (bool)Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 23;
             int rarm = larm;
-            int rleg = (bool)Boolean.Parse(ConfigHandler.Prop.MarkafterAvatarSave) ? 101592521 : 18;
+            int rleg = (bool)Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 18;
             int lleg = rleg;
 
             if (string.IsNullOrEmpty(avatarType))
                 avatarType = "R15";
 
 
-            await NpgsqlDatabase.RunQuery("INSERT INTO user_avatars(userid, buyId, playeravatartype, lastAvatarSaveDate, waist, torso, leftarm, rightarm, rightleg, leftleg) VALUES(@userId,@buy,@avatarType,@lastAvatarSaveDate,@waist,@torso,@larm,@rarm,@rleg,@lleg)", new Dictionary<string, dynamic>() {
+            await DatabaseFramework.connection.QueryAsync("INSERT INTO user_avatars(userid, buyId, playeravatartype, lastAvatarSaveDate, waist, torso, leftarm, rightarm, rightleg, leftleg) VALUES(@userId,@buy,@avatarType,@lastAvatarSaveDate,@waist,@torso,@larm,@rarm,@rleg,@lleg)", new Dictionary<string, dynamic>() {
                 { "userId", userId },
                 { "buy", buy },
                 { "avatarType", avatarType },
@@ -85,7 +84,7 @@ namespace web_trunk.Web.Framework.Website
 
 
 
-        public string Convertctl100ToNormalAvatarType(string ctl100AvatarType) {
+        private string Convertctl100ToNormalAvatarType003(string ctl100AvatarType) {
             if (ctl100AvatarType == "Standard")
                 return "R6";
             else if (ctl100AvatarType == "2015Original")
@@ -94,7 +93,7 @@ namespace web_trunk.Web.Framework.Website
                 throw new Exception("Not sure what ur sending for ctl100AvatarType");
         }
 
-        public string Convertctl100ToNormalBodyTypeColor(string ctl100BodyType) {
+        private string Convertctl100ToNormalBodyTypeColor003(string ctl100BodyType) {
             switch (ctl100BodyType) {
                 case "leftarm":
                     return "larm";
@@ -113,31 +112,31 @@ namespace web_trunk.Web.Framework.Website
 
         // old: http://ip:port/asset-thumbnail/image?assetId=x&width=420&height=420&format=png
         // queries: 1) width: width of image. 2) height: height of image. 3) format: file extension.
-        public static string GetUserAvatarImage(long userId) {
-            return $"http://{ConfigHandler.Prop.ApiHost}:{ConfigHandler.Prop.ApiPort}/thumbnails/{userId}.png";
+        private static string GetUserAvatarImage003(long userId) {
+            return $"http://{Settings.ApiHost}:{Settings.ApiPort}/thumbnails/{userId}.png";
         }
 
 
-        public static string GetUserHeadshotImage(long userId) {
-            return $"http://{ConfigHandler.Prop.ApiHost}:{ConfigHandler.Prop.ApiPort}/Thumbs/Head.ashx?w=420&h=420&format=png&userId={userId}";
+        private static string GetUserHeadshotImage003(long userId) {
+            return $"http://{Settings.ApiHost}:{Settings.ApiPort}/Thumbs/Head.ashx?w=420&h=420&format=png&userId={userId}";
         }
 
 
-        public static async Task<bool> SaveUserAvatarStatic(string Base64, string RenderType, long userId, string username) {
+        private static async Task<bool> SaveUserAvatarStatic003(string Base64, string RenderType, long userId, string username) {
             try {
-                await File.WriteAllBytesAsync($"{ConfigHandler.Prop.ThumbnailsDirectory}/{userId}.png", Convert.FromBase64String(Base64));
+                await System.IO.File.WriteAllBytesAsync($"{Settings.ThumbnailsPath}/{userId}.png", Convert.FromBase64String(Base64));
                 return true;
             } catch(Exception ex) {
                 return false;
             }
         }
 
-        public async Task<bool> SaveUserAvatar(string Base64, string RenderType, long userId, string username) {
+        private async Task<bool> SaveUserAvatar003(string Base64, string RenderType, long userId, string username) {
             try {
-                await File.WriteAllBytesAsync($"{ConfigHandler.Prop.ThumbnailsDirectory}/{userId}.png", Convert.FromBase64String(Base64));
-                await NpgsqlDatabase.RunQuery("update user_avatars set lastAvatarSaveDate = @now where userid = @userId", new Dictionary<string, dynamic>() { { "now", DateTime.Now }, { "userId", userId } });   // save date of last avatar update to avoid spam
+                await System.IO.File.WriteAllBytesAsync($"{Settings.ThumbnailsPath}/{userId}.png", Convert.FromBase64String(Base64));
+                await DatabaseFramework.connection.QueryAsync("update user_avatars set lastAvatarSaveDate = @now where userid = @userId", new Dictionary<string, dynamic>() { { "now", DateTime.Now }, { "userId", userId } });   // save date of last avatar update to avoid spam
 
-                await NpgsqlDatabase.RunQuery("update user_avatars set lastAvatarSaveDate = @now where userid = @userId", new Dictionary<string, dynamic>() { { "now", DateTime.Now }, { "userId", userId } }); // save avatar last modified date
+                await DatabaseFramework.connection.QueryAsync("update user_avatars set lastAvatarSaveDate = @now where userid = @userId", new Dictionary<string, dynamic>() { { "now", DateTime.Now }, { "userId", userId } }); // save avatar last modified date
                 return true;
             } catch(Exception ex) {
                 return false;
@@ -146,19 +145,19 @@ namespace web_trunk.Web.Framework.Website
 
 
         [HttpPost("Character/Equip")]
-        public async Task<IActionResult> EquipItemOnAvatar([FromForm] long assetId) {
+        private async Task<IActionResult> EquipItemOnAvatar003([FromForm] long assetId) {
             if (!UserFramework.IsLoggedIn(Request))
                 return Json(new { });
             string cookie = CookieService.GetAuthCookie(Request, out _); // shouldnt error cuz of session check
             long userId = SessionService.GetSession(cookie).SubjectId;
             string username = UserFramework.GetUsernameByUserId(userId);
 
-            await NpgsqlDatabase.RunQuery("INSERT INTO equipped_assets(userid, assetid) values(@userId,@assetId)", new Dictionary<string, dynamic>() { { "userId", userId }, { "assetId", assetId } });
+            await DatabaseFramework.connection.QueryAsync("INSERT INTO equipped_assets(userid, assetid) values(@userId,@assetId)", new Dictionary<string, dynamic>() { { "userId", userId }, { "assetId", assetId } });
             return Json(new { });
         }
 
         [HttpPost("Character.aspx")]
-        public async Task<object> ChangeUserAvatar() {
+        private async Task<object> ChangeUserAvatar003() {
 
             if (UserFramework.IsLoggedIn(Request) == false)
                 return UserFramework.ReturnErrorCodeStatus();
@@ -166,11 +165,11 @@ namespace web_trunk.Web.Framework.Website
             long UserId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[UserIdentifiableSettings.RobloxAuthCookieName]); // we'll have to test this to see if we actually need to be opening a new connection on every method call.
             string UserName = UserFramework.GetUsernameByUserId(UserId);
 
-            string playerAvatarType = AvatarFramework.GetPlayerAvatarType(UserId); // ex: R6,R15
-            string avatarType = Convertctl100ToNormalAvatarType(Request.Form["avatarType"]);
+            string playerAvatarType = AvatarFramework.GetPlayerAvatarType003(UserId); // ex: R6,R15
+            string avatarType = Convertctl100ToNormalAvatarType003(Request.Form["avatarType"]);
 
             if (avatarType != playerAvatarType) {
-                await NpgsqlDatabase.RunQuery("UPDATE user_avatars SET playeravatartype=@avatarType WHERE userid=@userId", new Dictionary<string, dynamic>() { { "avatarType", avatarType }, { "userId", UserId } });
+                await DatabaseFramework.connection.QueryAsync("UPDATE user_avatars SET playeravatartype=@avatarType WHERE userid=@userId", new Dictionary<string, dynamic>() { { "avatarType", avatarType }, { "userId", UserId } });
 
                 string[] assets = Request.Form["assetId[{BEGIN}]"].ToString().Split("/");
                 bool hasStructure = false;
@@ -180,14 +179,14 @@ namespace web_trunk.Web.Framework.Website
 
                 Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>() { { "userId", UserId }, { "assetId", assetId } };
 
-                long isAccessory = (await NpgsqlDatabase.RunQuery("SELECT count(1) from public.possessed_assets where userid = @userId and assetid=@assetId", dict)).FirstOrDefault().count; // unequip assets (if accessory, you cannot wear 2 same items. if clothing, you cannot wear 10 shirts at once i think. in any case neither of them will have duplicate error.
+                long isAccessory = (await DatabaseFramework.connection.QueryAsync("SELECT count(1) from public.possessed_assets where userid = @userId and assetid=@assetId", dict)).FirstOrDefault().count; // unequip assets (if accessory, you cannot wear 2 same items. if clothing, you cannot wear 10 shirts at once i think. in any case neither of them will have duplicate error.
 
                 if (Convert.ToInt32(isAccessory) == 0)
-                    await NpgsqlDatabase.RunQuery("DELETE FROM equipped_assets where userid=@userId", new Dictionary<string, dynamic>() { { "userId", UserId } });
+                    await DatabaseFramework.connection.QueryAsync("DELETE FROM equipped_assets where userid=@userId", new Dictionary<string, dynamic>() { { "userId", UserId } });
                 else
-                    await NpgsqlDatabase.RunQuery("DELETE FROM equipped_assets where userid=@userId and assetid=@assetId", dict);
+                    await DatabaseFramework.connection.QueryAsync("DELETE FROM equipped_assets where userid=@userId and assetid=@assetId", dict);
 
-                await NpgsqlDatabase.RunQuery("INSERT INTO equipped_assets(userid, assetid) VALUES(@userId, @assetId)", dict);
+                await DatabaseFramework.connection.QueryAsync("INSERT INTO equipped_assets(userid, assetid) VALUES(@userId, @assetId)", dict);
 
                 return Json(new { });
             } else {

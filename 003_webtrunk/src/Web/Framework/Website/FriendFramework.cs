@@ -2,23 +2,18 @@ using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Data.Common;
 using Npgsql;
-using Avatar = web_trunk.Web.Framework.Website.Avatar;
 using System.Security.Cryptography;
 using RobloxWebBlox.Web.Framework;
 namespace web_trunk.Web.Framework.Website
 {
-    [ApiController]
-    [Route("/")]
-    public class FriendFramework : Controller
+    public partial class FriendFramework
     {
-        public static readonly int FriendCap = 9999;
-        public List<long> currentIdsSendingRequest = [];
 
         [HttpPost("api/friends/declineallfriendrequests")]
-        public async Task<object> DeclineAllFriendRequests()
+        private async Task<object> DeclineAllFriendRequests003()
         {
             if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return Json(new { success = false });
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             HttpContext.Request.Form.TryGetValue("recipientId", out var recipientIdString);
             long.TryParse(recipientIdString, out var recipientId);
             HttpContext.Request.Form.TryGetValue("senderId", out var senderIdString);
@@ -26,8 +21,8 @@ namespace web_trunk.Web.Framework.Website
             long authUserId = long.Parse(HttpContext.User.Claims.FirstOrDefault().Subject.Name);
 
             if (senderId != authUserId) throw new InvalidOperationException("Sender id is not equal to auth user id");
-            if (recipientId > Configuration.MaxId) throw new ArgumentException("recipientId is not valid");
-            if (senderId > Configuration.MaxId) throw new ArgumentException("senderId is not valid");
+            if (recipientId > Settings.MaxId) throw new ArgumentException("recipientId is not valid");
+            if (senderId > Settings.MaxId) throw new ArgumentException("senderId is not valid");
             try
             {
                 using var command = new NpgsqlCommand("DELETE FROM Friend WHERE ((UserID = @senderId AND TargetID = @recipientId) OR (UserID = @recipientId AND TargetID = @senderId)) AND IsFriend = FALSE", database);
@@ -44,10 +39,10 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpPost("api/friends/sendfriendrequest")]
-        public async Task<object> SendFriendRequest()
+        private async Task<object> SendFriendRequest003()
         {
             if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return Json(new { success = false });
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             HttpContext.Request.Form.TryGetValue("recipientId", out var recipientIdString);
             long.TryParse(recipientIdString, out var recipientId);
             HttpContext.Request.Form.TryGetValue("senderId", out var senderIdString);
@@ -55,8 +50,8 @@ namespace web_trunk.Web.Framework.Website
             long authUserId = long.Parse(HttpContext.User.Claims.FirstOrDefault().Subject.Name);
 
             if (senderId != authUserId) throw new InvalidOperationException("Sender id is not equal to auth user id");
-            if (recipientId > Configuration.MaxId) throw new ArgumentException("recipientId is not valid");
-            if (senderId > Configuration.MaxId) throw new ArgumentException("senderId is not valid");
+            if (recipientId > Settings.MaxId) throw new ArgumentException("recipientId is not valid");
+            if (senderId > Settings.MaxId) throw new ArgumentException("senderId is not valid");
 
             try
             {
@@ -89,10 +84,10 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpPost("api/friends/acceptfriendrequest")]
-        public async Task<object> AcceptFriendRequest()
+        private async Task<object> AcceptFriendRequest003()
         {
             if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return Json(new { success = false });
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             HttpContext.Request.Form.TryGetValue("recipientId", out var recipientIdString);
             long.TryParse(recipientIdString, out var recipientId);
             HttpContext.Request.Form.TryGetValue("senderId", out var senderIdString);
@@ -100,8 +95,8 @@ namespace web_trunk.Web.Framework.Website
             long authUserId = long.Parse(HttpContext.User.Claims.FirstOrDefault().Subject.Name);
 
             if (senderId != authUserId) throw new InvalidOperationException("Sender id is not equal to auth user id");
-            if (recipientId > Configuration.MaxId) throw new ArgumentException("recipientId is not valid");
-            if (senderId > Configuration.MaxId) throw new ArgumentException("senderId is not valid");
+            if (recipientId > Settings.MaxId) throw new ArgumentException("recipientId is not valid");
+            if (senderId > Settings.MaxId) throw new ArgumentException("senderId is not valid");
             try
             {
                 using var command = new NpgsqlCommand("UPDATE Friend SET IsFriend = TRUE WHERE TargetID = @senderId AND UserID = @recipientId", database);
@@ -124,10 +119,10 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpPost("api/friends/removefriend")]
-        public async Task<object> RemoveFriend()
+        private async Task<object> RemoveFriend003()
         {
             if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return Json(new { success = false });
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             HttpContext.Request.Form.TryGetValue("recipientId", out var recipientIdString);
             long.TryParse(recipientIdString, out var recipientId);
             HttpContext.Request.Form.TryGetValue("senderId", out var senderIdString);
@@ -135,8 +130,8 @@ namespace web_trunk.Web.Framework.Website
             long authUserId = long.Parse(HttpContext.User.Claims.FirstOrDefault().Subject.Name);
 
             if (senderId != authUserId) throw new InvalidOperationException("Sender id is not equal to auth user id");
-            if (recipientId > Configuration.MaxId) throw new ArgumentException("recipientId is not valid");
-            if (senderId > Configuration.MaxId) throw new ArgumentException("senderId is not valid");
+            if (recipientId > Settings.MaxId) throw new ArgumentException("recipientId is not valid");
+            if (senderId > Settings.MaxId) throw new ArgumentException("senderId is not valid");
             try
             {
                 var friends = await FriendFramework.IsReceivingFriendRequest(recipientId, senderId);
@@ -176,11 +171,11 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpGet("users/friends/list-json")]
-        public async Task<object> ListJsonFriends(int currentPage, string friendsType, int imgHeight, int imgWidth, int pageSize, long userId)
+        private async Task<object> ListJsonFriends003(int currentPage, string friendsType, int imgHeight, int imgWidth, int pageSize, long userId)
         {
             try
             {
-                using var database = Configuration.Database.DataSource.OpenConnection();
+                using var database = DatabaseFramework.connection;
                 int totalFriendsCount = await GetUserFriendCount(userId);
                 if(totalFriendsCount == 0) return Json(new { data = new List<object>() });
                 await using var command2 = new NpgsqlCommand("SELECT Users.ID FROM Users INNER JOIN Friend ON Friend.TargetID = Users.ID WHERE Friend.UserID = @userId ORDER BY Users.LastOnline DESC LIMIT @pageSize OFFSET ((@currentPage - 1) * @pageSize)", database);
@@ -193,7 +188,7 @@ namespace web_trunk.Web.Framework.Website
                 {
                     id = (long)reader2["ID"],
                     avatarType = "Robloxian",
-                    avatarThumbnail = ImageFramework.RenderUserAvatarHeadShot((long)reader2["ID"])
+                    avatarThumbnail = AvatarFramework.GetUserHeadshotImage((long)reader2["ID"])
                 });
 
                 return Json(new { data = userFriendsData });
@@ -206,19 +201,19 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpGet("search/users/avatar")]
-        public object UserAvatarSearch(bool isHeadshot, [FromQuery] IEnumerable<long> userIds)
+        private object UserAvatarSearch003(bool isHeadshot, [FromQuery] IEnumerable<long> userIds)
         {
             var urls = new List<object>();
             if(userIds != null)
-                foreach (var id in userIds) urls.Add(new { targetId = id, state = "Completed", imageUrl = $"{((isHeadshot) ? ImageFramework.RenderUserAvatarHeadShot(id) : ImageFramework.RenderUserAvatarFullBody(id))}" });
+                foreach (var id in userIds) urls.Add(new { targetId = id, state = "Completed", imageUrl = $"{((isHeadshot) ? AvatarFramework.GetUserHeadshotImage(id) : AvatarFramework.GetUserAvatarImage(id))}" });
             return Json(new { data = urls });
         }
 
         [HttpGet("search/users/results")]
-        public async Task<object> UserResults(string keyword, int maxRows, int startIndex)
+        private async Task<object> UserResults003(string keyword, int maxRows, int startIndex)
         {
             var friends = new List<object>();
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             if(keyword == "")
             {
                 await using var command = new NpgsqlCommand("SELECT * FROM Users LIMIT @maxRows OFFSET @startIndex", database);
@@ -255,18 +250,18 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpGet("search/users/metadata")]
-        public object SearchMetaData(string keyword)
+        private object SearchMetaData003(string keyword)
         {
-            return Json(new { data = new { searchFromText = "Search from users you are following", nextSearchText = "Search all Users", user = Configuration.EndpointUsers.Host, placeholder = "Search Users" } });
+            return Json(new { data = new { searchFromText = "Search from users you are following", nextSearchText = "Search all Users", user = new Uri(Settings.EndpointUsers).Host, placeholder = "Search Users" } });
         } 
 
         [HttpGet("users/friends")]
-        public RedirectResult RedirectUsersNoIdFriends() => Redirect($"/users/{HttpContext.User.Claims.FirstOrDefault().Subject.Name}/friends");
+        private RedirectResult RedirectUsersNoIdFriends003() => Redirect($"/users/{HttpContext.User.Claims.FirstOrDefault().Subject.Name}/friends");
 
       
-        public static async Task<bool> IsFriendRequestPending(long userId, long recipientId)
+        private static async Task<bool> IsFriendRequestPending003(long userId, long recipientId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             await using var command = new NpgsqlCommand("SELECT * FROM Friend WHERE UserID = @userId AND TargetID = @recipientId AND IsFriend = FALSE", database);
             command.Parameters.AddWithValue("userId", userId);
             command.Parameters.AddWithValue("recipientId", recipientId);
@@ -275,9 +270,9 @@ namespace web_trunk.Web.Framework.Website
             return false;
         }
 
-        public static async Task<bool> IsReceivingFriendRequest(long userIdRecieving, long senderId)
+        private static async Task<bool> IsReceivingFriendRequest003(long userIdRecieving, long senderId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             await using var command = new NpgsqlCommand("SELECT * FROM Friend WHERE UserID = @userIdRecieving AND TargetID = @senderId AND IsFriend = FALSE", database);
             command.Parameters.AddWithValue("userIdRecieving", userIdRecieving);
             command.Parameters.AddWithValue("senderId", senderId);
@@ -286,10 +281,10 @@ namespace web_trunk.Web.Framework.Website
             return false;
         }
 
-        public static async Task InsertFriendRowForUserId(long userId)
+        private static async Task InsertFriendRowForUserId003(long userId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
-            while (await GetUserFriendCount(userId) <= Configuration.MinRestrictedFriendsAmount)
+            using var database = DatabaseFramework.connection;
+            while (await GetUserFriendCount(userId) <= Settings.MinRestrictedFriendsAmount)
             {
                 while (BotFramework.ActiveBotIds.Count == 0)
                     continue;
@@ -319,7 +314,7 @@ namespace web_trunk.Web.Framework.Website
                 updateFriendCount2.Parameters.AddWithValue("userId", randomBotId);
                 await updateFriendCount2.ExecuteNonQueryAsync();
             }
-            while (await GetUserFriendRequestCount(userId) <= Configuration.MinRestrictedFriendsAmount)
+            while (await GetUserFriendRequestCount(userId) <= Settings.MinRestrictedFriendsAmount)
             {
                 while (BotFramework.ActiveBotIds.Count == 0)
                     continue;
@@ -336,34 +331,34 @@ namespace web_trunk.Web.Framework.Website
             }
         }
 
-        public static async Task<bool> IsFriendsWithUser(long userId, long targetId)
+        private static async Task<bool> IsFriendsWithUser003(long userId, long targetId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             await using var command = new NpgsqlCommand("SELECT COUNT(*) FROM Friend WHERE (UserID = @userId AND TargetID = @targetId AND IsFriend = TRUE) OR (UserID = @targetId AND TargetID = @userId AND IsFriend = TRUE)", database);
             command.Parameters.AddWithValue("userId", userId);
             command.Parameters.AddWithValue("targetId", targetId);
             return (long)await command.ExecuteScalarAsync() > 0;
         }
 
-        public static async Task<int> GetUserFriendCount(long userId)
+        private static async Task<int> GetUserFriendCount003(long userId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             await using var command = new NpgsqlCommand("SELECT COUNT(*) FROM Friend WHERE (UserID = @userId OR TargetID = @userId) AND IsFriend = TRUE", database);
             command.Parameters.AddWithValue("userId", userId);
             return (int)(long)await command.ExecuteScalarAsync();
         }
 
-        public static async Task<long> GetUserFriendRequestCount(long userId)
+        private static async Task<long> GetUserFriendRequestCount003(long userId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             await using var command = new NpgsqlCommand("SELECT COUNT(*) FROM FriendRequests WHERE TargetId = @userId", database);
             command.Parameters.AddWithValue("userId", userId);
             return (long)await command.ExecuteScalarAsync();
         }
 
-        public static async Task<long[]> GetUserFriends(long userId)
+        private static async Task<long[]> GetUserFriends003(long userId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             var ids = new List<long>();
             await using var command = new NpgsqlCommand("SELECT Friend.UserID, Friend.TargetID FROM Friend WHERE IsFriend = TRUE AND (UserID = @userId OR TargetID = @userId)", database);
             command.Parameters.AddWithValue("userId", userId);
@@ -374,9 +369,9 @@ namespace web_trunk.Web.Framework.Website
             return ids.Distinct().ToArray();
         }
 
-        public static async Task<long[]> GetUserFriendsByPage(long userId, int pageNumber, int limit)
+        private static async Task<long[]> GetUserFriendsByPage003(long userId, int pageNumber, int limit)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             var ids = new List<long>();
             await using var command = new NpgsqlCommand("SELECT Friend.UserID, Friend.TargetID FROM Friend WHERE IsFriend = TRUE AND (UserID = @userId OR TargetID = @userId) LIMIT @limit OFFSET ((@pageNumber - 1) * @limit)", database);
             command.Parameters.AddWithValue("userId", userId);
@@ -389,9 +384,9 @@ namespace web_trunk.Web.Framework.Website
             return ids.Distinct().ToArray();
         }
 
-        public static async Task<IEnumerable<long>> GetUserFriendRequestsByPage(long userId, int pageNumber, int limit)
+        private static async Task<IEnumerable<long>> GetUserFriendRequestsByPage003(long userId, int pageNumber, int limit)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             await using var command = new NpgsqlCommand("SELECT UserId FROM FriendRequests WHERE TargetId = @userId  LIMIT @limit OFFSET ((@pageNumber - 1) * @limit)", database);
             command.Parameters.AddWithValue("userId", userId);
             command.Parameters.AddWithValue("pageNumber", pageNumber);
@@ -401,7 +396,7 @@ namespace web_trunk.Web.Framework.Website
             while (await reader.ReadAsync()) list.Add((long)reader["UserId"]);
             return list;
         }
-        public static async Task<List<long>> GetHomePageSortedFriends(long userId)
+        private static async Task<List<long>> GetHomePageSortedFriends003(long userId)
         {
             var friendIds = new List<long>();
             long[] internalFriendIds = await GetUserFriends(userId);
@@ -412,7 +407,7 @@ namespace web_trunk.Web.Framework.Website
             return friendIds;
         }
 
-        public static List<long> GetNewest9Friends(long userId)
+        private static List<long> GetNewest9Friends003(long userId)
         {
             var friendIds = new List<long>();
             long[] internalFriendIds = GetUserFriends(userId).Result;
@@ -423,12 +418,12 @@ namespace web_trunk.Web.Framework.Website
             return friendIds;
         }
 
-        public static async Task<bool> IsUserAtMaxFriends(long userId)
+        private static async Task<bool> IsUserAtMaxFriends003(long userId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             await using var command = new NpgsqlCommand("SELECT COUNT(*) FROM Friend WHERE (UserID = @userId OR TargetID = @userId) AND IsFriend = TRUE", database);
             command.Parameters.AddWithValue("userId", userId);
-            return (int)(long)await command.ExecuteScalarAsync() >= Configuration.MinRestrictedFriendsAmount;
+            return (int)(long)await command.ExecuteScalarAsync() >= Settings.MinRestrictedFriendsAmount;
         }
     }
 }

@@ -3,7 +3,6 @@ using Npgsql;
 using System.Timers;
 using System.Text.Json;
 using System.Data;
-using Models = web_trunk.Web.Framework.Website.Models;
 using web_trunk.Web.Framework.Models;
 using System.Diagnostics;
 using System.Net.Sockets;
@@ -13,23 +12,18 @@ using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Http;
 namespace web_trunk.Web.Framework.Website
 {
-    public class RequestFramework : ControllerBase {
+    public partial class RequestFramework {
     } 
     [ApiController]
     [Route("/")]
-    public class GameFramework : ControllerBase
+    public partial class GameFramework : ControllerBase
     {
-        public static Dictionary<string, int> CurrentGameServerPorts = [];
-        public static Dictionary<long, string> CurrentPlaceIdsInUse = [];
-        public static Dictionary<string, Process> CurrentRCCInstancesInUse = [];
-        public static Dictionary<long, long> CurrentPlayersInGame = [];
-        public static Dictionary<long, GameAuthTicket> GameAuthTickets = [];
 
         public static async Task<IEnumerable<object>> GetAllGames()
         {
             var games = new List<dynamic>();
-            using var database = Configuration.Database.DataSource.OpenConnection();
-            await using var command = new NpgsqlCommand("SELECT Asset.CreatorType, Asset.Name, Asset.IsForSale, Asset.CreatedAt, Asset.Hits, Asset.Sales, Asset.Description, Asset.ID, Asset.Genre, Users.ID AS GroupCreator, Users.Username, Asset.IsPublicDomain, Asset.IsVIP, Asset.MaxPlayers FROM Asset INNER JOIN Users ON Users.ID = Asset.CreatorID WHERE Asset.AssetTypeID = 9", database);
+            using var database = DatabaseFramework.connection;
+            await using var command = new NpgsqlCommand("SELECT Asset.CreatorType, Asset.Name, Asset.IsForSale, Asset.Created AS CreatedAt, Asset.Hits, Asset.Sales, Asset.Description, Asset.ID, Asset.Genre, Users.ID AS GroupCreator, Users.Username, Asset.IsPublicDomain, Asset.IsVIP, Asset.MaxPlayers FROM assets Asset INNER JOIN Users ON Users.ID = Asset.OwnerUserId WHERE Asset.Type = 9", database);
             await using var reader = await command.ExecuteReaderAsync();
             while (await reader.ReadAsync())
             {
@@ -53,8 +47,8 @@ namespace web_trunk.Web.Framework.Website
 
         public static object GetUserGames(long userId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
-            using var command = new NpgsqlCommand("SELECT Asset.ID, Asset.Name, Asset.Description, CreatedAt, Users.Username FROM Asset INNER JOIN Users ON Users.ID = Asset.CreatorID WHERE Asset.CreatorID = @userId AND Asset.AssetTypeID = 9", database);
+            using var database = DatabaseFramework.connection;
+            using var command = new NpgsqlCommand("SELECT Asset.ID, Asset.Name, Asset.Description, Created AS CreatedAt, Users.Username FROM assets Asset INNER JOIN Users ON Users.ID = Asset.OwnerUserId WHERE Asset.OwnerUserId = @userId AND Asset.Type = 9", database);
             command.Parameters.AddWithValue("userId", userId);
             using var reader = command.ExecuteReader();
             var creations = new List<dynamic>();
@@ -114,8 +108,8 @@ namespace web_trunk.Web.Framework.Website
 
         public static string GetPlaceName(long placeId)
         {
-            using var database = Configuration.Database.DataSource.OpenConnection();
-            using var command = new NpgsqlCommand("SELECT Name From Asset WHERE ID = @placeId", database);
+            using var database = DatabaseFramework.connection;
+            using var command = new NpgsqlCommand("SELECT Name From assets WHERE ID = @placeId", database);
             command.Parameters.AddWithValue("placeId", placeId);
             using var reader = command.ExecuteReader();
             while (reader.Read()) return (string)reader["Name"];
@@ -127,20 +121,21 @@ namespace web_trunk.Web.Framework.Website
         [HttpPost("uploadplace")]
         public async Task<IActionResult> UploadPlace([FromForm] IFormFile file, [FromForm] string name, [FromForm] string description)
         {
-            if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return new JsonResult(new Dictionary<string, dynamic>()
+            if (!UserFramework.IsLoggedIn(Request)) return new JsonResult(new Dictionary<string, dynamic>()
             {
                 {"success", false }
             });
-            using var database = Configuration.Database.DataSource.OpenConnection();
-            var inventoryItemId = await AssetHandler.CreateAssetFramework(long.Parse(HttpContext.User.Claims.FirstOrDefault().Subject.Name), AssetFramework.AssetType9.Place);
-            using var newFileStream = System.IO.File.Create($"{Configuration.DataHostPath}/places/{System.IO.Path.GetFileName(name)}.rbxlx");
-            using var newDataStream = System.IO.File.Create($"{Configuration.DataHostPath}/places/data/{inventoryItemId}.rbxlx");
+            using var database = DatabaseFramework.connection;
+            var inventoryItemId = await AssetHandler.CreateAssetFramework((long)UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]), AssetType.Place);
+            using var newFileStream = System.IO.File.Create($"{Settings.DataHostPath}/places/{System.IO.Path.GetFileName(name)}.rbxlx");
+            using var newDataStream = System.IO.File.Create($"{Settings.DataHostPath}/places/data/{inventoryItemId}.rbxlx");
             file.CopyTo(newFileStream);
             file.CopyTo(newDataStream);
             newFileStream.Close();
             newDataStream.Close();
-            using var command = new NpgsqlCommand("UPDATE Asset SET Description = @description WHERE ID = @inventoryItemId", database);
-            command.Parameters.AddWithValue("description", description);
+            using var command = new NpgsqlCommand("UPDATE assets SET Name = @name, Description = @description WHERE ID = @inventoryItemId", database);
+            command.Parameters.AddWithValue("name", name);
+            command.Parameters.AddWithValue("description", description ?? "");
             command.Parameters.AddWithValue("inventoryItemId", inventoryItemId);
             command.ExecuteNonQuery();
             var response = new Dictionary<string, dynamic>()

@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 
 namespace web_trunk.Web.Framework.Website
 {
-    public class HashFramework : ControllerBase
+    public partial class HashFramework : ControllerBase
     {
         public static byte[] GenerateSalt() {
             byte[] salt = new byte[16];

@@ -12,18 +12,19 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Dapper;
 using web_trunk.Web.Framework.Logging;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Services;
 
 namespace web_trunk.Web.Framework.Website
 {
-    public class LoginFramework : ControllerBase
+    public partial class LoginFramework
     {
         /* Logout begin */
         // Browser logout
         [HttpPost("authentication/logout"), HttpGet("authentication/logout"), HttpOptions("authentication/logout")]
-        public IActionResult LogoutAndRefresh()
+        private IActionResult LogoutAndRefresh003()
         {
             string cookieErrorMessage = "";
             string cookie = CookieService.GetAuthCookie(Request, out bool CookieError);
@@ -47,7 +48,7 @@ namespace web_trunk.Web.Framework.Website
 
 
         [HttpGet("UserCheck/doesusernameexist")]
-        public object DoesUserNameExist(string username)
+        private object DoesUserNameExist003(string username)
         {
             return new
             {
@@ -69,18 +70,18 @@ namespace web_trunk.Web.Framework.Website
 
         // This route is requested at page load but we don't need to do anything or return anything.
         [HttpGet("account/signupredir")]
-        public IActionResult SignupRedirect()
+        private IActionResult SignupRedirect003()
         {
             return new JsonResult(new { });
         }
 
         
         [HttpGet("login")]
-        public IActionResult LoginRedirect() => RedirectToRoute("login");
+        private IActionResult LoginRedirect003() => RedirectToRoute("login");
 
         [HttpGet("my/avatar")]
         [HttpGet("my/character")]
-        public IActionResult AvatarRedirect() {
+        private IActionResult AvatarRedirect003() {
             return LocalRedirect("/avatar");
         }
 
@@ -88,7 +89,7 @@ namespace web_trunk.Web.Framework.Website
 
         [ValidateAntiForgeryToken] // Validates token before accepting form (which is the routes below)
         [HttpPost("NewLogin")]
-        public async Task<ActionResult> Login([FromForm] string username, [FromForm] string password, [FromForm] string submitLogin, [FromForm] string ReturnUrl)
+        private async Task<ActionResult> Login003([FromForm] string username, [FromForm] string password, [FromForm] string submitLogin, [FromForm] string ReturnUrl)
         {
             bool CookieError;
             string cookie = CookieService.GetAuthCookie(Request, out CookieError); // we're gonna have to handle some errors
@@ -106,7 +107,7 @@ namespace web_trunk.Web.Framework.Website
 
                 Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
                 dict.Add("@Username", Form["username"].ToString());
-                IEnumerable<dynamic> results = NpgsqlDatabase.RunQueryNonAsync("SELECT password FROM users WHERE username=@Username", dict);
+                IEnumerable<dynamic> results = DatabaseFramework.connection.Query("SELECT password FROM users WHERE username=@Username", dict);
                 if (results.Count() < 1) {
                     return LocalRedirect("/"); // There's not even a user
                 }
@@ -121,7 +122,7 @@ namespace web_trunk.Web.Framework.Website
                     // create session
                     dict = new Dictionary<string, dynamic>();
                     dict.Add("@Username", Form["username"].ToString());
-                    long userId = (long)(NpgsqlDatabase.RunQueryNonAsync($"SELECT userid FROM users WHERE username=(@Username) LIMIT 1", dict)).FirstOrDefault().userid;
+                    long userId = (long)(DatabaseFramework.connection.Query($"SELECT userid FROM users WHERE username=(@Username) LIMIT 1", dict)).FirstOrDefault().userid;
 
                     SessionService.CreateSession(userId);
                     Log.Information($"Successful login attempt from {ContextService.ConnectingIP}");
@@ -163,7 +164,7 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpGet("mobileapi/check-app-version")]
-        public ActionResult<object> CheckAppVersion(string appVersion) {
+        private ActionResult<object> CheckAppVersion003(string appVersion) {
             return new {
                 data = new {
                     UpgradeAction = "NoAction",
@@ -175,7 +176,7 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpPost("v2/login")]
-        public async Task<object> LoginMobile()
+        private async Task<object> LoginMobile003()
         {
             bool CookieError;
             string cookie = CookieService.GetAuthCookie(Request, out CookieError); // we're gonna have to handle some errors
@@ -197,7 +198,7 @@ namespace web_trunk.Web.Framework.Website
 
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@Username", username);
-            IEnumerable<dynamic> results = NpgsqlDatabase.RunQueryNonAsync("SELECT password FROM users WHERE username=@Username", dict);
+            IEnumerable<dynamic> results = DatabaseFramework.connection.Query("SELECT password FROM users WHERE username=@Username", dict);
 
             if (results.Count() < 1)
                 return LocalRedirect("/"); // There's not even a user
@@ -213,7 +214,7 @@ namespace web_trunk.Web.Framework.Website
                 // create session
                 dict = new Dictionary<string, dynamic>();
                 dict.Add("@Username", username);
-                long userId = (long)(NpgsqlDatabase.RunQueryNonAsync($"SELECT userid FROM users WHERE username=(@Username) LIMIT 1", dict)).FirstOrDefault().userid;
+                long userId = (long)(DatabaseFramework.connection.Query($"SELECT userid FROM users WHERE username=(@Username) LIMIT 1", dict)).FirstOrDefault().userid;
 
 
                 SessionService.CreateSession(userId);

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
+using Dapper;
 using web_trunk.Web.Framework.Logging;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Services;
@@ -15,11 +16,11 @@ namespace web_trunk.Web.Framework.Website
 {
     // SETTINGS: http://ip:port/account/settings
     // PROFILE: http://ip:port/users/settings/themes/profile
-    public class SettingsFramework : ControllerBase
+    public partial class SettingsFramework
     {
 
         [HttpGet("account/settings/settings-groups")]
-        public List<object> SettingsGroups()
+        private List<object> SettingsGroups003()
         {
             return new List<object>()
             {
@@ -88,30 +89,30 @@ namespace web_trunk.Web.Framework.Website
         }
 
         [HttpGet("account/settings/description")]
-        public async Task<object> GetAuthedUserDescription()
+        private async Task<object> GetAuthedUserDescription003()
         {
             if (UserFramework.IsLoggedIn(Request) == false)
                 return UserFramework.ReturnErrorCodeStatus();
 
             long userId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[UserIdentifiableSettings.RobloxAuthCookieName]);
-            return await NpgsqlDatabase.RunQuery("SELECT r.description FROM users as u INNER JOIN user_profiles as r on u.userid = r.userid WHERE u.userid = @userId", new Dictionary<string, dynamic>() { { "userId", userId } });
+            return await DatabaseFramework.connection.QueryAsync("SELECT r.description FROM users as u INNER JOIN user_profiles as r on u.userid = r.userid WHERE u.userid = @userId", new Dictionary<string, dynamic>() { { "userId", userId } });
         }
 
         [HttpPost("account/settings/description")]
-        public async Task<object> UpdateDescription([FromForm] string Description = "")
+        private async Task<object> UpdateDescription003([FromForm] string Description = "")
         {
             if (UserFramework.IsLoggedIn(Request) == false)
                 return UserFramework.ReturnErrorCodeStatus();
 
             long userId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[UserIdentifiableSettings.RobloxAuthCookieName]);
-            IEnumerable<dynamic> updated = await NpgsqlDatabase.RunQuery("UPDATE user_profiles set description = @description where userid = @userId RETURNING userid", new Dictionary<string, dynamic>() { { "description", Description ?? "" }, { "userId", userId } });
+            IEnumerable<dynamic> updated = await DatabaseFramework.connection.QueryAsync("UPDATE user_profiles set description = @description where userid = @userId RETURNING userid", new Dictionary<string, dynamic>() { { "description", Description ?? "" }, { "userId", userId } });
             if (updated.Count() == 1)
                 return Description;
             return null;
         }
 
         [HttpPost("v2/user/passwords/change")]
-        public async Task<IActionResult> ChangePassword([FromForm] string currentPassword, string newPassword)
+        private async Task<IActionResult> ChangePassword003([FromForm] string currentPassword, string newPassword)
         {
 
 
@@ -122,7 +123,7 @@ namespace web_trunk.Web.Framework.Website
 
             Log.Verbrose($"UserID {UserID}");
 
-            IEnumerable<dynamic> data = await NpgsqlDatabase.RunQuery("SELECT password FROM PUBLIC.users WHERE userid=@userId", new Dictionary<string, dynamic>() { { "userId", UserID } });
+            IEnumerable<dynamic> data = await DatabaseFramework.connection.QueryAsync("SELECT password FROM PUBLIC.users WHERE userid=@userId", new Dictionary<string, dynamic>() { { "userId", UserID } });
 
             CurrentUserPassword = data.FirstOrDefault().password;
 
@@ -135,7 +136,7 @@ namespace web_trunk.Web.Framework.Website
 
                 // update password
 
-                IEnumerable<dynamic> updated = await NpgsqlDatabase.RunQuery("UPDATE users SET password=@password WHERE userid=@userId RETURNING userid", new Dictionary<string, dynamic>() { { "password", HashFramework.Hash(newPassword) }, { "userId", UserID } });
+                IEnumerable<dynamic> updated = await DatabaseFramework.connection.QueryAsync("UPDATE users SET password=@password WHERE userid=@userId RETURNING userid", new Dictionary<string, dynamic>() { { "password", HashFramework.Hash(newPassword) }, { "userId", UserID } });
                 if(updated.Count() == 1)
                 {
                     // if the query is successful

@@ -3,12 +3,7 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 
 namespace web_trunk.Web.Pages.Games
 {
-    public class UploadTest : PageModel
+    public partial class UploadTest
     {
-      
-        public void OnGet()
-        {
-
-        }
     }
 }

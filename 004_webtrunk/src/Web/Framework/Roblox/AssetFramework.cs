@@ -1,14 +1,8 @@
 using Microsoft.AspNetCore.Mvc;
-using web_trunk.Web.Resources;
-using web_trunk.Web.Controllers;
 using Microsoft.Extensions.FileProviders;
 using Microsoft.AspNetCore.Http.Extensions;
-using web_trunk.Web.Responses;
-using web_trunk.Web.Formatters;
 using web_trunk.Web.Framework.Website;
 using web_trunk.Web.Framework.Repositories;
-using static web_trunk.Web.Framework.Roblox.FileSystemFramework;
-using web_trunk.Web.Renderers;
 using web_trunk.Web.Framework.Models;
 using System.Text.Json;
 using System.Text;
@@ -19,7 +13,6 @@ using web_trunk.Web.Framework;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.FileProviders.Physical;
 using NpgsqlTypes;
-using web_trunk.Schemas;
 using SixLabors.ImageSharp;
 
 namespace web_trunk.Web.Framework.Roblox;
@@ -44,19 +37,19 @@ public partial class AssetFramework : ControllerBase
 
     public static object GetAssetInfoById(long assetId)
     {
-        var connection = ConfigManager.GetDatabase.CreateConnection();
+        var connection = DatabaseFramework.connection;
         var command = connection.CreateCommand();
 
         command.Parameters.AddWithValue("assetId", assetId);
 
-        command.CommandText = /*lang=sql*/ $@"SELECT * FROM assets WHERE assetid = :assetId";
+        command.CommandText = /*lang=sql*/ $@"SELECT id, name, description, NULL, owneruserid, robuxprice, isforsale = 1, islimited, islimitedunique, NULL, NULL, NULL, type, creatortype, COALESCE(remaining, 0) FROM assets WHERE id = :assetId";
 
         var reader = command.ExecuteReader();
 
         if (!reader.HasRows)
         {
             reader.Close();
-            ConfigManager.GetDatabase.ReturnConnection(connection);
+            connection.Close();
             return null;
         }
 
@@ -80,7 +73,7 @@ public partial class AssetFramework : ControllerBase
             var renderType = GetRenderTypeForAsset((AssetType)assetType);
 
             reader.Close();
-            ConfigManager.GetDatabase.ReturnConnection(connection);
+            connection.Close();
 
             return new
             {
@@ -100,14 +93,14 @@ public partial class AssetFramework : ControllerBase
             };
         }
         
-        ConfigManager.GetDatabase.ReturnConnection(connection);
+        connection.Close();
 
         return null;
     }
 
-    public static async Task<bool> DoesAssetExist(long assetId)
+    private static async Task<bool> DoesAssetExist004(long assetId)
     {
-        var connection = (NpgsqlConnection)ConfigManager.GetDatabase.CreateConnection();
+        var connection = DatabaseFramework.connection;
         await connection.OpenAsync();
 
         var command = connection.CreateCommand();
@@ -118,14 +111,14 @@ public partial class AssetFramework : ControllerBase
 
         var result = await command.ExecuteScalarAsync();
 
-        ConfigManager.GetDatabase.ReturnConnection(connection);
+        connection.Close();
 
         return (bool)result;
     }
 
-    public static async Task<object> GetUserOwnedAssets(long userId)
+    private static async Task<object> GetUserOwnedAssets004(long userId)
     {
-        var connection = (NpgsqlConnection)ConfigManager.GetDatabase.CreateConnection();
+        var connection = DatabaseFramework.connection;
         await connection.OpenAsync();
 
         var command = connection.CreateCommand();
@@ -140,7 +133,7 @@ public partial class AssetFramework : ControllerBase
         {
             reader.Close();
             await connection.CloseAsync();
-            ConfigManager.GetDatabase.ReturnConnection(connection);
+            connection.Close();
             return null;
         }
 
@@ -163,7 +156,7 @@ public partial class AssetFramework : ControllerBase
         reader.Close();
 
         await connection.CloseAsync();
-        ConfigManager.GetDatabase.ReturnConnection(connection);
+        connection.Close();
 
         return new
         {
@@ -173,9 +166,9 @@ public partial class AssetFramework : ControllerBase
         };
     }
 
-    public static async Task<object> DoesUserOwnAsset(long userId, long assetId)
+    private static async Task<object> DoesUserOwnAsset004(long userId, long assetId)
     {
-        var connection = (NpgsqlConnection)ConfigManager.GetDatabase.CreateConnection();
+        var connection = DatabaseFramework.connection;
         await connection.OpenAsync();
 
         var command = connection.CreateCommand();
@@ -191,7 +184,7 @@ public partial class AssetFramework : ControllerBase
         {
             reader.Close();
             await connection.CloseAsync();
-            ConfigManager.GetDatabase.ReturnConnection(connection);
+            connection.Close();
             return null;
         }
 
@@ -217,7 +210,7 @@ public partial class AssetFramework : ControllerBase
         reader.Close();
 
         await connection.CloseAsync();
-        ConfigManager.GetDatabase.ReturnConnection(connection);
+        connection.Close();
 
         return data;
     }
@@ -232,7 +225,7 @@ public partial class AssetFramework : ControllerBase
 
     public static string GetAssetThumbnailImage(long assetId)
     {
-        var renderPath = Constants.GetPathFromAsset($"asset-thumbnails/{assetId}.webp");
+        var renderPath = Path.Combine(Settings.AssetsPath, $"asset-thumbnails/{assetId}.webp");
         if (!System.IO.File.Exists(renderPath))
             return Assets.ErrorPng;
 
@@ -242,7 +235,7 @@ public partial class AssetFramework : ControllerBase
 
     public static async Task SavePlaceRender(long assetId, string base64)
     {
-        await System.IO.File.WriteAllBytesAsync($"{Host.AssetsDirectory}/place-thumbnails/{assetId}.webp", Convert.FromBase64String(base64));
+        await System.IO.File.WriteAllBytesAsync($"{Settings.AssetsPath}/place-thumbnails/{assetId}.webp", Convert.FromBase64String(base64));
     }
 
     public static async Task SaveAssetRender(long assetId, string base64)
@@ -251,17 +244,17 @@ public partial class AssetFramework : ControllerBase
 
         SixLabors.ImageSharp.Image image = SixLabors.ImageSharp.Image.Load(bytes);
 
-        var fs = new FileStream($"{Host.AssetsDirectory}/asset-thumbnails/{assetId}.webp", FileMode.Create);
+        var fs = new FileStream($"{Settings.AssetsPath}/asset-thumbnails/{assetId}.webp", FileMode.Create);
 
         await image.SaveAsWebpAsync(fs);
 
         fs.Close();
-        await image.DisposeAsync();
+        image.Dispose();
     }
 
     public static async Task<long> CreateAsset(IFormFile file, string name, string description, int assettype, long creatorid, long? robuxprice, string creatortype, bool isforSale, bool isLimited, bool isLimitedUnique, int? remaining)
     {
-        var connection = ConfigManager.GetDatabase.CreateConnection();
+        var connection = DatabaseFramework.connection;
 
         var command = connection.CreateCommand();
 
@@ -277,7 +270,7 @@ public partial class AssetFramework : ControllerBase
 
         if (result is null && (long)assetCount >= 3)
         {
-            ConfigManager.GetDatabase.ReturnConnection(connection);
+            connection.Close();
             return -1;
         }
 
@@ -295,7 +288,7 @@ public partial class AssetFramework : ControllerBase
             fileBytes = ms.ToArray();
         }
 
-        await System.IO.File.WriteAllBytesAsync($"{Host.AssetsDirectory}/assets/{newAssetId}", fileBytes);        
+        await System.IO.File.WriteAllBytesAsync($"{Settings.AssetsPath}/assets/{newAssetId}", fileBytes);        
 
         using var dbcmd = connection.CreateCommand();
 
@@ -337,7 +330,7 @@ public partial class AssetFramework : ControllerBase
         dbcmd.Parameters.AddWithValue("name", name);
         dbcmd.Parameters.AddWithValue("description", description);
 
-        string fileContents = System.IO.File.ReadAllText($"{Host.AssetsDirectory}/assets/{newAssetId}");
+        string fileContents = System.IO.File.ReadAllText($"{Settings.AssetsPath}/assets/{newAssetId}");
         
         dbcmd.Parameters.AddWithValue("hash", fileContents);
 
@@ -356,7 +349,7 @@ public partial class AssetFramework : ControllerBase
 
         var query = dbcmd.ExecuteScalar();
 
-        ConfigManager.GetDatabase.ReturnConnection(connection);
+        connection.Close();
 
         return (long)query;
     }
@@ -375,21 +368,21 @@ public partial class AssetFramework : ControllerBase
 
         if (assetversionid is not null)
         {
-            var renderPath = Constants.GetPathFromAsset(assetversionid.ToString());
+            var renderPath = Path.Combine(Settings.AssetsPath, assetversionid.ToString());
 
             if (!System.IO.File.Exists(renderPath))
             {
-                var connection = ConfigManager.GetDatabase.CreateConnection();
+                var connection = DatabaseFramework.connection;
 
                 var command = connection.CreateCommand();
 
                 command.Parameters.AddWithValue("assetId", assetversionid);
 
-                command.CommandText = /*lang=sql*/ $@"SELECT assettype FROM assets WHERE assetid = :assetId";
+                command.CommandText = /*lang=sql*/ $@"SELECT type FROM assets WHERE id = :assetId";
 
                 var queryResult = command.ExecuteScalar();
 
-                ConfigManager.GetDatabase.ReturnConnection(connection);
+                connection.Close();
 
                 #pragma warning disable
                 var renderType = GetRenderTypeForAsset((AssetType)(int)queryResult);

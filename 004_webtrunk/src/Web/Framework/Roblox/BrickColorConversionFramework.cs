@@ -7,6 +7,12 @@ public partial class BrickColorConversionFramework
         return $"{ConvertHexToString(RGB[0])}{ConvertHexToString(RGB[1])}{ConvertHexToString(RGB[2])}";
     }
 
+    // one colour channel (0-255) as two hexadecimal digits
+    private static string ConvertHexToString(int value)
+    {
+        return value.ToString("X2");
+    }
+
     public static object ConvertBrickColorIdToRgb(object brickColorId)
     {
         int[] rgb = new int[] { 163, 162, 165 }; // grey

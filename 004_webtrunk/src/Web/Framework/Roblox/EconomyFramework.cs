@@ -1,11 +1,13 @@
 using Microsoft.AspNetCore.Mvc;
+using web_trunk.Framework.Rendering;
 using Npgsql;
+using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Web.Framework.Roblox;
 
 [ApiController]
 [Route("/api/v1")]
-public class EconomyFramework : ControllerBase
+public partial class EconomyFramework : ControllerBase
 {
     [HttpGet("user/currency")]
     public async Task<object> JSON_GetUserCurrency()
@@ -38,9 +40,9 @@ public class EconomyFramework : ControllerBase
     {
         try
         {
-            var ownsAssetCode = Database._connection.CreateCommand();
+            var ownsAssetCode = DatabaseFramework.connection.CreateCommand();
             ownsAssetCode.CommandText =
-                "SELECT COUNT(*) FROM inventory WHERE owner = $1 AND (inventoryitemassetid = $2 OR server_asset = $2)";
+                "SELECT COUNT(*) FROM assets WHERE owneruserid = $1 AND (id = $2 OR name = $2::text)";
             ownsAssetCode.Parameters.AddWithValue(userId);
             ownsAssetCode.Parameters.AddWithValue(assetId);
             
@@ -110,7 +112,7 @@ public class EconomyFramework : ControllerBase
         try
         {
             {
-                var insertIntoInventory = Database._connection.CreateCommand();
+                var insertIntoInventory = DatabaseFramework.connection.CreateCommand();
                 insertIntoInventory.CommandText = "INSERT INTO inventory(inventoryitemassetid,itemtype,description,createdby,owner) VALUES($1,$2,$3,$4,$5)";
                     
                 insertIntoInventory.Parameters.AddWithValue(assetId);
@@ -125,7 +127,7 @@ public class EconomyFramework : ControllerBase
 
             // increment sales
             {
-                var insertIntoPurchaseLog = Database._connection.CreateCommand();
+                var insertIntoPurchaseLog = DatabaseFramework.connection.CreateCommand();
                 insertIntoPurchaseLog.CommandText = "UPDATE assetinfo SET sales = sales + 1 WHERE assetid = $1";
 
                 insertIntoPurchaseLog.Parameters.AddWithValue(assetId);
@@ -142,7 +144,7 @@ public class EconomyFramework : ControllerBase
             var hasPromotedReseller = assetInfo!.Data != null;
 
             {
-                var insertRevenueIntoDatabase = Database._connection.CreateCommand();
+                var insertRevenueIntoDatabase = DatabaseFramework.connection.CreateCommand();
                 insertRevenueIntoDatabase.CommandText =
                     "INSERT INTO purchaselog(assetid,typeofpurchase,assettype,amountpaid,time,advertisement,recipient,sender) VALUES($1,$2,$3,$4,$5,$6,$7,$8)";
 

@@ -1,57 +1,40 @@
 using Microsoft.AspNetCore.Mvc;
-using web_trunk.Server.Webserver.Controllers.Api;
 using Npgsql;
-using Roblox.Logging;
-using web_trunk.Internal.Database;
-using web_trunk.Internal.ErrorHandling;
-using web_trunk.Internal.Versioning;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Services;
-using web_trunk.Web.Website.Models.Presence;
 using System.Net;
 using System.Runtime;
-using Web.Presentation.Common;
-using web_trunk.Web.Website.Models.Asset;
-using Web.Presentation.Feature.Favorites.Interfaces;
-using web_trunk.Web.Website.Logic;
 using System.Web;
-using web_trunk.Web.Outlook.Controllers;
 using web_trunk.Web.Framework.Roblox;
-using web_trunk.Web.Website.Controllers;
-using web_trunk.Website.Grid;
-using web_trunk.Web.Sitetest2.Models.Users;
+
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    [ApiController]
-    [Route("/")]
-    public class RobloxApiFramework : ControllerBase
+    public partial class RobloxApiFramework : ControllerBase
     {
-
-        public static Dictionary<string, JoinTicket> currentJoinTickets = new();
 
         //this route only exists so versions without any colour data don't get a Permissions Denied error by default
         [HttpGet("/Asset/BodyColors.ashx")]
-        public async Task<IActionResult> RCC_GetBodyColours(long userId,string guid)
+        private async Task<IActionResult> RCC_GetBodyColours004(long userId,string guid)
         {
             if (guid != "RCC_ACCESS_GUID_PLACEHOLDER")
                 return StatusCode(StatusCodes.Status403Forbidden, "Permissions Denied");
-            var cfgurl = await Config.GetValue("CharacterFetchEndpoint");
+            var cfgurl = Settings.CharacterFetchEndpoint;
             return Redirect($"{cfgurl}/v1.1/avatar-fetch?userId={userId}");
             
         }
 
         [HttpGet("/Asset/CharacterFetch.ashx"), HttpGet("/v1.1/avatar-fetch")]
-        public async Task<object> GetCharacterAppearance(long userId, long placeId = 0) => await CharacterAppearance.LoadAppearanceData(userId, placeId);
+        private async Task<object> GetCharacterAppearance004(long userId, long placeId = 0) => await CharacterAppearance.LoadAppearanceData(userId, placeId);
 
 
         [HttpGet("/v1.1/game-start-info")]
-        public ActionResult<object> ReturnGameStartInfo(long universeId) => (Roblox.Grid.RCCService.PHP.Features.LoadPrivateServerStartInfo(Convert.ToInt32(universeId)));
+        private ActionResult<object> ReturnGameStartInfo004(long universeId) => (Roblox.Grid.RCCService.PHP.Features.LoadPrivateServerStartInfo(Convert.ToInt32(universeId)));
 
         [HttpGet("GetAllowedMD5Hashes")]
-        public ActionResult<object> RCC_ReturnMD5Hashes(string apiKey)
+        private ActionResult<object> RCC_ReturnMD5Hashes004(string apiKey)
         {
-            using (var dbConn = Roblox.Configuration.SqlConnectionProvider.GetConnection())
+            using (var dbConn = Website.DatabaseFramework.connection)
             {
                 using (var password = new NpgsqlCommand("select value as apikey from configuration where key = 'publishkey'", dbConn))
                 {
@@ -66,9 +49,9 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpGet("GetAllowedSecurityVersions")]
-        public object RCC_ReturnAllowedSecurityVersions(string apiKey)
+        private object RCC_ReturnAllowedSecurityVersions004(string apiKey)
         {
-            using (var dbConn = Roblox.Configuration.SqlConnectionProvider.GetConnection())
+            using (var dbConn = Website.DatabaseFramework.connection)
             {
                 using (var password = new NpgsqlCommand("select value as apikey from configuration where key = 'publishkey'", dbConn))
                 {
@@ -82,30 +65,17 @@ namespace web_trunk.Web.Framework.Roblox
             }
         }
 
-        [HttpPost("/v1.0/SequenceStatistics/AddToSequence")]
-        [HttpPost("/v1.1/Counters/Increment")]
-        [HttpPost("/v1.0/SequenceStatistics/BatchAddToSequencesV2")]
-        [HttpPost("v1.0/MultiIncrement")]
-        [HttpPost("/game/report-stats")]
-        [HttpGet("usercheck/show-tos")]
-        [HttpGet("notifications/signalr/negotiate")]
-        [HttpGet("notifications/negotiate")]
-        [HttpPost("v1.0/Refresh")]
-        [HttpPost("v2.0/Refresh")]
-        [HttpPost("v1/CreateOrUpdate")]
-        [HttpPost("v2/CreateOrUpdate")]
-        public OkResult TelemetryFunctions() => Ok();
 
         [Route("pe")]
         [HttpGet, HttpPost]
-        public StatusCodeResult PeTelemtry() => StatusCode(403);
+        private StatusCodeResult PeTelemtry004() => StatusCode(403);
 
 
         [HttpPost("user/multi-following-exists")]
         public ActionResult<object> ReturnMultiFollowing()
         {
             using StreamReader stream = new(Request.Body);
-            var jsonObject =  Json.Deserialize<Dictionary<string, object>>(stream.ReadToEnd());
+            var jsonObject =  Json.Deserialize<Dictionary<string, object>>(stream.ReadToEndAsync().Result);
             if (jsonObject !=  null)
             {
                 var userArray = (object[])jsonObject["targetUserIds"];
@@ -120,26 +90,26 @@ namespace web_trunk.Web.Framework.Roblox
         }
 
         [HttpGet("Persistence/GetBlobUrl.ashx")]
-        public string GetBlobUrl(long placeid, long userid) => Website.Utility.Configuration.GetValue("PlayerServicesEndpoint","http://localhost:50897")+"/Persistence/GetBlob.ashx?type=blobtest&BlobTest="+userid;
+        public string GetBlobUrl(long placeid, long userid) => Settings.PlayerServicesEndpoint+"/Persistence/GetBlob.ashx?type=blobtest&BlobTest="+userid;
 
         [HttpGet("latency-measurements/get-servers-to-ping")]
         public string ReturnServersToPing() => "";
 
         [HttpGet("/Game/ChatFilter.ashx")]
-        public string RCC_GetChatFilter() => "True";
+        private string RCC_GetChatFilter004() => "True";
 
 
         [HttpGet("Game/ClientPresence.ashx")]
-        public void ClientPresence() { }
+        private void ClientPresence004() { }
 
         [HttpPost("/presence/register-game-presence")]
-        public void RegisterGamePresence(long visitorId, long placeId, string gameId, string locationType)
+        private void RegisterGamePresence004(long visitorId, long placeId, string gameId, string locationType)
         {
             // game instance information is not stored
         }
 
         [HttpPost("/presence/register-absence")]
-        public void RegisterGamePresenceAbsence(long visitorId)
+        private void RegisterGamePresenceAbsence004(long visitorId)
         {
             // game instance information is not stored
         }
@@ -149,12 +119,12 @@ namespace web_trunk.Web.Framework.Roblox
         {
             try
             {
-                using var TicketCheckConn = Roblox.Configuration.SqlConnectionProvider.GetConnection();
+                using var TicketCheckConn = Website.DatabaseFramework.connection;
                 using var SelectionCmd = new NpgsqlCommand(@"SELECT users.id
-                                        FROM authtickets
+                                        FROM sessions
                                         INNER JOIN
-                                            users ON users.id = authtickets.userid
-                                        WHERE authtickets.ticket = @ticket", TicketCheckConn);
+                                            users ON users.id = sessions.id
+                                        WHERE sessions.authticket = @ticket", TicketCheckConn);
 SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"]);
                 using var SelectionRdr = SelectionCmd.ExecuteReader();
                 if (SelectionRdr.Has())
@@ -163,7 +133,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                     var userid = SelectionRdr.GetInt64OrNull("id").Value;
                     return new
                     {
-                        robux = Roblox.Economy.Currency.GetBalance(SelectionRdr.GetInt64OrNull("id").Value),
+                        robux = EconomyFramework.GetRobuxFromUserId(SelectionRdr.GetInt64OrNull("id").Value),
                         tickets = 0,
                         UserId = userid
 
@@ -181,9 +151,9 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         public async Task<object> GetDataStore(long placeId, string type, string scope)
         {
             var keysArray = new List<string>();
-            using (var conn = Roblox.Configuration.SqlConnectionProvider.GetConnection())
+            using (var conn = Website.DatabaseFramework.connection)
             {
-                using (var cmd = new NpgsqlCommand(@$"SELECT entries, COUNT(*) OVER () AS count, ""key"" FROM {await Roblox.Configuration.Client.GetValueAsync("DataStoreDatabaseName", "playerdatastores")} WHERE (placeid, scope, key) = (@placeid, @scope, @key)", conn))
+                using (var cmd = new NpgsqlCommand(@$"SELECT entries, COUNT(*) OVER () AS count, ""key"" FROM {Settings.DataStoreDatabaseName} WHERE (placeid, scope, key) = (@placeid, @scope, @key)", conn))
                 {
                     cmd.AddParameter("placeid", placeId);
                     cmd.AddParameter("scope", scope);
@@ -217,21 +187,21 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         [HttpPost("persistence/set")]
         public async Task<object> SetDataStore(long placeId, string key, string type, string scope, string target, int? valueLength)
         {
-            using (var conn = Roblox.Configuration.SqlConnectionProvider.GetConnection())
+            using (var conn = Website.DatabaseFramework.connection)
             {
-                using (var cmd = new NpgsqlCommand(@$"SELECT entries::jsonb, COUNT(*) OVER () AS count, ""key"" FROM {await Roblox.Configuration.Client.GetValueAsync("DataStoreDatabaseName", "playerdatastores")} WHERE (placeid, scope, key) = (@placeid, @scope, @key)", conn))
+                using (var cmd = new NpgsqlCommand(@$"SELECT entries::jsonb, COUNT(*) OVER () AS count, ""key"" FROM {Settings.DataStoreDatabaseName} WHERE (placeid, scope, key) = (@placeid, @scope, @key)", conn))
                 {
                     cmd.AddParameter("placeid", placeId);
                     cmd.AddParameter("scope", scope);
                     cmd.AddParameter("key", type);
                     using var rdr = cmd.ExecuteReader();
                     var hasNext = rdr.Has();
-                    using var insert = new NpgsqlCommand($@"INSERT INTO {(await Roblox.Configuration.Client.GetValueAsync("DataStoreDatabaseName", "playerdatastores"))} (placeid, entries, key, scope) VALUES (@placeid, @entries::jsonb, @key, @scope)", SqlConnectionProvider.GetConnection());
+                    using var insert = new NpgsqlCommand($@"INSERT INTO {(Settings.DataStoreDatabaseName)} (placeid, entries, key, scope) VALUES (@placeid, @entries::jsonb, @key, @scope)", Website.DatabaseFramework.connection);
                     insert.AddParameter("placeid", placeId);
                     insert.AddParameter("entries", key);
                     insert.AddParameter("key", type);
                     insert.AddParameter("scope", scope);
-                    var update = new NpgsqlCommand($@"UPDATE {await Roblox.Configuration.Client.GetValueAsync("DataStoreDatabaseName", "playerdatastores")} SET entries = @entries::jsonb WHERE (placeid, scope, key) = (@placeid, @scope, @key)", SqlConnectionProvider.GetConnection());
+                    var update = new NpgsqlCommand($@"UPDATE {Settings.DataStoreDatabaseName} SET entries = @entries::jsonb WHERE (placeid, scope, key) = (@placeid, @scope, @key)", Website.DatabaseFramework.connection);
                     update.AddParameter("placeid", placeId);
                     update.AddParameter("entries", key);
                     update.AddParameter("scope", scope);
@@ -254,9 +224,9 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         [HttpGet("user/get-friendship-count")]
         public async Task<object> GetFriendshipCount(long userId)
         {
-            using (var conn = Roblox.Configuration.SqlConnectionProvider.GetConnection())
+            using (var conn = Website.DatabaseFramework.connection)
             {
-                using (var getCountCmd = new NpgsqlCommand("SELECT COUNT(friends.id) FROM friends WHERE (senderid = @userid OR receiverid = @userid) AND status = 'Accepted'", conn))
+                using (var getCountCmd = new NpgsqlCommand("SELECT cardinality(friends) FROM user_friend WHERE user_id = @userid", conn))
                 {
                     getCountCmd.AddParameter("userid", userId);
                     using (var rdr = await getCountCmd.ExecuteReaderAsync())
@@ -284,14 +254,14 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
 
 
         [HttpGet("Game/LuaWebService/HandleSocialRequest.ashx")]
-        public async Task<IActionResult> HandleSocialRequest(string method, long playerId, long groupId, long userId)
+        private async Task<IActionResult> HandleSocialRequest004(string method, long playerId, long groupId, long userId)
         {
             switch (method)
             {
                 case "IsInGroup":
-                    if (groupId == Roblox.Configuration.Client.GetValue<int?>("OldModGroupId", null))
+                    if (groupId == Settings.OldModGroupId)
                     {
-                        using (var conn = Roblox.Configuration.SqlConnectionProvider.GetConnection())
+                        using (var conn = Website.DatabaseFramework.connection)
                         {
                             var groupService = new GroupsService();
                             var groupRoleModel = await groupService.GetRoleForUser(userId);
@@ -339,11 +309,11 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
 
 
             var baseUrl = HttpContext.Scheme() + "://" + HttpContext.Host();
-            return new
+            return Content(SignatureFramework.SignJsonResponseForClientFromPrivateKey(new
             {
                 ClientPort = 0,
                 MachineAddress = "localhost",
-                ServerPort = 53640,
+                ServerPort = Website.GameFramework.CurrentGameServerPorts[authticket.jobId],
                 PingUrl = "",
                 PingInterval = 120,
                 UserName = authticket.Character,
@@ -378,7 +348,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                 UsePortraitMode = false,
                 FollowUserId = 0,
                 characterAppearanceId = authticket.UserId
-            };
+            }));
         }
 
         [HttpGet("gametransactions/getpendingtransactions")]
@@ -388,10 +358,10 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         };
 
         [HttpGet("userblock/getblockedusers")]
-        public ActionResult<object> ReturnBlockedUsers(long userId, int page) => Config.GetValue("UseStaticData", false) ? new { status = 1, blockedUsers = new Dictionary<long, string>() } : BadRequest();
+        public ActionResult<object> ReturnBlockedUsers(long userId, int page) => Settings.UseStaticData ? new { status = 1, blockedUsers = new Dictionary<long, string>() } : BadRequest();
 
         [HttpGet("/game/PlaceLauncher.ashx"), HttpPost("/game/PlaceLauncher.ashx")]
-        public Task<object> GetPlaceLauncherForClient(long placeId)
+        private Task<object> GetPlaceLauncherForClient004(long placeId)
         {
             var baseUrl = HttpContext.Scheme() + "://" + HttpContext.Host();
             var ticket = currentJoinTickets.FirstOrDefault(t => t.Value != null && t.Value.PlaceId == placeId);
@@ -425,15 +395,15 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         public ActionResult<string> NegotiateAuthentication(string suggest) => suggest ?? string.Empty;
 
         [HttpPost("client-status/set")]
-        public bool SetClientStatusJoinJs() => true;
+        private bool SetClientStatusJoinJs004() => true;
 
         [HttpGet("login/RequestAuth.ashx")]
         public string RequestAuthForStudio() => HttpContext.Scheme() + "://" + HttpContext.Host() + "/Login/Negotiate.ashx";
 
         [HttpGet("game/GetCurrentUser.ashx")]
-        public ActionResult<object> ReturnCurrentUserId()
+        private ActionResult<object> ReturnCurrentUserId004()
         {
-            using var TicketCheckConn = Roblox.Configuration.SqlConnectionProvider.GetConnection();
+            using var TicketCheckConn = Website.DatabaseFramework.connection;
             using var SelectionCmd = new NpgsqlCommand("SELECT userid FROM authtickets WHERE ticket = @ticket", TicketCheckConn);
             SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"]);
             using var SelectionRdr = SelectionCmd.ExecuteReader();
@@ -443,16 +413,16 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         }
 
         [HttpGet("my/settings/json")]
-        public object ReturnSettingsJson() => new { };
+        private object ReturnSettingsJson004() => new { };
 
         [HttpPost("/game/validate-machine")]
         public string ValidateMachine() => "{\"success\":true,\"message\":\"\"}";
 
         [HttpGet("game/validate-place-join"), HttpGet("universes/validate-place-join")]
-        public string ValidatePlaceJoin(long originPlaceId, long destinationPlaceId) => "true";
+        private string ValidatePlaceJoin004(long originPlaceId, long destinationPlaceId) => "true";
 
         [HttpPost("moderation/filtertext")]
-        public ActionResult<object> FilterText_Old()
+        private ActionResult<object> FilterText_Old004()
         {
             var text = Request.HasFormContentType ? Request.Form["text"].ToString() : "";
             return new
@@ -463,7 +433,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         }
 
         [HttpPost("moderation/v2/filtertext")]
-        public ActionResult<object> FilterText_ChatFilterFunction()
+        private ActionResult<object> FilterText_ChatFilterFunction004()
         {
             var text = Request.HasFormContentType ? Request.Form["text"].ToString() : "";
             return new
@@ -474,10 +444,10 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         }
 
         [HttpGet("ownership/hasasset")]
-        public Task<bool> ReturnIfUserHasAsset(long assetId) => Task.FromResult(false);
+        private Task<bool> ReturnIfUserHasAsset004(long assetId) => Task.FromResult(false);
 
         [HttpGet("marketplace/productinfo")]
-        public object GetProductInfoMPS(long assetId) => new
+        private object GetProductInfoMPS004(long assetId) => new
         {
             AssetId = assetId,
             ProductId = assetId,
@@ -496,25 +466,25 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         };
 
         [HttpGet("games/start"), HttpPost("games/start")]
-        public void GameStartMobile(long placeid) { }
+        private void GameStartMobile004(long placeid) { }
 
         [HttpGet("install/GetInstallerCdns.ashx")]
-        public string ReturnInstallerCdns() => "{}";
+        private string ReturnInstallerCdns004() => "{}";
 
         [HttpGet("/install/unsupported.aspx")]
-        public bool IsSupported() => true;
+        private bool IsSupported004() => true;
 
         [HttpGet("/install/setup.ashx")]
-        public Task<IActionResult> ReturnSetup() => Task.FromResult<IActionResult>(NotFound());
+        private Task<IActionResult> ReturnSetup004() => Task.FromResult<IActionResult>(NotFound());
 
         [HttpGet("GetCurrentClientVersionUpload")]
-        public ActionResult<object> ReturnCurrentClientVersion(string binaryType) => NotFound();
+        private ActionResult<object> ReturnCurrentClientVersion004(string binaryType) => NotFound();
 
         [HttpGet("/Setting/Get/{type}"), HttpGet("/Setting/QuietGet/{type}")]
-        public ActionResult<object> RetrieveFFlags(string type) => new Dictionary<string, object>();
+        private ActionResult<object> RetrieveFFlags004(string type) => new Dictionary<string, object>();
 
         [HttpPost("/Error/Grid.ashx")]
-        public ActionResult UploadErrorFileToGrid(string filename) => Ok();
+        private ActionResult UploadErrorFileToGrid004(string filename) => Ok();
 
         [HttpGet("/game/players/{id:long}")]
         public ActionResult<object> RetrieveChatFilterStatusForPlayer(long id) => new
@@ -524,7 +494,8 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         };
 
         [HttpGet("/users/{id:long}/canmanage/{placeId:long}")]
-        public ActionResult<object> ReturnCanManage(long id, long placeId) => new
+        private ActionResult<object> ReturnCanManage004(long id, long placeId) => new
+
         {
             Success = true,
             CanManage = false

@@ -3,20 +3,13 @@ using System.Net;
 using System.ServiceModel;
 using System.Text;
 using Npgsql;
-using Roblox;
-using Roblox.Configuration;
-using Roblox.Economy;
-using Roblox.Grid.Models;
-using Roblox.Logging;
 using RCCServiceSoap;
-using web_trunk.Server.Webserver.Controllers.Api;
-using web_trunk.Internal.Database;
 using web_trunk.Web.Framework.Models;
-using web_trunk.Website.Grid;
+using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Web.Framework.Roblox
 {
-    public class SoapFramework : ControllerBase
+    public partial class SoapFramework : ControllerBase
     {
 
         public static async Task<string> PostToRcc(string URL, string XML, string SOAPAction)
@@ -82,21 +75,21 @@ namespace web_trunk.Web.Framework.Roblox
 
         public static async Task<object> RequestPlayer3DRender(long userId, int jobExpiration, string jobName)
         {
-            var baseUrl = Configuration.GetValue("BaseUrl", $"http://{Configuration.GetValue("GameBaseUrl", "localhost")}");
-            using (var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}")))
+            var baseUrl = Settings.BaseUrl;
+            using (var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}")))
             {
                 var job = JsonObject.Create(new
                 {
                     script = RenderScripts.GenerateThumbnailScript("PlayerThumbnail.lua",
                     new Dictionary<string, dynamic>() {
-                        { "{{FPSCAP}}" , Configuration.GetValue("RenderFPS","30")},
-                        { "{{RANDOMIZE}}" , Configuration.GetValue("SourceRandomization",false)},
-                        { "{{RENDERENDPOINT}}" , $"http://{Configuration.GetValue("RenderEndpointUrl", "localhost:1000")}/PlayerCallback?userId={userId}&jobId={jobName}&imgsize=420x420"},
+                        { "{{FPSCAP}}" , Settings.RenderFPS},
+                        { "{{RANDOMIZE}}" , Settings.SourceRandomization},
+                        { "{{RENDERENDPOINT}}" , $"http://{Settings.RenderEndpointUrl}/PlayerCallback?userId={userId}&jobId={jobName}&imgsize=420x420"},
                         { "{{POSX}}" , "2.3"},
                         { "{{BASEURL}}" ,baseUrl},
                         { "{{USERID}}" , userId },
                         { "{{ASSETMANAGERURL}}" , false },
-                        { "{{LOCALRENDERREGISTRY}}" , Roblox.Grid.Integrations.Roblox.BuildersClub.WebsiteFeatures.GetUserMembershipType(userId) >= Roblox.Grid.RCCService.PHP.Models.BCOptions.TBC},
+                        { "{{LOCALRENDERREGISTRY}}" , UserFramework.GetUserMembershipInt(userId) >= (int)MembershipType.TurboBuildersClub},
                     }),
                     expirationInSeconds = (int)jobExpiration,
                     characterAppearance = $"{baseUrl}/Asset/CharacterFetch.ashx?userId={userId}",
@@ -139,12 +132,12 @@ namespace web_trunk.Web.Framework.Roblox
             string jobName)
         {
             var keyValuePairs = new Dictionary<string, dynamic>() {
-                { "{{FPSCAP}}" , Configuration.GetValue("RenderFPS","30")},
-                { "{{RANDOMIZE}}" , Configuration.GetValue("SourceRandomization",false)},
-                { "{{RENDERENDPOINT}}" , $"http://{Configuration.GetValue("RenderEndpointUrl", "localhost:1000")}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
+                { "{{FPSCAP}}" , Settings.RenderFPS},
+                { "{{RANDOMIZE}}" , Settings.SourceRandomization},
+                { "{{RENDERENDPOINT}}" , $"http://{Settings.RenderEndpointUrl}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
                 { "{{aid}}" , assetId },
             };
-            using (var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}")))
+            using (var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}")))
             {
                 return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
                 {
@@ -170,7 +163,7 @@ namespace web_trunk.Web.Framework.Roblox
                 AssetType.Pants => "Pants",
             };
 
-            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}"));
+            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
@@ -179,9 +172,9 @@ namespace web_trunk.Web.Framework.Roblox
                 cores = 4,
                 script = RenderScripts.GenerateThumbnailScript($"{renderType}.lua",
                 new Dictionary<string, dynamic>() {
-                    { "{{FPSCAP}}" , Configuration.GetValue("RenderFPS","30")},
-                    { "{{RANDOMIZE}}" , Configuration.GetValue("SourceRandomization",false)},
-                    { "{{RENDERENDPOINT}}" , $"http://{Configuration.GetValue("RenderEndpointUrl", "localhost:1000")}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
+                    { "{{FPSCAP}}" , Settings.RenderFPS},
+                    { "{{RANDOMIZE}}" , Settings.SourceRandomization},
+                    { "{{RENDERENDPOINT}}" , $"http://{Settings.RenderEndpointUrl}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
                     { "{{aid}}" , assetId },
                 }),
             }), RCCJOBCategory.AVATAR)).OpenJobResult;
@@ -196,7 +189,7 @@ namespace web_trunk.Web.Framework.Roblox
                 _ => "Gear"
             };
 
-            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}"));
+            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
@@ -205,9 +198,9 @@ namespace web_trunk.Web.Framework.Roblox
                 cores = 4,
                 script = RenderScripts.GenerateThumbnailScript($"{renderType}.lua",
                 new Dictionary<string, dynamic>() {
-                    { "{{FPSCAP}}" , Configuration.GetValue("RenderFPS","30")},
-                    { "{{RANDOMIZE}}" , Configuration.GetValue("SourceRandomization",false)},
-                    { "{{RENDERENDPOINT}}" , $"http://{Configuration.GetValue("RenderEndpointUrl", "localhost:1000")}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
+                    { "{{FPSCAP}}" , Settings.RenderFPS},
+                    { "{{RANDOMIZE}}" , Settings.SourceRandomization},
+                    { "{{RENDERENDPOINT}}" , $"http://{Settings.RenderEndpointUrl}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
                     { "{{aid}}" , assetId },
                 }),
             }), RCCJOBCategory.AVATAR)).OpenJobResult;
@@ -226,7 +219,7 @@ namespace web_trunk.Web.Framework.Roblox
                 _ => throw new Exception("wtf")
             };
 
-            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}"));
+            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
@@ -235,9 +228,9 @@ namespace web_trunk.Web.Framework.Roblox
                 cores = 4,
                 script = RenderScripts.GenerateThumbnailScript($"Avatar{renderType}.lua",
                 new Dictionary<string, dynamic>() {
-                    { "{{FPSCAP}}" , Configuration.GetValue("RenderFPS","30")},
-                    { "{{RANDOMIZE}}" , Configuration.GetValue("SourceRandomization",false)},
-                    { "{{RENDERENDPOINT}}" , $"http://{Configuration.GetValue("RenderEndpointUrl", "localhost:1000")}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
+                    { "{{FPSCAP}}" , Settings.RenderFPS},
+                    { "{{RANDOMIZE}}" , Settings.SourceRandomization},
+                    { "{{RENDERENDPOINT}}" , $"http://{Settings.RenderEndpointUrl}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
                     { "{{aid}}" , assetId },
                 }),
             }), RCCJOBCategory.AVATAR)).OpenJobResult;
@@ -246,7 +239,7 @@ namespace web_trunk.Web.Framework.Roblox
         public static async Task<string> RequestGearRender(long assetId, int jobExpiration,
             string jobName)
         {
-            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}"));
+            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
@@ -255,9 +248,9 @@ namespace web_trunk.Web.Framework.Roblox
                 cores = 4,
                 script = RenderScripts.GenerateThumbnailScript($"Gear.lua",
                 new Dictionary<string, dynamic>() {
-                    { "{{FPSCAP}}" , Configuration.GetValue("RenderFPS","30")},
-                    { "{{RANDOMIZE}}" , Configuration.GetValue("SourceRandomization",false)},
-                    { "{{RENDERENDPOINT}}" , $"http://{Configuration.GetValue("RenderEndpointUrl", "localhost:1000")}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
+                    { "{{FPSCAP}}" , Settings.RenderFPS},
+                    { "{{RANDOMIZE}}" , Settings.SourceRandomization},
+                    { "{{RENDERENDPOINT}}" , $"http://{Settings.RenderEndpointUrl}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
                     { "{{aid}}" , assetId },
                 }),
             }), RCCJOBCategory.AVATAR)).OpenJobResult;
@@ -266,7 +259,7 @@ namespace web_trunk.Web.Framework.Roblox
         public static async Task<string> RequestHeadRender(long assetId, int jobExpiration,
             string jobName)
         {
-            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}"));
+            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
@@ -275,9 +268,9 @@ namespace web_trunk.Web.Framework.Roblox
                 cores = 4,
                 script = RenderScripts.GenerateThumbnailScript("Head.lua",
                 new Dictionary<string, dynamic>() {
-                    { "{{FPSCAP}}" , Configuration.GetValue("RenderFPS","30")},
-                    { "{{RANDOMIZE}}" , Configuration.GetValue("SourceRandomization",false)},
-                    { "{{RENDERENDPOINT}}" , $"http://{Configuration.GetValue("RenderEndpointUrl", "localhost:1000")}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
+                    { "{{FPSCAP}}" , Settings.RenderFPS},
+                    { "{{RANDOMIZE}}" , Settings.SourceRandomization},
+                    { "{{RENDERENDPOINT}}" , $"http://{Settings.RenderEndpointUrl}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
                     { "{{aid}}" , assetId },
                 }),
             }), RCCJOBCategory.AVATAR)).OpenJobResult;
@@ -287,7 +280,7 @@ namespace web_trunk.Web.Framework.Roblox
         public static async Task<string> RequestClothingRender(long assetId, int jobExpiration,
             string jobName, string renderType)
         {
-            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}"));
+            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
@@ -296,9 +289,9 @@ namespace web_trunk.Web.Framework.Roblox
                 cores = 4,
                 script = RenderScripts.GenerateThumbnailScript($"{renderType}.lua",
                 new Dictionary<string, dynamic>() {
-                    { "{{FPSCAP}}" , Configuration.GetValue("RenderFPS","30")},
-                    { "{{RANDOMIZE}}" , Configuration.GetValue("SourceRandomization",false)},
-                    { "{{RENDERENDPOINT}}" , $"http://{Configuration.GetValue("RenderEndpointUrl", "localhost:1000")}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
+                    { "{{FPSCAP}}" , Settings.RenderFPS},
+                    { "{{RANDOMIZE}}" , Settings.SourceRandomization},
+                    { "{{RENDERENDPOINT}}" , $"http://{Settings.RenderEndpointUrl}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
                     { "{{aid}}" , assetId },
                 }),
             }), RCCJOBCategory.AVATAR)).OpenJobResult;
@@ -308,7 +301,7 @@ namespace web_trunk.Web.Framework.Roblox
         public static async Task<string> RequestPlaceRender(long assetId, int jobExpiration,
             string jobName)
         {
-            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}"));
+            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
@@ -316,23 +309,23 @@ namespace web_trunk.Web.Framework.Roblox
                 category = (int)RCCJOBCategory.RENDER_PLACE,
                 script = RenderScripts.GenerateThumbnailScript("PlaceRender.lua",
                 new Dictionary<string, dynamic>() {
-                    { "{{RENDERENDPOINT}}" , $"http://{Configuration.GetValue("RenderEndpointUrl", "localhost:1000")}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
+                    { "{{RENDERENDPOINT}}" , $"http://{Settings.RenderEndpointUrl}/AssetCallback?assetId={assetId}&jobId={jobName}&imgsize=420x420"},
                     { "{{anid}}" , assetId },
                 })
             }), RCCJOBCategory.RENDER_PLACE)).OpenJobResult;
         }
 
-        public static async Task<string> StartGameServer(int mainRCCPort, int networkServerPort, long placeId, int jobExpiration, string jobId, int MaxPlayers = 30)
+        private static async Task<string> StartGameServer004(int mainRCCPort, int networkServerPort, long placeId, int jobExpiration, string jobId, int MaxPlayers = 30)
         {
-            using var scriptCall = new NpgsqlCommand("SELECT script FROM gameservers WHERE placeid = @placeid AND port = @port LIMIT 1", Roblox.Configuration.SqlConnectionProvider.GetConnection());
+            using var scriptCall = new NpgsqlCommand("SELECT script FROM gameservers WHERE placeid = @placeid AND port = @port LIMIT 1", DatabaseFramework.connection);
             scriptCall.AddParameter("port", (int)networkServerPort);
             scriptCall.AddParameter("placeid", (long)placeId);
             string Script;
-            if (bool.Parse(Roblox.Configuration.GetValue("UseAlternativeServerPicker", "False")))
-                Script = $"\r\nsettings:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true)\r\nsettings.Diagnostics.LuaRamLimit = 0\r\nsettings().Network.PhysicsSend = 1 -- 1==RoundRobin\r\nsettings().Network.ExperimentalPhysicsEnabled = true\r\nsettings().Network.WaitingForCharacterLogRate = 100\r\nsettings().Diagnostics:SetFastLogEnabled(\"Network\", true)\r\npcall(function() game:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true) end)\r\npcall(function() settings().Physics.AllowSleep = true end)\r\npcall(function() game:SetPlaceID({placeId}, false) end)\r\n\r\nfunction waitForChild(parent, childName)\r\ndebugPrint(\"Waiting for child \" .. childName)\r\n\tif not parent:findFirstChild(childName) then\r\n\tdebug(\"Existing children under \" .. parent.Name .. \":\")\r\n\t\tlocal children = parent:GetChildren()\r\n\t\tfor i, v in pairs(children) do\r\n\t\tdebug(v.Name)\r\n\tend\r\n    local msg = \"Infinite yield possible while waiting for child named '\" .. childName .. \"' under '\" .. parent.Name .. \"'\"\r\n    warn(msg)\r\n\tend\r\n\tlocal res = parent:waitForChild(childName)\r\n\tif not res then error(\"Infinite yield failed\") end\t\r\n\tdebugPrint(\"Child \" .. childName .. \" found!\")\r\n\treturn res\r\nend\r\nfunction waitForProperty(instance, propertyName)\r\ndebugPrint(\"Waiting for property \" .. propertyName)\r\n\tif not instance[propertyName] then\r\n\t\tinstance.Changed:wait()\r\n\tend\r\nend\r\nnetwork = settings().Network\r\nlocal networkArgs = {{ \"udmux\", 53640, 0, {MaxPlayers}, 0, \"127.0.0.1\", 64989 }}\r\nlocal PlaceId = {placeId};\r\nlocal ClientPort = {mainRCCPort};\r\nlocal MachineAddress = \"{Roblox.Configuration.GetValue("GameBaseUrl", "localhost")}\";\r\nlocal UserId = game.Players.LocalPlayer.userId;\r\nlocal SuperSafeChat = false;\r\nlocal UserName = game.Players.LocalPlayer.Name;\r\nlocal CharacterAppearance = \"\";\r\nlocal ClientTicket = \"{web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Ticket}|0|{placeId}\";\r\nlocal MeasurementUrl = \"\";\r\nlocal DataCenterId = \"\";\r\nlocal UniverseId = \"\";\r\nlocal BrowserTrackerId = \"\";\r\nlocal UsePortraitMode = \"\";\r\nlocal FollowUserId = \"\";\r\nlocal characterAppearanceId = UserId;\r\nlocal guid = \"RCC_ACCESS_GUID_PLACEHOLDER\";\r\nlocal gameId = guid;\r\nlocal jobId = guid\r\nlocal baseUrl = \"{Roblox.Configuration.GetValue("BaseUrl", $"http://{Roblox.Configuration.GetValue("GameBaseUrl", "localhost")}").Replace("http://", "")}\";\r\nlocal ServerPort = {networkServerPort}\r\nlocal VisitorId = {web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Visitor};-- Missing: GetVisitorId\r\n\r\nGameAnalytics = false;\r\nFlagEditor = false;\r\nFastLogsEnabled = false;\r\nGameChat = false;\r\nreturn {placeId}, \"game\", 53640, 10, 60\r\n" + (await scriptCall.ExecuteScalarAsync());
+            if (bool.Parse(Settings.UseAlternativeServerPicker))
+                Script = $"\r\nsettings:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true)\r\nsettings.Diagnostics.LuaRamLimit = 0\r\nsettings().Network.PhysicsSend = 1 -- 1==RoundRobin\r\nsettings().Network.ExperimentalPhysicsEnabled = true\r\nsettings().Network.WaitingForCharacterLogRate = 100\r\nsettings().Diagnostics:SetFastLogEnabled(\"Network\", true)\r\npcall(function() game:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true) end)\r\npcall(function() settings().Physics.AllowSleep = true end)\r\npcall(function() game:SetPlaceID({placeId}, false) end)\r\n\r\nfunction waitForChild(parent, childName)\r\ndebugPrint(\"Waiting for child \" .. childName)\r\n\tif not parent:findFirstChild(childName) then\r\n\tdebug(\"Existing children under \" .. parent.Name .. \":\")\r\n\t\tlocal children = parent:GetChildren()\r\n\t\tfor i, v in pairs(children) do\r\n\t\tdebug(v.Name)\r\n\tend\r\n    local msg = \"Infinite yield possible while waiting for child named '\" .. childName .. \"' under '\" .. parent.Name .. \"'\"\r\n    warn(msg)\r\n\tend\r\n\tlocal res = parent:waitForChild(childName)\r\n\tif not res then error(\"Infinite yield failed\") end\t\r\n\tdebugPrint(\"Child \" .. childName .. \" found!\")\r\n\treturn res\r\nend\r\nfunction waitForProperty(instance, propertyName)\r\ndebugPrint(\"Waiting for property \" .. propertyName)\r\n\tif not instance[propertyName] then\r\n\t\tinstance.Changed:wait()\r\n\tend\r\nend\r\nnetwork = settings().Network\r\nlocal networkArgs = {{ \"udmux\", 53640, 0, {MaxPlayers}, 0, \"127.0.0.1\", 64989 }}\r\nlocal PlaceId = {placeId};\r\nlocal ClientPort = {mainRCCPort};\r\nlocal MachineAddress = \"{Settings.GameBaseUrl}\";\r\nlocal UserId = game.Players.LocalPlayer.userId;\r\nlocal SuperSafeChat = false;\r\nlocal UserName = game.Players.LocalPlayer.Name;\r\nlocal CharacterAppearance = \"\";\r\nlocal ClientTicket = \"{web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Ticket}|0|{placeId}\";\r\nlocal MeasurementUrl = \"\";\r\nlocal DataCenterId = \"\";\r\nlocal UniverseId = \"\";\r\nlocal BrowserTrackerId = \"\";\r\nlocal UsePortraitMode = \"\";\r\nlocal FollowUserId = \"\";\r\nlocal characterAppearanceId = UserId;\r\nlocal guid = \"RCC_ACCESS_GUID_PLACEHOLDER\";\r\nlocal gameId = guid;\r\nlocal jobId = guid\r\nlocal baseUrl = \"{Settings.BaseUrl.Replace("http://", "")}\";\r\nlocal ServerPort = {networkServerPort}\r\nlocal VisitorId = {web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Visitor};-- Missing: GetVisitorId\r\n\r\nGameAnalytics = false;\r\nFlagEditor = false;\r\nFastLogsEnabled = false;\r\nGameChat = false;\r\nreturn {placeId}, \"game\", 53640, 10, 60\r\n" + (await scriptCall.ExecuteScalarAsync());
             else
-                Script = $"settings:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true)\r\nsettings.Diagnostics.LuaRamLimit = 0\r\nsettings().Network.PhysicsSend = 1 -- 1==RoundRobin\r\nsettings().Network.ExperimentalPhysicsEnabled = true\r\nsettings().Network.WaitingForCharacterLogRate = 100\r\nsettings().Diagnostics:SetFastLogEnabled(\"Network\", true)\r\npcall(function() game:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true) end)\r\npcall(function() settings().Physics.AllowSleep = true end)\r\npcall(function() game:SetPlaceID({placeId}, false) end)\r\n\r\nfunction waitForChild(parent, childName)\r\ndebugPrint(\"Waiting for child \" .. childName)\r\n\tif not parent:findFirstChild(childName) then\r\n\tdebug(\"Existing children under \" .. parent.Name .. \":\")\r\n\t\tlocal children = parent:GetChildren()\r\n\t\tfor i, v in pairs(children) do\r\n\t\tdebug(v.Name)\r\n\tend\r\n    local msg = \"Infinite yield possible while waiting for child named '\" .. childName .. \"' under '\" .. parent.Name .. \"'\"\r\n    warn(msg)\r\n\tend\r\n\tlocal res = parent:waitForChild(childName)\r\n\tif not res then error(\"Infinite yield failed\") end\t\r\n\tdebugPrint(\"Child \" .. childName .. \" found!\")\r\n\treturn res\r\nend\r\nfunction waitForProperty(instance, propertyName)\r\ndebugPrint(\"Waiting for property \" .. propertyName)\r\n\tif not instance[propertyName] then\r\n\t\tinstance.Changed:wait()\r\n\tend\r\nend\r\nnetwork = settings().Network\r\nlocal networkArgs = {{ \"udmux\", 53640, 0, \"{MaxPlayers}\", 0, \"127.0.0.1\", 64989 }}\r\nlocal PlaceId = {placeId};\r\nlocal ClientPort = {mainRCCPort};\r\nlocal MachineAddress = \"{Roblox.Configuration.GetValue("GameBaseUrl", "localhost")}\";\r\nlocal UserId = game.Players.LocalPlayer.userId;\r\nlocal SuperSafeChat = false;\r\nlocal UserName = game.Players.LocalPlayer.Name;\r\nlocal CharacterAppearance = \"\";\r\nlocal ClientTicket = \"{web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Ticket}|0|{placeId}\";\r\nlocal MeasurementUrl = \"\";\r\nlocal DataCenterId = \"\";\r\nlocal UniverseId = \"\";\r\nlocal BrowserTrackerId = \"\";\r\nlocal UsePortraitMode = \"\";\r\nlocal FollowUserId = \"\";\r\nlocal characterAppearanceId = UserId;\r\nlocal guid = \"RCC_ACCESS_GUID_PLACEHOLDER\";\r\nlocal gameId = guid;\r\nlocal jobId = guid\r\nlocal baseUrl = \"{Roblox.Configuration.GetValue("BaseUrl", $"http://{Roblox.Configuration.GetValue("GameBaseUrl", "localhost")}").Replace("http://", "")}\";\r\nlocal ServerPort = {networkServerPort}\r\nlocal VisitorId = {web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Visitor}; -- Missing: GetVisitorId\r\n\r\nGameAnalytics = false;\r\nFlagEditor = false;\r\nFastLogsEnabled = false;\r\nGameChat = false;\r\nreturn {placeId}, \"game\", 53640, 10, 60\r\n";
-            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Configuration.GetValue("RCCRenderServiceAddress")}"));
+                Script = $"settings:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true)\r\nsettings.Diagnostics.LuaRamLimit = 0\r\nsettings().Network.PhysicsSend = 1 -- 1==RoundRobin\r\nsettings().Network.ExperimentalPhysicsEnabled = true\r\nsettings().Network.WaitingForCharacterLogRate = 100\r\nsettings().Diagnostics:SetFastLogEnabled(\"Network\", true)\r\npcall(function() game:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true) end)\r\npcall(function() settings().Physics.AllowSleep = true end)\r\npcall(function() game:SetPlaceID({placeId}, false) end)\r\n\r\nfunction waitForChild(parent, childName)\r\ndebugPrint(\"Waiting for child \" .. childName)\r\n\tif not parent:findFirstChild(childName) then\r\n\tdebug(\"Existing children under \" .. parent.Name .. \":\")\r\n\t\tlocal children = parent:GetChildren()\r\n\t\tfor i, v in pairs(children) do\r\n\t\tdebug(v.Name)\r\n\tend\r\n    local msg = \"Infinite yield possible while waiting for child named '\" .. childName .. \"' under '\" .. parent.Name .. \"'\"\r\n    warn(msg)\r\n\tend\r\n\tlocal res = parent:waitForChild(childName)\r\n\tif not res then error(\"Infinite yield failed\") end\t\r\n\tdebugPrint(\"Child \" .. childName .. \" found!\")\r\n\treturn res\r\nend\r\nfunction waitForProperty(instance, propertyName)\r\ndebugPrint(\"Waiting for property \" .. propertyName)\r\n\tif not instance[propertyName] then\r\n\t\tinstance.Changed:wait()\r\n\tend\r\nend\r\nnetwork = settings().Network\r\nlocal networkArgs = {{ \"udmux\", 53640, 0, \"{MaxPlayers}\", 0, \"127.0.0.1\", 64989 }}\r\nlocal PlaceId = {placeId};\r\nlocal ClientPort = {mainRCCPort};\r\nlocal MachineAddress = \"{Settings.GameBaseUrl}\";\r\nlocal UserId = game.Players.LocalPlayer.userId;\r\nlocal SuperSafeChat = false;\r\nlocal UserName = game.Players.LocalPlayer.Name;\r\nlocal CharacterAppearance = \"\";\r\nlocal ClientTicket = \"{web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Ticket}|0|{placeId}\";\r\nlocal MeasurementUrl = \"\";\r\nlocal DataCenterId = \"\";\r\nlocal UniverseId = \"\";\r\nlocal BrowserTrackerId = \"\";\r\nlocal UsePortraitMode = \"\";\r\nlocal FollowUserId = \"\";\r\nlocal characterAppearanceId = UserId;\r\nlocal guid = \"RCC_ACCESS_GUID_PLACEHOLDER\";\r\nlocal gameId = guid;\r\nlocal jobId = guid\r\nlocal baseUrl = \"{Settings.BaseUrl.Replace("http://", "")}\";\r\nlocal ServerPort = {networkServerPort}\r\nlocal VisitorId = {web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Visitor}; -- Missing: GetVisitorId\r\n\r\nGameAnalytics = false;\r\nFlagEditor = false;\r\nFastLogsEnabled = false;\r\nGameChat = false;\r\nreturn {placeId}, \"game\", 53640, 10, 60\r\n";
+            using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobId, Json.Serialize(new
 
             {

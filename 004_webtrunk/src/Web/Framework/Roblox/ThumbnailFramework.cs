@@ -5,13 +5,12 @@ using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
 using web_trunk.Framework.Rendering;
 using web_trunk.Web.Framework.Models;
-using web_trunk.Web.Framework.Rendering;
 using Rectangle = SixLabors.ImageSharp.Rectangle;
 
 namespace web_trunk.Web.Framework.Roblox;
 
 [Route("/")]
-public class ThumbnailFramework : ControllerBase
+public partial class ThumbnailFramework : ControllerBase
 {
     public static async Task<string> GetResizedImageFromBase64(string base64, int newX, int newY)
     {
@@ -37,7 +36,7 @@ public class ThumbnailFramework : ControllerBase
         if (gameInfo == null)
             return new NotFoundResult();
         
-        return new RedirectResult(gameInfo.ImageUrl);
+        return File(Convert.FromBase64String(gameInfo.ImageUrl.Split(',')[1]), "image/webp");
     }
 
     [Microsoft.AspNetCore.Mvc.HttpGet("Thumbs/Avatar.ashx")]
@@ -48,7 +47,7 @@ public class ThumbnailFramework : ControllerBase
         if (userFaceUrl == null)
             return new NotFoundResult();
         
-        return new RedirectResult("https://www.game-portal.example" + userFaceUrl);
+        return new RedirectResult(Settings.AssetsBucketUrl + userFaceUrl);
     }
 
     [Microsoft.AspNetCore.Mvc.HttpGet("thumbs/asset.ashx")]
@@ -60,7 +59,7 @@ public class ThumbnailFramework : ControllerBase
             return new NotFoundResult();
 
         return new RedirectResult(
-            $"https://www.game-portal.example/asset/?id={assetid}&width={x ?? 420}&height={y ?? 420}&aspect=false");
+            $"{Settings.BaseUrl}/asset/?id={assetid}&width={x ?? 420}&height={y ?? 420}&aspect=false");
     }
 
     [Microsoft.AspNetCore.Mvc.HttpGet("asset-thumbnail/json")]
@@ -79,7 +78,7 @@ public class ThumbnailFramework : ControllerBase
             Url = $"/asset/?id={assetId}&width=420&height=420&aspect=false",
             Final = assetInfo.moderationStatus == 1,
             FinalLocationUrl =
-                $"https://www.game-portal.example/asset/?id={assetId}&width=420&height=420&aspect=false",
+                $"{Settings.BaseUrl}/asset/?id={assetId}&width=420&height=420&aspect=false",
             Completed = assetInfo.moderationStatus == 1,
             TargetId = assetId,
             State = assetInfo.moderationStatus switch

@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Npgsql;
-using Roblox.Assets;
+using web_trunk.Framework.Rendering;
 using web_trunk.Web.Framework.Asset;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Website;
@@ -14,7 +14,7 @@ namespace web_trunk.Web.Framework.Website;
 
 [ApiController]
 [Route("/admin/")]
-public class AdminFramework : Controller
+public partial class AdminFramework : Controller
 {
     /// <summary>
     /// Gets all staff members
@@ -38,7 +38,7 @@ public class AdminFramework : Controller
     public async Task<IActionResult> UploadAsset([FromForm] IFormFile file, [FromForm] string name, [FromForm] string description,
         [FromForm] int assettype, [FromForm] long? creatorid, [FromForm] long? robuxprice, [FromForm] string creatortype, [FromForm] bool isForSale, [FromForm] bool isLimited, [FromForm] bool isLimitedUnique, [FromForm] int? remaining)
     {
-        var uid = UserFramework.GetUserIdFromCookie(HttpContext.Request.Cookies[".ROBLOSECURITY"]);
+        var uid = SessionHandler.GetUserIdFromSession(HttpContext.Request.Cookies[".ROBLOSECURITY"]) ?? 0;
 
         if (!(uid > 0))
             return Unauthorized();
@@ -57,7 +57,7 @@ public class AdminFramework : Controller
             await file.CopyToAsync(content);
 
             var id = await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, creatorid ?? 1, ms.ToArray(),
-                file.ContentType, true);
+                file.ContentType, true, robuxprice);
 
             return Ok();
         }
@@ -67,7 +67,7 @@ public class AdminFramework : Controller
             await file.CopyToAsync(content);
             
             var id = await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, creatorid ?? 1, content.ToArray(),
-                file.ContentType, true);
+                file.ContentType, true, robuxprice);
             
             return Ok();
         }
@@ -79,7 +79,7 @@ public class AdminFramework : Controller
     [HttpPost("asset/copy")]
     public async Task<IActionResult> CopyRobloxAsset([FromForm] long assetId, [FromForm] int? assetVersion)
     {
-        var uid = UserFramework.GetUserIdFromCookie(HttpContext.Request.Cookies[".ROBLOSECURITY"]);
+        var uid = SessionHandler.GetUserIdFromSession(HttpContext.Request.Cookies[".ROBLOSECURITY"]) ?? 0;
 
         if (!(uid > 0))
             return Unauthorized();
@@ -103,7 +103,7 @@ public class AdminFramework : Controller
     [HttpPost("asset/re-render")]
     public async Task<IActionResult> ReRenderAsset([FromForm] long assetId)
     {
-        var uid = UserFramework.GetUserIdFromCookie(HttpContext.Request.Cookies[".ROBLOSECURITY"]);
+        var uid = SessionHandler.GetUserIdFromSession(HttpContext.Request.Cookies[".ROBLOSECURITY"]) ?? 0;
 
         if (!(uid > 0))
             return Unauthorized();
@@ -121,12 +121,12 @@ public class AdminFramework : Controller
     [HttpPost("generate-invite-key")]
     public dynamic GenerateInviteKey()
     {
-       var uid = UserFramework.GetUserIdFromCookie(HttpContext.Request.Cookies[".ROBLOSECURITY"]);
+       var uid = SessionHandler.GetUserIdFromSession(HttpContext.Request.Cookies[".ROBLOSECURITY"]) ?? 0;
 
        if (!IsStaff(uid))
            return UserFramework.ReturnErrorCodeStatus();
 
-       var key = Encrypter.GenerateInviteKey();
+       var key = web_trunk.Web.Framework.InviteKeyFramework.GenerateInviteKey(uid);
 
        return key;
     }

@@ -9,18 +9,17 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
 using NpgsqlTypes;
-using web_trunk.Database;
 using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Web.Framework.Website;
 
 [ApiController]
 [Route("/My/")]
-public class AvatarFramework : Controller
+public partial class AvatarFramework : Controller
 {
     public static async Task SetPlayerAvatarType(long userId, string avatarType)
     {
-        using var avatarTypeCmd = new NpgsqlCommand("select * from avatars where userid=@uid", await DatabaseManager.GetConnectionAsync());
+        using var avatarTypeCmd = new NpgsqlCommand("select * from avatars where userid=@uid", DatabaseFramework.connection);
         avatarTypeCmd.Parameters.AddWithValue("uid", userId);
         using var avatarTypeReader = avatarTypeCmd.ExecuteReader();
 
@@ -33,7 +32,7 @@ public class AvatarFramework : Controller
             return;
         }
 
-        using var updateTypeCmd = new NpgsqlCommand("update avatars set avatartype=@avt where userid=@uid", await DatabaseManager.GetConnectionAsync());
+        using var updateTypeCmd = new NpgsqlCommand("update avatars set avatartype=@avt where userid=@uid", DatabaseFramework.connection);
         updateTypeCmd.Parameters.AddWithValue("avt", avatarType);
         updateTypeCmd.Parameters.AddWithValue("uid", userId);
         updateTypeCmd.ExecuteNonQuery();
@@ -41,7 +40,7 @@ public class AvatarFramework : Controller
 
     public static async Task<long[]> GetUserWearingAssets(long userId)
     {
-        using var assetsCmd = new NpgsqlCommand("select wearingassetids from avatars where userid=@uid", await DatabaseManager.GetConnectionAsync());
+        using var assetsCmd = new NpgsqlCommand("select wearingassetids from avatars where userid=@uid", DatabaseFramework.connection);
         assetsCmd.Parameters.AddWithValue("uid", userId);
         using var assetsReader = assetsCmd.ExecuteReader();
         
@@ -56,7 +55,7 @@ public class AvatarFramework : Controller
     {
         using var bodyCmd = new NpgsqlCommand(
             "select header,leftarm,rightarm,rightleg,leftleg,torso from avatars where userid=@uid",
-            DatabaseManager.GetConnection());
+            DatabaseFramework.connection);
         bodyCmd.Parameters.AddWithValue("uid", userId);
         using var bodyReader = bodyCmd.ExecuteReader();
         bodyReader.Read();
@@ -90,7 +89,7 @@ public class AvatarFramework : Controller
         if (!new[] { "header", "head", "leftarm", "rightarm", "leftleg", "rightleg", "torso", "feetcolorid", "lefthandcolorid" }.Contains(bodyType))
             return;
 
-        using var bodyTypeCmd = new NpgsqlCommand($"select * from avatars where userid=@uid", await DatabaseManager.GetConnectionAsync());
+        using var bodyTypeCmd = new NpgsqlCommand($"select * from avatars where userid=@uid", DatabaseFramework.connection);
         bodyTypeCmd.Parameters.AddWithValue("uid", userId);
         using var bodyTypeReader = bodyTypeCmd.ExecuteReader();
 
@@ -100,7 +99,7 @@ public class AvatarFramework : Controller
             return;
         }
 
-        using var updateBodyColorCmd = new NpgsqlCommand($"update avatars set {bodyType}=@bcid where userid=@uid", await DatabaseManager.GetConnectionAsync());
+        using var updateBodyColorCmd = new NpgsqlCommand($"update avatars set {bodyType}=@bcid where userid=@uid", DatabaseFramework.connection);
         updateBodyColorCmd.Parameters.AddWithValue("bcid", bodyColor);
         updateBodyColorCmd.Parameters.AddWithValue("uid", userId);
         updateBodyColorCmd.ExecuteNonQuery();
@@ -110,7 +109,7 @@ public class AvatarFramework : Controller
 
     public static string GetPlayerAvatarType(long userId)
     {
-        using var avatarTypeCmd = new NpgsqlCommand("select * from avatars where userid=@uid", DatabaseManager.GetConnection());
+        using var avatarTypeCmd = new NpgsqlCommand("select * from avatars where userid=@uid", DatabaseFramework.connection);
         avatarTypeCmd.Parameters.AddWithValue("uid", userId);
        
         using var avatarTypeReader = avatarTypeCmd.ExecuteReader();
@@ -129,12 +128,12 @@ public class AvatarFramework : Controller
     // of the player and makes the avatar r6.
     public static async Task InsertAvatarRowInDatabaseForUser(long userId, string avatarType = "R15")
     {
-        using var insertAvatarTypeCmd = new NpgsqlCommand($"insert into avatars(userid, wearingassetids, feetcolorid, lefthandcolorid, wearinganimations, head, leftarm, leftleg, rightleg, torso, rightarm, avatartype) values(@uid, @wa, @fci, @lhci, @wat, @hd,@l,@lg,@rlg,@tr,@ri,@at)", await DatabaseManager.GetConnectionAsync());
+        using var insertAvatarTypeCmd = new NpgsqlCommand($"insert into avatars(userid, wearingassetids, feetcolorid, lefthandcolorid, wearinganimations, header, leftarm, leftleg, rightleg, torso, rightarm, avatartype) values(@uid, @wa, @fci, @lhci, @wat, @hd,@l,@lg,@rlg,@tr,@ri,@at)", DatabaseFramework.connection);
         insertAvatarTypeCmd.Parameters.AddWithValue("uid", userId);
         insertAvatarTypeCmd.Parameters.AddWithValue("wa", new long[]{});
         insertAvatarTypeCmd.Parameters.AddWithValue("fci", 22);
         insertAvatarTypeCmd.Parameters.AddWithValue("lhci", 22);
-        insertAvatarTypeCmd.Parameters.AddWithValue("wat",new Dictionary<string, dynamic>{ {"walkAnimation", 10921269}, {"idleAnimation",10921300}, {"runAnimation", 10921262}, {"fallAnimation", 10921241},{"jumpAnimation", 10921266}});
+        insertAvatarTypeCmd.Parameters.AddWithValue("wat", NpgsqlDbType.Jsonb, JsonConvert.SerializeObject(new Dictionary<string, dynamic>{ {"walkAnimation", 10921269}, {"idleAnimation",10921300}, {"runAnimation", 10921262}, {"fallAnimation", 10921241},{"jumpAnimation", 10921266}}));
         insertAvatarTypeCmd.Parameters.AddWithValue("hd", 1);
         insertAvatarTypeCmd.Parameters.AddWithValue("l",1);
         insertAvatarTypeCmd.Parameters.AddWithValue("lg", 1);
@@ -251,9 +250,9 @@ public class AvatarFramework : Controller
     [HttpPost("Character/Equip")]
     public async Task<IActionResult> EquipItemOnAvatar([FromForm] long assetId)
     {
-        var uid = UserFramework.GetUserIdFromCookie(HttpContext.Request.Cookies[".ROBLOSECURITY"]);
+        var uid = UserFramework.GetUserIdFromCookie(HttpContext.Request.Cookies[".ROBLOSECURITY"]) is long id ? id : 0L;
         
-        using var sql = new NpgsqlCommand("select wearingassetids from avatars where userid=@uid", await DatabaseManager.GetConnectionAsync());
+        using var sql = new NpgsqlCommand("select wearingassetids from avatars where userid=@uid", DatabaseFramework.connection);
         sql.Parameters.AddWithValue("uid", uid);
         using var reader = sql.ExecuteReader();
         reader.Read();
@@ -278,7 +277,7 @@ public class AvatarFramework : Controller
             if (info != "head" && info != "gear")
                 arr = arr.Where((_, i) => arr[i] != assetId).ToArray();
             else if (info == "head")
-                arr = ClassicAssetSingleEquip.Replace(arr, 17);
+                arr = ClassicAssetSingleEquip.Replace(arr, 18);
             else if (info == "gear")
                 arr = ClassicAssetSingleEquip.Replace(arr, 19);
         }
@@ -306,7 +305,7 @@ public class AvatarFramework : Controller
             arr = arr.Distinct().ToArray();
         }
 
-        using var updateSql = new NpgsqlCommand("update avatars set wearingassetids=@ids where userid=@uid", await DatabaseManager.GetConnectionAsync());
+        using var updateSql = new NpgsqlCommand("update avatars set wearingassetids=@ids where userid=@uid", DatabaseFramework.connection);
         updateSql.Parameters.AddWithValue("ids", arr);
         updateSql.Parameters.AddWithValue("uid", uid);
         updateSql.ExecuteNonQuery();
@@ -322,14 +321,14 @@ public class AvatarFramework : Controller
         var requestBody = await r.ReadToEndAsync();
         var jsonBody = JsonConvert.DeserializeObject<dynamic>(requestBody);
 
-        var uid = UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]);
+        var uid = UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]) is long id ? id : 0L;
 
         if (!(uid > 0))
             return Unauthorized();
 
         using var renderCmd =
             new NpgsqlCommand("Select result from avatarrender where userid=@uid order by id limit 1",
-                await DatabaseManager.GetConnectionAsync());
+                DatabaseFramework.connection);
         renderCmd.Parameters.AddWithValue("uid", uid);
 
         dynamic RenderResult = renderCmd.ExecuteScalar() ?? "Complete";
@@ -359,7 +358,7 @@ public class AvatarFramework : Controller
                 using var sendAssetSql =
                     new NpgsqlCommand(
                         $"UPDATE avatars SET wearingassetids=@aid Where userid=@uid",
-                        DatabaseManager.GetConnection());
+                        DatabaseFramework.connection);
                 sendAssetSql.Parameters.AddWithValue("aid", idss);
                 sendAssetSql.Parameters.AddWithValue("uid", uid);
                 await sendAssetSql.ExecuteNonQueryAsync();
@@ -372,7 +371,7 @@ public class AvatarFramework : Controller
                     var bdy = ((JProperty)body).Name;
 
                     using var bodyColorCmd = new NpgsqlCommand($"UPDATE avatars SET {Convertctl100ToNormalBodyTypeColor(bdy)} = @bcid WHERE userid = @uid",
-                        DatabaseManager.GetConnection());
+                        DatabaseFramework.connection);
 
                     bodyColorCmd.Parameters.AddWithValue("bcid", Convert.ToInt32(body.First));
                     bodyColorCmd.Parameters.AddWithValue("uid", uid);

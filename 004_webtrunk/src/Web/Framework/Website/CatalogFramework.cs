@@ -1,12 +1,13 @@
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
 using web_trunk.Web.Framework.Models;
+using web_trunk.Web.Framework.Roblox;
 
 namespace web_trunk.Web.Framework.Website;
 
 [ApiController]
 [Route("/")]
-public class CatalogFramework : ControllerBase
+public partial class CatalogFramework : ControllerBase
 {
     public static Dictionary<long, long> currentAssetsBeingPurchased = new();
 
@@ -36,9 +37,9 @@ public class CatalogFramework : ControllerBase
                         CreatorTargetId = 1,
                         Name = "Roblox",
                     },
-                    Price = (long)x.robuxPrice,
-                    LowestPrice = (long)x.robuxPrice,
-                    LastUpdated = ((DateTime)x.lastUpdated).ToString("MM/dd/yyyy"),
+                    Price = (long)x.robuxprice,
+                    LowestPrice = (long)x.robuxprice,
+                    LastUpdated = ((DateTime)x.lastupdated).ToString("MM/dd/yyyy"),
                 }
         );
     }
@@ -70,7 +71,7 @@ public class CatalogFramework : ControllerBase
             Spotlight = new
             {
                 AssetId = 1,
-                ImageUrl = $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
+                ImageUrl = $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/400x400png.png",
                 Name = "cool",
             },
         };
@@ -108,7 +109,7 @@ public class CatalogFramework : ControllerBase
     )
     {
         long buyerUserId = await RequestFramework.GetAuthenticatedUserIdFromCookies(Request);
-        if (currentAssetsBeingPurchased.ContainsKey(productID))
+        if (currentAssetsBeingPurchased.ContainsKey(productID) || await EconomyFramework.DoesUserOwnAsset(buyerUserId, productID))
         {
             this.Response.StatusCode = 403;
             return new { errorMsg = "You already own this asset." };

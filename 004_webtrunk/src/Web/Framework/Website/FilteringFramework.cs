@@ -5,9 +5,9 @@ using Npgsql;
 
 namespace web_trunk.Web.Framework.Website;
 
-public class FilteringFramework : ControllerBase
+public partial class FilteringFramework : ControllerBase
 {
-    public static string[] ClientFilteredWords;
+    public static string[] ClientFilteredWords = []; // no word list ships with the parts: nothing is filtered until one is set
     public static string[] WebFilteredWords;
 
     public static bool IsFiltered(string Text, string? Password = null)

@@ -3,16 +3,10 @@ using Npgsql;
 
 namespace web_trunk.Web.Framework.Website;
 
-[ApiController]
-[Route("/")]
-public class FriendFramework : Controller
+public partial class FriendFramework
 {
-    public static readonly int FriendCap = 100;
-
-    public List<long> currentIdsSendingRequest;
-
     [HttpPost("api/friends/sendfriendrequest")]
-    public async Task<object> SendFriendRequest()
+    private async Task<object> SendFriendRequest004()
     {
         dynamic bodyObject = await RequestFramework.ParseBodyAsJson(Request);
         long myUserId = await RequestFramework.GetAuthenticatedUserIdFromCookies(Request);
@@ -156,7 +150,7 @@ public class FriendFramework : Controller
     }
 
     [HttpPost("api/friends/acceptfriendrequest")]
-    public async Task<object> AcceptFriendRequest()
+    private async Task<object> AcceptFriendRequest004()
     {
         dynamic bodyObject = await RequestFramework.ParseBodyAsJson(Request);
         long myUserId = await RequestFramework.GetAuthenticatedUserIdFromCookies(Request);
@@ -331,7 +325,7 @@ public class FriendFramework : Controller
     }
 
     [HttpPost("api/friends/removefriend")]
-    public async Task<object> RemoveFriend()
+    private async Task<object> RemoveFriend004()
     {
         long myUserId = await RequestFramework.GetAuthenticatedUserIdFromCookies(Request);
         dynamic bodyObject = await RequestFramework.ParseBodyAsJson(Request);
@@ -369,7 +363,7 @@ public class FriendFramework : Controller
     }
 
     [HttpGet("users/friends/list-json")]
-    public async Task<object> ListJsonFriends(
+    private async Task<object> ListJsonFriends004(
         int currentPage,
         string friendsType,
         int imgHeight,
@@ -386,13 +380,13 @@ public class FriendFramework : Controller
     }
 
     [HttpGet("search/users/avatar")]
-    public object UserAvatarSearch(bool isHeadshot, [FromQuery] IEnumerable<long> userIds)
+    private object UserAvatarSearch004(bool isHeadshot, [FromQuery] IEnumerable<long> userIds)
     {
         return userIds.Select(
             (x) =>
                 new
                 {
-                    AvatarUrl = $"{Config.baseUrl}/Thumbs/Avatar.ashx?x=100&y=100&userId={x}",
+                    AvatarUrl = $"{Settings.BaseUrl}/Thumbs/Avatar.ashx?x=100&y=100&userId={x}",
                     AvatarState = "Complete",
                     TargetId = x,
                 }
@@ -400,7 +394,7 @@ public class FriendFramework : Controller
     }
 
     [HttpGet("search/users/results")]
-    public async Task<object> UserResults(string keyword, int maxRows, int startIndex)
+    private async Task<object> UserResults004(string keyword, int maxRows, int startIndex)
     {
         return new
         {
@@ -430,19 +424,19 @@ public class FriendFramework : Controller
     }
 
     [HttpGet("search/users/metadata")]
-    public object SearchMetaData(string keyword)
+    private object SearchMetaData004(string keyword)
     {
         return new { Keyword = keyword, IsUserItemsFeatureEnabled = true };
     }
 
     [HttpGet("users/friends")]
-    public RedirectResult RedirectUsersNoIdFriends()
+    private RedirectResult RedirectUsersNoIdFriends004()
     {
         var userId = RequestFramework.GetAuthenticatedUserIdFromCookies(Request).Result;
         return Redirect($"/users/{(userId != null ? userId.ToString() : "")}/friends");
     }
 
-    public static async Task<bool> IsFriendRequestPending(long userId, long recipientId)
+    private static async Task<bool> IsFriendRequestPending004(long userId, long recipientId)
     {
         var reader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
@@ -466,7 +460,7 @@ public class FriendFramework : Controller
         return false;
     }
 
-    public static async Task<bool> IsReceivingFriendRequest(long userIdRecieving, long senderId)
+    private static async Task<bool> IsReceivingFriendRequest004(long userIdRecieving, long senderId)
     {
         var reader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
@@ -490,7 +484,7 @@ public class FriendFramework : Controller
         return false;
     }
 
-    public static async Task InsertFriendRowForUserId(long userId)
+    private static async Task InsertFriendRowForUserId004(long userId)
     {
         await GenericFramework.Insert(
             "INSERT INTO friends (userId, userFriends, friendRequestsInbound, friendRequestsOutbound) VALUES (@userId, ARRAY[0],ARRAY[0],ARRAY[0])",
@@ -506,7 +500,7 @@ public class FriendFramework : Controller
         );
     }
 
-    public static async Task<bool> IsFriendsWithUser(long userId, long targetId)
+    private static async Task<bool> IsFriendsWithUser004(long userId, long targetId)
     {
         var reader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
@@ -528,7 +522,7 @@ public class FriendFramework : Controller
         return false;
     }
 
-    public static async Task<int> GetUserFriendCount(long userId)
+    private static async Task<int> GetUserFriendCount004(long userId)
     {
         var reader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
@@ -548,7 +542,7 @@ public class FriendFramework : Controller
         return 0;
     }
 
-    public static async Task<long> GetUserFriendRequestCount(long userId)
+    private static async Task<long> GetUserFriendRequestCount004(long userId)
     {
         var reader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
@@ -568,7 +562,7 @@ public class FriendFramework : Controller
         return 0;
     }
 
-    public static async Task<long[]> GetUserFriends(long userId)
+    private static async Task<long[]> GetUserFriends004(long userId)
     {
         var reader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
@@ -586,7 +580,7 @@ public class FriendFramework : Controller
         return friends.ToArray();
     }
 
-    public static async Task<long[]> GetUserFriendsByPage(long userId, int pageNumber, int limit)
+    private static async Task<long[]> GetUserFriendsByPage004(long userId, int pageNumber, int limit)
     {
         var reader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
@@ -609,7 +603,7 @@ public class FriendFramework : Controller
         return friends.ToArray();
     }
 
-    public static async Task<IEnumerable<long>> GetUserFriendRequestsByPage(
+    private static async Task<IEnumerable<long>> GetUserFriendRequestsByPage004(
         long userId,
         int pageNumber,
         int limit
@@ -636,12 +630,12 @@ public class FriendFramework : Controller
         return friends.ToArray();
     }
 
-    public static List<long> GetNewest9Friends(long userId)
+    private static List<long> GetNewest9Friends004(long userId)
     {
         return new List<long>() { 1, 1, 1, 1, 1, 1, 1, 1, 1 };
     }
 
-    public static async Task<bool> IsUserAtMaxFriends(long userId)
+    private static async Task<bool> IsUserAtMaxFriends004(long userId)
     {
         var reader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",

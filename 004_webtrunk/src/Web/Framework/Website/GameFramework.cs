@@ -8,9 +8,7 @@ using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Web.Framework.Website;
 
-[ApiController]
-[Route("/")]
-public class GameFramework : ControllerBase
+public partial class GameFramework
 {
     public static Dictionary<string, int> CurrentGameServerPorts = new();
     public static Dictionary<long, string> CurrentPlaceIdsInUse = new();
@@ -18,7 +16,7 @@ public class GameFramework : ControllerBase
     public static Dictionary<long, long> CurrentPlayersInGame = new();
     public static Dictionary<long, GameAuthTicket> GameAuthTickets = new();
 
-    public static async Task<IEnumerable<object>> GetAllGames()
+    private static async Task<IEnumerable<object>> GetAllGames004()
     {
         var games = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM servers WHERE UPPER(gameType) = 'GAME' ORDER BY LOWER(displayName) ASC",
@@ -53,7 +51,7 @@ public class GameFramework : ControllerBase
                         Name = (string)games["displayName"],
                         PlaceId = (int)games["placeId"],
                         ThumbnailGameFile =
-                            $"{Config.baseUrl}/{Config.cdnBaseUrl}/{Config.assetsFolder}/gameThumbnails/{(int)serverId}.png",
+                            $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/{Settings.AssetsFolder}/gameThumbnails/{(int)serverId}.png",
                         TotalDownVotes = (long)games["downVotes"],
                         TotalUpVotes = (long)games["upVotes"],
                         PlaceVisitCount = (long)games["visits"],
@@ -63,7 +61,7 @@ public class GameFramework : ControllerBase
                         BuilderImageURL = (string)games["thumbnailUrl"],
                         Created = ((DateTime)games["created"]).ToString(),
                         Icon = null,
-                        Link = $"{Config.baseUrl}/games/{(int)games["placeId"]}/{Config.GetUrlTitle((string)games["displayName"])}",
+                        Link = $"{Settings.BaseUrl}/games/{(int)games["placeId"]}/{Uri.EscapeDataString((string)games["displayName"])}",
                         MaxPlayers = (int)games["maximumPlayersSupported"],
                         MinAge = 0,
                         Updated = ((DateTime)games["updated"]).ToString(),
@@ -84,7 +82,7 @@ public class GameFramework : ControllerBase
         return serializedGames;
     }
 
-    public static object GetUserGames(long userId)
+    private static object GetUserGames004(long userId)
     {
         var reader = GenericFramework.RetryReaderAsync(
             "SELECT * FROM servers WHERE creatorId = @creatorId ORDER BY updated DESC",
@@ -104,19 +102,19 @@ public class GameFramework : ControllerBase
                 {
                     agePolicyIsAllowed = true,
                     description = "No description available",
-                    expandedThumbnail = $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
+                    expandedThumbnail = $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/400x400png.png",
                     gamePageViews = 1,
                     placeId = (long)reader["placeId"],
                     placeName = (string)reader["displayName"],
                     isPlaceEnabled = true,
                     placeVisits = (long)reader["visits"],
                     position = 1,
-                    smallThumbnail = $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
+                    smallThumbnail = $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/400x400png.png",
                     thumbnail = new
                     {
                         final = true,
-                        retryUrl = $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
-                        url = $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
+                        retryUrl = $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/400x400png.png",
+                        url = $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/400x400png.png",
                     },
                     upVotes = (long)reader["upVotes"],
                     downVotes = (long)reader["downVotes"],
@@ -151,7 +149,7 @@ public class GameFramework : ControllerBase
                         agePolicyIsAllowed = true,
                         description = "No description available",
                         expandedThumbnail =
-                            $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
+                            $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/400x400png.png",
                         gamePageViews = 1,
                         placeId = 1,
                         placeName = "Baseplate",
@@ -159,13 +157,13 @@ public class GameFramework : ControllerBase
                         placeVisits = 1,
                         position = 1,
                         smallThumbnail =
-                            $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
+                            $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/400x400png.png",
                         thumbnail = new
                         {
                             final = true,
                             retryUrl =
-                                $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
-                            url = $"{Config.baseUrl}/{Config.cdnBaseUrl}/400x400png.png",
+                                $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/400x400png.png",
+                            url = $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/400x400png.png",
                         },
                         upVotes = 0,
                         downVotes = 0,
@@ -195,7 +193,7 @@ public class GameFramework : ControllerBase
         };
     }
 
-    public static void RemoveAllPlayersFromPlaceId(long placeId)
+    private static void RemoveAllPlayersFromPlaceId004(long placeId)
     {
         foreach (var x in GameFramework.CurrentPlayersInGame.Where((x) => x.Value == placeId))
         {
@@ -203,7 +201,7 @@ public class GameFramework : ControllerBase
         }
     }
 
-    public static void KillGameServer(long placeId)
+    private static void KillGameServer004(long placeId)
     {
         try
         {
@@ -212,7 +210,7 @@ public class GameFramework : ControllerBase
             {
                 (
                     System.Net.WebRequest.Create(
-                        $"{Config.baseUrl}/closegame?jobId={(long)GameFramework.CurrentGameServerPorts[placeId.ToString()]}"
+                        $"{Settings.BaseUrl}/closegame?jobId={(long)GameFramework.CurrentGameServerPorts[placeId.ToString()]}"
                     ) as HttpWebRequest
                 )?.GetResponse();
                 GameFramework.CurrentGameServerPorts.Remove(placeId.ToString());
@@ -227,14 +225,14 @@ public class GameFramework : ControllerBase
         finally { }
     }
 
-    public static long GetPlaceIdByJobId(string jobId)
+    private static long GetPlaceIdByJobId004(string jobId)
     {
         foreach (var key in GameFramework.CurrentGameServerPorts.Where((x) => x.Value == 53640))
             return long.Parse(key.Key);
         return -1; // -1 invalid game id, rccservice uses port 53640
     }
 
-    public static async Task<bool> IsUserInAGame(long userId)
+    private static async Task<bool> IsUserInAGame004(long userId)
     {
         var reader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM users WHERE userId = @userId LIMIT 1",
@@ -252,13 +250,13 @@ public class GameFramework : ControllerBase
         return false;
     }
 
-    public static long GetGamePlayerCount(long placeId)
+    private static long GetGamePlayerCount004(long placeId)
     {
         return 0;
     }
 
     [HttpPost("uploadplace")]
-    public async Task<IActionResult> UploadPlace(
+    private async Task<IActionResult> UploadPlace004(
         [FromForm] IFormFile file,
         [FromForm] string name,
         [FromForm] string description
@@ -280,20 +278,20 @@ public class GameFramework : ControllerBase
                     "insert into servers (file, port, gameType, jobid, website, displayName, description) values (@file, 0, 'GAME', '', 'SERVER', @name, @description)",
                     conn
                 );
-                cmd.Parameters.AddWithValue("file", $"{Config.godotCdnAssets}/levels/{longCount}.csv");
+                cmd.Parameters.AddWithValue("file", $"{Settings.GodotCdnAssets}/levels/{longCount}.csv");
                 cmd.Parameters.AddWithValue("name", name ?? "");
                 cmd.Parameters.AddWithValue("description", description ?? "");
                 return cmd;
             }
         );
-        if (!Directory.Exists($"{Config.parentCdnDir}/{Config.godotCdnAssets}/levels"))
+        if (!Directory.Exists($"{Settings.ParentCdnDir}/{Settings.GodotCdnAssets}/levels"))
         {
-            Directory.CreateDirectory($"{Config.parentCdnDir}/{Config.godotCdnAssets}/levels");
+            Directory.CreateDirectory($"{Settings.ParentCdnDir}/{Settings.GodotCdnAssets}/levels");
         }
-        Console.WriteLine($"{Config.parentCdnDir}/{Config.godotCdnAssets}/levels/{longCount}.csv");
+        Console.WriteLine($"{Settings.ParentCdnDir}/{Settings.GodotCdnAssets}/levels/{longCount}.csv");
         using (
             FileStream fs = System.IO.File.Create(
-                $"{Config.parentCdnDir}/{Config.godotCdnAssets}/levels/{longCount}.csv"
+                $"{Settings.ParentCdnDir}/{Settings.GodotCdnAssets}/levels/{longCount}.csv"
             )
         )
         using (StreamReader sr = new StreamReader(file.OpenReadStream()))
@@ -307,7 +305,7 @@ public class GameFramework : ControllerBase
         {
             var result = (
                 await RequestFramework.MakePostRequest(
-                    $"http://203.0.113.10:53640/PlaceUpdate",
+                    $"{Settings.GameServerUrl}/PlaceUpdate",
                     JsonSerializer.Serialize(new { gamePath = longCount, timerCurrent = 0 }),
                     new()
                     {

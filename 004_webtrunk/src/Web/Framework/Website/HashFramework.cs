@@ -6,9 +6,9 @@ using Npgsql;
 
 namespace web_trunk.Web.Framework.Website;
 
-public class HashFramework : ControllerBase
+public partial class HashFramework
 {
-    public static byte[] GenerateSalt()
+    private static byte[] GenerateSalt004()
     {
         var salt = new byte[16];
         using (var rng = RandomNumberGenerator.Create())
@@ -19,7 +19,7 @@ public class HashFramework : ControllerBase
         return salt;
     }
 
-    public static string Hash(string password)
+    private static string Hash004(string password)
     {
         var saltBytes = GenerateSalt();
 
@@ -38,7 +38,7 @@ public class HashFramework : ControllerBase
         return sb.ToString();
     }
 
-    public static bool Verify(string hash, string password)
+    private static bool Verify004(string hash, string password)
     {
         var saltStr = hash.Split("$")[^2];
         var salt = Convert.FromBase64String(saltStr);

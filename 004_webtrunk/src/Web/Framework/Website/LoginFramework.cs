@@ -7,15 +7,11 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Npgsql;
 using NpgsqlTypes;
-using web_trunk.Assets;
-using web_trunk.Database;
-using web_trunk.Web.Framework.Asset;
-using web_trunk.Web.Framework.Asset.Avatar;
 using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Web.Framework.Website;
 
-public class LoginFramework : ControllerBase
+public partial class LoginFramework : ControllerBase
 {
     [HttpOptions("authentication/logout")]
     [HttpGet("authentication/logout")]
@@ -24,8 +20,8 @@ public class LoginFramework : ControllerBase
     {
         try
         {
-            using var logoutCmd = new NpgsqlCommand("delete from sessions where key=@k", DatabaseManager.GetConnection());
-            logoutCmd.Parameters.AddWithValue("k", Request.Cookies[".ROBLOSECURITY"]);
+            using var logoutCmd = new NpgsqlCommand("delete from sessions where key=@k", DatabaseFramework.connection);
+            logoutCmd.Parameters.AddWithValue("k", Request.Cookies[".ROBLOSECURITY"] ?? "");
 
             logoutCmd.ExecuteNonQuery();
             logoutCmd.Dispose();
@@ -45,10 +41,9 @@ public class LoginFramework : ControllerBase
     [HttpGet("UserCheck/doesusernameexist")]
     public dynamic DoesUserNameExist(string username)
     {
-        using var con = DatabaseManager.GetConnection();
+        using var con = DatabaseFramework.connection;
         using var command = new NpgsqlCommand("SELECT Id FROM Users WHERE Username=@username", con);
         command.Parameters.AddWithValue("username", username);
-        con.Open();
         var reader = command.ExecuteReader();
 
         if (!reader.HasRows)
@@ -63,18 +58,18 @@ public class LoginFramework : ControllerBase
         var ip = HttpContext.Connection.RemoteIpAddress.ToString();
         if (Request.Headers.ContainsKey("cf-connecting-ip"))
             ip = Request.Headers["cf-connecting-ip"];
-        using var sql = new NpgsqlCommand("SELECT * FROM Users WHERE IP=@ip", DatabaseManager.GetConnection());
+        using var sql = new NpgsqlCommand("SELECT * FROM Users WHERE IP=@ip", DatabaseFramework.connection);
         sql.Parameters.AddWithValue("ip", ip);
         var reader = sql.ExecuteReader();
         if (!reader.HasRows)
-            return Redirect("/CreateAccount");
+            return Redirect("/NewLogin");
         return Redirect("/login");
     }
 
     [HttpGet("login")]
     public IActionResult LoginRedirect()
     {
-        return Redirect("/Login");
+        return Redirect("/NewLogin");
     }
 
     [HttpGet("my/avatar")]
@@ -99,7 +94,7 @@ public class LoginFramework : ControllerBase
         password = password.Replace("it's a password", ".");
 
         using var cmd = new NpgsqlCommand("SELECT PasswordHash, Membership, Id FROM Users WHERE Username=@username",
-            DatabaseManager.GetConnection());
+            DatabaseFramework.connection);
         cmd.Parameters.AddWithValue("username", username);
 
         var reader = cmd.ExecuteReader();
@@ -124,7 +119,7 @@ public class LoginFramework : ControllerBase
         if (Request.Headers.ContainsKey("cf-connecting-ip"))
             ip = Request.Headers["cf-connecting-ip"]; // incase login is fake..
 
-        using var ipcmd = new NpgsqlCommand("UPDATE Users SET IP=@ip WHERE Id=@id", await DatabaseManager.GetConnectionAsync());
+        using var ipcmd = new NpgsqlCommand("UPDATE Users SET IP=@ip WHERE Id=@id", DatabaseFramework.connection);
         ipcmd.Parameters.AddWithValue("ip", ip);
         ipcmd.Parameters.AddWithValue("id", userId);
         ipcmd.ExecuteNonQuery();
@@ -132,7 +127,7 @@ public class LoginFramework : ControllerBase
         // Seeing how the login flow is.. login, the cookie is assigned to the user.
         string cookie;
         using (var chckCookie= new NpgsqlCommand("SELECT Key,AuthTicket FROM sessions WHERE Id=@id AND Expiration > NOW() LIMIT 1",
-                   DatabaseManager.GetConnection()))
+                   DatabaseFramework.connection))
         {
             chckCookie.Parameters.AddWithValue("id", userId);
             var adapter = new NpgsqlDataAdapter(chckCookie);
@@ -153,7 +148,7 @@ public class LoginFramework : ControllerBase
                 using var command =
                     new NpgsqlCommand(
                         "INSERT INTO Sessions(Id,Key,AuthTicket, Expiration) VALUES(@id, @ticket, @authTicket, NOW() + make_interval(days => 30))",
-                        DatabaseManager.GetConnection());
+                        DatabaseFramework.connection);
                 command.Parameters.AddWithValue("id", userId);
                 command.Parameters.AddWithValue("ticket", cookie);
                 command.Parameters.AddWithValue("authTicket", authTicket);
@@ -171,7 +166,7 @@ public class LoginFramework : ControllerBase
 
                 using var command =
                     new NpgsqlCommand("UPDATE sessions SET authticket=@at WHERE Id=@id AND Key=@key",
-                        DatabaseManager.GetConnection());
+                        DatabaseFramework.connection);
                 command.Parameters.AddWithValue("id", userId);
                 command.Parameters.AddWithValue("key", cookie);
                 command.Parameters.AddWithValue("at", authTicket);
@@ -181,7 +176,7 @@ public class LoginFramework : ControllerBase
 
         cookie = Request.Cookies[".ROBLOSECURITY"] ?? cookie;
 
-        await DatabaseManager.UpdateColumnAtId(userId, "LastActive", "NOW()");
+        await DatabaseManager.UpdateColumnAtId(userId, "lastonline", DateTime.Now);
 
         var opts = new CookieOptions
         {
@@ -211,7 +206,7 @@ public class LoginFramework : ControllerBase
     // Mobile API
 
     [HttpGet("users/account-info")]
-    public ActionResult<dynamic> GetMobileUserInfo()
+    private ActionResult<dynamic> GetMobileUserInfo004()
     {
         if (!UserFramework.IsLoggedIn(Request))
             return Unauthorized();
@@ -219,7 +214,7 @@ public class LoginFramework : ControllerBase
         using var userSql =
             new NpgsqlCommand(
                 "SELECT id,username,username as displayName,rap,coins,membership,isadmin,pastnamesjson FROM Users WHERE Id=@id",
-                DatabaseManager.GetConnection());
+                DatabaseFramework.connection);
         userSql.Parameters.AddWithValue("id", UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]));
         using var userReader = userSql.ExecuteReader();
         userReader.Read();
@@ -266,7 +261,7 @@ public class LoginFramework : ControllerBase
         password = password.Replace("it's a password", ".");
 
         using var cmd = new NpgsqlCommand("SELECT PasswordHash, Membership, Id FROM Users WHERE Username=@username",
-            DatabaseManager.GetConnection());
+            DatabaseFramework.connection);
         cmd.Parameters.AddWithValue("username", username);
 
         var reader = cmd.ExecuteReader();
@@ -301,7 +296,7 @@ public class LoginFramework : ControllerBase
         if (Request.Headers.ContainsKey("cf-connecting-ip"))
             ip = Request.Headers["cf-connecting-ip"]; // incase login is fake..
 
-        using var ipcmd = new NpgsqlCommand("UPDATE Users SET IP=@ip WHERE Id=@id", await DatabaseManager.GetConnectionAsync());
+        using var ipcmd = new NpgsqlCommand("UPDATE Users SET IP=@ip WHERE Id=@id", DatabaseFramework.connection);
         ipcmd.Parameters.AddWithValue("ip", ip);
         ipcmd.Parameters.AddWithValue("id", userId);
         ipcmd.ExecuteNonQuery();
@@ -309,7 +304,7 @@ public class LoginFramework : ControllerBase
         // Seeing how the login flow is.. login, the cookie is assigned to the user.
         string cookie;
         using (var chckCookie= new NpgsqlCommand("SELECT Key,AuthTicket FROM sessions WHERE Id=@id AND Expiration > NOW() LIMIT 1",
-                   DatabaseManager.GetConnection()))
+                   DatabaseFramework.connection))
         {
             chckCookie.Parameters.AddWithValue("id", userId);
             var adapter = new NpgsqlDataAdapter(chckCookie);
@@ -330,7 +325,7 @@ public class LoginFramework : ControllerBase
                 using var command =
                     new NpgsqlCommand(
                         "INSERT INTO Sessions(Id,Key,AuthTicket, Expiration) VALUES(@id, @ticket, @authTicket, NOW() + make_interval(days => 30))",
-                        DatabaseManager.GetConnection());
+                        DatabaseFramework.connection);
                 command.Parameters.AddWithValue("id", userId);
                 command.Parameters.AddWithValue("ticket", cookie);
                 command.Parameters.AddWithValue("authTicket", authTicket);
@@ -348,7 +343,7 @@ public class LoginFramework : ControllerBase
 
                 using var command =
                     new NpgsqlCommand("UPDATE sessions SET authticket=@at WHERE Id=@id AND Key=@key",
-                        DatabaseManager.GetConnection());
+                        DatabaseFramework.connection);
                 command.Parameters.AddWithValue("id", userId);
                 command.Parameters.AddWithValue("key", cookie);
                 command.Parameters.AddWithValue("at", authTicket);
@@ -358,7 +353,7 @@ public class LoginFramework : ControllerBase
 
         cookie = Request.Cookies[".ROBLOSECURITY"] ?? cookie;
 
-        await DatabaseManager.UpdateColumnAtId(userId, "LastActive", "NOW()");
+        await DatabaseManager.UpdateColumnAtId(userId, "lastonline", DateTime.Now);
 
         var opts = new CookieOptions
         {
@@ -371,7 +366,7 @@ public class LoginFramework : ControllerBase
         using var userSql =
             new NpgsqlCommand(
                 "SELECT id,username,membership FROM Users WHERE Id=@id",
-                DatabaseManager.GetConnection());
+                DatabaseFramework.connection);
         userSql.Parameters.AddWithValue("id", userId);
 
         using var userReader = userSql.ExecuteReader();

@@ -7,7 +7,7 @@ using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Web.Framework.Website;
 
-public class RequestFramework : ControllerBase
+public partial class RequestFramework : ControllerBase
 {
     public static string GetSubDomain(Uri url)
     {

@@ -1,13 +1,12 @@
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Npgsql;
-using web_trunk.Database;
 using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Web.Framework.Website;
 
-public class SettingsFramework : ControllerBase
+public partial class SettingsFramework : ControllerBase
 {
     [HttpGet("account/settings/settings-groups")]
     public List<dynamic> SettingsGroups()
@@ -253,7 +252,7 @@ public class SettingsFramework : ControllerBase
             return Unauthorized();
 
         using var passwordSql =
-            new NpgsqlCommand("SELECT PasswordHash FROM Users WHERE Id=@id", DatabaseManager.GetConnection());
+            new NpgsqlCommand("SELECT PasswordHash FROM Users WHERE Id=@id", DatabaseFramework.connection);
         passwordSql.Parameters.AddWithValue("id", uid);
         using var passwordReader = passwordSql.ExecuteReader();
         passwordReader.Read();
@@ -264,7 +263,7 @@ public class SettingsFramework : ControllerBase
             return new JsonResult(new { err = "Bad Password" });
 
         using var updateSql = new NpgsqlCommand("UPDATE Users SET PasswordHash=@pass WHERE Id=@id",
-            await DatabaseManager.GetConnectionAsync());
+            DatabaseFramework.connection);
         updateSql.Parameters.AddWithValue("pass", newPwd);
         updateSql.Parameters.AddWithValue("id", uid);
         updateSql.ExecuteNonQuery();

@@ -3,12 +3,10 @@ using Newtonsoft.Json;
 
 namespace web_trunk.Web.Framework.Website;
 
-[ApiController]
-[Route("/")]
-public class SocialFramework : ControllerBase
+public partial class SocialFramework
 {
     [HttpPost("/home/updatestatus")]
-    public async Task<object> UpdateFeed()
+    private async Task<object> UpdateFeed004()
     {
         return Ok();
     }

@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 
 namespace web_trunk.Web.Pages.Games;
 
-public class UploadTest : PageModel
+public partial class UploadTest : PageModel
 {
 
     public void OnGet()

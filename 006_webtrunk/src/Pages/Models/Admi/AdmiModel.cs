@@ -8,7 +8,7 @@ using Npgsql;
 
 namespace web_trunk.Pages.Models.Admi
 {
-    public class AdmiModel : PageModel
+    public partial class AdmiModel : PageModel
     {
         public string inviteKey { get; set; } = "";
         public string username { get; set; }
@@ -26,12 +26,12 @@ namespace web_trunk.Pages.Models.Admi
             string cookie = Request.Cookies[".ROBLOSECURITY"];
 
             long[] staffList = AdminFramework.Staff;
-            if (authenticated == false || cookie == null || string.IsNullOrEmpty(cookie) || UserFramework.DoesSessionExist(cookie) == false || !staffList.Contains((long)UserFramework.GetUserIdFromCookie(cookie).user_id))
+            if (authenticated == false || cookie == null || string.IsNullOrEmpty(cookie) || UserFramework.DoesSessionExist(cookie) == false || !staffList.Contains((long)UserFramework.GetUserIdFromCookie(cookie)))
             {
                 return false;
             }
 
-            userId = UserFramework.GetUserIdFromCookie(cookie).user_id;
+            userId = (long)UserFramework.GetUserIdFromCookie(cookie);
             if (staffList.Contains(userId) == false)
             {
                 return false;

@@ -18,7 +18,7 @@ namespace web_trunk.Web.Framework.Website
 
     [ApiController()]
     [Route("/")]
-    public class FriendFramework : Controller
+    public partial class FriendFramework : Controller
     {
         public static readonly int FriendCap = 200;
         public List<long> currentIdsSendingRequest = new List<long>();
@@ -27,7 +27,7 @@ namespace web_trunk.Web.Framework.Website
         public async Task<object> DeclineAllFriendRequests()
         {
 
-            long authedUserId = UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]).user_id;
+            long authedUserId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]);
             try
             {
                 await DatabaseFramework.connection.ExecuteAsync($"DELETE FROM user_friend_request WHERE recipient_id = :recip", new { recip = authedUserId });
@@ -59,7 +59,7 @@ namespace web_trunk.Web.Framework.Website
                     return BadRequest(response);
                 }
                 var deserializedRequest = JsonConvert.DeserializeObject<FriendRequestModel>(requestBody) ?? new FriendRequestModel();
-                long authedUserId = UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]).user_id;
+                long authedUserId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]);
 
                 var targetUserId = deserializedRequest.targetUserID;
 
@@ -105,6 +105,9 @@ namespace web_trunk.Web.Framework.Website
 
                     return BadRequest(response);
                 }
+
+                if (await IsUserAtMaxFriends(authedUserId))
+                    return BadRequest(new ErrorResponse() { Code = 400, Message = "You have too many friends." });
 
                 var results = await DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend_request WHERE sender_id = :authedId AND recipient_id = :targetId", new { authedId = authedUserId, targetId = targetUserId });
 
@@ -156,7 +159,7 @@ namespace web_trunk.Web.Framework.Website
                     return BadRequest(response);
                 }
                 var deserializedRequest = JsonConvert.DeserializeObject<FriendRequestModel>(requestBody) ?? new FriendRequestModel();
-                long authedUserId = UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]).user_id;
+                long authedUserId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]);
 
                 var targetUserId = deserializedRequest.targetUserID;
 
@@ -262,7 +265,7 @@ namespace web_trunk.Web.Framework.Website
                     return BadRequest(response);
                 }
                 var deserializedRequest = JsonConvert.DeserializeObject<FriendRequestModel>(requestBody) ?? new FriendRequestModel();
-                long authedUserId = UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]).user_id;
+                long authedUserId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]);
 
                 var targetUserId = deserializedRequest.targetUserID;
                 var listConvertedTargetFriends = new List<long>();
@@ -492,7 +495,7 @@ namespace web_trunk.Web.Framework.Website
                     isOnline = await UserFramework.IsOnline(user.id),
                     thumbnailUrl = (string ?)null,
                     profileUrl = string.Format("/users/{0}/profile", user.id),
-                    createdAt = user.created_at,
+                    createdAt = user.joindate,
                     memberSince = "",
                     userType = ""
                 });
@@ -514,7 +517,7 @@ namespace web_trunk.Web.Framework.Website
         public object SearchMetaData(string keyword)
         {
 
-            long authedUserId = UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]).user_id;
+            long authedUserId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]);
 
             var jsonApi = new
             {
@@ -551,7 +554,7 @@ namespace web_trunk.Web.Framework.Website
         [HttpGet("users/friends")]
         public RedirectResult RedirectUsersNoIdFriends()
         {
-            long authedUserId = UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]).user_id;
+            long authedUserId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]);
             return RedirectPermanent($"/users/{authedUserId}/friends");
         }
 

@@ -13,7 +13,7 @@ namespace web_trunk.Web.Framework.Website;
 
 [ApiController]
 [Route("/")]
-public class SocialFramework : ControllerBase
+public partial class SocialFramework : ControllerBase
 {
     // =/home/updatestatus
     [HttpPost("/home/updatestatus")]
@@ -23,7 +23,7 @@ public class SocialFramework : ControllerBase
         string? cookieToken = Request.Cookies[".ROBLOSECURITY"] ?? "";
         if (cookieToken == null) return Unauthorized((ErrorResponse)UserFramework.ReturnErrorCodeStatus(0, "Unauthorized"));
 
-        dynamic requestingUser = UserFramework.GetUserIdFromCookie(cookieToken).user_id;
+        dynamic requestingUser = UserFramework.GetUserIdFromCookie(cookieToken);
         string requestingUsername = UserFramework.GetUsernameByUserId(requestingUser);
         if (requestingUser == null || requestingUsername == null || String.IsNullOrEmpty(requestingUsername)) return Unauthorized((ErrorResponse)UserFramework.ReturnErrorCodeStatus(0, "Unauthorized"));
 
@@ -39,7 +39,7 @@ public class SocialFramework : ControllerBase
 
         dynamic createFeedResponse = "";
         try {
-        int updatedFeedResponse = await DatabaseFramework.connection.ExecuteAsync("INSERT INTO feed_updates (user_id, status, username) VALUES (:user_id, :status, :username)", new
+        int updatedFeedResponse = await DatabaseFramework.connection.ExecuteAsync("INSERT INTO users_feeds (senderid, status, senderusername) VALUES (:user_id, :status, :username)", new
         {
             user_id = requestingUser,
             status = filteredStatus,

@@ -4,25 +4,23 @@ using Npgsql;
 namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
 {
 
-    public class LoginRequest {
-        public string username { get; set; }
-        public string password { get; set; }
+    public partial class LoginRequest {
     }
 
     /// <summary>
     /// Key is scoped to a single user and can be created by anyone.
     /// </summary>
 
-    public class InviteKeyFramework : ControllerBase {
+    public partial class InviteKeyFramework {
         /// <summary>
         /// Creates an invite key for a user.
         /// </summary>
         /// <param name="creatorId">Id of user who created the invite key.</param>
         /// <returns>New invite key.</returns>
-        public static string GenerateInviteKey(long creatorId)
+        private static string GenerateInviteKey003(long creatorId)
         {
             Guid InviteKey = Guid.NewGuid();
-            using var conn = App.ConnectionPool.OpenConnection();
+            using var conn = DatabaseFramework.connection;
             using var cmd = new NpgsqlCommand("INSERT INTO \"InviteKeys\" (\"Key\", \"CreatorId\", \"IsValid\") VALUES (@Key, @CreatorId, @IsValid);", conn);
             cmd.Parameters.AddWithValue("@Key", InviteKey.ToString());
             cmd.Parameters.AddWithValue("CreatorId", creatorId);
@@ -36,7 +34,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
         /// </summary>
         /// <param name="key">Invite key from user.</param>
         /// <returns>Boolean.</returns>
-        static public async Task<bool> IsInviteKeyValid(string key)
+        static private async Task<bool> IsInviteKeyValid003(string key)
         {
             var results = await UserFramework.FetchAll("SELECT 1 FROM \"InviteKeys\" WHERE \"Key\" = @key AND \"IsValid\" = true;", "key", key);
             return results.Count() > 0;
@@ -46,7 +44,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
         /// Set an invite key as used.
         /// </summary>
         /// <param name="key">Invite key.</param>
-        static public async Task SetInviteKeyUsed(string key, long usedBy)
+        static private async Task SetInviteKeyUsed003(string key, long usedBy)
         {
             var rowMotified = await UserFramework.execute("UPDATE \"InviteKeys\" SET \"IsValid\" = @IsValid, \"UsedById\" = @UsedById WHERE \"Key\" = @Key;", "IsValid", false, "UsedById", usedBy, "Key", key);
         }

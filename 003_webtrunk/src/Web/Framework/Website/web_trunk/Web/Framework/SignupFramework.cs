@@ -1,4 +1,3 @@
-using Models = web_trunk.Web.Framework.Website.Models;
 using System.Data.Common;
 using System;
 using Microsoft.AspNetCore.Mvc;
@@ -12,17 +11,13 @@ using System.Security.Claims;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using System.Text.Json;
-using P2p = web_trunk.Web.Services.Parties;
 namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
 {
-    [ApiController]
-    [Route("/api/v1/users")]
-    public class SignupFramework : ControllerBase
+    public partial class SignupFramework
     {
-        public List<string> usernamesBeingCreatedCurrently = [];
 
         [HttpGet("checkifinvalidusernameforsignup")]
-        public IActionResult IsUsernameValid(string username)
+        private IActionResult IsUsernameValid003(string username)
         {
             if (usernamesBeingCreatedCurrently.Contains(username)) 
                 return new JsonResult(new
@@ -36,7 +31,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
                     originType = "Default",
                     isValid = false
                 });
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            using var database = DatabaseFramework.connection;
             using var command = new NpgsqlCommand("SELECT COUNT(*) FROM Users WHERE Username = @username", database);
             command.Parameters.AddWithValue("username", username);
             var usernameCount = (long)command.ExecuteScalar();
@@ -44,10 +39,10 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
         }
 
         [HttpGet("{userId:long}")]
-        public ActionResult<dynamic> GetUserById(long userId)
+        private ActionResult<dynamic> GetUserById003(long userId)
         {
-            if (userId > Configuration.MaxId) throw new ArgumentException("userId is not valid");
-            using var database = Configuration.Database.DataSource.OpenConnection();
+            if (userId > Settings.MaxId) throw new ArgumentException("userId is not valid");
+            using var database = DatabaseFramework.connection;
             using var command = new NpgsqlCommand("SELECT * FROM Users WHERE ID = @userId", database);
             command.Parameters.AddWithValue("userId", userId);
             var reader = command.ExecuteReader();
@@ -62,7 +57,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
         }
 
         [HttpGet("authenticated")]
-        public ActionResult<dynamic> GetAuthenticatedUser()
+        private ActionResult<dynamic> GetAuthenticatedUser003()
         {
             if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return new JsonResult(null);
             var user = UsersFramework.GetUserById(long.Parse(HttpContext.User.Claims.FirstOrDefault().Subject.Name));
@@ -100,20 +95,20 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
         }
 
         [HttpPost("signup")]
-        public async Task<IActionResult>Signup(
+        private async Task<IActionResult>Signup003(
             [FromForm] string username,
             [FromForm] string password,
             [FromForm] string invitekey,
             [FromForm] int gender = 1
         )
         {
-            if(invitekey != Configuration.RegistrationKey)
+            if(invitekey != Settings.RegistrationKey)
                 return new JsonResult(new
                 {
                     success = false,
                     message = "invalid key"
                 });
-            await using var database = Configuration.Database.DataSource.OpenConnection();
+            await using var database = DatabaseFramework.connection;
             await using var command = new NpgsqlCommand("SELECT COUNT(*) FROM Users WHERE Username = @username", database);
             command.Parameters.AddWithValue("username", username);
             var usernameCount = (long)command.ExecuteScalar();
@@ -146,7 +141,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
 
         [ValidateAntiForgeryToken]
         [HttpPost("validate")]
-        public ActionResult<dynamic> ValidateCaptcha([FromForm] string response)
+        private ActionResult<dynamic> ValidateCaptcha003([FromForm] string response)
         {
             return new JsonResult(null);
         }

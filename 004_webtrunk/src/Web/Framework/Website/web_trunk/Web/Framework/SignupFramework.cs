@@ -10,12 +10,13 @@ using Npgsql;
 using web_trunk.Web.Framework.Website;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Authentication;
+using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework;
 
 [ApiController]
 [Route("/api/v1/users")]
-public class SignupFramework : ControllerBase
+public partial class SignupFramework : ControllerBase
 {
     public List<string> usernamesBeingCreatedCurrently = new();
 
@@ -50,7 +51,7 @@ public class SignupFramework : ControllerBase
     }
 
     [HttpGet("authenticated")]
-    public ActionResult<object> GetAuthenticatedUser()
+    private ActionResult<object> GetAuthenticatedUser004()
     {
         var userCookie = Request.Cookies[".ROBLOSECURITY"];
         if (userCookie == null)
@@ -84,11 +85,8 @@ public class SignupFramework : ControllerBase
     [HttpPost("signup")]
     public async Task<IActionResult> Signup([FromForm] string username, [FromForm] string password, [FromForm] string invitekey, [FromForm] int gender = 1)
     {
-        // Obviously if the user changes their username during signup it will fail but this is a stop gap.
-        usernamesBeingCreatedCurrently.Add(username.ToLower());
-
         var passwordHasher = new PasswordHasher<object>();
-        var hashedPassword = passwordHasher.HashPassword(this, password);
+        var hashedPassword = HashFramework.Hash(password);
 
         if (!await InviteKeyFramework.IsInviteKeyValid(invitekey))
             return Problem("Invalid InviteKey");
@@ -101,6 +99,8 @@ public class SignupFramework : ControllerBase
         
         if (this.IsUsernameValid(username) is not OkResult)
             return Problem("Username is not valid");
+        // Obviously if the user changes their username during signup it will fail but this is a stop gap.
+        usernamesBeingCreatedCurrently.Add(username.ToLower());
 
         if (!((username.Contains("-") || char.IsNumber(username[0])) && 
             username[username.Length - 1] != '-' 
@@ -125,9 +125,7 @@ public class SignupFramework : ControllerBase
                 return Problem("Username contains no letters");
         }
 
-        NpgsqlConnection connection = (NpgsqlConnection)ConfigManager.GetDatabase.CreateConnection();
-        
-        connection.Open();
+        NpgsqlConnection connection = DatabaseFramework.connection;
 
         using var command = connection.CreateCommand();
 
@@ -137,26 +135,26 @@ public class SignupFramework : ControllerBase
         command.Parameters.AddWithValue("gender", gender);
         command.Parameters.AddWithValue("created", DateTime.Now);
 
-        command.CommandText = $@"SELECT userid FROM users WHERE name LIKE :username";
+        command.CommandText = $@"SELECT id FROM users WHERE username LIKE :username";
 
         using var reader = command.ExecuteReader();
         
         if (reader.HasRows)
         {
-            ConfigManager.GetDatabase.ReturnConnection(connection);
+            connection.Close();
             return Problem("Username already taken");
         }
 
         await reader.CloseAsync();
 
         command.CommandText = /*lang=sql*/ @"INSERT INTO users         
-                (name, 
-                password, 
+                (username, 
+                passwordhash, 
                 robux, 
-                creationdate,
+                joindate,
                 gender,
                 description,
-                moderationstatus,
+                status,
                 theme,
                 inviter)
             VALUES 
@@ -168,7 +166,7 @@ public class SignupFramework : ControllerBase
                 'Hello! I am a new member of estradiol!',
                 0,
                 'Dark',
-                :invitekey) RETURNING userid";
+                :invitekey) RETURNING id";
 
         object? userid = command.ExecuteScalar();
 
@@ -180,7 +178,7 @@ public class SignupFramework : ControllerBase
 
         await command.ExecuteNonQueryAsync();
 
-        ConfigManager.GetDatabase.ReturnConnection(connection);
+        connection.Close();
 
         // Log the user in with the .ROBLOSECURITY cookie
         WebsiteFeatures.SetCookie(HttpContext, ".ROBLOSECURITY", WebsiteFeatures.GetCookieForUserId(Convert.ToInt64(userid)), new CookieOptions

@@ -6,9 +6,9 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
 {
-    public class InviteKeyFramework : ControllerBase
+    public partial class InviteKeyFramework
     {
-        public static string GenerateInviteKey(long creatorId)
+        private static string GenerateInviteKey006(long creatorId)
         {
             string inviteKey = "Elrodor-" + Guid.NewGuid().ToString().Replace("-", "");
             DatabaseFramework.connection.ExecuteAsync(
@@ -17,7 +17,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
             return inviteKey;
         }
 
-        public static async Task<bool> IsInviteKeyValid(string key)
+        private static async Task<bool> IsInviteKeyValid006(string key)
         {
             var result = await DatabaseFramework.connection.QueryAsync(
                 "SELECT * FROM user_invite_key WHERE invite_key = :key AND used = false",
@@ -25,7 +25,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
             return result.Any();
         }
 
-        public static async Task SetInviteKeyUsed(string key, long usedBy)
+        private static async Task SetInviteKeyUsed006(string key, long usedBy)
         {
             await DatabaseFramework.connection.ExecuteAsync(
                 "UPDATE user_invite_key SET used = true, used_by = :usedby WHERE invite_key = :key",

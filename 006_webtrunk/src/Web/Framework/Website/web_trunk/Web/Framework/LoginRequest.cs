@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
 {
-    public class LoginRequest
+    public partial class LoginRequest
     {
         public string username { get; set; } = "";
         public string password { get; set; } = "";

@@ -1,0 +1,20 @@
+using web_trunk.Pages.Models.APIs;
+using web_trunk.Web.Framework.Website;
+
+namespace web_trunk.Services.Internal;
+
+public static partial class UserService
+{
+    // the user whose live session the cookie is, or null
+    public static UserData TakeUser(string cookie)
+    {
+        if (string.IsNullOrEmpty(cookie) || UserFramework.GetUserIdFromCookie(cookie) is not long userId)
+            return null;
+
+        return DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(userId);
+    }
+
+    // the hash (S3 ETag) of the user's saved avatar image, or null while the user has none
+    public static string GetPlayerThumbnailHash(long userId)
+        => AmazonS3.GetObjectMetadataAsync("assets", $"avatar/{userId}.png").Result?.ETag?.Trim('"');
+}
