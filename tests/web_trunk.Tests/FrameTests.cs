@@ -12,7 +12,7 @@ public class FrameTests(WebTrunk site)
         Assert.Equal(HttpStatusCode.OK, page.StatusCode);
         Assert.Contains("/NewLogin", await page.Content.ReadAsStringAsync());
 
-        var (_, cookie) = WebTrunk.UserWithSession();
+        var (_, _, cookie) = await site.NewUser();
         var home = await site.Browser(cookie).GetAsync("/");
         Assert.Equal("/home", home.Headers.Location?.OriginalString);
 

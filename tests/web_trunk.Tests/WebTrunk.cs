@@ -67,6 +67,32 @@ public class WebTrunk : WebApplicationFactory<Program>
         return (T)cmd.ExecuteScalar();
     }
 
+    // An invite key that the sign-up takes.
+    public static string InviteKey()
+    {
+        var key = Guid.NewGuid().ToString();
+        Scalar<object>("INSERT INTO invitekeys (invitekeyuuid) VALUES (@k)", ("k", key));
+        return key;
+    }
+
+    // A new user signed up through /api/v1/users/signup, which logs them in; returns (id, name, cookie).
+    public async Task<(long id, string name, string cookie)> NewUser(string password = "password123")
+    {
+        var name = "u" + Guid.NewGuid().ToString("N")[..9] + "7";
+        var response = await Browser().PostAsync("/api/v1/users/signup", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["username"] = name, ["password"] = password, ["invitekey"] = InviteKey()
+        }));
+        response.EnsureSuccessStatusCode();
+        return (Scalar<long>("SELECT id FROM users WHERE username = @n", ("n", name)), name, SessionCookie(response));
+    }
+
+    // The .ROBLOSECURITY value a response sets.
+    public static string SessionCookie(HttpResponseMessage response)
+        => response.Headers.TryGetValues("Set-Cookie", out var cookies)
+            ? cookies.Select(c => c.Split(';')[0]).Where(c => c.StartsWith(".ROBLOSECURITY=")).Select(c => c[".ROBLOSECURITY=".Length..]).LastOrDefault(c => c != "")
+            : null;
+
     // A user with a live session, as the log-in stores it; returns (id, cookie).
     public static (long id, string cookie) UserWithSession(string name = null)
     {
