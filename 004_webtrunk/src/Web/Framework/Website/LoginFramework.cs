@@ -174,8 +174,6 @@ public partial class LoginFramework : ControllerBase
             }
         }
 
-        cookie = Request.Cookies[".ROBLOSECURITY"] ?? cookie;
-
         await DatabaseManager.UpdateColumnAtId(userId, "lastonline", DateTime.Now);
 
         var opts = new CookieOptions
@@ -350,8 +348,6 @@ public partial class LoginFramework : ControllerBase
                 await command.ExecuteNonQueryAsync();
             }
         }
-
-        cookie = Request.Cookies[".ROBLOSECURITY"] ?? cookie;
 
         await DatabaseManager.UpdateColumnAtId(userId, "lastonline", DateTime.Now);
 
