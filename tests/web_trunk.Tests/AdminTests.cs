@@ -8,20 +8,10 @@ namespace web_trunk.Tests;
 [Collection("web_trunk")]
 public class AdminTests(WebTrunk site)
 {
-    // a live session of a user whose id is on the code's own staff list (AdminFramework.Staff)
-    static (long id, string cookie) Staff()
-    {
-        var id = AdminFramework.Staff[0];
-        WebTrunk.Scalar<object>("INSERT INTO users (id, username) VALUES (@id, @n) ON CONFLICT (id) DO NOTHING", ("id", id), ("n", "staff" + id));
-        var cookie = Guid.NewGuid().ToString("N");
-        WebTrunk.Scalar<object>("INSERT INTO sessions (id, key, expiration) VALUES (@id, @k, now() + interval '1 day')", ("id", id), ("k", cookie));
-        return (id, cookie);
-    }
-
     [Fact]
     public async Task TheAdminPageOpensForStaffWithTheirNameAndHeadshot()
     {
-        var (id, cookie) = Staff();
+        var (id, cookie) = WebTrunk.StaffUser();
         var browser = site.Browser(cookie);
         await AmazonS3.PutObjectAsync(new PutObjectRequest
         {
@@ -49,7 +39,7 @@ public class AdminTests(WebTrunk site)
     [Fact]
     public async Task UserInfoShowsTheUsersRecordAndAnUnknownIdGoesTo404()
     {
-        var (_, cookie) = Staff();
+        var (_, cookie) = WebTrunk.StaffUser();
         var (id, name, _) = await site.NewUser();
         WebTrunk.Scalar<object>("UPDATE users SET robux = 12345, membership = 2, status = 1, description = @d, lastonline = now() - interval '3 days 1 hour' WHERE id = @id",
             ("d", "about " + name), ("id", id));
@@ -71,7 +61,7 @@ public class AdminTests(WebTrunk site)
     [Fact]
     public async Task AStaffMadeInviteKeySignsUpOnceAndUnknownKeysAreRefused()
     {
-        var (staffId, cookie) = Staff();
+        var (staffId, cookie) = WebTrunk.StaffUser();
         var key = await (await site.Browser(cookie).PostAsync("/admin/generate-invite-key", null)).Content.ReadAsStringAsync();
         Assert.Equal(staffId, WebTrunk.Scalar<long>("SELECT createdby FROM invitekeys WHERE invitekeyuuid = @k AND NOT used", ("k", key)));
 

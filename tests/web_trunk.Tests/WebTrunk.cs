@@ -102,6 +102,17 @@ public class WebTrunk : WebApplicationFactory<Program>
         Scalar<object>("INSERT INTO sessions (id, key, expiration) VALUES (@id, @k, now() + interval '1 day')", ("id", id), ("k", cookie));
         return (id, cookie);
     }
+
+    // A live session, as the log-in stores it, of the user whose id is the first on the code's own staff list
+    // (AdminFramework.Staff); returns (id, cookie).
+    public static (long id, string cookie) StaffUser()
+    {
+        var id = web_trunk.Web.Framework.Website.AdminFramework.Staff[0];
+        Scalar<object>("INSERT INTO users (id, username) VALUES (@id, @n) ON CONFLICT (id) DO NOTHING", ("id", id), ("n", "staff" + id));
+        var cookie = Guid.NewGuid().ToString("N");
+        Scalar<object>("INSERT INTO sessions (id, key, expiration) VALUES (@id, @k, now() + interval '1 day')", ("id", id), ("k", cookie));
+        return (id, cookie);
+    }
 }
 
 [CollectionDefinition("web_trunk")]

@@ -406,7 +406,7 @@ namespace web_trunk.Web.Framework.Roblox
             NpgsqlDataReader sqlReader = null;
             using (var Con = Website.DatabaseFramework.connection)
             {
-                using (var Command = new NpgsqlCommand("SELECT 1 FROM assets WHERE id = @assetid AND owneruserid = @userid AND @bIsSaleable LIMIT 1;", Con))
+                using (var Command = new NpgsqlCommand("SELECT 1 FROM assets WHERE (id = @assetid OR name = @assetid::text) AND owneruserid = @userid AND @bIsSaleable LIMIT 1;", Con))
 
                 {
                     Command.Parameters.AddWithValue("assetid", assetId);

@@ -159,7 +159,7 @@ namespace web_trunk.Web.Framework.Website
                 ActionResult<object> result = new {
                     Message = "Not logged in."
                 };
-                return result;
+                return UnprocessableEntity(result.Value); // an ActionResult<T> value answers 200 whatever Response.StatusCode says
             }
         }
 
