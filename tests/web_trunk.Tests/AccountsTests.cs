@@ -14,9 +14,6 @@ public class AccountsTests(WebTrunk site)
 
     static StringContent Json(string json) => new(json, Encoding.UTF8, "application/json");
 
-    static Task<HttpResponseMessage> SignUp(HttpClient browser, string name, string key, string password = "password123")
-        => browser.PostAsync("/api/v1/users/signup", Form(("username", name), ("password", password), ("invitekey", key)));
-
     // The antiforgery cookie and form token of GET /NewLogin, as a browser holds them.
     async Task<(string cookie, string token)> LoginForm()
     {
@@ -54,7 +51,7 @@ public class AccountsTests(WebTrunk site)
         var name = "s" + Guid.NewGuid().ToString("N")[..9] + "3";
         var key = WebTrunk.InviteKey();
 
-        var response = await SignUp(site.Browser(), name, key, "hunter2hunter2");
+        var response = await site.SignUp(name, key, "hunter2hunter2");
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         var id = WebTrunk.Scalar<long>("SELECT id FROM users WHERE username = @n", ("n", name));
@@ -73,19 +70,18 @@ public class AccountsTests(WebTrunk site)
     {
         var (_, taken, _) = await site.NewUser();
         var key = WebTrunk.InviteKey();
-        var browser = site.Browser();
 
-        var takenAnswer = await SignUp(browser, taken.ToUpperInvariant(), key);
+        var takenAnswer = await site.SignUp(taken.ToUpperInvariant(), key);
         Assert.Equal(HttpStatusCode.InternalServerError, takenAnswer.StatusCode);
         Assert.Contains("Username is not valid", await takenAnswer.Content.ReadAsStringAsync());
 
-        var noDigit = await SignUp(browser, "nodigitname", key);
+        var noDigit = await site.SignUp("nodigitname", key);
         Assert.Contains("Username contains no numbers", await noDigit.Content.ReadAsStringAsync());
 
         // the refused tries left the key unused: it signs one user up, then no more
         var name = "k" + Guid.NewGuid().ToString("N")[..9] + "1";
-        Assert.Equal(HttpStatusCode.OK, (await SignUp(browser, name, key)).StatusCode);
-        var reused = await SignUp(browser, "k" + Guid.NewGuid().ToString("N")[..9] + "2", key);
+        Assert.Equal(HttpStatusCode.OK, (await site.SignUp(name, key)).StatusCode);
+        var reused = await site.SignUp("k" + Guid.NewGuid().ToString("N")[..9] + "2", key);
         Assert.Equal(HttpStatusCode.InternalServerError, reused.StatusCode);
         Assert.Contains("Invalid InviteKey", await reused.Content.ReadAsStringAsync());
     }

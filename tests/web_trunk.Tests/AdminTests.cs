@@ -65,10 +65,7 @@ public class AdminTests(WebTrunk site)
         var key = await (await site.Browser(cookie).PostAsync("/admin/generate-invite-key", null)).Content.ReadAsStringAsync();
         Assert.Equal(staffId, WebTrunk.Scalar<long>("SELECT createdby FROM invitekeys WHERE invitekeyuuid = @k AND NOT used", ("k", key)));
 
-        async Task<HttpResponseMessage> SignUp(string inviteKey) => await site.Browser().PostAsync("/api/v1/users/signup", new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["username"] = "k" + Guid.NewGuid().ToString("N")[..10] + "3", ["password"] = "password123", ["invitekey"] = inviteKey
-        }));
+        Task<HttpResponseMessage> SignUp(string inviteKey) => site.SignUp("k" + Guid.NewGuid().ToString("N")[..10] + "3", inviteKey);
 
         var first = await SignUp(key);
         Assert.Equal(HttpStatusCode.OK, first.StatusCode);

@@ -75,14 +75,18 @@ public class WebTrunk : WebApplicationFactory<Program>
         return key;
     }
 
+    // The sign-up form posted to /api/v1/users/signup by a visitor.
+    public Task<HttpResponseMessage> SignUp(string name, string inviteKey, string password = "password123")
+        => Browser().PostAsync("/api/v1/users/signup", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["username"] = name, ["password"] = password, ["invitekey"] = inviteKey
+        }));
+
     // A new user signed up through /api/v1/users/signup, which logs them in; returns (id, name, cookie).
     public async Task<(long id, string name, string cookie)> NewUser(string password = "password123")
     {
         var name = "u" + Guid.NewGuid().ToString("N")[..9] + "7";
-        var response = await Browser().PostAsync("/api/v1/users/signup", new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["username"] = name, ["password"] = password, ["invitekey"] = InviteKey()
-        }));
+        var response = await SignUp(name, InviteKey(), password);
         response.EnsureSuccessStatusCode();
         return (Scalar<long>("SELECT id FROM users WHERE username = @n", ("n", name)), name, SessionCookie(response));
     }
@@ -98,9 +102,15 @@ public class WebTrunk : WebApplicationFactory<Program>
     {
         name ??= "u" + Guid.NewGuid().ToString("N")[..10];
         var id = Scalar<long>("INSERT INTO users (username) VALUES (@n) RETURNING id", ("n", name));
+        return (id, Session(id));
+    }
+
+    // A new live session of the user, as the log-in stores it; returns its cookie.
+    static string Session(long id)
+    {
         var cookie = Guid.NewGuid().ToString("N");
         Scalar<object>("INSERT INTO sessions (id, key, expiration) VALUES (@id, @k, now() + interval '1 day')", ("id", id), ("k", cookie));
-        return (id, cookie);
+        return cookie;
     }
 
     // A live session, as the log-in stores it, of the user whose id is the first on the code's own staff list
@@ -109,9 +119,7 @@ public class WebTrunk : WebApplicationFactory<Program>
     {
         var id = web_trunk.Web.Framework.Website.AdminFramework.Staff[0];
         Scalar<object>("INSERT INTO users (id, username) VALUES (@id, @n) ON CONFLICT (id) DO NOTHING", ("id", id), ("n", "staff" + id));
-        var cookie = Guid.NewGuid().ToString("N");
-        Scalar<object>("INSERT INTO sessions (id, key, expiration) VALUES (@id, @k, now() + interval '1 day')", ("id", id), ("k", cookie));
-        return (id, cookie);
+        return (id, Session(id));
     }
 }
 

@@ -1,3 +1,4 @@
+using web_trunk.Framework.Rendering;
 using web_trunk.Pages.Models.APIs;
 using web_trunk.Web.Framework.Website;
 
@@ -8,10 +9,8 @@ public static partial class UserService
     // the user whose live session the cookie is, or null
     public static UserData TakeUser(string cookie)
     {
-        if (string.IsNullOrEmpty(cookie) || UserFramework.GetUserIdFromCookie(cookie) is not long userId)
-            return null;
-
-        return DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(userId);
+        var userId = SessionHandler.GetUserIdFromSession(cookie);
+        return userId == null ? null : DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(userId.Value);
     }
 
     // the hash (S3 ETag) of the user's saved avatar image, or null while the user has none

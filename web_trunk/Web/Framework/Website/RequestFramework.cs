@@ -1,4 +1,5 @@
 using Newtonsoft.Json.Linq;
+using web_trunk.Framework.Rendering;
 
 namespace web_trunk.Web.Framework.Website;
 
@@ -16,7 +17,7 @@ public partial class RequestFramework
 
     // the id of the user whose live session the request's cookie is; 0 when there is none
     public static Task<long> GetAuthenticatedUserIdFromCookies(HttpRequest request)
-        => Task.FromResult(UserFramework.GetUserIdFromCookie(request.Cookies[".ROBLOSECURITY"]) is long userId ? userId : 0L);
+        => Task.FromResult(SessionHandler.GetUserIdFromSession(request.Cookies[SessionHandler.IdentityName]) ?? 0L);
 
     // posts the JSON body to the address with the headers; the answer's body and its status code
     public static async Task<string[]> MakePostRequest(string url, string body, Dictionary<string, string> headers)

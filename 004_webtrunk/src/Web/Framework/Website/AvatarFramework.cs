@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
 using NpgsqlTypes;
+using web_trunk.Framework.Rendering;
 using web_trunk.Web.Framework.Models;
 
 namespace web_trunk.Web.Framework.Website;
@@ -250,7 +251,7 @@ public partial class AvatarFramework : Controller
     [HttpPost("Character/Equip")]
     public async Task<IActionResult> EquipItemOnAvatar([FromForm] long assetId)
     {
-        var uid = UserFramework.GetUserIdFromCookie(HttpContext.Request.Cookies[".ROBLOSECURITY"]) is long id ? id : 0L;
+        var uid = SessionHandler.GetUserIdFromSession(HttpContext.Request.Cookies[".ROBLOSECURITY"]) ?? 0L;
         
         using var sql = new NpgsqlCommand("select wearingassetids from avatars where userid=@uid", DatabaseFramework.connection);
         sql.Parameters.AddWithValue("uid", uid);
@@ -321,7 +322,7 @@ public partial class AvatarFramework : Controller
         var requestBody = await r.ReadToEndAsync();
         var jsonBody = JsonConvert.DeserializeObject<dynamic>(requestBody);
 
-        var uid = UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]) is long id ? id : 0L;
+        var uid = SessionHandler.GetUserIdFromSession(Request.Cookies[".ROBLOSECURITY"]) ?? 0L;
 
         if (!(uid > 0))
             return Unauthorized();
