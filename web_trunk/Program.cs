@@ -17,6 +17,8 @@ foreach (var setting in typeof(Settings).GetProperties())
 
 DatabaseFramework.Configure(builder.Configuration.GetConnectionString("Database"));
 SignatureFramework.Setup();
+// the site's word filter: the word list that the game's chat filter reads
+FilteringFramework.ClientFilteredWords = System.Text.Json.JsonSerializer.Deserialize<string[]>(File.ReadAllText("Content/Configuration/swearWords.json"));
 
 builder.Services.AddHttpContextAccessor();
 builder.Services.AddControllers();

@@ -247,6 +247,24 @@ public class AccountsTests(WebTrunk site)
     }
 
     [Fact]
+    public async Task UpdateStatusFiltersTheSitesWordListInTheFeed()
+    {
+        var (id, name, cookie) = await site.NewUser();
+        var browser = site.Browser(cookie);
+
+        await browser.PostAsync("/home/updatestatus", Form(("status", "what the damn")));
+
+        Assert.Contains($"<a href=\"/users/{id}/profile\">{name}</a>: what the &lt;&lt;&lt;&lt;n_,,|&gt;&gt;&gt;&gt;", await browser.GetStringAsync("/home"));
+    }
+
+    [Fact]
+    public async Task AuthPageShowsAVisitorTheWayToLogIn()
+    {
+        var page = await site.Browser().GetAsync("/auth");
+        Assert.Contains("<a href=\"/NewLogin?ReturnUrl=/auth\">Log in</a>", await page.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
     public async Task SettingsPageGroupsAndStudioSettingsAnswerTheUser()
     {
         var (_, name, cookie) = await site.NewUser();

@@ -37,7 +37,7 @@ public class AvatarTests : IClassFixture<RccStandIn>
         => browser.PostAsync("/My/Character/Equip", new FormUrlEncodedContent(new Dictionary<string, string> { ["assetId"] = assetId.ToString() }));
 
     static Task<HttpResponseMessage> ChangeAvatar(HttpClient browser, object change)
-        => browser.PostAsync("/My/Character.aspx", new StringContent(JsonSerializer.Serialize(change), Encoding.UTF8, "application/json"));
+        => browser.PostAsync("/my/character.aspx", new StringContent(JsonSerializer.Serialize(change), Encoding.UTF8, "application/json"));
 
     static long[] Worn(long userId) => WebTrunk.Scalar<long[]>("SELECT wearingassetids FROM avatars WHERE userid = @u", ("u", userId));
 

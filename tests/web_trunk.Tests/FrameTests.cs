@@ -78,6 +78,19 @@ public class FrameTests(WebTrunk site)
     }
 
     [Fact]
+    public async Task AnExpiredSessionsCookieIsDeletedAndThePageAnswersAsForAVisitor()
+    {
+        var (_, cookie) = WebTrunk.UserWithSession();
+        WebTrunk.Scalar<object>("UPDATE sessions SET expiration = now() - interval '1 minute' WHERE key = @k", ("k", cookie));
+
+        var page = await site.Browser(cookie).GetAsync("/");
+
+        Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+        Assert.Contains("/NewLogin", await page.Content.ReadAsStringAsync());
+        Assert.Contains(page.Headers.GetValues("Set-Cookie"), c => c.StartsWith(".ROBLOSECURITY=; expires=Thu, 01 Jan 1970"));
+    }
+
+    [Fact]
     public async Task ARequestWithALiveSessionStampsTheUserOnline()
     {
         var (id, cookie) = WebTrunk.UserWithSession();

@@ -43,7 +43,7 @@ public class GameCallsTests(WebTrunk site)
     {
         var user = await site.NewUser();
         var browser = site.Browser(user.cookie);
-        (await browser.PostAsJsonAsync("/My/Character.aspx", new
+        (await browser.PostAsJsonAsync("/my/character.aspx", new
         {
             playerAvatarType = "R6",
             bodyColors = new { headColor3 = 24, torsoColor3 = 23 }

@@ -7,7 +7,7 @@ namespace web_trunk.Web.Framework.Website;
 
 public partial class FilteringFramework : ControllerBase
 {
-    public static string[] ClientFilteredWords = []; // no word list ships with the parts: nothing is filtered until one is set
+    public static string[] ClientFilteredWords;
     public static string[] WebFilteredWords;
 
     public static bool IsFiltered(string Text, string? Password = null)

@@ -168,7 +168,7 @@ public partial class UserFramework
     {
         using var con = DatabaseFramework.connection;
 
-        using var cmd = new NpgsqlCommand("select Id from Sessions where Key=@key", con);
+        using var cmd = new NpgsqlCommand("select Id from Sessions where Key=@key and Expiration > NOW()", con);
         cmd.Parameters.AddWithValue("key", cookie);
         var reader = cmd.ExecuteReader();
 
