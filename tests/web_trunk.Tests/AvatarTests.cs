@@ -163,6 +163,23 @@ public class AvatarTests : IClassFixture<RccStandIn>
     }
 
     [Fact]
+    public async Task AnAvatarChangeClosesTheDatabaseConnectionsItsBackgroundWorkOpened()
+    {
+        var (id, browser) = await UserOnTheAvatarPage();
+        static long Open() => WebTrunk.Scalar<long>("SELECT count(*) FROM pg_stat_activity WHERE datname = current_database()");
+        var before = Open();
+
+        (await ChangeAvatar(browser, new { playerAvatarType = "R15", bodyColors = new { torsoColor3 = 23 } })).EnsureSuccessStatusCode();
+        Eventually(() => WebTrunk.Scalar<object>("SELECT headshotimageurl FROM users WHERE id = @u", ("u", id)), url => url is string);
+
+        // the render's last step stored the headshot: its connections are closed at once, not when they are collected
+        var open = Open();
+        for (var i = 0; i < 10 && open > before; i++, Thread.Sleep(100))
+            open = Open();
+        Assert.True(open <= before, $"{open} connections open, {before} before the change");
+    }
+
+    [Fact]
     public async Task AssetThumbnailsAnswerTheSavedRenderAndItsModerationState()
     {
         var (id, _, _) = await site.NewUser();

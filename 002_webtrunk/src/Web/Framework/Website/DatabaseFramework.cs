@@ -9,6 +9,8 @@ namespace web_trunk.Web.Framework.Website
     {
         static SemaphoreSlim mutex = new SemaphoreSlim(1, 1);
         static string connectionString;
+        // the connections opened by work that goes on after its request (RunInBackground)
+        static AsyncLocal<List<NpgsqlConnection>> backgroundConnections = new AsyncLocal<List<NpgsqlConnection>>();
 
         public static void AcquireConnectionMutex(string debugReason)
         {
@@ -29,8 +31,10 @@ namespace web_trunk.Web.Framework.Website
                 {
                     var conn = new NpgsqlConnection(connectionString);
                     conn.Open();
-                    // closed when the request that opened it ends: most callers never close it
-                    new HttpContextAccessor().HttpContext?.Response.RegisterForDispose(conn);
+                    // closed when the request or background work that opened it ends: most callers never close it
+                    var context = new HttpContextAccessor().HttpContext;
+                    if (context != null) context.Response.RegisterForDispose(conn);
+                    else backgroundConnections.Value?.Add(conn);
                     return conn;
                 }
                 finally
@@ -38,6 +42,18 @@ namespace web_trunk.Web.Framework.Website
                     ReleaseConnectionMutex();
                 }
             }
+        }
+
+        // runs work that goes on after its request has ended, and closes the connections it opened when it ends
+        public static Task RunInBackground(Func<Task> work)
+        {
+            using (ExecutionContext.SuppressFlow())
+                return Task.Run(async () =>
+                {
+                    backgroundConnections.Value = new List<NpgsqlConnection>();
+                    try { await work(); }
+                    finally { backgroundConnections.Value.ForEach(conn => conn.Dispose()); }
+                });
         }
 
         public static NpgsqlConnection unsafeConnection

@@ -337,7 +337,7 @@ public partial class AvatarFramework : Controller
         dynamic avatarType = (string)jsonBody["playerAvatarType"];
         var username = UserFramework.GetUsernameByUserId(uid);
 
-        _ = Task.Run(async delegate()
+        _ = DatabaseFramework.RunInBackground(async delegate()
         {
             await SetPlayerAvatarType(uid, avatarType);
 
