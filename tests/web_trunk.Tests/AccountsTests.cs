@@ -247,6 +247,19 @@ public class AccountsTests(WebTrunk site)
     }
 
     [Fact]
+    public async Task TheHomeFeedShowsTheOtherRecentStatusesTooNotOnlyTheNewest()
+    {
+        var (firstId, firstName, firstCookie) = await site.NewUser();
+        var (secondId, secondName, secondCookie) = await site.NewUser();
+        await site.Browser(firstCookie).PostAsync("/home/updatestatus", Form(("status", "first post")));
+        await site.Browser(secondCookie).PostAsync("/home/updatestatus", Form(("status", "second post")));
+
+        var home = await site.Browser(firstCookie).GetStringAsync("/home");
+        Assert.Contains($"<a href=\"/users/{secondId}/profile\">{secondName}</a>: second post", home);
+        Assert.Contains($"<a href=\"/users/{firstId}/profile\">{firstName}</a>: first post", home);
+    }
+
+    [Fact]
     public async Task UpdateStatusFiltersTheSitesWordListInTheFeed()
     {
         var (id, name, cookie) = await site.NewUser();

@@ -17,10 +17,12 @@ namespace web_trunk.Web.Framework.Website
             string query = "SELECT * FROM users_feeds ORDER BY ID DESC LIMIT 100";
             NpgsqlCommand cmd = new NpgsqlCommand(query,conn);
             var reader = cmd.ExecuteReader();
+            var feeds = new List<object>();
+            var conn11 = DatabaseFramework.connection; // the senders' look-ups share one connection, each reader closed before the next
             while (reader.Read())
             {
                 var query11 = "SELECT * FROM users WHERE id = @id";
-                NpgsqlCommand cmd11 = new NpgsqlCommand(query11, DatabaseFramework.connection);
+                NpgsqlCommand cmd11 = new NpgsqlCommand(query11, conn11);
                 cmd11.Parameters.AddWithValue("@id", long.Parse(reader["senderid"].ToString()));
                 var reader11 = cmd11.ExecuteReader();
                 long UserBibliL;
@@ -38,7 +40,7 @@ namespace web_trunk.Web.Framework.Website
                     UserLastLocationL = reader11["currentplacename"].ToString();
                     VerifiedBadgeL = bool.Parse(reader11["isbuildersclubmember"].ToString());
                     
-                    return new OkObjectResult( new
+                    feeds.Add(new
                     {
                         UserBiblioteca=UserBibliL,
                         NumberFollows=NumberFollowsL,
@@ -52,9 +54,9 @@ namespace web_trunk.Web.Framework.Website
                         Username=reader["senderusername"]
                     });
                 }
-                return new NotFoundResult();
+                reader11.Close();
             }
-            return new NoContentResult();
+            return feeds.Count == 0 ? new NoContentResult() : new OkObjectResult(feeds);
         }
         private static object ReturnErrorCodeStatus002(int code = 0, string message = "Unauthorized")
         {
