@@ -23,7 +23,7 @@ namespace web_trunk.Web.Framework.Website
                 DatabaseFramework.AcquireConnectionMutex(nameof(LogoutAndRefresh));
 
 
-                if (UserFramework.GetUserIdFromCookie(HttpContext.Request.Headers["Cookie"]) != null)
+                if (UserFramework.GetUserIdFromCookie(HttpContext.Request.Cookies[".ROBLOSECURITY"]) != null)
                 {
                     var CookieExpiredDate = new CookieOptions { HttpOnly = false, Expires = DateTime.Now.AddDays(-1), Domain = "www.velvotor.example", Path = "/" };
                     HttpContext.Response.Cookies.Append(".AlteDex.ROBLOSECURITY", "", CookieExpiredDate);
@@ -32,7 +32,7 @@ namespace web_trunk.Web.Framework.Website
                     var conn = DatabaseFramework.unsafeConnection;
                     string query = "DELETE FROM sessions WHERE cookie = @cookie";
                     NpgsqlCommand cmd = new NpgsqlCommand(query, conn);
-                    cmd.Parameters.AddWithValue("@cookie", HttpContext.Request.Headers["Cookie"].ToString());
+                    cmd.Parameters.AddWithValue("@cookie", HttpContext.Request.Cookies[".ROBLOSECURITY"] ?? "");
                     cmd.ExecuteNonQuery();
                     conn.Close();
                 }
@@ -171,7 +171,7 @@ namespace web_trunk.Web.Framework.Website
                                         HttpContext.Response.Cookies.Delete("RBXSource");
                                         HttpContext.Response.Headers.Add("Set-Cookie", "RBXSource=; Path=/; Expires=Thu, 01 Jan 1970 00:00:00 GMT; SameSite=Lax; Secure;");
                                         HttpContext.Response.Headers.Add("Set-Cookie", "newloginr=r1; SameSite=Lax; Domain=www.velvotor.example; Path=/");
-                                        HttpContext.Response.Redirect(ReturnUrl);
+                                        HttpContext.Response.Redirect(Url.IsLocalUrl(ReturnUrl) ? ReturnUrl : "/");
                                         return new ContentResult();
                                     }
                                     else
@@ -188,7 +188,7 @@ namespace web_trunk.Web.Framework.Website
                             HttpContext.Response.Cookies.Delete("RBXSource");
                             HttpContext.Response.Headers.Add("Set-Cookie", "RBXSource=; Path=/; Expires=Thu, 01 Jan 1970 00:00:00 GMT; SameSite=Lax; Secure;");
                             HttpContext.Response.Headers.Add("Set-Cookie", "newloginr=r1; SameSite=Lax; Domain=www.velvotor.example; Path=/");
-                            HttpContext.Response.Redirect(ReturnUrl);
+                            HttpContext.Response.Redirect(Url.IsLocalUrl(ReturnUrl) ? ReturnUrl : "/");
                             return new ContentResult();
                         }
                         else
