@@ -49,13 +49,16 @@ namespace web_trunk.Web.Framework.Roblox
         {
             long AssetId = 500000001; // Some magic number offset to ensure no assetids collide with the catalog
             var conn = DatabaseFramework.connection;
-            string query = "SELECT * FROM assets;";
+            var tx = conn.BeginTransaction(); // no other creation reads the last id until this one is inserted
+            new NpgsqlCommand("LOCK TABLE assets IN EXCLUSIVE MODE;", conn).ExecuteNonQuery();
+            string query = "SELECT * FROM assets ORDER BY id;";
             NpgsqlCommand cmd2 = new NpgsqlCommand(query, conn);
             var results = cmd2.ExecuteReader();
             while (results.Read())
             {
                 AssetId = long.Parse(results["id"].ToString()) + 1;
             }
+            results.Close();
             string query2;
             query2 = "insert into assets (id,name,description,price,assettype,creatorid,createdat,updatedat,isforsale,islimited,islimitedunique,remaining,creatortype) VALUES (@id,@name,@description,@price,@assettype,@creatorid,@createdat,@updatedat,@isforsale,@islimited,@islimitedunique,@remaining,@creatortype);";
             NpgsqlCommand cmd3 = new NpgsqlCommand(query2, conn);
@@ -79,6 +82,7 @@ namespace web_trunk.Web.Framework.Roblox
             }
             cmd3.Parameters.AddWithValue("@creatortype", creatortype);
             cmd3.ExecuteNonQuery();
+            tx.Commit();
             return AssetId;
         }
     }
