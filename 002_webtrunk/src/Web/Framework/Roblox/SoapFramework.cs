@@ -80,6 +80,7 @@ namespace web_trunk.Web.Framework.Roblox
             catch (Exception ex)
             {
                 Console.Error.WriteLine("Error with POST request: " + ex);
+                throw;
             }
         }
 
@@ -241,7 +242,7 @@ namespace web_trunk.Web.Framework.Roblox
             }
 
             await PostToRccGS(
-                URL: Settings.RCCIP + RobloxApiFramework.CurrentGameServerPorts[JobId],
+                URL: Settings.RCCIP + (Settings.RCCServicePort + RobloxApiFramework.CurrentGameServerPorts[JobId] - 53640), // the job's RCCService, not its game port
                 XML: GenerateXMLRequest.GenerateExecuteScript(Script, ScriptName, JobId),
                 SOAPAction: "ExecuteJob");
 
