@@ -117,11 +117,13 @@ namespace web_trunk.Web.Framework.Roblox
                 using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
-                    using (var Command = new NpgsqlCommand("UPDATE authentication_tickets SET currency_robux = @currency_robux WHERE userid = @userid;", Con))
+                    // charged in the one statement, so that two purchases at once can't both pay with the same balance
+                    using (var Command = new NpgsqlCommand("UPDATE authentication_tickets SET currency_robux = currency_robux - @amount WHERE userid = @userid AND currency_robux >= @amount;", Con))
                     {
-                        Command.Parameters.AddWithValue("currency_robux", robux);
+                        Command.Parameters.AddWithValue("amount", amountToRemove);
                         Command.Parameters.AddWithValue("userid", userId);
-                        Command.ExecuteNonQuery();
+                        if (Command.ExecuteNonQuery() == 0)
+                            return (new { purchased = false, shortfallPrice = 0, reason = "NotEnoughRobux" });
                     }
                 }
 
