@@ -78,7 +78,7 @@ namespace web_trunk.Web.Framework.Website
 
             // Register tables
             {
-                var conn = connection;
+                using var conn = connection;
                 var query = "SELECT tablename::text FROM pg_tables WHERE schemaname != 'pg_catalog' AND tablename != 'pg_subscription_rel'";
                 var cmd = new NpgsqlCommand(query, conn);
                 var reader = cmd.ExecuteReader();
@@ -93,7 +93,7 @@ namespace web_trunk.Web.Framework.Website
             // Register columns 
             foreach (var tableName in tableNames)
             {
-                var conn = connection;
+                using var conn = connection;
                 var query = "SELECT * FROM information_schema.columns WHERE table_name = @tableName";
                 var cmd = new NpgsqlCommand(query, conn);
                 cmd.Parameters.AddWithValue("@tableName", tableName);
