@@ -19,7 +19,7 @@ namespace web_trunk.Pages.Models
     {
         public AuthenticationModel AuthModel = new AuthenticationModel();
 
-        async void SetResults(long userId)
+        async Task SetResults(long userId)
         {
             object appearance = await new RobloxApiFramework { ControllerContext = new ControllerContext { HttpContext = HttpContext } }.RCC_GetCharacterAppearanceLatest(userId, 1818);
             string results = (appearance as OkObjectResult)?.Value as string ?? "";
@@ -53,7 +53,7 @@ namespace web_trunk.Pages.Models
         {
             try
             {
-                SetResults(userId);
+                SetResults(userId).Wait();
 
                 AuthModel.Setup(this.Request.Cookies[".ROBLOSECURITY"]);
             }
@@ -74,9 +74,9 @@ namespace web_trunk.Pages.Models
                 using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
-                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE userid = @userid;", Con))
                     {
-                        Command.Parameters.AddWithValue("userid", -1);
+                        Command.Parameters.AddWithValue("userid", AuthModel.userId);
                         var sqlReader = Command.ExecuteReader();
                         while (sqlReader.Read())
                         {
@@ -96,9 +96,9 @@ namespace web_trunk.Pages.Models
                 using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
-                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE userid = @userid;", Con))
                     {
-                        Command.Parameters.AddWithValue("userid", -1);
+                        Command.Parameters.AddWithValue("userid", AuthModel.userId);
                         var sqlReader = Command.ExecuteReader();
                         while (sqlReader.Read())
                         {
@@ -118,9 +118,9 @@ namespace web_trunk.Pages.Models
                 using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
-                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE userid = @userid;", Con))
                     {
-                        Command.Parameters.AddWithValue("userid", -1);
+                        Command.Parameters.AddWithValue("userid", AuthModel.userId);
                         var sqlReader = Command.ExecuteReader();
                         while (sqlReader.Read())
                         {
@@ -140,9 +140,9 @@ namespace web_trunk.Pages.Models
                 using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
-                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE userid = @userid;", Con))
                     {
-                        Command.Parameters.AddWithValue("userid", -1);
+                        Command.Parameters.AddWithValue("userid", AuthModel.userId);
                         var sqlReader = Command.ExecuteReader();
                         while (sqlReader.Read())
                         {
@@ -162,9 +162,9 @@ namespace web_trunk.Pages.Models
                 using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
-                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE userid = @userid;", Con))
                     {
-                        Command.Parameters.AddWithValue("userid", -1);
+                        Command.Parameters.AddWithValue("userid", AuthModel.userId);
                         var sqlReader = Command.ExecuteReader();
                         while (sqlReader.Read())
                         {
@@ -184,9 +184,9 @@ namespace web_trunk.Pages.Models
                 using (var Con = DatabaseFramework.connection)
                 {
                     Con.Open();
-                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE user = @userid;", Con))
+                    using (var Command = new NpgsqlCommand("SELECT * FROM avatar_bodycolours WHERE userid = @userid;", Con))
                     {
-                        Command.Parameters.AddWithValue("userid", -1);
+                        Command.Parameters.AddWithValue("userid", AuthModel.userId);
                         var sqlReader = Command.ExecuteReader();
                         while (sqlReader.Read())
                         {
