@@ -172,6 +172,25 @@ public class GamesTests(WebTrunk site)
     }
 
     [Fact]
+    public async Task AJoinScriptForAUserWithAnAccentedNameIsSignedAsItIsSent()
+    {
+        var (id, cookie) = WebTrunk.UserWithSession("Zoé" + Guid.NewGuid().ToString("N")[..8]);
+        var placeId = await UploadPlace(cookie, "Café " + id);
+        var client = Client(cookie, await site.Browser(cookie).GetStringAsync("/game-auth/getauthticket"));
+        try
+        {
+            var parts = (await client.GetStringAsync(Local((await Launch(client, placeId)).GetProperty("joinScriptUrl").GetString()))).Split('%', 3);
+            using var publicKey = RSA.Create();
+            publicKey.ImportFromPem(File.ReadAllText(Path.Combine(WebTrunk.Folder, "Keys", "PublicKey.pem")));
+            Assert.True(publicKey.VerifyData(Encoding.UTF8.GetBytes(parts[2]), Convert.FromBase64String(parts[1]), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+        }
+        finally
+        {
+            GameFramework.KillGameServer(placeId);
+        }
+    }
+
+    [Fact]
     public async Task APlaceRunsOneGameServerThatLaterPlayersJoinAndKillingItEndsItsProcessAndPlayers()
     {
         var (firstId, name, first) = await site.NewUser();

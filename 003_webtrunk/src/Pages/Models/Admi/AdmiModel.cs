@@ -27,6 +27,10 @@ public partial class AdmiModel
             return authReturn.ActionResult;
         }
 
+        if ((int)AuthModel.userInfo.rank < 2)
+        {
+            return RedirectPermanent("/home");
+        }
         return Page();
     }
 }

@@ -977,17 +977,17 @@ public partial class RobloxApiFramework : ControllerBase {
         switch (type)
         {
             case "client": {
-                section = Request.Query["version"];
+                section = Path.GetFileName(Request.Query["version"].ToString());
                 break;
             }
             case "Studio64": {
-                section = Request.Query["version"];
+                section = Path.GetFileName(Request.Query["version"].ToString());
                 fName = section;
                 fName += "globaloverwrite.json";
                 break;
             }
             case "ClientAppSettings":{
-                section = Request.Query["AppName"];
+                section = Path.GetFileName(Request.Query["AppName"].ToString());
                 break;
             }
             default:

@@ -35,7 +35,7 @@ public partial class SignatureFramework : ControllerBase {
 
             var RSA = new RSACryptoServiceProvider();
             RSA.ImportParameters(parameters);
-            var data = System.Text.Encoding.ASCII.GetBytes(stringToSign);
+            var data = System.Text.Encoding.UTF8.GetBytes(stringToSign);
             return Convert.ToBase64String(RSA.SignData(data,
                 new SHA256CryptoServiceProvider()));
 

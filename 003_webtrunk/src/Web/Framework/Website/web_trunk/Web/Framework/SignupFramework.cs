@@ -43,7 +43,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
         {
             if (userId > Settings.MaxId) throw new ArgumentException("userId is not valid");
             using var database = DatabaseFramework.connection;
-            using var command = new NpgsqlCommand("SELECT * FROM Users WHERE ID = @userId", database);
+            using var command = new NpgsqlCommand("SELECT ID, Username FROM Users WHERE ID = @userId", database);
             command.Parameters.AddWithValue("userId", userId);
             var reader = command.ExecuteReader();
             while(reader.Read())
@@ -59,7 +59,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
         [HttpGet("authenticated")]
         private ActionResult<dynamic> GetAuthenticatedUser003()
         {
-            if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return new JsonResult(null);
+            if (HttpContext.User.Claims.FirstOrDefault()?.Value.Equals("authorized", StringComparison.OrdinalIgnoreCase) != true) return new JsonResult(null);
             var user = UsersFramework.GetUserById(long.Parse(HttpContext.User.Claims.FirstOrDefault().Subject.Name));
             return new JsonResult(new {
                 UserId = user.UserID,
