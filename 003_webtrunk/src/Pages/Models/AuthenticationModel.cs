@@ -19,7 +19,7 @@ namespace web_trunk.Pages.Models
             using var conn = DatabaseFramework.connection;
 
             var result = conn.QueryFirstOrDefault(@"
-        SELECT id, username
+        SELECT id, username, thumbnail_image, headshot_image
         FROM users 
         WHERE cookie = @cookie
         LIMIT 1

@@ -358,7 +358,8 @@ namespace web_trunk.Web.Framework.Roblox
                         throw new Exception("missing file");
                     }
                     await AssetFramework.SaveAssetRender(imageId, base64);
-                    using var cmd = new NpgsqlCommand("INSERT INTO \"Assets\"(\"Name\", \"Description\", \"AssetType\", \"CreatorId\", \"IsForSale\", \"IsLimited\", \"IsLimitedUnique\", \"SerialNumber\", \"CreatorType\", \"ImageId\") VALUES (@Name, @Description, @AssetType, @CreatorId, @IsForSale, @IsLimited, @IsLimitedUnique, @SerialNumber, @CreatorType, @ImageId);", conn);
+                    using var cmd = new NpgsqlCommand("INSERT INTO \"Assets\"(\"AssetId\", \"Name\", \"Description\", \"AssetType\", \"CreatorId\", \"IsForSale\", \"IsLimited\", \"IsLimitedUnique\", \"SerialNumber\", \"CreatorType\", \"ImageId\") VALUES (@AssetId, @Name, @Description, @AssetType, @CreatorId, @IsForSale, @IsLimited, @IsLimitedUnique, @SerialNumber, @CreatorType, @ImageId);", conn);
+                    cmd.Parameters.AddWithValue("@AssetId", assetId);
                     cmd.Parameters.AddWithValue("@Name", name);
                     cmd.Parameters.AddWithValue("@Description", description);
                     cmd.Parameters.AddWithValue("@AssetType", (int)AssetType.image);
@@ -385,11 +386,11 @@ namespace web_trunk.Web.Framework.Roblox
                 int height = filepath.Height;
                 if (width > height)
                 {
-                    filepath.Mutate(context => context.Resize(width / 400, height / 400));
+                    filepath.Mutate(context => context.Resize(400, 0));
                 }
                 else
                 {
-                    filepath.Mutate(context => context.Resize(width / 300, height / 300));
+                    filepath.Mutate(context => context.Resize(0, 300));
                 }
 
                 while (resultUploadAsset == -1) {
@@ -407,12 +408,13 @@ namespace web_trunk.Web.Framework.Roblox
                     var base64 = Convert.ToBase64String(bArray);
                     var path = String.Empty;
                     path = Settings.AssetsPath + "/" + assetId + ".rbxmx";
-                    filepath.Save(path);
+                    filepath.SaveAsPng(path);
 
                     if (base64.Length <= 0) {
                         throw new Exception("Corrupt File.");
                     }
-                    using var cmd = new NpgsqlCommand("INSERT INTO \"Assets\"(\"Name\", \"Description\", \"AssetType\", \"CreatorId\", \"IsForSale\", \"IsLimited\", \"IsLimitedUnique\", \"SerialNumber\", \"CreatorType\") VALUES (@Name, @Description, @AssetType, @CreatorId, @IsForSale, @IsLimited, @IsLimitedUnique, @SerialNumber, @CreatorType);", conn);
+                    using var cmd = new NpgsqlCommand("INSERT INTO \"Assets\"(\"AssetId\", \"Name\", \"Description\", \"AssetType\", \"CreatorId\", \"IsForSale\", \"IsLimited\", \"IsLimitedUnique\", \"SerialNumber\", \"CreatorType\") VALUES (@AssetId, @Name, @Description, @AssetType, @CreatorId, @IsForSale, @IsLimited, @IsLimitedUnique, @SerialNumber, @CreatorType);", conn);
+                    cmd.Parameters.AddWithValue("@AssetId", assetId);
                     cmd.Parameters.AddWithValue("@Name", name);
                     cmd.Parameters.AddWithValue("@Description", description);
                     cmd.Parameters.AddWithValue("@AssetType", assettype);

@@ -93,12 +93,13 @@ namespace web_trunk.Web.Framework.Roblox
                 // Update both assets and currency in one transaction
                 using var transaction = conn.BeginTransaction();
 
-                await conn.ExecuteAsync(@"
+                if (await conn.ExecuteAsync(@"
             UPDATE user_currency 
             SET current_robux = current_robux - @Amount, 
                 robux_spent = robux_spent + @Amount
-            WHERE user_id = @Id
-        ", new { Amount = amountToRemove, Id = userId }, transaction);
+            WHERE user_id = @Id AND current_robux >= @Amount
+        ", new { Amount = amountToRemove, Id = userId }, transaction) == 0)
+                    return false;
 
                 await conn.ExecuteAsync(@"
             INSERT INTO user_owned_assets (asset_id, user_id) 

@@ -62,7 +62,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = "DEVMODE",
+                    Arguments = $"DEVMODE -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();
@@ -204,7 +204,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = "1337",
+                    Arguments = $"1337 -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();
@@ -242,7 +242,7 @@ namespace web_trunk.Web.Framework.Roblox
                             game:GetService(""ContentProvider"").BaseUrl = baseUrl
                             ig.Value = game:HttpGetAsync(chardownloadurl)
 
-                            <!-- STUPID SECURITY, IF YOU SKID THIS PLEASE CHANGE THIS FOR GOD'S SAKE OR YOURE A SORRY FUCKING PIECE OF SHIT --!>
+                            <!-- STUPID SECURITY, IF YOU SKID THIS PLEASE CHANGE THIS FOR GOD'S SAKE OR YOURE A SORRY FUCKING PIECE OF SHIT -->
                             game:GetService(""SkylanderLibrary""):EncryptData(ig)
 
                             local r6blocked = true
@@ -283,7 +283,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = "DEVMODE",
+                    Arguments = $"DEVMODE -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();
@@ -380,7 +380,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = "DEVMODE",
+                    Arguments = $"DEVMODE -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();
@@ -433,7 +433,7 @@ namespace web_trunk.Web.Framework.Roblox
                                 g = game:GetObjects(""https://assetdelivery.host.example/v1/asset/?id=""..tostring(assetId))
                                 g[1].Parent = game.ServerScriptService
                                 asdf = Instance.new(""Texture"")
-                                function r()
+                                function render()
 	                                local df = r:SaveAs(tostring(assetId)..""-source.png"")
 	                                r:SetPath(tostring(assetId)..""-source.png"")
 	                                local source = r.Path
@@ -450,7 +450,7 @@ namespace web_trunk.Web.Framework.Roblox
 	                                local sour = r.Path
                                 end
 
-                                h = r()
+                                h = render()
                             end
                         </script>
                     </script>
@@ -470,6 +470,11 @@ namespace web_trunk.Web.Framework.Roblox
                     <script>
                         <name>" + jobName + @"</name>
                         <script>
+                            local assetId = """ + assetId + @"""
+                            local response = game:HttpGetAsync(""https://logo.site.example//asset?id=""..tostring(assetId))
+                            local sour = tostring(assetId)..""-source.png""
+                            local s = Instance.new(""Part"", game.Workspace)
+                            local asdf = Instance.new(""Texture"")
                             local h;
                             if string.len(response) > 100 then
                                 h = sour
@@ -533,7 +538,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = assetType.ToString(),
+                    Arguments = $"{assetType} -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();
@@ -587,7 +592,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = "DEVMODE",
+                    Arguments = $"DEVMODE -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();
@@ -606,7 +611,8 @@ namespace web_trunk.Web.Framework.Roblox
                     <script>
                         <name>" + jobName + @"</name>
                         <script>
-                           local chardownloadurl = ""https://assetdelivery.mirror.example/v2/asset/?id="" .. userId;
+                           local assetId = """ + assetId + @"""
+                           local chardownloadurl = ""https://assetdelivery.mirror.example/v2/asset/?id="" .. assetId;
 
                            chardownloadurl = chardownloadurl:gsub(""%;"", ""%%3B"")
 	                       chardownloadurl = chardownloadurl:gsub(""%&"", ""%%26"")
@@ -711,6 +717,8 @@ namespace web_trunk.Web.Framework.Roblox
                 </OpenJob>
             </soap:Body>
         </soap:Envelope>" , @"http://roblox.com/OpenJob");
+
+                p.Kill();
             }
             return assetId.ToString();
         }
@@ -724,7 +732,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = "DEVMODE",
+                    Arguments = $"DEVMODE -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();
@@ -827,7 +835,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = "DEVMODE",
+                    Arguments = $"DEVMODE -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();
@@ -928,7 +936,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = "DEVMODE",
+                    Arguments = $"DEVMODE -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();
@@ -1133,7 +1141,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 p.StartInfo = new ProcessStartInfo(path)
                 {
-                    Arguments = "DEVMODE",
+                    Arguments = $"DEVMODE -Port {randomPort}",
                     RedirectStandardOutput = true
                 };
                 p.Start();

@@ -22,22 +22,23 @@ namespace web_trunk.Web.Framework.Website
         }
 
         private static async Task<long[]> GetUserWearingAssets003(long userId) {
-            IEnumerable<dynamic> assets = await DatabaseFramework.connection.QueryAsync("SELECT * FROM user_avatars WHERE userid=@userId", new Dictionary<string, dynamic>() { { "userId", userId } });
+            IEnumerable<dynamic> assets = await DatabaseFramework.connection.QueryAsync("SELECT assetid FROM equipped_assets WHERE userid=@userId", new Dictionary<string, dynamic>() { { "userId", userId } });
 
-            long[] assetIds = new long[200];
-            foreach(long asset in assets) {
-                assetIds.Append(asset);
+            long[] assetIds = new long[0];
+            foreach(dynamic asset in assets) {
+                assetIds = assetIds.Append((long)asset.assetid).ToArray();
             }
             return assetIds;
         }
 
         private static async Task<BodyColors> GetPlayerBodyColors003(long userId) {
-            IEnumerable<dynamic> data = await DatabaseFramework.connection.QueryAsync("SELECT bodycolors FROM user_avatars WHERE userid=@userId LIMIT 1", new Dictionary<string, dynamic>() { { "userId", userId } });
+            IEnumerable<dynamic> data = await DatabaseFramework.connection.QueryAsync("SELECT torso AS torsocolor, leftarm AS leftarmcolor, rightarm AS rightarmcolor, leftleg AS leftlegcolor, rightleg AS rightlegcolor FROM user_avatars WHERE userid=@userId LIMIT 1", new Dictionary<string, dynamic>() { { "userId", userId } });
 
             Dictionary<string, dynamic> data2 = new Dictionary<string, dynamic>();
             foreach (var item in data)
             {
-                data2.Add(item.name, item.value);
+                foreach (var column in (IDictionary<string, object>)item)
+                    data2.Add(column.Key, column.Value);
             }
             return new BodyColors(data2, null);
         }
@@ -152,6 +153,8 @@ namespace web_trunk.Web.Framework.Website
             long userId = SessionService.GetSession(cookie).SubjectId;
             string username = UserFramework.GetUsernameByUserId(userId);
 
+            if ((await DatabaseFramework.connection.QueryAsync("SELECT count(1) from public.possessed_assets where userid = @userId and assetid=@assetId", new Dictionary<string, dynamic>() { { "userId", userId }, { "assetId", assetId } })).FirstOrDefault().count == 0)
+                return Json(new { });
             await DatabaseFramework.connection.QueryAsync("INSERT INTO equipped_assets(userid, assetid) values(@userId,@assetId)", new Dictionary<string, dynamic>() { { "userId", userId }, { "assetId", assetId } });
             return Json(new { });
         }
@@ -168,7 +171,7 @@ namespace web_trunk.Web.Framework.Website
             string playerAvatarType = AvatarFramework.GetPlayerAvatarType003(UserId); // ex: R6,R15
             string avatarType = Convertctl100ToNormalAvatarType003(Request.Form["avatarType"]);
 
-            if (avatarType != playerAvatarType) {
+            if (avatarType != null) {
                 await DatabaseFramework.connection.QueryAsync("UPDATE user_avatars SET playeravatartype=@avatarType WHERE userid=@userId", new Dictionary<string, dynamic>() { { "avatarType", avatarType }, { "userId", UserId } });
 
                 string[] assets = Request.Form["assetId[{BEGIN}]"].ToString().Split("/");
@@ -182,7 +185,7 @@ namespace web_trunk.Web.Framework.Website
                 long isAccessory = (await DatabaseFramework.connection.QueryAsync("SELECT count(1) from public.possessed_assets where userid = @userId and assetid=@assetId", dict)).FirstOrDefault().count; // unequip assets (if accessory, you cannot wear 2 same items. if clothing, you cannot wear 10 shirts at once i think. in any case neither of them will have duplicate error.
 
                 if (Convert.ToInt32(isAccessory) == 0)
-                    await DatabaseFramework.connection.QueryAsync("DELETE FROM equipped_assets where userid=@userId", new Dictionary<string, dynamic>() { { "userId", UserId } });
+                    return UserFramework.ReturnErrorCodeStatus(message: "failed to update Character");
                 else
                     await DatabaseFramework.connection.QueryAsync("DELETE FROM equipped_assets where userid=@userId and assetid=@assetId", dict);
 

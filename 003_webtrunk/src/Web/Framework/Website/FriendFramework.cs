@@ -12,7 +12,7 @@ namespace web_trunk.Web.Framework.Website
         [HttpPost("api/friends/declineallfriendrequests")]
         private async Task<object> DeclineAllFriendRequests003()
         {
-            if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return Json(new { success = false });
+            if (HttpContext.User.Claims.FirstOrDefault()?.Value.Equals("authorized", StringComparison.OrdinalIgnoreCase) != true) return Json(new { success = false });
             using var database = DatabaseFramework.connection;
             HttpContext.Request.Form.TryGetValue("recipientId", out var recipientIdString);
             long.TryParse(recipientIdString, out var recipientId);
@@ -41,7 +41,7 @@ namespace web_trunk.Web.Framework.Website
         [HttpPost("api/friends/sendfriendrequest")]
         private async Task<object> SendFriendRequest003()
         {
-            if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return Json(new { success = false });
+            if (HttpContext.User.Claims.FirstOrDefault()?.Value.Equals("authorized", StringComparison.OrdinalIgnoreCase) != true) return Json(new { success = false });
             using var database = DatabaseFramework.connection;
             HttpContext.Request.Form.TryGetValue("recipientId", out var recipientIdString);
             long.TryParse(recipientIdString, out var recipientId);
@@ -86,7 +86,7 @@ namespace web_trunk.Web.Framework.Website
         [HttpPost("api/friends/acceptfriendrequest")]
         private async Task<object> AcceptFriendRequest003()
         {
-            if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return Json(new { success = false });
+            if (HttpContext.User.Claims.FirstOrDefault()?.Value.Equals("authorized", StringComparison.OrdinalIgnoreCase) != true) return Json(new { success = false });
             using var database = DatabaseFramework.connection;
             HttpContext.Request.Form.TryGetValue("recipientId", out var recipientIdString);
             long.TryParse(recipientIdString, out var recipientId);
@@ -99,16 +99,20 @@ namespace web_trunk.Web.Framework.Website
             if (senderId > Settings.MaxId) throw new ArgumentException("senderId is not valid");
             try
             {
-                using var command = new NpgsqlCommand("UPDATE Friend SET IsFriend = TRUE WHERE TargetID = @senderId AND UserID = @recipientId", database);
+                using var command = new NpgsqlCommand("UPDATE Friend SET IsFriend = TRUE WHERE TargetID = @senderId AND UserID = @recipientId AND IsFriend = FALSE", database);
                 command.Parameters.AddWithValue("senderId", senderId);
                 command.Parameters.AddWithValue("recipientId", recipientId);
-                await command.ExecuteNonQueryAsync();
+                if (await command.ExecuteNonQueryAsync() == 0) return Json(new { success = false });
                 using var command2 = new NpgsqlCommand("UPDATE Users SET FriendSendRequestCount = FriendSendRequestCount - 1 WHERE ID = @userId", database);
                 command2.Parameters.AddWithValue("userId", recipientId);
                 await command2.ExecuteNonQueryAsync();
                 using var command3 = new NpgsqlCommand("UPDATE Users SET FriendReceiveRequestCount = FriendReceiveRequestCount - 1 WHERE ID = @userId", database);
                 command3.Parameters.AddWithValue("userId", senderId);
                 await command3.ExecuteNonQueryAsync();
+                using var command4 = new NpgsqlCommand("UPDATE Users SET FriendCount = FriendCount + 1 WHERE ID = @senderId OR ID = @recipientId", database);
+                command4.Parameters.AddWithValue("senderId", senderId);
+                command4.Parameters.AddWithValue("recipientId", recipientId);
+                await command4.ExecuteNonQueryAsync();
                 return Json(new { success = true });
             }
             catch (Exception ex)
@@ -121,7 +125,7 @@ namespace web_trunk.Web.Framework.Website
         [HttpPost("api/friends/removefriend")]
         private async Task<object> RemoveFriend003()
         {
-            if (HttpContext.User.Claims == null || !HttpContext.User.Claims.FirstOrDefault().Value.Equals("authorized", StringComparison.OrdinalIgnoreCase)) return Json(new { success = false });
+            if (HttpContext.User.Claims.FirstOrDefault()?.Value.Equals("authorized", StringComparison.OrdinalIgnoreCase) != true) return Json(new { success = false });
             using var database = DatabaseFramework.connection;
             HttpContext.Request.Form.TryGetValue("recipientId", out var recipientIdString);
             long.TryParse(recipientIdString, out var recipientId);

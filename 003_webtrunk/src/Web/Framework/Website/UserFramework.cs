@@ -182,7 +182,7 @@ namespace web_trunk.Web.Framework.Website
         {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", userId);
-            IEnumerable<dynamic> membership = DatabaseFramework.connection.Query("SELECT `membershipLevel` FROM users WHERE userid=@UserID", dict);
+            IEnumerable<dynamic> membership = DatabaseFramework.connection.Query("SELECT membershipLevel AS \"membershipLevel\" FROM users WHERE userid=@UserID", dict);
             if (membership.Count() == 0)
                 return "Memberships not supported!";
 
@@ -207,7 +207,7 @@ namespace web_trunk.Web.Framework.Website
         {
             Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>();
             dict.Add("@UserID", userId);
-            IEnumerable<dynamic> membership = DatabaseFramework.connection.Query("SELECT `membershipLevel` FROM users WHERE userid=@UserID", dict);
+            IEnumerable<dynamic> membership = DatabaseFramework.connection.Query("SELECT membershipLevel AS \"membershipLevel\" FROM users WHERE userid=@UserID", dict);
             if (membership.Count() == 0)
                 return 0;
 
