@@ -36,6 +36,9 @@ namespace web_trunk.Web.Middleware
         {
             if (!Data.TryGetValue(IdkKey, out var cookieData))
             {
+                // entries whose period has ended would start anew: drop them, so that only live ones are kept
+                foreach (var ended in Data.Where(entry => entry.Value.LastRequestTime.AddSeconds(PeriodInSeconds) <= DateTime.Now))
+                    Data.TryRemove(ended);
                 cookieData = new RateLimitData();
                 Data.TryAdd(IdkKey, cookieData);
             }
@@ -74,7 +77,7 @@ namespace web_trunk.Web.Middleware
 
         public async Task Invoke(HttpContext context)
         {
-            var path = context.Request.Path.Value ?? "";
+            var path = (context.Request.Path.Value ?? "").ToLowerInvariant();
             var checkRateLimit = ShouldCheckRateLimit(path);
 
 
@@ -83,9 +86,10 @@ namespace web_trunk.Web.Middleware
                 var ipForwarded = context.Request.Headers["X-Forwarded-For"]
                     .FirstOrDefault();
 
-                var ip = string.IsNullOrEmpty(ipForwarded)
+                // the forwarded address counts only from a proxy on this machine: the last one, which that proxy added
+                var ip = string.IsNullOrEmpty(ipForwarded) || context.Connection.RemoteIpAddress is not { } proxy || !System.Net.IPAddress.IsLoopback(proxy)
                     ? context.Connection.RemoteIpAddress?.ToString()
-                    : ipForwarded.Split(',').First().Trim();
+                    : ipForwarded.Split(',').Last().Trim();
 
                 var cookie = context.Request.Cookies[".ROBLOSECURITY"] ?? "";
 
