@@ -162,6 +162,7 @@ public class FriendsTests(WebTrunk site)
 
         var list = JsonDocument.Parse(await browser.GetStringAsync($"/users/friends/list-json?userId={aId}&friendsType=AllFriends&currentPage=0&pageSize=50&imgHeight=100&imgWidth=100")).RootElement;
         Assert.Equal(1, list.GetProperty("totalFriendsCount").GetInt64());
+        Assert.Equal(1, list.GetProperty("totalPages").GetInt32());
         Assert.Equal(bId, list.GetProperty("data")[0].GetProperty("userId").GetInt64());
         Assert.Equal(bName, list.GetProperty("data")[0].GetProperty("username").GetString());
 

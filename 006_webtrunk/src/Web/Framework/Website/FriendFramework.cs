@@ -335,7 +335,7 @@ namespace web_trunk.Web.Framework.Website
         public async Task<object> ListJsonFriends(int currentPage, string friendsType, int imgHeight, int imgWidth, int pageSize, long userId)
         {
            int totalPages = 0;
-            int numAwayFromRaisePage = pageSize;
+            int numAwayFromRaisePage = 1;
             long friendCount = 0;
 
             dynamic results;
