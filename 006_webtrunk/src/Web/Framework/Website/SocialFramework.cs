@@ -37,7 +37,7 @@ public partial class SocialFramework : ControllerBase
 
         string filteredStatus = FilteringFramework.FilterString(updatedStatus);
 
-        dynamic createFeedResponse = "";
+        dynamic createFeedResponse = null;
         try {
         int updatedFeedResponse = await DatabaseFramework.connection.ExecuteAsync("INSERT INTO users_feeds (senderid, status, senderusername) VALUES (:user_id, :status, :username)", new
         {

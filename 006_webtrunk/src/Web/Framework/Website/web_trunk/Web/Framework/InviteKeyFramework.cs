@@ -11,7 +11,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
         private static string GenerateInviteKey006(long creatorId)
         {
             string inviteKey = "Elrodor-" + Guid.NewGuid().ToString().Replace("-", "");
-            DatabaseFramework.connection.ExecuteAsync(
+            DatabaseFramework.connection.Execute(
                 "INSERT INTO user_invite_key (invite_key, creator_id) VALUES (:key, :creator)",
                 new { key = inviteKey, creator = creatorId });
             return inviteKey;
