@@ -172,6 +172,28 @@ public class GamesTests(WebTrunk site)
     }
 
     [Fact]
+    public async Task PlayersJoiningANewPlaceAtOnceShareOneGameServer()
+    {
+        var (_, name, first) = await site.NewUser();
+        var (_, _, second) = await site.NewUser();
+        var placeId = await UploadPlace(first, "Square " + name);
+        var clients = new List<HttpClient>();
+        foreach (var cookie in new[] { first, second })
+            clients.Add(Client(cookie, await site.Browser(cookie).GetStringAsync("/game-auth/getauthticket")));
+        var servers = GameFramework.CurrentRCCInstancesInUse.Count;
+        try
+        {
+            var launches = await Task.WhenAll(clients.Select(client => Launch(client, placeId)));
+            Assert.All(launches, launch => Assert.Equal(2, launch.GetProperty("status").GetInt32()));
+            Assert.Equal(servers + 1, GameFramework.CurrentRCCInstancesInUse.Count);
+        }
+        finally
+        {
+            GameFramework.KillGameServer(placeId);
+        }
+    }
+
+    [Fact]
     public async Task APlaceRunsOneGameServerThatLaterPlayersJoinAndKillingItEndsItsProcessAndPlayers()
     {
         var (firstId, name, first) = await site.NewUser();

@@ -7,20 +7,32 @@ namespace web_trunk.Web.Framework.Roblox;
 
 public partial class RobloxApiFramework
 {
+    static readonly SemaphoreSlim StartingGameServer = new(1, 1);
+
     // the key of a new join ticket of the user for the place the request names (placeId); when GameFramework has no
     // game server running for the place, one is started through RCC (SoapFramework): the n-th free slot gives it the
-    // game port 53640 + n and its RCCService the SOAP port Settings.RCCServicePort + n
+    // game port 53640 + n and its RCCService the SOAP port Settings.RCCServicePort + n; one request at a time looks for
+    // and starts a server, so that joins that arrive together share one server and never one slot
     private async Task<string> GenerateJoinScript(long userId = 0)
     {
         var placeId = long.Parse(Request.Query["placeId"]);
-        if (!GameFramework.CurrentPlaceIdsInUse.TryGetValue(placeId, out var jobId))
+        string jobId;
+        await StartingGameServer.WaitAsync();
+        try
         {
-            jobId = Guid.NewGuid().ToString();
-            var slot = Enumerable.Range(0, int.MaxValue).First(n => !GameFramework.CurrentGameServerPorts.ContainsValue(53640 + n));
-            var processId = await SoapFramework.StartGameServer(Settings.RCCServicePort + slot, 53640 + slot, placeId, 7200, jobId);
-            GameFramework.CurrentRCCInstancesInUse[jobId] = Process.GetProcessById(int.Parse(processId));
-            GameFramework.CurrentGameServerPorts[jobId] = 53640 + slot;
-            GameFramework.CurrentPlaceIdsInUse[placeId] = jobId;
+            if (!GameFramework.CurrentPlaceIdsInUse.TryGetValue(placeId, out jobId))
+            {
+                jobId = Guid.NewGuid().ToString();
+                var slot = Enumerable.Range(0, int.MaxValue).First(n => !GameFramework.CurrentGameServerPorts.ContainsValue(53640 + n));
+                var processId = await SoapFramework.StartGameServer(Settings.RCCServicePort + slot, 53640 + slot, placeId, 7200, jobId);
+                GameFramework.CurrentRCCInstancesInUse[jobId] = Process.GetProcessById(int.Parse(processId));
+                GameFramework.CurrentGameServerPorts[jobId] = 53640 + slot;
+                GameFramework.CurrentPlaceIdsInUse[placeId] = jobId;
+            }
+        }
+        finally
+        {
+            StartingGameServer.Release();
         }
 
 
