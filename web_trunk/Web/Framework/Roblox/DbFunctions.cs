@@ -15,12 +15,16 @@ public static partial class DbFunctions
         return value is DBNull ? null : value;
     }
 
-    // sets a column of the user's row to what change makes of its current value
+    // sets a column of the user's row to what change makes of its current value; the row stays locked from the read
+    // to the write, so that two changes of one user's row run one after the other
     public static void ChangeUserDataValue(string column, long userId, Func<object, object> change)
     {
-        var value = change(FetchUserDataValue(userId, column));
         using var conn = DatabaseFramework.connection;
-        conn.Execute($"UPDATE users SET {column} = @value WHERE id = @userId", new { value, userId });
+        using var transaction = conn.BeginTransaction();
+        var current = conn.ExecuteScalar($"SELECT {column} FROM users WHERE id = @userId FOR UPDATE", new { userId }, transaction);
+        var value = change(current is DBNull ? null : current);
+        conn.Execute($"UPDATE users SET {column} = @value WHERE id = @userId", new { value, userId }, transaction);
+        transaction.Commit();
     }
 
     // asset members (catalog, items, economy: issue 6), over the assets table
