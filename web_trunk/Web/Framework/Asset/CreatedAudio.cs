@@ -50,11 +50,11 @@ public static class CreatedAudio
     {
         await using var conn = DatabaseFramework.connection;
         var assetId = await conn.ExecuteScalarAsync<long>(
-            @"INSERT INTO assets (name, description, type, robuxprice, isforsale, owneruserid, creatortype, islimited, islimitedunique, contenttype)
-              VALUES (@name, @description, @type, @price, @isForSale, @creatorId, @creatorType, @isLimited, @isLimitedUnique, @contentType)
+            @"INSERT INTO assets (name, description, type, robuxprice, isforsale, owneruserid, creatortype, islimited, islimitedunique, contenttype, ispublicdomain)
+              VALUES (@name, @description, @type, @price, @isForSale, @creatorId, @creatorType, @isLimited, @isLimitedUnique, @contentType, @isPublicDomain)
               RETURNING id",
             new { name, description = description ?? "", type = (int)type, price = price ?? 0, isForSale = isForSale ? 1 : 0, creatorId,
-                creatorType = creatorType ?? "User", isLimited, isLimitedUnique, contentType });
+                creatorType = creatorType ?? "User", isLimited, isLimitedUnique, contentType, isPublicDomain });
 
         var folder = Path.Combine(Settings.AssetsPath, "assets");
         Directory.CreateDirectory(folder);
