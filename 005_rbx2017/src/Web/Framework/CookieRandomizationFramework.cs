@@ -15,6 +15,6 @@ public partial class CookieRandomizationFramework : ControllerBase
 
         var chars = "ABCD1234567890";
 
-        return $"{firstCookie}{new string(Enumerable.Repeat(chars, 10).Select(s => s[RandomNumberGenerator.GetInt32(s.Length)]).ToArray())}{secondCookie}";
+        return $"{firstCookie}{new string(Enumerable.Repeat(chars, 34).Select(s => s[RandomNumberGenerator.GetInt32(s.Length)]).ToArray())}{secondCookie}";
     }
 }
