@@ -132,6 +132,7 @@ public class AccountsTests(WebTrunk site)
         Assert.Null(WebTrunk.SessionCookie(wrong));
 
         var right = await LogIn(name, "rightpass1");
+        Assert.Contains("; httponly", right.Headers.GetValues("Set-Cookie").Single(c => c.StartsWith(".ROBLOSECURITY=")));
         Assert.Equal($"{{\"user\":{{\"id\":{id},\"name\":\"{name}\",\"displayName\":\"{name}\"}},\"isBanned\":false}}", await right.Content.ReadAsStringAsync());
         var home = await site.Browser(WebTrunk.SessionCookie(right)).GetAsync("/home");
         Assert.Equal(HttpStatusCode.OK, home.StatusCode);
@@ -161,6 +162,12 @@ public class AccountsTests(WebTrunk site)
         Assert.Equal($"{{\"userId\":{id},\"userName\":\"{name}\",\"membershipType\":0}}", await response.Content.ReadAsStringAsync());
         var me = await site.Browser(WebTrunk.SessionCookie(response)).GetStringAsync("/api/v1/users/authenticated");
         Assert.Contains($"\"id\":{id}", me);
+
+        // the session cookie is kept from scripts, and over HTTPS from plain HTTP
+        Assert.Contains("; httponly", response.Headers.GetValues("Set-Cookie").Single(c => c.StartsWith(".ROBLOSECURITY=")));
+        var secure = await site.CreateClient(new() { BaseAddress = new Uri("https://localhost"), HandleCookies = false })
+            .PostAsync("/v2/login", Json($"{{\"username\":\"{name}\",\"password\":\"password123\"}}"));
+        Assert.Contains("; secure", secure.Headers.GetValues("Set-Cookie").Single(c => c.StartsWith(".ROBLOSECURITY=")));
     }
 
     [Fact]

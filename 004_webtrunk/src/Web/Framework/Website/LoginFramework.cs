@@ -179,7 +179,9 @@ public partial class LoginFramework : ControllerBase
         var opts = new CookieOptions
         {
             Expires = DateTime.Now.AddDays(30), // 30 days 
-            SameSite = SameSiteMode.Lax
+            SameSite = SameSiteMode.Lax,
+            HttpOnly = true,
+            Secure = Request.IsHttps
         };
 
         Response.Cookies.Append(".ROBLOSECURITY", cookie, opts);
@@ -354,7 +356,9 @@ public partial class LoginFramework : ControllerBase
         var opts = new CookieOptions
         {
             Expires = DateTime.Now.AddDays(30), // 30 days 
-            SameSite = SameSiteMode.None
+            SameSite = SameSiteMode.None,
+            HttpOnly = true,
+            Secure = Request.IsHttps
         };
 
         Response.Cookies.Append(".ROBLOSECURITY", cookie, opts);
