@@ -9,7 +9,7 @@ namespace web_trunk.Web.Framework.Website;
 [Route("/")]
 public partial class CatalogFramework : ControllerBase
 {
-    public static Dictionary<long, long> currentAssetsBeingPurchased = new();
+    public static System.Collections.Concurrent.ConcurrentDictionary<long, long> currentAssetsBeingPurchased = new();
 
     public static async Task<IEnumerable<object>> GetCatalogAssetsByPage(
         int limit,
@@ -91,7 +91,7 @@ public partial class CatalogFramework : ControllerBase
     {
         return await GenericFramework.ReturnSortedDataFromDatabase(
             "SELECT * FROM assets",
-            $"AND name LIKE '{Keyword?.Replace("'", "''")}'",
+            $"AND name LIKE '%{Keyword?.Replace("'", "''")}%'",
             "created",
             -1,
             PageNumber
@@ -109,12 +109,11 @@ public partial class CatalogFramework : ControllerBase
     )
     {
         long buyerUserId = await RequestFramework.GetAuthenticatedUserIdFromCookies(Request);
-        if (currentAssetsBeingPurchased.ContainsKey(productID) || await EconomyFramework.DoesUserOwnAsset(buyerUserId, productID))
+        if (await EconomyFramework.DoesUserOwnAsset(buyerUserId, productID) || !currentAssetsBeingPurchased.TryAdd(productID, buyerUserId))
         {
             this.Response.StatusCode = 403;
             return new { errorMsg = "You already own this asset." };
         }
-        currentAssetsBeingPurchased.Add(productID, buyerUserId);
         GenericFramework.ArgumentedConnection((conn) =>
         {
             // give item, take money
@@ -135,7 +134,7 @@ public partial class CatalogFramework : ControllerBase
                 if (expectedSellerID != sellerUserId)
                 {
                     this.Response.StatusCode = 403;
-                    currentAssetsBeingPurchased.Remove(productID);
+                    currentAssetsBeingPurchased.TryRemove(productID, out _);
                     return;
                 }
                 long sellerOriginalBalance = UserFramework.GetBalance(sellerUserId);
@@ -143,13 +142,18 @@ public partial class CatalogFramework : ControllerBase
                 if (!(expectedCurrency == 1 && buyerOriginalBalance >= assetPrice))
                 {
                     this.Response.StatusCode = 403;
-                    currentAssetsBeingPurchased.Remove(productID);
+                    currentAssetsBeingPurchased.TryRemove(productID, out _);
                     return;
                 }
                 readerAssetByUserId.Close();
 
-                UserFramework.SetBalance(buyerUserId, buyerOriginalBalance - assetPrice);
-                UserFramework.SetBalance(sellerUserId, sellerOriginalBalance + assetPrice);
+                if (GenericFramework.Insert($"UPDATE users SET robux = robux - {assetPrice} WHERE id = {buyerUserId} AND robux >= {assetPrice}", conn) == 0)
+                {
+                    this.Response.StatusCode = 403;
+                    currentAssetsBeingPurchased.TryRemove(productID, out _);
+                    return;
+                }
+                GenericFramework.Insert($"UPDATE users SET robux = robux + {assetPrice} WHERE id = {sellerUserId}", conn);
 
                 GenericFramework.Insert(
                     $"INSERT INTO assets (type, name, ownerUserId, isForSale, robuxPrice) VALUES ({assetType}, {productID}, {buyerUserId}, 0, 0)",
@@ -159,11 +163,11 @@ public partial class CatalogFramework : ControllerBase
             else
             {
                 this.Response.StatusCode = 403;
-                currentAssetsBeingPurchased.Remove(productID);
+                currentAssetsBeingPurchased.TryRemove(productID, out _);
                 return;
             }
         });
-        currentAssetsBeingPurchased.Remove(productID);
+        currentAssetsBeingPurchased.TryRemove(productID, out _);
         return new { Status = 0 };
     }
 
