@@ -76,7 +76,7 @@ public class CatalogTests(WebTrunk site)
 
     static MultipartFormDataContent Upload(string name, int type, long price, string fileName, string contentType, byte[] content)
     {
-        var file = new ByteArrayContent(content);
+        var file = new ByteArrayContent(content) { Headers = { ContentType = new("application/octet-stream") } };
         file.Headers.ContentType = new(contentType);
         return new MultipartFormDataContent
         {
@@ -107,6 +107,9 @@ public class CatalogTests(WebTrunk site)
 
         var found = Assert.Single(Json(await browser.GetStringAsync($"/catalog/items?Keyword={Uri.EscapeDataString(name)}")).EnumerateArray());
         Assert.Equal((item, 75L), (found.GetProperty("id").GetInt64(), found.GetProperty("robuxprice").GetInt64()));
+        // a part of the name, or no keyword at all, finds it too
+        foreach (var search in new[] { $"?Keyword={Uri.EscapeDataString(name[5..])}", "" })
+            Assert.Contains(item, Json(await browser.GetStringAsync("/catalog/items" + search)).EnumerateArray().Select(i => i.GetProperty("id").GetInt64()));
         Assert.True(Json(await browser.GetStringAsync("/catalog/search-options")).GetProperty("maxPrice").GetInt64() >= 75);
         Assert.Equal("cool", Json(await browser.GetStringAsync("/catalog/meta-data")).GetProperty("spotlight").GetProperty("name").GetString());
     }
@@ -167,6 +170,30 @@ public class CatalogTests(WebTrunk site)
 
         Assert.Equal((10L, 30L), (Robux(buyerId), Robux(sellerId)));
         Assert.Equal(1L, WebTrunk.Scalar<long>("SELECT COUNT(*) FROM assets WHERE owneruserid = @u", ("u", buyerId)));
+    }
+
+    [Fact]
+    public async Task BuyersAtTheSameTimeAreEachAnsweredAndNoneSpendsMoreThanTheyHave()
+    {
+        var (sellerId, _, _) = await site.NewUser();
+        // several buyers of one item at once: each is answered, none gets a server error
+        var (item, _) = ItemForSale(sellerId, 10);
+        var buyers = new List<(long id, string cookie)>();
+        for (var i = 0; i < 4; i++)
+        {
+            var (id, _, cookie) = await site.NewUser();
+            SetRobux(id, 10);
+            buyers.Add((id, cookie));
+        }
+        var answers = await Task.WhenAll(buyers.Select(b => Buy(site.Browser(b.cookie), item, 10, sellerId)));
+        Assert.All(answers, a => Assert.Contains(a.StatusCode, new[] { HttpStatusCode.OK, HttpStatusCode.Forbidden }));
+
+        // one buyer with the Robux of one item buys several at once: one is bought, the balance stays at zero
+        var (buyerId, _, buyerCookie) = await site.NewUser();
+        SetRobux(buyerId, 10);
+        var items = Enumerable.Range(0, 6).Select(_ => ItemForSale(sellerId, 10).id).ToList();
+        await Task.WhenAll(items.Select(i => Buy(site.Browser(buyerCookie), i, 10, sellerId)));
+        Assert.Equal((0L, 1L), (Robux(buyerId), WebTrunk.Scalar<long>("SELECT COUNT(*) FROM assets WHERE owneruserid = @u", ("u", buyerId))));
     }
 
     [Fact]
@@ -233,6 +260,16 @@ public class CatalogTests(WebTrunk site)
         var item = Assert.Single(Json(await browser.GetStringAsync($"/catalog/items?Keyword={Uri.EscapeDataString(name)}")).EnumerateArray());
         Assert.Equal((8, 25L, 1), (item.GetProperty("type").GetInt32(), item.GetProperty("robuxprice").GetInt64(), item.GetProperty("isforsale").GetInt32()));
         Assert.Equal(content, await site.GameClient().GetByteArrayAsync($"/asset?id={item.GetProperty("id").GetInt64()}"));
+
+        // the form's other fields are kept too
+        var file = new ByteArrayContent(content) { Headers = { ContentType = new("application/octet-stream") } };
+        var form = new MultipartFormDataContent { { file, "file", "hat.rbxm" } };
+        foreach (var (field, value) in new[] { ("name", name + " limited"), ("assettype", hat.ToString()), ("robuxprice", "50"), ("description", "a hat of few"),
+            ("isForSale", "false"), ("isLimited", "true"), ("isLimitedUnique", "true"), ("creatortype", "Group"), ("remaining", "7") })
+            form.Add(new StringContent(value), field);
+        Assert.Equal(HttpStatusCode.OK, (await browser.PostAsync("/admin/asset/create", form)).StatusCode);
+        Assert.Equal("a hat of few 0 true true Group 7", WebTrunk.Scalar<string>(
+            "SELECT description || ' ' || isforsale || ' ' || islimited || ' ' || islimitedunique || ' ' || creatortype || ' ' || remaining FROM assets WHERE name = @n", ("n", name + " limited")));
     }
 
     [Fact]
@@ -244,6 +281,9 @@ public class CatalogTests(WebTrunk site)
         var response = await site.GameClient().GetAsync($"/asset?id={item}");
         Assert.Equal("image/png", response.Content.Headers.ContentType?.MediaType);
         Assert.Equal(Convert.FromBase64String(Assets.ErrorPng), await response.Content.ReadAsByteArrayAsync());
+
+        // an asset version with neither a file nor a row is not found
+        Assert.Equal(HttpStatusCode.NotFound, (await site.GameClient().GetAsync("/asset?assetversionid=987654321987")).StatusCode);
     }
 
     [Fact]

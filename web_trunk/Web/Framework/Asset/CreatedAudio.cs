@@ -46,15 +46,15 @@ public static class CreatedAudio
 
     // stores a new asset owned by creatorId and returns its id
     public static async Task<long> UploadAsset(AssetTypeEnum type, string name, string description, long creatorId, byte[] content,
-        string creatorType, long? price, bool isPublicDomain, bool isLimited, bool isLimitedUnique, bool isForSale, string contentType = null)
+        string creatorType, long? price, bool isPublicDomain, bool isLimited, bool isLimitedUnique, bool isForSale, string contentType = null, int? remaining = null)
     {
         await using var conn = DatabaseFramework.connection;
         var assetId = await conn.ExecuteScalarAsync<long>(
-            @"INSERT INTO assets (name, description, type, robuxprice, isforsale, owneruserid, creatortype, islimited, islimitedunique, contenttype)
-              VALUES (@name, @description, @type, @price, @isForSale, @creatorId, @creatorType, @isLimited, @isLimitedUnique, @contentType)
+            @"INSERT INTO assets (name, description, type, robuxprice, isforsale, owneruserid, creatortype, islimited, islimitedunique, contenttype, remaining)
+              VALUES (@name, @description, @type, @price, @isForSale, @creatorId, @creatorType, @isLimited, @isLimitedUnique, @contentType, @remaining)
               RETURNING id",
             new { name, description = description ?? "", type = (int)type, price = price ?? 0, isForSale = isForSale ? 1 : 0, creatorId,
-                creatorType = creatorType ?? "User", isLimited, isLimitedUnique, contentType });
+                creatorType = creatorType ?? "User", isLimited, isLimitedUnique, contentType, remaining });
 
         var folder = Path.Combine(Settings.AssetsPath, "assets");
         Directory.CreateDirectory(folder);

@@ -330,9 +330,9 @@ public partial class AssetFramework : ControllerBase
         dbcmd.Parameters.AddWithValue("name", name);
         dbcmd.Parameters.AddWithValue("description", description);
 
-        string fileContents = System.IO.File.ReadAllText($"{Settings.AssetsPath}/assets/{newAssetId}");
+        string fileHash = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(fileBytes));
         
-        dbcmd.Parameters.AddWithValue("hash", fileContents);
+        dbcmd.Parameters.AddWithValue("hash", fileHash);
 
         dbcmd.Parameters.AddWithValue("price", (isforSale || robuxprice is not null) ? robuxprice : DBNull.Value);
         dbcmd.Parameters.AddWithValue("created", DateTime.Now);
@@ -383,6 +383,9 @@ public partial class AssetFramework : ControllerBase
                 var queryResult = command.ExecuteScalar();
 
                 connection.Close();
+
+                if (queryResult is null)
+                    return NotFound();
 
                 #pragma warning disable
                 var renderType = GetRenderTypeForAsset((AssetType)(int)queryResult);

@@ -56,8 +56,8 @@ public partial class AdminFramework : Controller
             var content = new MemoryStream();
             await file.CopyToAsync(content);
 
-            var id = await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, creatorid ?? 1, ms.ToArray(),
-                file.ContentType, true, robuxprice);
+            var id = await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, description, creatorid ?? 1, ms.ToArray(),
+                creatortype, robuxprice, false, isLimited, isLimitedUnique, isForSale, file.ContentType, remaining);
 
             return Ok();
         }
@@ -66,8 +66,8 @@ public partial class AdminFramework : Controller
             var content = new MemoryStream();
             await file.CopyToAsync(content);
             
-            var id = await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, creatorid ?? 1, content.ToArray(),
-                file.ContentType, true, robuxprice);
+            var id = await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, description, creatorid ?? 1, content.ToArray(),
+                creatortype, robuxprice, false, isLimited, isLimitedUnique, isForSale, file.ContentType, remaining);
             
             return Ok();
         }
