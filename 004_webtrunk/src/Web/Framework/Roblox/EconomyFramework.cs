@@ -74,6 +74,11 @@ public partial class EconomyFramework : ControllerBase
 
         if (assetInfo == null)
             return false;
+
+        var moderationCheck = DbFunctions.VerifyAssetComplianceAgainstModeration(assetId);
+
+        if (moderationCheck != null && moderationCheck.Value.StatusCode != 0)
+            return false;
         
         // remove robux from the buyer
         DbFunctions.ChangeUserDataValue("robux", userId, (current) => 
@@ -135,11 +140,6 @@ public partial class EconomyFramework : ControllerBase
                 await insertIntoPurchaseLog.PrepareAsync();
                 await insertIntoPurchaseLog.ExecuteNonQueryAsync();
             }
-
-            var moderationCheck = DbFunctions.VerifyAssetComplianceAgainstModeration(assetId);
-
-            if (moderationCheck != null && moderationCheck.Value.StatusCode != 0)
-                return false;
 
             var hasPromotedReseller = assetInfo!.Data != null;
 

@@ -71,8 +71,8 @@ public partial class FriendFramework
         if (inboundId == 0)
         {
             var reader3 = await GenericFramework.RetryReaderAsync(
-                "SELECT * FROM friends WHERE friendRequestsInbound[1] = 0 LIMIT 1",
-                (e) => e
+                "SELECT * FROM friends WHERE userId = @userId AND friendRequestsInbound[1] = 0 LIMIT 1",
+                (e) => { e.Parameters.AddWithValue("userId", recipientId); return e; }
             );
             while (reader3.Read())
             {
@@ -97,14 +97,14 @@ public partial class FriendFramework
             try
             {
                 await GenericFramework.Update(
-                    "UPDATE friends SET friendRequestsOutbound[@i] = @friendId WHERE userId = @userId",
+                    "UPDATE friends SET friendRequestsOutbound[COALESCE(array_position(friendRequestsOutbound, 0::bigint), cardinality(friendRequestsOutbound) + 1)] = @friendId WHERE userId = @userId",
                     (conn) =>
                     {
                         var cmd = new NpgsqlCommand(
-                            "UPDATE friends SET friendRequestsOutbound[@i] = @friendId WHERE userId = @userId"
+                            "UPDATE friends SET friendRequestsOutbound[COALESCE(array_position(friendRequestsOutbound, 0::bigint), cardinality(friendRequestsOutbound) + 1)] = @friendId WHERE userId = @userId"
                         );
                         cmd.Parameters.AddWithValue("userId", myUserId);
-                        // this gets inserted on [i-1]
+                        // this goes into the first empty slot (a zero), else after the last
                         cmd.Parameters.AddWithValue("i", i);
                         cmd.Parameters.AddWithValue("friendId", recipientId + 1);
                         cmd.Connection = conn;
@@ -124,11 +124,11 @@ public partial class FriendFramework
             try
             {
                 await GenericFramework.Update(
-                    "UPDATE friends SET friendRequestsInbound[@i] = @friendId WHERE userId = @userId",
+                    "UPDATE friends SET friendRequestsInbound[COALESCE(array_position(friendRequestsInbound, 0::bigint), cardinality(friendRequestsInbound) + 1)] = @friendId WHERE userId = @userId",
                     (conn) =>
                     {
                         var cmd = new NpgsqlCommand(
-                            "UPDATE friends SET friendRequestsInbound[@i] = @friendId WHERE userId = @userId",
+                            "UPDATE friends SET friendRequestsInbound[COALESCE(array_position(friendRequestsInbound, 0::bigint), cardinality(friendRequestsInbound) + 1)] = @friendId WHERE userId = @userId",
                             conn
                         );
                         cmd.Parameters.AddWithValue("userId", recipientId);
@@ -235,7 +235,7 @@ public partial class FriendFramework
             return new { status = "Cannot accept friend request: they have too many friends." };
         }
 
-        if (otherOutgoingId != inboundId || (inboundId == 0 && otherOutgoingId == 0))
+        if (otherOutgoingId != myUserId + 1 || inboundId != recipientId + 1)
         {
             Response.StatusCode = 400;
             return new { status = "No friend request to accept." };
@@ -274,11 +274,11 @@ public partial class FriendFramework
             try
             {
                 await GenericFramework.Update(
-                    "UPDATE friends SET userFriends[@i] = @friendId WHERE userId = @userId",
+                    "UPDATE friends SET userFriends[COALESCE(array_position(userFriends, 0::bigint), cardinality(userFriends) + 1)] = @friendId WHERE userId = @userId",
                     (conn) =>
                     {
                         var cmd = new NpgsqlCommand(
-                            "UPDATE friends SET userFriends[@i] = @friendId WHERE userId = @userId",
+                            "UPDATE friends SET userFriends[COALESCE(array_position(userFriends, 0::bigint), cardinality(userFriends) + 1)] = @friendId WHERE userId = @userId",
                             conn
                         );
                         cmd.Parameters.AddWithValue("userId", myUserId);
@@ -300,11 +300,11 @@ public partial class FriendFramework
             try
             {
                 await GenericFramework.Update(
-                    "UPDATE friends SET userFriends[@i] = @friendId WHERE userId = @userId",
+                    "UPDATE friends SET userFriends[COALESCE(array_position(userFriends, 0::bigint), cardinality(userFriends) + 1)] = @friendId WHERE userId = @userId",
                     (conn) =>
                     {
                         var cmd = new NpgsqlCommand(
-                            "UPDATE friends SET userFriends[@i] = @friendId WHERE userId = @userId",
+                            "UPDATE friends SET userFriends[COALESCE(array_position(userFriends, 0::bigint), cardinality(userFriends) + 1)] = @friendId WHERE userId = @userId",
                             conn
                         );
                         cmd.Parameters.AddWithValue("userId", recipientId);

@@ -49,7 +49,7 @@ public partial class GameFramework
                         GenreId = (int)games["genreId"],
                         GenreName = "All",
                         Name = (string)games["displayName"],
-                        PlaceId = (int)games["placeId"],
+                        PlaceId = Convert.ToInt32(games["placeId"]),
                         ThumbnailGameFile =
                             $"{Settings.BaseUrl}/{Settings.CdnBaseUrl}/{Settings.AssetsFolder}/gameThumbnails/{(int)serverId}.png",
                         TotalDownVotes = (long)games["downVotes"],
@@ -61,7 +61,7 @@ public partial class GameFramework
                         BuilderImageURL = (string)games["thumbnailUrl"],
                         Created = ((DateTime)games["created"]).ToString(),
                         Icon = null,
-                        Link = $"{Settings.BaseUrl}/games/{(int)games["placeId"]}/{Uri.EscapeDataString((string)games["displayName"])}",
+                        Link = $"{Settings.BaseUrl}/games/{games["placeId"]}/{Uri.EscapeDataString((string)games["displayName"])}",
                         MaxPlayers = (int)games["maximumPlayersSupported"],
                         MinAge = 0,
                         Updated = ((DateTime)games["updated"]).ToString(),
@@ -214,10 +214,9 @@ public partial class GameFramework
                     ) as HttpWebRequest
                 )?.GetResponse();
                 GameFramework.CurrentGameServerPorts.Remove(placeId.ToString());
-                foreach (var x in UserFramework.CurrentUsersInGame.ToArray())
+                foreach (var x in UserFramework.CurrentUsersInGame.Where((x) => x.Value == placeId).ToArray())
                 {
                     UserFramework.CurrentUsersInGame.Remove(x.Key);
-                    break;
                 }
                 GameFramework.RemoveAllPlayersFromPlaceId(placeId);
             }
@@ -269,7 +268,7 @@ public partial class GameFramework
             CommandBehavior.KeyInfo
         );
 
-        var longCount = (long)selectCount;
+        var longCount = (selectCount as long? ?? 0) + 1;
         await GenericFramework.Insert(
             "insert into servers (file, port, gameType, jobid, website, displayName, description) values (@file, 0, 'GAME', '', 'SERVER', @name, @description)",
             (conn) =>
