@@ -258,8 +258,13 @@ public class AccountsTests(WebTrunk site)
     {
         var (firstId, firstName, firstCookie) = await site.NewUser();
         var (secondId, secondName, secondCookie) = await site.NewUser();
-        await site.Browser(firstCookie).PostAsync("/home/updatestatus", Form(("status", "first post")));
-        await site.Browser(secondCookie).PostAsync("/home/updatestatus", Form(("status", "second post")));
+        // posted from an address of their own, so that these posts don't count against the other tests' status limit
+        foreach (var (cookie, status) in new[] { (firstCookie, "first post"), (secondCookie, "second post") })
+        {
+            var browser = site.Browser(cookie);
+            browser.DefaultRequestHeaders.Add("X-Forwarded-For", "198.51.100.20");
+            (await browser.PostAsync("/home/updatestatus", Form(("status", status)))).EnsureSuccessStatusCode();
+        }
 
         var home = await site.Browser(firstCookie).GetStringAsync("/home");
         Assert.Contains($"<a href=\"/users/{secondId}/profile\">{secondName}</a>: second post", home);

@@ -76,7 +76,7 @@ public class CatalogTests(WebTrunk site)
 
     static MultipartFormDataContent Upload(string name, int type, long price, string fileName, string contentType, byte[] content)
     {
-        var file = new ByteArrayContent(content) { Headers = { ContentType = new("application/octet-stream") } };
+        var file = new ByteArrayContent(content);
         file.Headers.ContentType = new(contentType);
         return new MultipartFormDataContent
         {
