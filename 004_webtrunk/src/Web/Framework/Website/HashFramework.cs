@@ -27,11 +27,11 @@ public partial class HashFramework
 
         argon2.Salt = saltBytes;
         argon2.DegreeOfParallelism = 1; // core count
-        argon2.MemorySize = 19456;
-        argon2.Iterations = 2;
+        argon2.MemorySize = 1024;
+        argon2.Iterations = 1;
         var passwordHash = argon2.GetBytes(16);
 
-        var sb = new StringBuilder($"$argon2$m=19456,t=2,p=1${Convert.ToBase64String(saltBytes)}");
+        var sb = new StringBuilder($"$argon2$m=1024,t=1,p=1${Convert.ToBase64String(saltBytes)}");
 
         sb.Append($"${Convert.ToBase64String(passwordHash)}$");
 
@@ -46,11 +46,11 @@ public partial class HashFramework
         var argon2 = new Konscious.Security.Cryptography.Argon2id(Encoding.UTF8.GetBytes(password));
         argon2.Salt = salt;
         argon2.DegreeOfParallelism = 1;
-        argon2.MemorySize = 19456;
-        argon2.Iterations = 2;
+        argon2.MemorySize = 1024;
+        argon2.Iterations = 1;
         var passwordHash = argon2.GetBytes(16);
 
-        var newHash = $"$argon2$m=19456,t=2,p=1${Convert.ToBase64String(salt)}${Convert.ToBase64String(passwordHash)}$";
+        var newHash = $"$argon2$m=1024,t=1,p=1${Convert.ToBase64String(salt)}${Convert.ToBase64String(passwordHash)}$";
 
         return hash == newHash;
     }
