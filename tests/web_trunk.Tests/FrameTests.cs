@@ -75,23 +75,12 @@ public class FrameTests(WebTrunk site)
             response = await browser.PostAsync("/home/updatestatus", new StringContent("{}"));
         Assert.Equal((HttpStatusCode)429, response.StatusCode);
         Assert.Equal("{\"code\":429,\"message\":\"Too Many Requests\"}", await response.Content.ReadAsStringAsync());
-    }
 
-    [Fact]
-    public async Task TheStatusLimitHoldsForAPathInOtherLettersAndForTheAddressTheProxyAdds()
-    {
-        var (_, cookie) = WebTrunk.UserWithSession();
-        var browser = site.Browser(cookie);
-        browser.DefaultRequestHeaders.Add("X-Forwarded-For", "198.51.100.8");
-        HttpResponseMessage response = null;
-        for (var i = 0; i < 11; i++)
-            response = await browser.PostAsync("/Home/UpdateStatus", new StringContent("{}"));
-        Assert.Equal((HttpStatusCode)429, response.StatusCode);
-
-        // a game client without a session, behind the proxy, which adds its address after the one the client sent
+        // the path in other letters, from a game client without a session behind the proxy, which adds its address
+        // after the one the client sent
         for (var i = 0; i < 11; i++)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, "/home/updatestatus") { Content = new StringContent("{}") };
+            var request = new HttpRequestMessage(HttpMethod.Post, "/Home/UpdateStatus") { Content = new StringContent("{}") };
             request.Headers.Add("X-Forwarded-For", $"10.0.0.{i}, 198.51.100.9");
             response = await site.GameClient().SendAsync(request);
         }
