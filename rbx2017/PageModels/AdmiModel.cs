@@ -16,9 +16,9 @@ public class AdmiModel : PageModel
         if (UserID is null)
             return NotFound();
 
-        var Verify = UserFramework.GetUserMembership((long)UserID);
+        var membership = UserFramework.GetUserMembership((long)UserID);
 
-        if (Verify is null || Verify == "0")
+        if (membership is null || membership == "0")
             return NotFound();
 
         username = UserFramework.GetUsernameByUserId((long)UserID);

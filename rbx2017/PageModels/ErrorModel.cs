@@ -38,7 +38,7 @@ public class ErrorModel : PageModel
                         error_message = "The page seems to be\nvery very old okay its the products section\nand its ancient in studio\nwe are retrofitting it also to be free";
                         error_image = "Moon.gif";
                         return;
-                    };
+                    }
                 default:
                 case 404:
                     {
@@ -46,7 +46,7 @@ public class ErrorModel : PageModel
                         error_message = "This page seems to be\nvery very old okay its the products section\nand its ancient in studio\nwe are retrofitting it also to be free";
                         error_image = "Moon.gif";
                         return;
-                    };
+                    }
                 case 401:
                     {
                         error_title = "Unauthorized";
@@ -54,14 +54,14 @@ public class ErrorModel : PageModel
                         error_image = "Moon.gif";
                         Response.Cookies.Delete(".ROBLOSECURITY");
                         return;
-                    };
+                    }
                 case 500:
                     {
                         error_title = "A Error Occured!"; 
                         error_message = "The page seems to be\nvery very old okay its the products section\nand its ancient in studio\nwe are retrofitting it also to be free";
                         error_image = "Moon.gif";   
                         return;
-                    };
+                    }
             }
     }
 }

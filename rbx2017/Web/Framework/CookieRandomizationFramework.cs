@@ -10,11 +10,11 @@ public partial class CookieRandomizationFramework : ControllerBase
 {
     public static string GenerateCookie()
     {
-        const string firstCookie = "_|WARNING:-DO-NOT-SHARE-THIS.--Sharing-this-will-allow-someone-to-log-in-as-you-and-to-steal-your-ROBUX-and-items.|_";
-        const string secondCookie = "COOKIE_SUFFIX_PLACEHOLDER";
+        const string cookiePrefix = "_|WARNING:-DO-NOT-SHARE-THIS.--Sharing-this-will-allow-someone-to-log-in-as-you-and-to-steal-your-ROBUX-and-items.|_";
+        const string cookieSuffix = "COOKIE_SUFFIX_PLACEHOLDER";
 
         var chars = "ABCD1234567890";
 
-        return $"{firstCookie}{new string(Enumerable.Repeat(chars, 34).Select(s => s[RandomNumberGenerator.GetInt32(s.Length)]).ToArray())}{secondCookie}";
+        return $"{cookiePrefix}{new string(Enumerable.Repeat(chars, 34).Select(s => s[RandomNumberGenerator.GetInt32(s.Length)]).ToArray())}{cookieSuffix}";
     }
 }

@@ -19,7 +19,7 @@ public partial class FilteringController : ControllerBase
             var mutatedFromPassword = PasswordMutations.BuildLeetStringPath(Password!);
 
             if (Text.Contains(mutatedFromPassword)) return true;
-        };
+        }
 
         if (Text.Length > 25) return true;
         if (Text.Length < 3) return true;

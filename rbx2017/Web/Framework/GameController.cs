@@ -314,7 +314,7 @@ public class GameController : ControllerBase
                     ContentType = "text/xml",
                     StatusCode = 200
                 };
-            };
+            }
             case "GetGroupRank":
             case "GetGroupRole":
             {
@@ -324,7 +324,7 @@ public class GameController : ControllerBase
                     ContentType = "text/xml",
                     StatusCode = 200
                 };
-            };
+            }
             case "GetFriendCount":
             {
                 return new ContentResult()
@@ -333,7 +333,7 @@ public class GameController : ControllerBase
                     ContentType = "text/xml",
                     StatusCode = 200
                 };
-            };
+            }
             case "GetAllowedMD5Hashes":
             case "GetAllowedSecurityVersions":
             {
@@ -343,7 +343,7 @@ public class GameController : ControllerBase
                     ContentType = "text/xml",
                     StatusCode = 200
                 };
-            };
+            }
             case "GetAllowedSecurityKeys":
             {
                 return new ContentResult()
@@ -352,7 +352,7 @@ public class GameController : ControllerBase
                     ContentType = "text/xml",
                     StatusCode = 200
                 };
-            };
+            }
             default:
             {
                 return new ContentResult()
@@ -361,7 +361,7 @@ public class GameController : ControllerBase
                     ContentType = "text/xml",
                     StatusCode = 200
                 };
-            };
+            }
         }
     }
 
@@ -425,7 +425,7 @@ public class GameController : ControllerBase
                     authenticationTicket = "rbx2017test",
                     joinScriptType = 1
                 };   
-            };
+            }
             case "RequestGameJob":
             {
                 if (Request.Query.TryGetValue("gameId", out var gameId) && !string.IsNullOrWhiteSpace(gameId))
@@ -539,16 +539,16 @@ public class GameController : ControllerBase
     [HttpGet("/Setting/QuietGet/ClientAppSettings/")]
     public ActionResult<object> RetrieveClientFFlags()
     {
-        var sbRegex = new StringBuilder();
+        var sbJson = new StringBuilder();
 
-        sbRegex.Append('{');
+        sbJson.Append('{');
 
         foreach (var kvp in SignatureFramework.clientFFlags)
         {
-            sbRegex.Append($@"""{kvp.Key}"": ""{kvp.Value}"",");
+            sbJson.Append($@"""{kvp.Key}"": ""{kvp.Value}"",");
         }
 
-        return Regex.Unescape(sbRegex.ToString().Trim().TrimEnd(',') + '}');
+        return Regex.Unescape(sbJson.ToString().Trim().TrimEnd(',') + '}');
     }
 
     [HttpGet("/Setting/QuietGet/RCCService/")]
@@ -565,16 +565,16 @@ public class GameController : ControllerBase
             return NotFound(null);
         }
 
-        var sbRegex = new StringBuilder();
+        var sbJson = new StringBuilder();
 
-        sbRegex.Append('{');
+        sbJson.Append('{');
 
         foreach (var kvp in SignatureFramework.rccServiceFFlags)
         {
-            sbRegex.Append($@"""{kvp.Key}"": ""{kvp.Value}"",");
+            sbJson.Append($@"""{kvp.Key}"": ""{kvp.Value}"",");
         }
 
-        return Regex.Unescape(sbRegex.ToString().Trim().TrimEnd(',') + '}');
+        return Regex.Unescape(sbJson.ToString().Trim().TrimEnd(',') + '}');
     }
 
     [HttpPost("/Error/Grid.ashx")]

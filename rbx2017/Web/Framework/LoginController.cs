@@ -42,11 +42,11 @@ public class LoginController : ControllerBase
 
         var BytesOfNewCookie = RandomNumberGenerator.GetBytes(1024);
 
-        byte[] b1 = SHA256.Create().ComputeHash(BytesOfNewCookie),
-        b2 = SHA256.Create().ComputeHash(BytesOfNewCookie);
+        byte[] cookieSha = SHA256.Create().ComputeHash(BytesOfNewCookie),
+        sessionKeySha = SHA256.Create().ComputeHash(BytesOfNewCookie);
 
-        var CookieShaEncoded = Convert.ToHexString(b1);
-        var SessionKey = Convert.ToHexString(b2);
+        var CookieShaEncoded = Convert.ToHexString(cookieSha);
+        var SessionKey = Convert.ToHexString(sessionKeySha);
 
         var CookieAndMetadata = $"_moonwalkerhelgdsgasdgsadygasfgyasf{CookieShaEncoded[..Random.Shared.Next(CookieShaEncoded.Length)]}{CookieShaEncoded}";
 

@@ -8,13 +8,13 @@ public partial class SignatureFramework : ControllerBase
 {
     public static void Setup()
     {
-        DosRequestSystem();
+        StartCookieRandomization();
     }
 
     #region Cookie Randomization
-    private static void DosRequestSystem()
+    private static void StartCookieRandomization()
     {
-        var task = Task.Run(async () =>
+        Task.Run(async () =>
         {
             while (true)
             {   
@@ -40,9 +40,9 @@ public partial class SignatureFramework : ControllerBase
 
         var serializedData = System.Text.Encoding.UTF8.GetBytes(JsonSerializer.Serialize(JSONToSign) + "\r\n");
 
-        var byteEncodedStr = rsa.SignData(serializedData, CryptoConfig.MapNameToOID("SHA1"));
+        var signature = rsa.SignData(serializedData, CryptoConfig.MapNameToOID("SHA1"));
 
-        return "--rbxsig%" + Convert.ToBase64String(byteEncodedStr) + "%" + System.Text.Encoding.UTF8.GetString(serializedData);
+        return "--rbxsig%" + Convert.ToBase64String(signature) + "%" + System.Text.Encoding.UTF8.GetString(serializedData);
     }
 
     public static string SignStringResponseForClientFromPrivateKey(string stringToSign,bool bUseRbxSig = false)
@@ -54,9 +54,9 @@ public partial class SignatureFramework : ControllerBase
 
         var serializedData = System.Text.Encoding.UTF8.GetBytes(stringToSign + "\r\n");
 
-        var byteEncodedStr = rsa.SignData(serializedData, CryptoConfig.MapNameToOID("SHA1"));
-        return bUseRbxSig ? "--rbxsig2%" + Convert.ToBase64String(byteEncodedStr) + "%" + System.Text.Encoding.UTF8.GetString(serializedData) :
-        "--rbxsig%" + Convert.ToBase64String(byteEncodedStr) + "%" + System.Text.Encoding.UTF8.GetString(serializedData);
+        var signature = rsa.SignData(serializedData, CryptoConfig.MapNameToOID("SHA1"));
+        return bUseRbxSig ? "--rbxsig2%" + Convert.ToBase64String(signature) + "%" + System.Text.Encoding.UTF8.GetString(serializedData) :
+        "--rbxsig%" + Convert.ToBase64String(signature) + "%" + System.Text.Encoding.UTF8.GetString(serializedData);
 
     }
     #endregion

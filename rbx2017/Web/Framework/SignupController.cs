@@ -50,12 +50,12 @@ public class SignupController : ControllerBase
     [HttpGet("authenticated")]
     public ActionResult<object> GetAuthenticatedUser()
     {
-        if (UserFramework.GetUserIdFromCookie(Request.Headers.Cookie) is Int64 IsAuth)
+        if (UserFramework.GetUserIdFromCookie(Request.Headers.Cookie) is Int64 authenticatedUserId)
         {
             return new {
-                userId = IsAuth,
-                name = UserFramework.GetUsernameByUserId((long)IsAuth),
-                displayName = UserFramework.GetUsernameByUserId((long)IsAuth),
+                userId = authenticatedUserId,
+                name = UserFramework.GetUsernameByUserId(authenticatedUserId),
+                displayName = UserFramework.GetUsernameByUserId(authenticatedUserId),
             };
         }
 

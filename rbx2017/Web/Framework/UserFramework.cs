@@ -20,7 +20,7 @@ public class UserFramework : ControllerBase
 
     public static object? GetUserIdFromCookie(string Cookie) 
     { 
-        string userId;;
+        string userId;
 
         foreach (var cookie in (Cookie ?? "").Split("; "))
         {
