@@ -20,15 +20,15 @@ public partial class AuthenticationModel
     
     private bool Setup004(string userCookie)
     {
-        var _userId = SessionHandler.GetUserIdFromSession(userCookie);
+        var sessionUserId = SessionHandler.GetUserIdFromSession(userCookie);
         
-        if (_userId == null)
+        if (sessionUserId == null)
             return false;
 
-        userId = _userId.Value;
+        userId = sessionUserId.Value;
         
-        var c = DbFunctions.FetchUserDataValue((long) _userId, "robux");
-        CurrentRobux = c == null ? 0 : Convert.ToInt64(c);
+        var robux = DbFunctions.FetchUserDataValue((long) sessionUserId, "robux");
+        CurrentRobux = robux == null ? 0 : Convert.ToInt64(robux);
 
         if (CurrentRobux >= 1000000000)
             AbbreviatedRobux = Math.Floor((double) (CurrentRobux / 1000000000)) + "B+";
@@ -39,8 +39,8 @@ public partial class AuthenticationModel
         else
             AbbreviatedRobux = CurrentRobux.ToString();
 
-        ThumbnailImageUrl = DbFunctions.FetchUserDataValue(_userId.Value, "thumbnailImageUrl") as string;
-        HeadshotImageUrl = DbFunctions.FetchUserDataValue(_userId.Value, "headshotImageUrl") as string;
+        ThumbnailImageUrl = DbFunctions.FetchUserDataValue(sessionUserId.Value, "thumbnailImageUrl") as string;
+        HeadshotImageUrl = DbFunctions.FetchUserDataValue(sessionUserId.Value, "headshotImageUrl") as string;
         
         return true;
     }
@@ -64,8 +64,8 @@ public partial class AuthenticationModel
 
         var userId = userSession.UserID;
         
-        var c = userSession.Robux;
-        CurrentRobux = c == null ? 0 : c;
+        var robux = userSession.Robux;
+        CurrentRobux = robux == null ? 0 : robux;
 
         if (CurrentRobux.Value >= 1000000000)
             AbbreviatedRobux = Math.Floor((double) (CurrentRobux.Value / 1000000000)) + "B+";

@@ -37,8 +37,8 @@ namespace web_trunk.Pages.Models
             
             AuthModel.Setup(Request.Cookies[SessionHandler.IdentityName]);
             
-            var wearingUrl = DbFunctions.FetchUserDataValue(userId, "wearingAssetIds");
-            WearingAssets = wearingUrl as long[] ?? new long[] { };
+            var wearingAssetIds = DbFunctions.FetchUserDataValue(userId, "wearingAssetIds");
+            WearingAssets = wearingAssetIds as long[] ?? new long[] { };
 
             
             return Page();

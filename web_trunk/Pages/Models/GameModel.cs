@@ -23,7 +23,7 @@ public partial class GameModel : PageModel
                 cachedRequest = true
             }))
         {
-            var authUser = SessionHandler.FetchSession(Request, Response);
+            SessionHandler.FetchSession(Request, Response);
         }
         
         if (assetId < 30)
