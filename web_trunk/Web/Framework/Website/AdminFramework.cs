@@ -56,7 +56,7 @@ public partial class AdminFramework : Controller
             var content = new MemoryStream();
             await file.CopyToAsync(content);
 
-            var id = await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, description, creatorid ?? 1, ms.ToArray(),
+            await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, description, creatorid ?? 1, ms.ToArray(),
                 creatortype, robuxprice, false, isLimited, isLimitedUnique, isForSale, file.ContentType, remaining);
 
             return Ok();
@@ -66,7 +66,7 @@ public partial class AdminFramework : Controller
             var content = new MemoryStream();
             await file.CopyToAsync(content);
             
-            var id = await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, description, creatorid ?? 1, content.ToArray(),
+            await CreatedAudio.UploadAsset((AssetTypeEnum)assettype, name, description, creatorid ?? 1, content.ToArray(),
                 creatortype, robuxprice, false, isLimited, isLimitedUnique, isForSale, file.ContentType, remaining);
             
             return Ok();
@@ -126,9 +126,7 @@ public partial class AdminFramework : Controller
        if (!IsStaff(uid))
            return UserFramework.ReturnErrorCodeStatus();
 
-       var key = web_trunk.Web.Framework.InviteKeyFramework.GenerateInviteKey(uid);
-
-       return key;
+       return web_trunk.Web.Framework.InviteKeyFramework.GenerateInviteKey(uid);
     }
     
     [HttpGet("asset/types")]

@@ -46,7 +46,7 @@ public partial class CatalogFramework : ControllerBase
 
     public static long CountCatalogAssets()
     {
-        return (long)GenericFramework.CountFromTable("assets", "AND isForSale = 1");
+        return GenericFramework.CountFromTable("assets", "AND isForSale = 1");
     }
 
     public static async Task<object> GetUserInventoryForAssetType(int assetType, long userId)

@@ -7,11 +7,11 @@ namespace web_trunk.Web.Framework.Website;
 
 public partial class UserFramework
 {
-    public static async Task<bool> DoesUserExist(long assetId)
+    public static async Task<bool> DoesUserExist(long userId)
     {
         await using var con = DatabaseFramework.connection;
         await using var cmd = new NpgsqlCommand("SELECT Id FROM Users WHERE Id=@id", con);
-        cmd.Parameters.AddWithValue("id", assetId);
+        cmd.Parameters.AddWithValue("id", userId);
 
         return (await cmd.ExecuteReaderAsync()).HasRows;
     }

@@ -85,7 +85,6 @@ public partial class SignupFramework : ControllerBase
     [HttpPost("signup")]
     public async Task<IActionResult> Signup([FromForm] string username, [FromForm] string password, [FromForm] string invitekey, [FromForm] int gender = 1)
     {
-        var passwordHasher = new PasswordHasher<object>();
         var hashedPassword = HashFramework.Hash(password);
 
         if (!await InviteKeyFramework.IsInviteKeyValid(invitekey))
