@@ -91,7 +91,7 @@ namespace web_trunk.Web.Framework.Roblox
                         { "{{ASSETMANAGERURL}}" , false },
                         { "{{LOCALRENDERREGISTRY}}" , UserFramework.GetUserMembershipInt(userId) >= (int)MembershipType.TurboBuildersClub},
                     }),
-                    expirationInSeconds = (int)jobExpiration,
+                    expirationInSeconds = jobExpiration,
                     characterAppearance = $"{baseUrl}/Asset/CharacterFetch.ashx?userId={userId}",
                     jobId = jobName,
                     category = (int)RCCJOBCategory._3D_RENDER,
@@ -141,7 +141,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
                 {
-                    expirationInSeconds = (int)jobExpiration,
+                    expirationInSeconds = jobExpiration,
                     jobId = jobName,
                     category = (int)RCCJOBCategory.AVATAR,
                     cores = 4,
@@ -166,7 +166,7 @@ namespace web_trunk.Web.Framework.Roblox
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
-                expirationInSeconds = (int)jobExpiration,
+                expirationInSeconds = jobExpiration,
                 jobId = jobName,
                 category = (int)RCCJOBCategory.AVATAR,
                 cores = 4,
@@ -192,7 +192,7 @@ namespace web_trunk.Web.Framework.Roblox
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
-                expirationInSeconds = (int)jobExpiration,
+                expirationInSeconds = jobExpiration,
                 jobId = jobName,
                 category = (int)RCCJOBCategory.AVATAR,
                 cores = 4,
@@ -222,7 +222,7 @@ namespace web_trunk.Web.Framework.Roblox
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
-                expirationInSeconds = (int)jobExpiration,
+                expirationInSeconds = jobExpiration,
                 jobId = jobName,
                 category = (int)RCCJOBCategory.AVATAR,
                 cores = 4,
@@ -242,7 +242,7 @@ namespace web_trunk.Web.Framework.Roblox
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
-                expirationInSeconds = (int)jobExpiration,
+                expirationInSeconds = jobExpiration,
                 jobId = jobName,
                 category = (int)RCCJOBCategory.AVATAR,
                 cores = 4,
@@ -262,7 +262,7 @@ namespace web_trunk.Web.Framework.Roblox
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
-                expirationInSeconds = (int)jobExpiration,
+                expirationInSeconds = jobExpiration,
                 jobId = jobName,
                 category = (int)RCCJOBCategory.AVATAR,
                 cores = 4,
@@ -283,7 +283,7 @@ namespace web_trunk.Web.Framework.Roblox
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
-                expirationInSeconds = (int)jobExpiration,
+                expirationInSeconds = jobExpiration,
                 jobId = jobName,
                 category = (int)RCCJOBCategory.AVATAR,
                 cores = 4,
@@ -304,7 +304,7 @@ namespace web_trunk.Web.Framework.Roblox
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
             return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
             {
-                expirationInSeconds = (int)jobExpiration,
+                expirationInSeconds = jobExpiration,
                 jobId = jobName,
                 category = (int)RCCJOBCategory.RENDER_PLACE,
                 script = RenderScripts.GenerateThumbnailScript("PlaceRender.lua",
@@ -318,8 +318,8 @@ namespace web_trunk.Web.Framework.Roblox
         private static async Task<string> StartGameServer004(int mainRCCPort, int networkServerPort, long placeId, int jobExpiration, string jobId, int MaxPlayers = 30)
         {
             using var scriptCall = new NpgsqlCommand("SELECT script FROM gameservers WHERE placeid = @placeid AND port = @port LIMIT 1", DatabaseFramework.connection);
-            scriptCall.AddParameter("port", (int)networkServerPort);
-            scriptCall.AddParameter("placeid", (long)placeId);
+            scriptCall.AddParameter("port", networkServerPort);
+            scriptCall.AddParameter("placeid", placeId);
             string Script;
             if (bool.Parse(Settings.UseAlternativeServerPicker))
                 Script = $"\r\nsettings:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true)\r\nsettings.Diagnostics.LuaRamLimit = 0\r\nsettings().Network.PhysicsSend = 1 -- 1==RoundRobin\r\nsettings().Network.ExperimentalPhysicsEnabled = true\r\nsettings().Network.WaitingForCharacterLogRate = 100\r\nsettings().Diagnostics:SetFastLogEnabled(\"Network\", true)\r\npcall(function() game:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true) end)\r\npcall(function() settings().Physics.AllowSleep = true end)\r\npcall(function() game:SetPlaceID({placeId}, false) end)\r\n\r\nfunction waitForChild(parent, childName)\r\ndebugPrint(\"Waiting for child \" .. childName)\r\n\tif not parent:findFirstChild(childName) then\r\n\tdebug(\"Existing children under \" .. parent.Name .. \":\")\r\n\t\tlocal children = parent:GetChildren()\r\n\t\tfor i, v in pairs(children) do\r\n\t\tdebug(v.Name)\r\n\tend\r\n    local msg = \"Infinite yield possible while waiting for child named '\" .. childName .. \"' under '\" .. parent.Name .. \"'\"\r\n    warn(msg)\r\n\tend\r\n\tlocal res = parent:waitForChild(childName)\r\n\tif not res then error(\"Infinite yield failed\") end\t\r\n\tdebugPrint(\"Child \" .. childName .. \" found!\")\r\n\treturn res\r\nend\r\nfunction waitForProperty(instance, propertyName)\r\ndebugPrint(\"Waiting for property \" .. propertyName)\r\n\tif not instance[propertyName] then\r\n\t\tinstance.Changed:wait()\r\n\tend\r\nend\r\nnetwork = settings().Network\r\nlocal networkArgs = {{ \"udmux\", 53640, 0, {MaxPlayers}, 0, \"127.0.0.1\", 64989 }}\r\nlocal PlaceId = {placeId};\r\nlocal ClientPort = {mainRCCPort};\r\nlocal MachineAddress = \"{Settings.GameBaseUrl}\";\r\nlocal UserId = game.Players.LocalPlayer.userId;\r\nlocal SuperSafeChat = false;\r\nlocal UserName = game.Players.LocalPlayer.Name;\r\nlocal CharacterAppearance = \"\";\r\nlocal ClientTicket = \"{web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Ticket}|0|{placeId}\";\r\nlocal MeasurementUrl = \"\";\r\nlocal DataCenterId = \"\";\r\nlocal UniverseId = \"\";\r\nlocal BrowserTrackerId = \"\";\r\nlocal UsePortraitMode = \"\";\r\nlocal FollowUserId = \"\";\r\nlocal characterAppearanceId = UserId;\r\nlocal guid = \"RCC_ACCESS_GUID_PLACEHOLDER\";\r\nlocal gameId = guid;\r\nlocal jobId = guid\r\nlocal baseUrl = \"{Settings.BaseUrl.Replace("http://", "")}\";\r\nlocal ServerPort = {networkServerPort}\r\nlocal VisitorId = {web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Visitor};-- Missing: GetVisitorId\r\n\r\nGameAnalytics = false;\r\nFlagEditor = false;\r\nFastLogsEnabled = false;\r\nGameChat = false;\r\nreturn {placeId}, \"game\", 53640, 10, 60\r\n" + (await scriptCall.ExecuteScalarAsync());
@@ -329,7 +329,7 @@ namespace web_trunk.Web.Framework.Roblox
             return (await soapClient.OpenJobAsync(jobId, Json.Serialize(new
 
             {
-                expirationInSeconds = (int)jobExpiration,
+                expirationInSeconds = jobExpiration,
                 jobId = jobId,
                 category = (int)RCCJOBCategory.GAMESERVER,
                 script = Script
