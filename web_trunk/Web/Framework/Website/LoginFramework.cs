@@ -110,7 +110,6 @@ public partial class LoginFramework : ControllerBase
         reader.Close();
 
         cmd.Dispose();
-        userId = Convert.ToInt64(userId);
 
         if (!HashFramework.Verify(userHashed, password))
             return BadRequest();
@@ -186,7 +185,7 @@ public partial class LoginFramework : ControllerBase
 
         Response.Cookies.Append(".ROBLOSECURITY", cookie, opts);
 
-        var cms = new JsonSerializerSettings()
+        var jsonSettings = new JsonSerializerSettings()
         {
             ContractResolver = new CamelCasePropertyNamesContractResolver()
         };
@@ -200,7 +199,7 @@ public partial class LoginFramework : ControllerBase
             },
             isBanned = false
         };
-        return Content(JsonConvert.SerializeObject(response, cms), "application/json");
+        return Content(JsonConvert.SerializeObject(response, jsonSettings), "application/json");
     }
 
     // Mobile API
@@ -287,7 +286,6 @@ public partial class LoginFramework : ControllerBase
         reader.Close();
 
         cmd.Dispose();
-        userId = Convert.ToInt64(userId);
 
         if (!HashFramework.Verify(userHashed, password))
             return BadRequest();
