@@ -47,9 +47,7 @@ public partial class AvatarFramework : Controller
         
         assetsReader.Read();
 
-        var arr = (long[])assetsReader.GetValue(0);
-
-        return arr;
+        return (long[])assetsReader.GetValue(0);
     }
 
     public static async Task<BodyColors> GetPlayerBodyColors(long userId)
@@ -268,39 +266,39 @@ public partial class AvatarFramework : Controller
 
         if (arr.Contains(assetId))
         {
-            var info = (int)((AssetTypeEnum)asset.AssetTypeId) switch
+            var kind = asset.AssetTypeId switch
             {
                 18 => "head",
                 19 => "gear",
                 _ => "hat"
             };
             
-            if (info != "head" && info != "gear")
+            if (kind != "head" && kind != "gear")
                 arr = arr.Where((_, i) => arr[i] != assetId).ToArray();
-            else if (info == "head")
+            else if (kind == "head")
                 arr = ClassicAssetSingleEquip.Replace(arr, 18);
-            else if (info == "gear")
+            else if (kind == "gear")
                 arr = ClassicAssetSingleEquip.Replace(arr, 19);
         }
         else
         {
-            var info = (int)((AssetTypeEnum)asset.AssetTypeId) switch
+            var kind = asset.AssetTypeId switch
             {
                 18 => "face",
                 19 => "classichead",
                 _ => "hats"
             };
             
-            var info2 = asset.AssetTypeId is 18 or 19;
+            var isLimitedKind = asset.AssetTypeId is 18 or 19;
             
-            var classicLimited = ClassicAssetSingleEquip.Limits(info);
+            var classicLimited = ClassicAssetSingleEquip.Limits(kind);
 
-            if (info2)
+            if (isLimitedKind)
                 arr = ClassicAssetSingleEquip.Limit(classicLimited, arr);
 
             arr = arr.Concat(new long[] { assetId }).ToArray();
             
-            if (info2)
+            if (isLimitedKind)
                 arr = ClassicAssetSingleEquip.Sort(new ClassicAssetsToMap(classicLimited, arr)).Result;
 
             arr = arr.Distinct().ToArray();
@@ -354,13 +352,13 @@ public partial class AvatarFramework : Controller
                         wearingAssetsStr += ",";
                 }
 
-                var idss = wearingAssetsStr.Trim().Split(',').Select(long.Parse).ToArray();
+                var assetIds = wearingAssetsStr.Trim().Split(',').Select(long.Parse).ToArray();
 
                 using var sendAssetSql =
                     new NpgsqlCommand(
                         $"UPDATE avatars SET wearingassetids=@aid Where userid=@uid",
                         DatabaseFramework.connection);
-                sendAssetSql.Parameters.AddWithValue("aid", idss);
+                sendAssetSql.Parameters.AddWithValue("aid", assetIds);
                 sendAssetSql.Parameters.AddWithValue("uid", uid);
                 await sendAssetSql.ExecuteNonQueryAsync();
 
@@ -369,9 +367,9 @@ public partial class AvatarFramework : Controller
             {
                 foreach (dynamic body in jsonBody["bodyColors"])
                 {
-                    var bdy = ((JProperty)body).Name;
+                    var bodyPart = ((JProperty)body).Name;
 
-                    using var bodyColorCmd = new NpgsqlCommand($"UPDATE avatars SET {Convertctl100ToNormalBodyTypeColor(bdy)} = @bcid WHERE userid = @uid",
+                    using var bodyColorCmd = new NpgsqlCommand($"UPDATE avatars SET {Convertctl100ToNormalBodyTypeColor(bodyPart)} = @bcid WHERE userid = @uid",
                         DatabaseFramework.connection);
 
                     bodyColorCmd.Parameters.AddWithValue("bcid", Convert.ToInt32(body.First));
