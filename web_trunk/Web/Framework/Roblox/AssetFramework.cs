@@ -137,11 +137,11 @@ public partial class AssetFramework : ControllerBase
             return null;
         }
 
-        var thisCurrentlyFucksUp = new List<object>();
+        var ownedAssets = new List<object>();
 
         while (reader.Read())
         {
-            thisCurrentlyFucksUp.Add(
+            ownedAssets.Add(
             new
             {
                 userId = reader.GetInt64(4),
@@ -162,7 +162,7 @@ public partial class AssetFramework : ControllerBase
         {
             previousPageCursor = (string)null,
             nextPageCursor = (string)null,
-            data = thisCurrentlyFucksUp.ToArray()
+            data = ownedAssets.ToArray()
         };
     }
 
@@ -276,9 +276,9 @@ public partial class AssetFramework : ControllerBase
 
         command.CommandText = /*lang=sql*/ $@"SELECT MAX(assetid) FROM assets;";
 
-        var firstScalar = command.ExecuteScalar();
+        var maxAssetId = command.ExecuteScalar();
 
-        var newAssetId = firstScalar is DBNull ? 0 : (long)firstScalar + 1;
+        var newAssetId = maxAssetId is DBNull ? 0 : (long)maxAssetId + 1;
 
         byte[] fileBytes;
 
@@ -347,11 +347,11 @@ public partial class AssetFramework : ControllerBase
 
         dbcmd.Parameters.AddWithValue("remaining", remaining is not null ? (int)remaining : DBNull.Value);
 
-        var query = dbcmd.ExecuteScalar();
+        var insertedAssetId = dbcmd.ExecuteScalar();
 
         connection.Close();
 
-        return (long)query;
+        return (long)insertedAssetId;
     }
 
     [HttpGet("asset")]
