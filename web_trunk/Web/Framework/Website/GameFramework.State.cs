@@ -226,8 +226,8 @@ public partial class GameFramework
 
     private static long GetPlaceIdByJobId004(string jobId)
     {
-        foreach (var key in GameFramework.CurrentGameServerPorts.Where((x) => x.Value == 53640))
-            return long.Parse(key.Key);
+        foreach (var entry in GameFramework.CurrentGameServerPorts.Where((x) => x.Value == 53640))
+            return long.Parse(entry.Key);
         return -1; // -1 invalid game id, rccservice uses port 53640
     }
 
@@ -262,13 +262,13 @@ public partial class GameFramework
     )
     {
         Console.WriteLine("LETS GO");
-        var selectCount = await GenericFramework.RetryScalarAsync(
+        var lastPlaceId = await GenericFramework.RetryScalarAsync(
             "SELECT placeId FROM servers ORDER BY placeId DESC LIMIT 1",
             (e) => e,
             CommandBehavior.KeyInfo
         );
 
-        var longCount = (selectCount as long? ?? 0) + 1;
+        var newPlaceId = (lastPlaceId as long? ?? 0) + 1;
         await GenericFramework.Insert(
             "insert into servers (file, port, gameType, jobid, website, displayName, description) values (@file, 0, 'GAME', '', 'SERVER', @name, @description)",
             (conn) =>
@@ -277,7 +277,7 @@ public partial class GameFramework
                     "insert into servers (file, port, gameType, jobid, website, displayName, description) values (@file, 0, 'GAME', '', 'SERVER', @name, @description)",
                     conn
                 );
-                cmd.Parameters.AddWithValue("file", $"{Settings.GodotCdnAssets}/levels/{longCount}.csv");
+                cmd.Parameters.AddWithValue("file", $"{Settings.GodotCdnAssets}/levels/{newPlaceId}.csv");
                 cmd.Parameters.AddWithValue("name", name ?? "");
                 cmd.Parameters.AddWithValue("description", description ?? "");
                 return cmd;
@@ -287,10 +287,10 @@ public partial class GameFramework
         {
             Directory.CreateDirectory($"{Settings.ParentCdnDir}/{Settings.GodotCdnAssets}/levels");
         }
-        Console.WriteLine($"{Settings.ParentCdnDir}/{Settings.GodotCdnAssets}/levels/{longCount}.csv");
+        Console.WriteLine($"{Settings.ParentCdnDir}/{Settings.GodotCdnAssets}/levels/{newPlaceId}.csv");
         using (
             FileStream fs = System.IO.File.Create(
-                $"{Settings.ParentCdnDir}/{Settings.GodotCdnAssets}/levels/{longCount}.csv"
+                $"{Settings.ParentCdnDir}/{Settings.GodotCdnAssets}/levels/{newPlaceId}.csv"
             )
         )
         using (StreamReader sr = new StreamReader(file.OpenReadStream()))
@@ -305,7 +305,7 @@ public partial class GameFramework
             var result = (
                 await RequestFramework.MakePostRequest(
                     $"{Settings.GameServerUrl}/PlaceUpdate",
-                    JsonSerializer.Serialize(new { gamePath = longCount, timerCurrent = 0 }),
+                    JsonSerializer.Serialize(new { gamePath = newPlaceId, timerCurrent = 0 }),
                     new()
                     {
                         { "id", "rcc.example/battlefieldv3" },
