@@ -19,8 +19,7 @@ namespace web_trunk.Web.Framework.Roblox
         {
             if (guid != "RCC_ACCESS_GUID_PLACEHOLDER")
                 return StatusCode(StatusCodes.Status403Forbidden, "Permissions Denied");
-            var cfgurl = Settings.CharacterFetchEndpoint;
-            return Redirect($"{cfgurl}/v1.1/avatar-fetch?userId={userId}");
+            return Redirect($"{Settings.CharacterFetchEndpoint}/v1.1/avatar-fetch?userId={userId}");
             
         }
 
@@ -36,11 +35,11 @@ namespace web_trunk.Web.Framework.Roblox
         {
             using (var dbConn = Website.DatabaseFramework.connection)
             {
-                using (var password = new NpgsqlCommand("select value as apikey from configuration where key = 'publishkey'", dbConn))
+                using (var publishKeyCmd = new NpgsqlCommand("select value as apikey from configuration where key = 'publishkey'", dbConn))
                 {
-                    var command = password.ExecuteScalar()?.ToString();
+                    var publishKey = publishKeyCmd.ExecuteScalar()?.ToString();
 
-                    if (command == apiKey)
+                    if (publishKey == apiKey)
                         return Roblox.Grid.RCCService.PHP.PHPFunctions.GetAllowedHashesArray();
                     else
                         return StatusCode((int)HttpStatusCode.Forbidden);
@@ -53,11 +52,11 @@ namespace web_trunk.Web.Framework.Roblox
         {
             using (var dbConn = Website.DatabaseFramework.connection)
             {
-                using (var password = new NpgsqlCommand("select value as apikey from configuration where key = 'publishkey'", dbConn))
+                using (var publishKeyCmd = new NpgsqlCommand("select value as apikey from configuration where key = 'publishkey'", dbConn))
                 {
-                    var command = password.ExecuteScalar()?.ToString();
+                    var publishKey = publishKeyCmd.ExecuteScalar()?.ToString();
 
-                    if (command == apiKey)
+                    if (publishKey == apiKey)
                         return Array.Empty<object>();
                     else
                         return StatusCode((int)HttpStatusCode.Forbidden);
