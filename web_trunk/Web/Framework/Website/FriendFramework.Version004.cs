@@ -45,7 +45,7 @@ public partial class FriendFramework
         reader.Close();
 
         // find inbound cell
-        var reader2 = await GenericFramework.RetryReaderAsync(
+        var inboundReader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
             (cmd) =>
             {
@@ -54,31 +54,31 @@ public partial class FriendFramework
             }
         );
         long inboundId = 0;
-        while (reader2.Read())
+        while (inboundReader.Read())
         {
             try
             {
                 var ids = UserFramework.UnpackFriendColumn(
-                    (long[])reader2["friendRequestsInbound"]
+                    (long[])inboundReader["friendRequestsInbound"]
                 );
                 if (ids.Count > 0)
                     inboundId = ids[0];
             }
             catch { }
         }
-        reader2.Close();
+        inboundReader.Close();
 
         if (inboundId == 0)
         {
-            var reader3 = await GenericFramework.RetryReaderAsync(
+            var emptyInboundReader = await GenericFramework.RetryReaderAsync(
                 "SELECT * FROM friends WHERE userId = @userId AND friendRequestsInbound[1] = 0 LIMIT 1",
                 (e) => { e.Parameters.AddWithValue("userId", recipientId); return e; }
             );
-            while (reader3.Read())
+            while (emptyInboundReader.Read())
             {
                 try
                 {
-                    inboundId = (long)reader3["userId"];
+                    inboundId = (long)emptyInboundReader["userId"];
                 }
                 catch { }
             }
@@ -176,7 +176,7 @@ public partial class FriendFramework
         }
 
         long inboundId = 0;
-        var reader2 = await GenericFramework.RetryReaderAsync(
+        var inboundReader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
             (cmd) =>
             {
@@ -184,15 +184,15 @@ public partial class FriendFramework
                 return cmd;
             }
         );
-        while (reader2.Read())
+        while (inboundReader.Read())
         {
             inboundId = UserFramework.UnpackFriendColumn(
-                (long[])reader2["friendRequestsInbound"]
+                (long[])inboundReader["friendRequestsInbound"]
             )[0];
         }
 
         long myFriendsCount = 0;
-        var reader3 = await GenericFramework.RetryReaderAsync(
+        var myFriendsReader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
             (cmd) =>
             {
@@ -200,10 +200,10 @@ public partial class FriendFramework
                 return cmd;
             }
         );
-        while (reader3.Read())
+        while (myFriendsReader.Read())
         {
             myFriendsCount = UserFramework
-                .UnpackFriendColumn((long[])reader3["userFriends"])
+                .UnpackFriendColumn((long[])myFriendsReader["userFriends"])
                 .Where((x) => x > 0)
                 .Count();
         }
@@ -214,7 +214,7 @@ public partial class FriendFramework
         }
 
         long otherFriendsCount = 0;
-        var reader4 = await GenericFramework.RetryReaderAsync(
+        var otherFriendsReader = await GenericFramework.RetryReaderAsync(
             "SELECT * FROM friends WHERE userId = @userId LIMIT 1",
             (cmd) =>
             {
@@ -222,10 +222,10 @@ public partial class FriendFramework
                 return cmd;
             }
         );
-        while (reader4.Read())
+        while (otherFriendsReader.Read())
         {
             otherFriendsCount = UserFramework
-                .UnpackFriendColumn((long[])reader4["userFriends"])
+                .UnpackFriendColumn((long[])otherFriendsReader["userFriends"])
                 .Where((x) => x > 0)
                 .Count();
         }
@@ -373,10 +373,10 @@ public partial class FriendFramework
     )
     {
         var friends = await GetUserFriendsByPage(userId, currentPage + 1, pageSize);
-        var d = (await UserFramework.NewFriendsForUserFromManyIds(friends)).Where(
+        var friendUsers = (await UserFramework.NewFriendsForUserFromManyIds(friends)).Where(
             (x) => x != RequestFramework.EmptyUser
         );
-        return new { friends = d.ToList(), hasNextPage = d.Count() >= 20 };
+        return new { friends = friendUsers.ToList(), hasNextPage = friendUsers.Count() >= 20 };
     }
 
     [HttpGet("search/users/avatar")]
@@ -593,11 +593,11 @@ public partial class FriendFramework
         var friends = new List<long>();
         while (reader.Read())
         {
-            var x = UserFramework.UnpackFriendColumn((long[])reader["userFriends"]);
+            var ids = UserFramework.UnpackFriendColumn((long[])reader["userFriends"]);
             var index = (pageNumber - 1) * limit;
-            if (x.Count > index && index >= 0)
+            if (ids.Count > index && index >= 0)
             {
-                return x.Skip((pageNumber - 1) * limit).Take(limit).ToArray();
+                return ids.Skip((pageNumber - 1) * limit).Take(limit).ToArray();
             }
         }
         return friends.ToArray();
@@ -620,11 +620,11 @@ public partial class FriendFramework
         var friends = new List<long>();
         while (reader.Read())
         {
-            var x = UserFramework.UnpackFriendColumn((long[])reader["friendRequestsInbound"]);
+            var ids = UserFramework.UnpackFriendColumn((long[])reader["friendRequestsInbound"]);
             var index = (pageNumber - 1) * limit;
-            if (x.Count > index && index >= 0)
+            if (ids.Count > index && index >= 0)
             {
-                return x.Skip(index).Take(limit).ToArray();
+                return ids.Skip(index).Take(limit).ToArray();
             }
         }
         return friends.ToArray();
