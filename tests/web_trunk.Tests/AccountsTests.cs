@@ -5,7 +5,7 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Tests;
 
-// Issue 3: sign-up, log-in, log-out, home and settings.
+// Sign-up, log-in, log-out, home and settings.
 [Collection("web_trunk")]
 public class AccountsTests(WebTrunk site)
 {

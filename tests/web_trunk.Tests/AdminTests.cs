@@ -4,7 +4,7 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Tests;
 
-// issue 9: the admin pages and invite keys
+// The admin pages and invite keys.
 [Collection("web_trunk")]
 public class AdminTests(WebTrunk site)
 {

@@ -53,7 +53,7 @@ sealed class AssetSite : IDisposable
     }
 }
 
-// issue 6: catalog, items, robux, inventory and assets
+// The catalog, items, robux, inventory and assets.
 [Collection("web_trunk")]
 public class CatalogTests(WebTrunk site)
 {

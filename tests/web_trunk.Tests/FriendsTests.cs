@@ -4,7 +4,7 @@ using System.Text.Json;
 
 namespace web_trunk.Tests;
 
-// issue 4: profiles, friends and user search
+// Profiles, friends and user search.
 [Collection("web_trunk")]
 public class FriendsTests(WebTrunk site)
 {

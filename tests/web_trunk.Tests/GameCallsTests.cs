@@ -10,7 +10,7 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Tests;
 
-// The calls a running game server (RCCService) and game client make to the site (issue 8).
+// The calls a running game server (RCCService) and game client make to the site.
 [Collection("web_trunk")]
 public class GameCallsTests(WebTrunk site)
 {
@@ -115,7 +115,7 @@ public class GameCallsTests(WebTrunk site)
     {
         var server = GameServer();
         var scope = "scope" + Guid.NewGuid().ToString("N");
-        // 004's calls: "type" names the key, "key" carries the JSON value
+        // as the site takes them: "type" names the key, "key" carries the JSON value
         async Task<JsonElement> Get(long placeId, string key)
             => (await Json(await server.PostAsync($"/persistence/getV2?placeId={placeId}&type={key}&scope={scope}", null))).GetProperty("data");
         async Task Set(string value)
