@@ -210,7 +210,7 @@ public class GameCallsTests(WebTrunk site)
         Assert.Equal("false", await server.GetStringAsync($"/ownership/hasasset?userId={user.id + 100000}&assetId={item}"));
         var product = await Json(await server.GetAsync($"/marketplace/productinfo?assetId={item}"));
         Assert.Equal(("item of " + user.name, user.id), (product.GetProperty("name").GetString(), product.GetProperty("creatorTargetId").GetInt64()));
-        Assert.Equal($"{{\"success\":true,\"canManage\":false}}", await server.GetStringAsync($"/users/{user.id}/canmanage/1"));
+        Assert.Equal("{\"success\":true,\"canManage\":false}", await server.GetStringAsync($"/users/{user.id}/canmanage/1"));
 
         foreach (var post in new[] { "/game/report-stats", "/v1.1/Counters/Increment", "/v1.0/SequenceStatistics/AddToSequence", "/v1.0/SequenceStatistics/BatchAddToSequencesV2",
                      "/v1.0/MultiIncrement", "/pe", "/v1/CreateOrUpdate", "/v2/CreateOrUpdate", "/v1.0/Refresh", "/v2.0/Refresh" })
