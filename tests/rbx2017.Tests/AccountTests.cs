@@ -35,14 +35,14 @@ public class AccountTests(Rbx2017 site)
         Assert.Equal(answer, await site.Browser().GetStringAsync($"/api/v1/users/checkifinvalidusernameforsignup?username={name}"));
     }
 
-    async Task<HttpResponseMessage> LogIn(string username, string password, bool token = true)
+    async Task<HttpResponseMessage> LogIn(string username, string password, bool withToken = true)
     {
         var page = await site.Browser().GetAsync("/newlogin");
-        var value = Regex.Match(await page.Content.ReadAsStringAsync(), "__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)").Groups[1].Value;
+        var token = Regex.Match(await page.Content.ReadAsStringAsync(), "__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)").Groups[1].Value;
         var post = new HttpRequestMessage(HttpMethod.Post, "/NewLogin")
         {
             Content = Form(("username", username), ("password", password), ("submitLogin", "Log In"), ("ReturnUrl", ""),
-                ("__RequestVerificationToken", token ? value : ""))
+                ("__RequestVerificationToken", withToken ? token : ""))
         };
         post.Headers.Add("Cookie", page.Headers.GetValues("Set-Cookie").First().Split(';')[0]);
         return await site.Browser().SendAsync(post);
@@ -67,7 +67,7 @@ public class AccountTests(Rbx2017 site)
         var (_, name, _) = Rbx2017.User();
         Assert.Equal("/", (await LogIn(name, "wrong-one")).Headers.Location?.OriginalString);
         Assert.Equal("/", (await LogIn("nobody" + name, "hunter22")).Headers.Location?.OriginalString);
-        Assert.Equal(HttpStatusCode.BadRequest, (await LogIn(name, "hunter22", token: false)).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await LogIn(name, "hunter22", withToken: false)).StatusCode);
 
         var leet = "p455w0rd" + Rbx2017.NewName()[..6];
         Rbx2017.Scalar<object>(@"INSERT INTO ""Users"" (username, password) VALUES (@n, @p)", ("n", leet), ("p", BCrypt.Net.BCrypt.HashPassword("password")));

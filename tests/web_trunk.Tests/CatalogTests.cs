@@ -340,10 +340,10 @@ public class CatalogTests(WebTrunk site)
     {
         var (_, _, cookie) = await site.NewUser();
         var user = site.Browser(cookie);
-        var assetId = () => new FormUrlEncodedContent(new Dictionary<string, string> { ["assetId"] = "1" });
+        var assetIdForm = () => new FormUrlEncodedContent(new Dictionary<string, string> { ["assetId"] = "1" });
         Assert.Equal(HttpStatusCode.Unauthorized, (await user.PostAsync("/admin/asset/create", Upload("x", 8, 1, "hat.rbxm", "application/octet-stream", [1]))).StatusCode);
-        Assert.Equal(HttpStatusCode.Unauthorized, (await user.PostAsync("/admin/asset/copy", assetId())).StatusCode);
-        Assert.Equal(HttpStatusCode.Unauthorized, (await user.PostAsync("/admin/asset/re-render", assetId())).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await user.PostAsync("/admin/asset/copy", assetIdForm())).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await user.PostAsync("/admin/asset/re-render", assetIdForm())).StatusCode);
 
         var (_, staffCookie) = WebTrunk.StaffUser();
         var name = "notes " + Guid.NewGuid().ToString("N")[..10];
