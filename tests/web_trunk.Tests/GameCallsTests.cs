@@ -10,7 +10,7 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Tests;
 
-// The calls a running game server (RCCService) and game client make to the site (issue 8).
+// The calls a running game server (RCCService) and game client make to the site.
 [Collection("web_trunk")]
 public class GameCallsTests(WebTrunk site)
 {
@@ -115,7 +115,7 @@ public class GameCallsTests(WebTrunk site)
     {
         var server = GameServer();
         var scope = "scope" + Guid.NewGuid().ToString("N");
-        // 004's calls: "type" names the key, "key" carries the JSON value
+        // as the site takes them: "type" names the key, "key" carries the JSON value
         async Task<JsonElement> Get(long placeId, string key)
             => (await Json(await server.PostAsync($"/persistence/getV2?placeId={placeId}&type={key}&scope={scope}", null))).GetProperty("data");
         async Task Set(string value)
@@ -210,7 +210,7 @@ public class GameCallsTests(WebTrunk site)
         Assert.Equal("false", await server.GetStringAsync($"/ownership/hasasset?userId={user.id + 100000}&assetId={item}"));
         var product = await Json(await server.GetAsync($"/marketplace/productinfo?assetId={item}"));
         Assert.Equal(("item of " + user.name, user.id), (product.GetProperty("name").GetString(), product.GetProperty("creatorTargetId").GetInt64()));
-        Assert.Equal($"{{\"success\":true,\"canManage\":false}}", await server.GetStringAsync($"/users/{user.id}/canmanage/1"));
+        Assert.Equal("{\"success\":true,\"canManage\":false}", await server.GetStringAsync($"/users/{user.id}/canmanage/1"));
 
         foreach (var post in new[] { "/game/report-stats", "/v1.1/Counters/Increment", "/v1.0/SequenceStatistics/AddToSequence", "/v1.0/SequenceStatistics/BatchAddToSequencesV2",
                      "/v1.0/MultiIncrement", "/pe", "/v1/CreateOrUpdate", "/v2/CreateOrUpdate", "/v1.0/Refresh", "/v2.0/Refresh" })
