@@ -18,15 +18,6 @@ namespace web_trunk.Web.Middleware
         {
             await _next(context);
 
-            var request = context.Request;
-            var response = context.Response;
-            string Path = request.Path;
-            var Host = request.Host;
-            var RawUrl = Path ?? "";
-            var RawQuery = request.QueryString.Value ?? "";
-            var StatusCode = response.StatusCode;
-            var HeaderValues = context.Request.Headers;
-
             var IsRoblox = PathMiddleware.IsRoblox(context.Request);
             var responseCode = context.Response.StatusCode;
 

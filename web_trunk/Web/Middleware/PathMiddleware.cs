@@ -17,12 +17,9 @@ namespace web_trunk.Web.Middleware
             var request = context.Request;
             var response = context.Response;
 
-            var NewPathString = new PathString("");
-
             var CookieValues = request.Cookies[".ROBLOSECURITY"];
             String Path = request.Path;
             var Host = request.Host;
-            var HeaderValues = request.Headers;
 
             var isRoblox = IsRoblox(context.Request);
             if (Host.Value == Settings.CurrentRccIp)
@@ -33,8 +30,6 @@ namespace web_trunk.Web.Middleware
             }
 
             var RawUrl = Path ?? "";
-            var RawQuery = request.QueryString.Value ?? "";
-            var StatusCode = response.StatusCode;
 
             var NewPath = Regex.Replace(RawUrl, @"\/+", "/");
             if (RawUrl != NewPath)
@@ -72,7 +67,6 @@ namespace web_trunk.Web.Middleware
         {
             var HeaderValues = req.Headers;
 
-            var isMobile = IsMobile(req);
             var isWinInet = HeaderValues["User-Agent"].ToString().Contains("Roblox/WinInet");
             var isDarwin = HeaderValues["User-Agent"].ToString().Contains("Roblox/Darwin");
             var IsRoblox = isWinInet || isDarwin;
