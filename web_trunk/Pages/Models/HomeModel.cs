@@ -13,8 +13,7 @@ namespace web_trunk.Pages.Models
 
         public AuthenticationModel AuthModel;
         public async Task<long> GetFriendCount(long userId) {
-            int friendCount = await FriendFramework.GetUserFriendCount(userId);
-            return friendCount;
+            return await FriendFramework.GetUserFriendCount(userId);
         }
 
         public string GetMembershipHtml(long userId)
@@ -41,14 +40,10 @@ namespace web_trunk.Pages.Models
             bool IsSessionValid = AuthModel.Setup(Request.Cookies[".ROBLOSECURITY"] ?? "");
             if (IsSessionValid && AuthModel.bIsAuthenticated)
             {
-                var output = UserFramework.GetAllUserFeeds();
-                dynamic dyn = output;
-
-                object result = dyn;
-                Feeds = result;
-                MembershipHtml = GetMembershipHtml((long)AuthModel.userId);
-                FriendCount = await GetFriendCount((long)AuthModel.userId);
-                newest9Friends = await FriendFramework.GetHomePageSortedFriends((long)AuthModel.userId);
+                Feeds = UserFramework.GetAllUserFeeds();
+                MembershipHtml = GetMembershipHtml(AuthModel.userId);
+                FriendCount = await GetFriendCount(AuthModel.userId);
+                newest9Friends = await FriendFramework.GetHomePageSortedFriends(AuthModel.userId);
                 return Page();
 
             }
