@@ -121,9 +121,9 @@ namespace web_trunk.Web.Framework.Website
                     return BadRequest(response);
                 }
 
-                var results2 = await DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend_request WHERE recipient_id = :authed AND sender_id = :target", new { authed = authedUserId, target = targetUserId });
+                var receivedRequests = await DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend_request WHERE recipient_id = :authed AND sender_id = :target", new { authed = authedUserId, target = targetUserId });
 
-                if (results2.Any())
+                if (receivedRequests.Any())
                 {
                     var response = new ErrorResponse() {
                         Code = 400,
@@ -197,11 +197,11 @@ namespace web_trunk.Web.Framework.Website
                     return BadRequest(response);
                 }
 
-                var requestorUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = authedUserId});
+                var acceptingUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = authedUserId});
 
                 var authedUserFriends = new long[] { };
 
-                if (requestorUserFriends == null)
+                if (acceptingUserFriends == null)
                 {
                     // add an empty friend row to the user who accepted the friend request as they don't have one yet
                     await InsertFriendRowForUserId(authedUserId);
@@ -209,13 +209,13 @@ namespace web_trunk.Web.Framework.Website
                 }
                 else
                 {
-                    authedUserFriends = requestorUserFriends.friends;
+                    authedUserFriends = acceptingUserFriends.friends;
                 }
 
-                var acceptingUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = targetUserId});
+                var requestorUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = targetUserId});
                 var targetUserFriends = new long[] { };
 
-                if (acceptingUserFriends == null)
+                if (requestorUserFriends == null)
                 {
                     // add an empty friend row to the requester as they don't have one yet
                     await InsertFriendRowForUserId(targetUserId);
@@ -223,7 +223,7 @@ namespace web_trunk.Web.Framework.Website
                 }
                 else
                 {
-                    targetUserFriends = acceptingUserFriends.friends;
+                    targetUserFriends = requestorUserFriends.friends;
                 }
 
                 var listConvertedAuthedFriends = ((long[])authedUserFriends).ToList();
@@ -300,15 +300,15 @@ namespace web_trunk.Web.Framework.Website
                     authedUserFriends = requestorUserFriends.friends;
                 }
 
-                var removingUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = targetUserId});
+                var removedUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = targetUserId});
 
-                if (removingUserFriends == null)
+                if (removedUserFriends == null)
                 {
                     // add an empty friend row to the removed friend as they don't have one yet
                     await InsertFriendRowForUserId(targetUserId);
                     listConvertedTargetFriends = new List<long>();
                 } else {
-                    listConvertedTargetFriends = ((long[])removingUserFriends.friends).ToList();
+                    listConvertedTargetFriends = ((long[])removedUserFriends.friends).ToList();
                 }
 
                 var listConvertedAuthedFriends = ((long[])authedUserFriends).ToList();
@@ -478,10 +478,10 @@ namespace web_trunk.Web.Framework.Website
         public async Task<object> UserResults(string keyword, int maxRows, int startIndex)
         {
 
-            string queryThing = "%" + keyword.ToLower() + "%";
+            string searchPattern = "%" + keyword.ToLower() + "%";
 
-            long count = (await DatabaseFramework.connection.QuerySingleOrDefaultAsync("SELECT COUNT(*) AS total FROM users WHERE LOWER(username) like :user", new {user = queryThing})).total;
-            var results = await DatabaseFramework.connection.QueryAsync($"SELECT * FROM users WHERE LOWER(username) like :user ORDER BY id ASC LIMIT :limit OFFSET :offset", new { user = queryThing, offset = startIndex, limit = maxRows });
+            long count = (await DatabaseFramework.connection.QuerySingleOrDefaultAsync("SELECT COUNT(*) AS total FROM users WHERE LOWER(username) like :user", new {user = searchPattern})).total;
+            var results = await DatabaseFramework.connection.QueryAsync($"SELECT * FROM users WHERE LOWER(username) like :user ORDER BY id ASC LIMIT :limit OFFSET :offset", new { user = searchPattern, offset = startIndex, limit = maxRows });
 
             var users = new List<object>();
 
@@ -583,9 +583,9 @@ namespace web_trunk.Web.Framework.Website
         {
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
@@ -600,9 +600,9 @@ namespace web_trunk.Web.Framework.Website
         {
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
@@ -617,9 +617,9 @@ namespace web_trunk.Web.Framework.Website
         {
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
@@ -632,9 +632,9 @@ namespace web_trunk.Web.Framework.Website
         {
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
@@ -650,9 +650,9 @@ namespace web_trunk.Web.Framework.Website
             int Offset = pageNumber;
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
@@ -711,9 +711,9 @@ namespace web_trunk.Web.Framework.Website
         public static List<long> GetNewest9Friends(long userId)
         {
 
-            var unsortedArr = DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = userId}).Result;
+            var friendsQuery = DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = userId}).Result;
 
-            long[] resultFriends = unsortedArr.friends;
+            long[] resultFriends = friendsQuery.friends;
 
             if (resultFriends.Length == 0)
             {
