@@ -345,11 +345,9 @@ namespace web_trunk.Web.Framework.Website
                 // start of AllFriends
                 case "AllFriends":
                     {
-                        var userFriendCount = await GetUserFriendCount(userId);
-                        friendCount = userFriendCount;
-                        var friendsByPage = await GetUserFriendsByPage(userId, currentPage, pageSize);
+                        friendCount = await GetUserFriendCount(userId);
 
-                        results = friendsByPage;
+                        results = await GetUserFriendsByPage(userId, currentPage, pageSize);
                         break;
                     }
                 
@@ -357,12 +355,9 @@ namespace web_trunk.Web.Framework.Website
                 // start of FriendRequests
                 case "FriendRequests":
                     {
-                        var userFriendCount = await GetUserFriendRequestCount(userId);
-                        friendCount = userFriendCount;
+                        friendCount = await GetUserFriendRequestCount(userId);
 
-                        var friendRequestsByPage = await GetUserFriendRequestsByPage(userId, currentPage, pageSize);
-
-                        results = friendRequestsByPage;
+                        results = await GetUserFriendRequestsByPage(userId, currentPage, pageSize);
                         break;
                     }
                 default:
@@ -640,14 +635,11 @@ namespace web_trunk.Web.Framework.Website
 
             dynamic targetFriendsQuery = DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new { uid = userId }).Result;
 
-            long[] allUserFriends = targetFriendsQuery.friends;
-
-            return allUserFriends;
+            return targetFriendsQuery.friends;
         }
 
-        public static async Task<long[]> GetUserFriendsByPage(long userId, int pageNumber, int limit) {
+        public static async Task<long[]> GetUserFriendsByPage(long userId, int offset, int limit) {
 
-            int Offset = pageNumber;
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
             var hasFriendRow = existsQuery.Result.Any();
@@ -662,15 +654,14 @@ namespace web_trunk.Web.Framework.Website
             List<long> convertedList = allUserFriends.ToList();
             List<long> sortedList = convertedList.OrderBy(friendId => UserFramework.GetUsernameByUserId(friendId)).ToList();
 
-            if (sortedList.Count > Offset) {
-                sortedList.RemoveRange(0, Offset);
+            if (sortedList.Count > offset) {
+                sortedList.RemoveRange(0, offset);
             }
 
             if (sortedList.Count > 0)
             {
                 int actualLimit = Math.Min(limit, sortedList.Count);
-                long[] selectedFriends = sortedList.Take(actualLimit).ToArray();
-                return selectedFriends;
+                return sortedList.Take(actualLimit).ToArray();
             }
             else
             {
@@ -678,10 +669,9 @@ namespace web_trunk.Web.Framework.Website
             }
         }
 
-        public static async Task<IEnumerable<long>> GetUserFriendRequestsByPage(long userId, int pageNumber, int limit) {
+        public static async Task<IEnumerable<long>> GetUserFriendRequestsByPage(long userId, int offset, int limit) {
 
-            int Offset = pageNumber;
-            var results = await DatabaseFramework.connection.QueryAsync<long>("SELECT sender_id FROM user_friend_request uf JOIN users u ON uf.recipient_id = u.id WHERE recipient_id = :uid ORDER BY (SELECT NULL) LIMIT :limit OFFSET :offset", new { uid = userId, offset = Offset, limit = limit });
+            var results = await DatabaseFramework.connection.QueryAsync<long>("SELECT sender_id FROM user_friend_request uf JOIN users u ON uf.recipient_id = u.id WHERE recipient_id = :uid ORDER BY (SELECT NULL) LIMIT :limit OFFSET :offset", new { uid = userId, offset = offset, limit = limit });
 
             if (!results.Any()) {
                 return new long[] { };
