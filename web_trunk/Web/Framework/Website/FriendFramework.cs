@@ -199,7 +199,7 @@ namespace web_trunk.Web.Framework.Website
 
                 var acceptingUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = authedUserId});
 
-                var authedUserFriends = new long[] { };
+                long[] authedUserFriends;
 
                 if (acceptingUserFriends == null)
                 {
@@ -213,7 +213,7 @@ namespace web_trunk.Web.Framework.Website
                 }
 
                 var requestorUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = targetUserId});
-                var targetUserFriends = new long[] { };
+                long[] targetUserFriends;
 
                 if (requestorUserFriends == null)
                 {
@@ -226,8 +226,8 @@ namespace web_trunk.Web.Framework.Website
                     targetUserFriends = requestorUserFriends.friends;
                 }
 
-                var listConvertedAuthedFriends = ((long[])authedUserFriends).ToList();
-                var listConvertedTargetFriends = ((long[])targetUserFriends).ToList();
+                var listConvertedAuthedFriends = authedUserFriends.ToList();
+                var listConvertedTargetFriends = targetUserFriends.ToList();
 
                 listConvertedAuthedFriends.Add(targetUserId);
                 listConvertedTargetFriends.Add(authedUserId);
@@ -268,7 +268,7 @@ namespace web_trunk.Web.Framework.Website
                 long authedUserId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]);
 
                 var targetUserId = deserializedRequest.targetUserID;
-                var listConvertedTargetFriends = new List<long>();
+                List<long> listConvertedTargetFriends;
 
                 if (authedUserId == targetUserId)
                 {
@@ -289,7 +289,7 @@ namespace web_trunk.Web.Framework.Website
 
                 var requestorUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = authedUserId});
 
-                var authedUserFriends = new long[] { };
+                long[] authedUserFriends;
 
                 if (requestorUserFriends == null)
                 {
@@ -311,7 +311,7 @@ namespace web_trunk.Web.Framework.Website
                     listConvertedTargetFriends = ((long[])removedUserFriends.friends).ToList();
                 }
 
-                var listConvertedAuthedFriends = ((long[])authedUserFriends).ToList();
+                var listConvertedAuthedFriends = authedUserFriends.ToList();
 
                 listConvertedAuthedFriends.Remove(targetUserId);
                 listConvertedTargetFriends.Remove(authedUserId);
