@@ -8,7 +8,7 @@ namespace web_trunk.Web.Middleware
     public class RateLimitMiddleware
     {
         private readonly RequestDelegate _next;
-        private readonly ConcurrentDictionary<string, RateLimitData> ConcurrentRatelimits;
+        private readonly ConcurrentDictionary<string, RateLimitData> IpRateLimits;
         private readonly ConcurrentDictionary<string, RateLimitData> CookieRateLimits;
         private string[] SignupPaths = { };
         private string[] UpdateStatusPaths = { "/home/updatestatus" };
@@ -22,7 +22,7 @@ namespace web_trunk.Web.Middleware
         public RateLimitMiddleware(RequestDelegate next)
         {
             _next = next;
-            ConcurrentRatelimits = new ConcurrentDictionary<string, RateLimitData>();
+            IpRateLimits = new ConcurrentDictionary<string, RateLimitData>();
             CookieRateLimits = new ConcurrentDictionary<string, RateLimitData>();
         }
 
@@ -32,18 +32,18 @@ namespace web_trunk.Web.Middleware
         }
 
 
-        public RateLimitData GetOrCreateRateLimitData(ConcurrentDictionary<string, RateLimitData> Data, string IdkKey)
+        public RateLimitData GetOrCreateRateLimitData(ConcurrentDictionary<string, RateLimitData> Data, string key)
         {
-            if (!Data.TryGetValue(IdkKey, out var cookieData))
+            if (!Data.TryGetValue(key, out var rateLimitData))
             {
                 // entries whose period has ended would start anew: drop them, so that only live ones are kept
                 foreach (var ended in Data.Where(entry => entry.Value.LastRequestTime.AddSeconds(PeriodInSeconds) <= DateTime.Now))
                     Data.TryRemove(ended);
-                cookieData = new RateLimitData();
-                Data.TryAdd(IdkKey, cookieData);
+                rateLimitData = new RateLimitData();
+                Data.TryAdd(key, rateLimitData);
             }
 
-            return cookieData;
+            return rateLimitData;
         }
 
         public async Task HandleRateLimitExceeded(HttpContext context)
@@ -93,12 +93,12 @@ namespace web_trunk.Web.Middleware
 
                 var cookie = context.Request.Cookies[".ROBLOSECURITY"] ?? "";
 
-                var cookieOnlyLimit = !string.IsNullOrEmpty(cookie);
+                var hasCookie = !string.IsNullOrEmpty(cookie);
 
 
                 if (!string.IsNullOrEmpty(ip))
                 {
-                    var ipData = GetOrCreateRateLimitData(ConcurrentRatelimits, ip);
+                    var ipData = GetOrCreateRateLimitData(IpRateLimits, ip);
                     var now = DateTime.Now;
 
 
@@ -107,7 +107,7 @@ namespace web_trunk.Web.Middleware
                         ipData.LastRequestTime.AddSeconds(PeriodInSeconds) <= now;
 
 
-                    if (cookieOnlyLimit)
+                    if (hasCookie)
                     {
                         var cookieData = GetOrCreateRateLimitData(CookieRateLimits, cookie);
 

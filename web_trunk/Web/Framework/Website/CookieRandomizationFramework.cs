@@ -11,7 +11,7 @@ public partial class CookieRandomizationFramework : ControllerBase
         const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
         return new string(
         Enumerable.Repeat(chars, RandomNumberGenerator.GetInt32(712, 924))
-          .Select(String => String[RandomNumberGenerator.GetInt32(String.Length)])
+          .Select(s => s[RandomNumberGenerator.GetInt32(s.Length)])
           .ToArray());
     }
 
@@ -20,7 +20,7 @@ public partial class CookieRandomizationFramework : ControllerBase
         const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
         return new string(
         Enumerable.Repeat(chars, RandomNumberGenerator.GetInt32(50, 100))
-          .Select(String => String[RandomNumberGenerator.GetInt32(String.Length)])
+          .Select(s => s[RandomNumberGenerator.GetInt32(s.Length)])
           .ToArray());
     }
 }
