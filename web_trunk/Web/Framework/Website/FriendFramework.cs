@@ -121,9 +121,9 @@ namespace web_trunk.Web.Framework.Website
                     return BadRequest(response);
                 }
 
-                var results2 = await DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend_request WHERE recipient_id = :authed AND sender_id = :target", new { authed = authedUserId, target = targetUserId });
+                var receivedRequests = await DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend_request WHERE recipient_id = :authed AND sender_id = :target", new { authed = authedUserId, target = targetUserId });
 
-                if (results2.Any())
+                if (receivedRequests.Any())
                 {
                     var response = new ErrorResponse() {
                         Code = 400,
@@ -197,11 +197,11 @@ namespace web_trunk.Web.Framework.Website
                     return BadRequest(response);
                 }
 
-                var requestorUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = authedUserId});
+                var acceptingUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = authedUserId});
 
-                var authedUserFriends = new long[] { };
+                long[] authedUserFriends;
 
-                if (requestorUserFriends == null)
+                if (acceptingUserFriends == null)
                 {
                     // add an empty friend row to the user who accepted the friend request as they don't have one yet
                     await InsertFriendRowForUserId(authedUserId);
@@ -209,13 +209,13 @@ namespace web_trunk.Web.Framework.Website
                 }
                 else
                 {
-                    authedUserFriends = requestorUserFriends.friends;
+                    authedUserFriends = acceptingUserFriends.friends;
                 }
 
-                var acceptingUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = targetUserId});
-                var targetUserFriends = new long[] { };
+                var requestorUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = targetUserId});
+                long[] targetUserFriends;
 
-                if (acceptingUserFriends == null)
+                if (requestorUserFriends == null)
                 {
                     // add an empty friend row to the requester as they don't have one yet
                     await InsertFriendRowForUserId(targetUserId);
@@ -223,11 +223,11 @@ namespace web_trunk.Web.Framework.Website
                 }
                 else
                 {
-                    targetUserFriends = acceptingUserFriends.friends;
+                    targetUserFriends = requestorUserFriends.friends;
                 }
 
-                var listConvertedAuthedFriends = ((long[])authedUserFriends).ToList();
-                var listConvertedTargetFriends = ((long[])targetUserFriends).ToList();
+                var listConvertedAuthedFriends = authedUserFriends.ToList();
+                var listConvertedTargetFriends = targetUserFriends.ToList();
 
                 listConvertedAuthedFriends.Add(targetUserId);
                 listConvertedTargetFriends.Add(authedUserId);
@@ -268,7 +268,7 @@ namespace web_trunk.Web.Framework.Website
                 long authedUserId = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[".ROBLOSECURITY"]);
 
                 var targetUserId = deserializedRequest.targetUserID;
-                var listConvertedTargetFriends = new List<long>();
+                List<long> listConvertedTargetFriends;
 
                 if (authedUserId == targetUserId)
                 {
@@ -289,7 +289,7 @@ namespace web_trunk.Web.Framework.Website
 
                 var requestorUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = authedUserId});
 
-                var authedUserFriends = new long[] { };
+                long[] authedUserFriends;
 
                 if (requestorUserFriends == null)
                 {
@@ -300,18 +300,18 @@ namespace web_trunk.Web.Framework.Website
                     authedUserFriends = requestorUserFriends.friends;
                 }
 
-                var removingUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = targetUserId});
+                var removedUserFriends = await DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = targetUserId});
 
-                if (removingUserFriends == null)
+                if (removedUserFriends == null)
                 {
                     // add an empty friend row to the removed friend as they don't have one yet
                     await InsertFriendRowForUserId(targetUserId);
                     listConvertedTargetFriends = new List<long>();
                 } else {
-                    listConvertedTargetFriends = ((long[])removingUserFriends.friends).ToList();
+                    listConvertedTargetFriends = ((long[])removedUserFriends.friends).ToList();
                 }
 
-                var listConvertedAuthedFriends = ((long[])authedUserFriends).ToList();
+                var listConvertedAuthedFriends = authedUserFriends.ToList();
 
                 listConvertedAuthedFriends.Remove(targetUserId);
                 listConvertedTargetFriends.Remove(authedUserId);
@@ -345,11 +345,9 @@ namespace web_trunk.Web.Framework.Website
                 // start of AllFriends
                 case "AllFriends":
                     {
-                        var userFriendCount = await GetUserFriendCount(userId);
-                        friendCount = userFriendCount;
-                        var friendsByPage = await GetUserFriendsByPage(userId, currentPage, pageSize);
+                        friendCount = await GetUserFriendCount(userId);
 
-                        results = friendsByPage;
+                        results = await GetUserFriendsByPage(userId, currentPage, pageSize);
                         break;
                     }
                 
@@ -357,12 +355,9 @@ namespace web_trunk.Web.Framework.Website
                 // start of FriendRequests
                 case "FriendRequests":
                     {
-                        var userFriendCount = await GetUserFriendRequestCount(userId);
-                        friendCount = userFriendCount;
+                        friendCount = await GetUserFriendRequestCount(userId);
 
-                        var friendRequestsByPage = await GetUserFriendRequestsByPage(userId, currentPage, pageSize);
-
-                        results = friendRequestsByPage;
+                        results = await GetUserFriendRequestsByPage(userId, currentPage, pageSize);
                         break;
                     }
                 default:
@@ -478,10 +473,10 @@ namespace web_trunk.Web.Framework.Website
         public async Task<object> UserResults(string keyword, int maxRows, int startIndex)
         {
 
-            string queryThing = "%" + keyword.ToLower() + "%";
+            string searchPattern = "%" + keyword.ToLower() + "%";
 
-            long count = (await DatabaseFramework.connection.QuerySingleOrDefaultAsync("SELECT COUNT(*) AS total FROM users WHERE LOWER(username) like :user", new {user = queryThing})).total;
-            var results = await DatabaseFramework.connection.QueryAsync($"SELECT * FROM users WHERE LOWER(username) like :user ORDER BY id ASC LIMIT :limit OFFSET :offset", new { user = queryThing, offset = startIndex, limit = maxRows });
+            long count = (await DatabaseFramework.connection.QuerySingleOrDefaultAsync("SELECT COUNT(*) AS total FROM users WHERE LOWER(username) like :user", new {user = searchPattern})).total;
+            var results = await DatabaseFramework.connection.QueryAsync($"SELECT * FROM users WHERE LOWER(username) like :user ORDER BY id ASC LIMIT :limit OFFSET :offset", new { user = searchPattern, offset = startIndex, limit = maxRows });
 
             var users = new List<object>();
 
@@ -583,9 +578,9 @@ namespace web_trunk.Web.Framework.Website
         {
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
@@ -600,9 +595,9 @@ namespace web_trunk.Web.Framework.Website
         {
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
@@ -617,9 +612,9 @@ namespace web_trunk.Web.Framework.Website
         {
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
@@ -632,27 +627,24 @@ namespace web_trunk.Web.Framework.Website
         {
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT * FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
             dynamic targetFriendsQuery = DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new { uid = userId }).Result;
 
-            long[] allUserFriends = targetFriendsQuery.friends;
-
-            return allUserFriends;
+            return targetFriendsQuery.friends;
         }
 
-        public static async Task<long[]> GetUserFriendsByPage(long userId, int pageNumber, int limit) {
+        public static async Task<long[]> GetUserFriendsByPage(long userId, int offset, int limit) {
 
-            int Offset = pageNumber;
             var existsQuery = DatabaseFramework.connection.QueryAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = userId});
 
-            var newQuery = existsQuery.Result.Any();
+            var hasFriendRow = existsQuery.Result.Any();
 
-            if (!newQuery) {
+            if (!hasFriendRow) {
                 await InsertFriendRowForUserId(userId);
             }
 
@@ -662,15 +654,14 @@ namespace web_trunk.Web.Framework.Website
             List<long> convertedList = allUserFriends.ToList();
             List<long> sortedList = convertedList.OrderBy(friendId => UserFramework.GetUsernameByUserId(friendId)).ToList();
 
-            if (sortedList.Count > Offset) {
-                sortedList.RemoveRange(0, Offset);
+            if (sortedList.Count > offset) {
+                sortedList.RemoveRange(0, offset);
             }
 
             if (sortedList.Count > 0)
             {
                 int actualLimit = Math.Min(limit, sortedList.Count);
-                long[] selectedFriends = sortedList.Take(actualLimit).ToArray();
-                return selectedFriends;
+                return sortedList.Take(actualLimit).ToArray();
             }
             else
             {
@@ -678,10 +669,9 @@ namespace web_trunk.Web.Framework.Website
             }
         }
 
-        public static async Task<IEnumerable<long>> GetUserFriendRequestsByPage(long userId, int pageNumber, int limit) {
+        public static async Task<IEnumerable<long>> GetUserFriendRequestsByPage(long userId, int offset, int limit) {
 
-            int Offset = pageNumber;
-            var results = await DatabaseFramework.connection.QueryAsync<long>("SELECT sender_id FROM user_friend_request uf JOIN users u ON uf.recipient_id = u.id WHERE recipient_id = :uid ORDER BY (SELECT NULL) LIMIT :limit OFFSET :offset", new { uid = userId, offset = Offset, limit = limit });
+            var results = await DatabaseFramework.connection.QueryAsync<long>("SELECT sender_id FROM user_friend_request uf JOIN users u ON uf.recipient_id = u.id WHERE recipient_id = :uid ORDER BY (SELECT NULL) LIMIT :limit OFFSET :offset", new { uid = userId, offset = offset, limit = limit });
 
             if (!results.Any()) {
                 return new long[] { };
@@ -711,9 +701,9 @@ namespace web_trunk.Web.Framework.Website
         public static List<long> GetNewest9Friends(long userId)
         {
 
-            var unsortedArr = DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = userId}).Result;
+            var friendsQuery = DatabaseFramework.connection.QuerySingleOrDefaultAsync($"SELECT friends FROM user_friend WHERE user_id = :uid", new {uid = userId}).Result;
 
-            long[] resultFriends = unsortedArr.friends;
+            long[] resultFriends = friendsQuery.friends;
 
             if (resultFriends.Length == 0)
             {
