@@ -25,7 +25,7 @@ public partial class AvatarModel
             return authReturn.ActionResult;
         }
 
-        var userId = (long)AuthModel.userInfo.id;
+        var userId = AuthModel.userInfo.id;
         OwnedAssets = await DatabaseConns.AssetOwnerships.FetchForUserBody(
             userId: userId,
             assetType: assetType

@@ -22,10 +22,10 @@ public partial class HomeModel
             return authReturn.ActionResult;
         }
 
-        var userId = (long)AuthModel.userInfo.id;
+        var userId = AuthModel.userInfo.id;
         FriendCount = await GetFriendCount(userId);
         newest9Friends = await DatabaseConns.FriendData.FetchNewest9FriendsFromDatabase(userId);
-        MembershipHtml = GetMembershipHtml((long)AuthModel.userInfo.id);
+        MembershipHtml = GetMembershipHtml(AuthModel.userInfo.id);
 
         var feedDynamic = DatabaseConns.FeedService.FetchLatestFeeds();
         Feeds = feedDynamic;

@@ -11,7 +11,7 @@ public partial class IDEWelcomeModel
         {
             return RedirectPermanent("/");
         }
-        UserData authUserReturn = DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase((long)AuthModel.userInfo.id);
+        UserData authUserReturn = DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(AuthModel.userInfo.id);
         this.username = authUserReturn.username;
         this.UserId = AuthModel.userInfo.id;
         return Page();

@@ -81,7 +81,7 @@ public class ProfileModel : PageModel
         if (HttpContext.Session.GetString("SessionId")==null)
             this.isOnline = false;
         else
-            this.isOnline = await DatabaseConns.WebSocketService.IsUserOnline((long)AuthModel.userInfo.id);
+            this.isOnline = await DatabaseConns.WebSocketService.IsUserOnline(AuthModel.userInfo.id);
 
         if (isOwnProfile == false)
         {
@@ -104,7 +104,7 @@ public class ProfileModel : PageModel
         }
 
         // Prevent ViewData["NewMessages"] from staying
-        ViewData["NewMessages"] = DatabaseConns.PersonalMessages.FetchNewCountFromDatabase((long)AuthModel.userInfo.id) > 0;
+        ViewData["NewMessages"] = DatabaseConns.PersonalMessages.FetchNewCountFromDatabase(AuthModel.userInfo.id) > 0;
 
         return Page();
     }

@@ -12,7 +12,7 @@ public partial class AdmiModel
             return authReturn.ActionResult;
         }
 
-        if ((int)AuthModel.userInfo.rank < 2)
+        if (AuthModel.userInfo.rank < 2)
         {
             return RedirectPermanent("/home");
         }
@@ -27,7 +27,7 @@ public partial class AdmiModel
             return authReturn.ActionResult;
         }
 
-        if ((int)AuthModel.userInfo.rank < 2)
+        if (AuthModel.userInfo.rank < 2)
         {
             return RedirectPermanent("/home");
         }

@@ -57,12 +57,12 @@ namespace web_trunk.Web.Framework.Website
         private static async Task InsertAvatarRowInDatabaseForUser003(long userId, string avatarType = "R15") {
 
 
-            int buy = (bool)Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 16;
+            int buy = Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 16;
             int waist = 1532467;
-            int torso = (bool)Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 27;
-            int larm = (bool)Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 23;
+            int torso = Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 27;
+            int larm = Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 23;
             int rarm = larm;
-            int rleg = (bool)Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 18;
+            int rleg = Boolean.Parse(Settings.MarkafterAvatarSave) ? 101592521 : 18;
             int lleg = rleg;
 
             if (string.IsNullOrEmpty(avatarType))
