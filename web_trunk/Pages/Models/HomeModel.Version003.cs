@@ -8,8 +8,7 @@ public partial class HomeModel
 
     private async Task<long> GetFriendCount003(long userId)
     {
-        var friendCount = await DatabaseConns.FriendData.FetchFriendCountFromDatabase(userId);
-        return friendCount;
+        return await DatabaseConns.FriendData.FetchFriendCountFromDatabase(userId);
     }
 
     private string GetMembershipHtml003(long userId) => FetchUserService.GetMembershipHtml(userId);
@@ -27,8 +26,7 @@ public partial class HomeModel
         newest9Friends = await DatabaseConns.FriendData.FetchNewest9FriendsFromDatabase(userId);
         MembershipHtml = GetMembershipHtml(AuthModel.userInfo.id);
 
-        var feedDynamic = DatabaseConns.FeedService.FetchLatestFeeds();
-        Feeds = feedDynamic;
+        Feeds = DatabaseConns.FeedService.FetchLatestFeeds();
         return Page();
     }
 }

@@ -7,8 +7,7 @@ public partial class MoreResultsCached
     public dynamic GameList;
     private async Task OnGet003()
     {
-        var assetData = DatabaseConns.AssetData.FetchData();
-        GameList = await assetData;
+        GameList = await DatabaseConns.AssetData.FetchData();
     }
 
     private string GetGameImage003(long assetId)

@@ -218,8 +218,7 @@ namespace web_trunk.Web.Framework.Roblox
                 }
                 if (System.IO.File.Exists(filePath + extension) != true) {
                     // fall back to a default model
-                    byte[] byteArray = System.IO.File.ReadAllBytes("./RFD/Roblox/BabyJail/SolidModel.rbxmx");
-                    FileBytes = byteArray;
+                    FileBytes = System.IO.File.ReadAllBytes("./RFD/Roblox/BabyJail/SolidModel.rbxmx");
                 } else {
                     FileBytes = System.IO.File.ReadAllBytes(filePath + extension);
                 }
@@ -349,9 +348,7 @@ namespace web_trunk.Web.Framework.Roblox
                         stream.Close();
                     }
                     var base64 = Convert.ToBase64String(bArray);
-                    var path = String.Empty;
-                
-                    path = Settings.AssetsPath + "/" + imageId + '.' + fileName[fileName.Length-1];
+                    var path = Settings.AssetsPath + "/" + imageId + '.' + fileName[fileName.Length-1];
                     filepath.Save(path);
 
                     if (base64.Length <= 0) {
@@ -406,8 +403,7 @@ namespace web_trunk.Web.Framework.Roblox
                         stream.Close();
                     }
                     var base64 = Convert.ToBase64String(bArray);
-                    var path = String.Empty;
-                    path = Settings.AssetsPath + "/" + assetId + ".rbxmx";
+                    var path = Settings.AssetsPath + "/" + assetId + ".rbxmx";
                     filepath.SaveAsPng(path);
 
                     if (base64.Length <= 0) {

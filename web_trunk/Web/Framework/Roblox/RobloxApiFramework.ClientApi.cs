@@ -464,8 +464,7 @@ public partial class RobloxApiFramework : ControllerBase {
     [HttpGet("pe")]
     [HttpPost("pe")]
     public StatusCodeResult PeTelemtry() {
-        var statusCode = Settings.Closed ? 403 : 200;
-        return StatusCode(statusCode);
+        return StatusCode(Settings.Closed ? 403 : 200);
     }
     #endregion
 

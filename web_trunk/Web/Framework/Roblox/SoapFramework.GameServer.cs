@@ -28,8 +28,7 @@ namespace web_trunk.Web.Framework.Roblox
 
                     using (HttpResponseMessage response = await httpClient.SendAsync(request))
                     {
-                        string returnString = await response.Content.ReadAsStringAsync();
-                        return returnString;
+                        return await response.Content.ReadAsStringAsync();
                     }
                 }
             }
@@ -47,7 +46,7 @@ namespace web_trunk.Web.Framework.Roblox
 
                     using (HttpResponseMessage response = await httpClient.SendAsync(request))
                     {
-                        string returnString = await response.Content.ReadAsStringAsync();
+                        await response.Content.ReadAsStringAsync();
                     }
                 }
             }

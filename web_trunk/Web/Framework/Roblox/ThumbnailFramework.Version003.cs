@@ -26,8 +26,7 @@ namespace web_trunk.Web.Framework.Roblox
     {
         private static async Task<string> GetResizedImageFromBase64003(string base64, int newX, int newY)
         {
-            string assetTypeLogo = base64;
-            byte[] imageBytes = Convert.FromBase64String(assetTypeLogo);
+            byte[] imageBytes = Convert.FromBase64String(base64);
             MemoryStream ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
 
             Image image = await Image.LoadAsync(ms);

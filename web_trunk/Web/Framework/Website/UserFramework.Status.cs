@@ -45,7 +45,7 @@ namespace web_trunk.Web.Framework.Website
         }
         private static object ReturnErrorCodeStatus003(int code = 0, string message = "Unauthorized")
         {
-            var error = new
+            return new
             {
                 error = new
                 {
@@ -53,8 +53,6 @@ namespace web_trunk.Web.Framework.Website
                     message = message
                 }
             };
-
-            return error;
         }
 
         private static object GetUserIdFromCookie003(string Cookie)
@@ -81,8 +79,7 @@ namespace web_trunk.Web.Framework.Website
         {
             int pos = ticket.IndexOf("&");
             string urltoken = ticket.Substring(0, pos);
-            long playerUserId = Convert.ToInt64(urltoken.Remove(urltoken.Length - 3));
-            return playerUserId;
+            return Convert.ToInt64(urltoken.Remove(urltoken.Length - 3));
         }
 
         private static string GetUsernameByUserId003(long userId) {

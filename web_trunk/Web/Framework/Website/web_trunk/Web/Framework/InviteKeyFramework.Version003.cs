@@ -46,7 +46,7 @@ namespace web_trunk.Web.Framework.Website.web_trunk.Web.Framework
         /// <param name="key">Invite key.</param>
         static private async Task SetInviteKeyUsed003(string key, long usedBy)
         {
-            var rowMotified = await UserFramework.execute("UPDATE \"InviteKeys\" SET \"IsValid\" = @IsValid, \"UsedById\" = @UsedById WHERE \"Key\" = @Key;", "IsValid", false, "UsedById", usedBy, "Key", key);
+            await UserFramework.execute("UPDATE \"InviteKeys\" SET \"IsValid\" = @IsValid, \"UsedById\" = @UsedById WHERE \"Key\" = @Key;", "IsValid", false, "UsedById", usedBy, "Key", key);
         }
     }
 }
