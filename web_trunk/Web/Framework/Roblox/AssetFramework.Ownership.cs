@@ -81,12 +81,12 @@ namespace web_trunk.Web.Framework.Roblox
 
                 string AssetTypeResult = AssetFramework.GetAssetTypeFromId(AssetTypeId);
 
-                bool isForSaleFuckyou = AssetTypeId != (int)AssetType.image;
+                bool isForSaleOnUserProduct = AssetTypeId != (int)AssetType.image;
 
                 bool IsForSale = false;
                 if (!reader.IsDBNull(7)) {
                     IsForSale = reader.GetBoolean(7);
-                    isForSaleFuckyou = reader.GetBoolean(7);
+                    isForSaleOnUserProduct = reader.GetBoolean(7);
                 }
 
                 bool IsLimited = false;
@@ -130,7 +130,7 @@ namespace web_trunk.Web.Framework.Roblox
                     IsLimited,
                     IsLimitedUnique,
                     PartSize,
-                    IsForSaleOnUserProduct = isForSaleFuckyou
+                    IsForSaleOnUserProduct = isForSaleOnUserProduct
                 };
             }
             reader.Close();
@@ -325,14 +325,14 @@ namespace web_trunk.Web.Framework.Roblox
         private static async Task<long> CreateAsset003(IFormFile file, string name, string description, int assettype, long creatorid, long? robuxprice, string creatortype, bool isforSale, bool isLimited, bool isLimitedUnique, int? remaining)
         {
             long resultUploadAsset = -1;
-            var filepath = SixLabors.ImageSharp.Image.Load<SixLabors.ImageSharp.PixelFormats.Rgba32>(file.OpenReadStream()); // only images can go through
+            var image = SixLabors.ImageSharp.Image.Load<SixLabors.ImageSharp.PixelFormats.Rgba32>(file.OpenReadStream()); // only images can go through
             
             if (assettype is (int)AssetType.image) {
                 while (resultUploadAsset == -1) {
 
-                    if (filepath.Height > 180 || filepath.Width > 180)
+                    if (image.Height > 180 || image.Width > 180)
                     {
-                        filepath.Mutate(context => context.Resize(180, 180));
+                        image.Mutate(context => context.Resize(180, 180));
                     }
 
                     using var conn = DatabaseFramework.connection;
@@ -349,7 +349,7 @@ namespace web_trunk.Web.Framework.Roblox
                     }
                     var base64 = Convert.ToBase64String(bArray);
                     var path = Settings.AssetsPath + "/" + imageId + '.' + fileName[fileName.Length-1];
-                    filepath.Save(path);
+                    image.Save(path);
 
                     if (base64.Length <= 0) {
                         throw new Exception("missing file");
@@ -370,24 +370,24 @@ namespace web_trunk.Web.Framework.Roblox
                     cmd.ExecuteNonQuery();
                     resultUploadAsset = assetId;
                     if (robuxprice is not null) {
-                        using var cmd4 = new NpgsqlCommand("UPDATE \"Assets\" SET \"RobuxPrice\" = @RobuxPrice WHERE \"AssetId\" = @AssetId;", conn);
-                        cmd4.Parameters.AddWithValue("AssetId", resultUploadAsset);
-                        cmd4.Parameters.AddWithValue("RobuxPrice", robuxprice);
-                        cmd4.ExecuteNonQuery();
+                        using var priceCmd = new NpgsqlCommand("UPDATE \"Assets\" SET \"RobuxPrice\" = @RobuxPrice WHERE \"AssetId\" = @AssetId;", conn);
+                        priceCmd.Parameters.AddWithValue("AssetId", resultUploadAsset);
+                        priceCmd.Parameters.AddWithValue("RobuxPrice", robuxprice);
+                        priceCmd.ExecuteNonQuery();
                     }
                 }
             }
             else
             {
-                int width = filepath.Width;
-                int height = filepath.Height;
+                int width = image.Width;
+                int height = image.Height;
                 if (width > height)
                 {
-                    filepath.Mutate(context => context.Resize(400, 0));
+                    image.Mutate(context => context.Resize(400, 0));
                 }
                 else
                 {
-                    filepath.Mutate(context => context.Resize(0, 300));
+                    image.Mutate(context => context.Resize(0, 300));
                 }
 
                 while (resultUploadAsset == -1) {
@@ -404,7 +404,7 @@ namespace web_trunk.Web.Framework.Roblox
                     }
                     var base64 = Convert.ToBase64String(bArray);
                     var path = Settings.AssetsPath + "/" + assetId + ".rbxmx";
-                    filepath.SaveAsPng(path);
+                    image.SaveAsPng(path);
 
                     if (base64.Length <= 0) {
                         throw new Exception("Corrupt File.");
@@ -423,10 +423,10 @@ namespace web_trunk.Web.Framework.Roblox
                     cmd.ExecuteNonQuery();
                     resultUploadAsset = assetId;
                     if (robuxprice is not null) {
-                        using var cmd4 = new NpgsqlCommand("UPDATE \"Assets\" SET \"RobuxPrice\" = @RobuxPrice WHERE \"AssetId\" = @AssetId;", conn);
-                        cmd4.Parameters.AddWithValue("AssetId", resultUploadAsset);
-                        cmd4.Parameters.AddWithValue("RobuxPrice", robuxprice);
-                        cmd4.ExecuteNonQuery();
+                        using var priceCmd = new NpgsqlCommand("UPDATE \"Assets\" SET \"RobuxPrice\" = @RobuxPrice WHERE \"AssetId\" = @AssetId;", conn);
+                        priceCmd.Parameters.AddWithValue("AssetId", resultUploadAsset);
+                        priceCmd.Parameters.AddWithValue("RobuxPrice", robuxprice);
+                        priceCmd.ExecuteNonQuery();
                     }
                 }
             }

@@ -894,10 +894,10 @@ public partial class RobloxApiFramework : ControllerBase {
             return true;
         }
 
-        var val = new JsonWebToken(Settings.JWTKey).ValidateToken(Request.Headers.Authorization);
-        if (val is null) return false;
+        var token = new JsonWebToken(Settings.JWTKey).ValidateToken(Request.Headers.Authorization);
+        if (token is null) return false;
 
-        return await GameOwnershipService.OwnsAsset(assetId, val.UserId);
+        return await GameOwnershipService.OwnsAsset(assetId, token.UserId);
 
     }
     #endregion
@@ -950,9 +950,9 @@ public partial class RobloxApiFramework : ControllerBase {
 
     [HttpGet("/install/setup.ashx")]
     private async Task<IActionResult> ReturnSetup003() {
-        var wc = new HttpClient();
-        var val = await wc.GetByteArrayAsync("https://setup.rbxcdn.com/version-b15e5d9f98bf4dbd-RobloxPlayerLauncher.exe");
-        return File(val, "application/octet-stream", "RobloxPlayerLauncher.exe");
+        var httpClient = new HttpClient();
+        var launcherBytes = await httpClient.GetByteArrayAsync("https://setup.rbxcdn.com/version-b15e5d9f98bf4dbd-RobloxPlayerLauncher.exe");
+        return File(launcherBytes, "application/octet-stream", "RobloxPlayerLauncher.exe");
     }
 
 
@@ -1071,20 +1071,20 @@ public partial class RobloxApiFramework : ControllerBase {
             return resultString2;
         }
         
-        JObject _jsonAppSettings;
+        JObject clientAppSettings;
         using (StreamReader sr = new StreamReader(string.Format("Content/Configuration/Clientfastflags/{0}.json", section))) {
             string result = sr.ReadToEnd();
-            _jsonAppSettings = JObject.Parse(result);
+            clientAppSettings = JObject.Parse(result);
         }
         JToken gameName;
         JToken gameVersion;
-        _jsonAppSettings.TryGetValue("gameName", out gameName);
-        _jsonAppSettings.TryGetValue("gameVersion", out gameVersion);
+        clientAppSettings.TryGetValue("gameName", out gameName);
+        clientAppSettings.TryGetValue("gameVersion", out gameVersion);
         if ((string)gameName == "" || gameName  == null) {
             return "{\"gameName\":\"default.json\",\"gameVersion\":\"0\",\"locale\":\"default\",\"visible\":true}";
         }
         gameName = Request.Query["AppName"].ToString();
-        gameVersion = _jsonAppSettings["gameVersion"];
+        gameVersion = clientAppSettings["gameVersion"];
         return "{\"gameName\":\"" + gameName + "\",\"gameVersion\":\"" + gameVersion +
                "\",\"locale\":\"default\",\"visible\":true, \"httpsEnabled\": " + (Request.Query["httpsEnabled"] == "true").ToString().ToLower() + "}";
     }

@@ -33,10 +33,10 @@ public partial class SignatureFramework : ControllerBase {
     public static string SignStringResponseForClientFromPrivateKey(string stringToSign, bool bUseRbxSig = false)
     {
 
-            var RSA = new RSACryptoServiceProvider();
-            RSA.ImportParameters(parameters);
+            var rsa = new RSACryptoServiceProvider();
+            rsa.ImportParameters(parameters);
             var data = System.Text.Encoding.UTF8.GetBytes(stringToSign);
-            return Convert.ToBase64String(RSA.SignData(data,
+            return Convert.ToBase64String(rsa.SignData(data,
                 new SHA256CryptoServiceProvider()));
 
     }

@@ -260,15 +260,15 @@ namespace web_trunk.Web.Framework.Roblox
                 p.Kill();
 
                 FileInfo MeshExpected = new FileInfo(Path.Combine(Directory.GetCurrentDirectory(), "Game", "Temporary", "export", $"{userId}", $"{userId}.obj"));
-                FileInfo MtlString = new FileInfo(Path.Combine(Directory.GetCurrentDirectory(), "Game", "Temporary", "export", $"{userId}", "materials.mtl"));
-                FileInfo RBXowObjAnimTextToolOBJTexDE = new FileInfo(Path.Combine(Directory.GetCurrentDirectory(), "Game", "Temporary", "export", $"{userId}", "textures.png"));
+                FileInfo mtlFile = new FileInfo(Path.Combine(Directory.GetCurrentDirectory(), "Game", "Temporary", "export", $"{userId}", "materials.mtl"));
+                FileInfo textureFile = new FileInfo(Path.Combine(Directory.GetCurrentDirectory(), "Game", "Temporary", "export", $"{userId}", "textures.png"));
 
                 return new
                 {
                     ObjPath = MeshExpected.FullName,
                     OBJString = MeshExpected,
-                    MtlString = MtlString,
-                    TextureContents = RBXowObjAnimTextToolOBJTexDE.FullName
+                    MtlString = mtlFile,
+                    TextureContents = textureFile.FullName
                 };
             }
         }

@@ -32,9 +32,9 @@ namespace web_trunk.Web.Framework.Roblox
             Image image = await Image.LoadAsync(ms);
             image.Mutate(x => x.Resize(newX, newY));
 
-            MemoryStream ho = new MemoryStream();
-            await image.SaveAsPngAsync(ho);
-            return Convert.ToBase64String(ho.ToArray());
+            MemoryStream output = new MemoryStream();
+            await image.SaveAsPngAsync(output);
+            return Convert.ToBase64String(output.ToArray());
         }
 
         // Thumbs/gameicon.ashx

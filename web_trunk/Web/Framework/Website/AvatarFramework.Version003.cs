@@ -34,13 +34,13 @@ namespace web_trunk.Web.Framework.Website
         private static async Task<BodyColors> GetPlayerBodyColors003(long userId) {
             IEnumerable<dynamic> data = await DatabaseFramework.connection.QueryAsync("SELECT torso AS torsocolor, leftarm AS leftarmcolor, rightarm AS rightarmcolor, leftleg AS leftlegcolor, rightleg AS rightlegcolor FROM user_avatars WHERE userid=@userId LIMIT 1", new Dictionary<string, dynamic>() { { "userId", userId } });
 
-            Dictionary<string, dynamic> data2 = new Dictionary<string, dynamic>();
+            Dictionary<string, dynamic> columns = new Dictionary<string, dynamic>();
             foreach (var item in data)
             {
                 foreach (var column in (IDictionary<string, object>)item)
-                    data2.Add(column.Key, column.Value);
+                    columns.Add(column.Key, column.Value);
             }
-            return new BodyColors(data2, null);
+            return new BodyColors(columns, null);
         }
 
         private static async Task SetPlayerBodyColor003(long userId, string bodyType, int bodyColor) {
@@ -182,9 +182,9 @@ namespace web_trunk.Web.Framework.Website
 
                 Dictionary<string, dynamic> dict = new Dictionary<string, dynamic>() { { "userId", UserId }, { "assetId", assetId } };
 
-                long isAccessory = (await DatabaseFramework.connection.QueryAsync("SELECT count(1) from public.possessed_assets where userid = @userId and assetid=@assetId", dict)).FirstOrDefault().count; // unequip assets (if accessory, you cannot wear 2 same items. if clothing, you cannot wear 10 shirts at once i think. in any case neither of them will have duplicate error.
+                long ownedCount = (await DatabaseFramework.connection.QueryAsync("SELECT count(1) from public.possessed_assets where userid = @userId and assetid=@assetId", dict)).FirstOrDefault().count; // unequip assets (if accessory, you cannot wear 2 same items. if clothing, you cannot wear 10 shirts at once i think. in any case neither of them will have duplicate error.
 
-                if (Convert.ToInt32(isAccessory) == 0)
+                if (Convert.ToInt32(ownedCount) == 0)
                     return UserFramework.ReturnErrorCodeStatus(message: "failed to update Character");
                 else
                     await DatabaseFramework.connection.QueryAsync("DELETE FROM equipped_assets where userid=@userId and assetid=@assetId", dict);

@@ -57,9 +57,9 @@ namespace web_trunk.Web.Framework.Website
             {
                 if (currentIdsSendingRequest.Contains(senderId)) return Json(new { success = true });
 
-                var friends = await FriendFramework.IsReceivingFriendRequest(recipientId, senderId);
+                var receiving = await FriendFramework.IsReceivingFriendRequest(recipientId, senderId);
                 var pending = await FriendFramework.IsFriendRequestPending(senderId, recipientId);
-                if (friends || pending) return Json(new { success = true });
+                if (receiving || pending) return Json(new { success = true });
 
                 currentIdsSendingRequest.Add(senderId);
                 await using var command = new NpgsqlCommand("INSERT INTO Friend (UserID, TargetID, IsFriend) VALUES (@userId, @targetId, FALSE)", database);
@@ -138,15 +138,15 @@ namespace web_trunk.Web.Framework.Website
             if (senderId > Settings.MaxId) throw new ArgumentException("senderId is not valid");
             try
             {
-                var friends = await FriendFramework.IsReceivingFriendRequest(recipientId, senderId);
+                var receiving = await FriendFramework.IsReceivingFriendRequest(recipientId, senderId);
                 var pending = await FriendFramework.IsFriendRequestPending(senderId, recipientId);
-                if (!friends && !pending) return Json(new { success = false });
+                if (!receiving && !pending) return Json(new { success = false });
 
                 using var command = new NpgsqlCommand("DELETE FROM Friend WHERE (UserID = @senderId AND TargetID = @recipientId) OR (UserID = @recipientId AND TargetID = @senderId)", database);
                 command.Parameters.AddWithValue("senderId", senderId);
                 command.Parameters.AddWithValue("recipientId", recipientId);
                 await command.ExecuteNonQueryAsync();
-                if (friends)
+                if (receiving)
                 {
                     using var command2 = new NpgsqlCommand("UPDATE Users SET FriendReceiveRequestCount = FriendReceiveRequestCount - 1 WHERE ID = @userId", database);
                     command2.Parameters.AddWithValue("userId", senderId);
@@ -216,7 +216,7 @@ namespace web_trunk.Web.Framework.Website
         [HttpGet("search/users/results")]
         private async Task<object> UserResults003(string keyword, int maxRows, int startIndex)
         {
-            var friends = new List<object>();
+            var users = new List<object>();
             using var database = DatabaseFramework.connection;
             if(keyword == "")
             {
@@ -226,7 +226,7 @@ namespace web_trunk.Web.Framework.Website
                 await using var reader = await command.ExecuteReaderAsync();
                 while(await reader.ReadAsync())
                 {
-                    friends.Add(new
+                    users.Add(new
                     {
                         id = (long)reader["ID"],
                         name = (string)reader["Username"],
@@ -242,7 +242,7 @@ namespace web_trunk.Web.Framework.Website
                 await using var reader = await command.ExecuteReaderAsync();
                 while (await reader.ReadAsync())
                 {
-                    friends.Add(new
+                    users.Add(new
                     {
                         id = (long)reader["ID"],
                         name = (string)reader["Username"],
@@ -250,7 +250,7 @@ namespace web_trunk.Web.Framework.Website
                     });
                 }
             }
-            return Json(new { keyword, data = friends });
+            return Json(new { keyword, data = users });
         }
 
         [HttpGet("search/users/metadata")]
