@@ -34,9 +34,9 @@ public partial class GameModel
         var physicalPath = Path.Combine(Startup.webAppRootDir, DirectoryTrunk.thumbnailMappingsDirectory, $"{assetId}.txt");
         try 
 		{
-			using (StreamReader SampleFile = System.IO.File.OpenText(physicalPath))
+			using (StreamReader reader = System.IO.File.OpenText(physicalPath))
 			{
-				return SampleFile.ReadLine();
+				return reader.ReadLine();
 			}
 		}
 		catch 

@@ -15,9 +15,9 @@ public partial class MoreResultsCached
         var physicalPath = Web.Settings.WebPath + Web.Settings.ThumbnailsPath + $"/{assetId}.txt";
         try 
 		{
-			using (StreamReader SampleFile = System.IO.File.OpenText(physicalPath))
+			using (StreamReader reader = System.IO.File.OpenText(physicalPath))
 			{
-				return SampleFile.ReadLine();
+				return reader.ReadLine();
 			}
 		}
 		catch 

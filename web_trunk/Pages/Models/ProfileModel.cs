@@ -59,12 +59,12 @@ public class ProfileModel : PageModel
 
         isOwnProfile = userId == AuthModel.userInfo.id;
 
-        UserData userq = DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(userId);
-        if (userq == null) return NotFound();
-        username = userq.username;
-        userBio = userq.blurb;
+        UserData profileUser = DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(userId);
+        if (profileUser == null) return NotFound();
+        username = profileUser.username;
+        userBio = profileUser.blurb;
         this.UserId = userId;
-        JoinDate = userq.creation_date?.ToString("MM/dd/yyyy");
+        JoinDate = profileUser.creation_date?.ToString("MM/dd/yyyy");
         bool isCurrentFriend = await DatabaseConns.FriendData.IsCurrentlyFriends(userId, AuthModel.userInfo.id);
         if (!isOwnProfile && isCurrentFriend)
         {
@@ -95,11 +95,11 @@ public class ProfileModel : PageModel
         }
 
         newest9Friends = await DatabaseConns.FriendData.FetchNewest9FriendsFromDatabase(userId);
-        var pl = await DatabaseConns.FriendData.IsUserInGame(userId, this.AuthModel.userInfo.id);
-        if (pl != null)
+        var inGamePlaceId = await DatabaseConns.FriendData.IsUserInGame(userId, this.AuthModel.userInfo.id);
+        if (inGamePlaceId != null)
         {
-            var assetData = DatabaseConns.AssetData.FetchAssetInfoFromDatabase((long)pl);
-            this.placeId = (long)pl;
+            var assetData = DatabaseConns.AssetData.FetchAssetInfoFromDatabase((long)inGamePlaceId);
+            this.placeId = (long)inGamePlaceId;
             this.placeName = (string)assetData.name;
         }
 
