@@ -266,7 +266,7 @@ namespace web_trunk.Web.Framework.Roblox
                 {
                     await fileStream.WriteAsync(data, 0, data.Length);
                     fileStream.Dispose();
-                };
+                }
             }
             catch (Exception e)
             {
@@ -300,7 +300,7 @@ namespace web_trunk.Web.Framework.Roblox
                     await fileStream.WriteAsync(data, 0, data.Length);
                     fileStream.Dispose();
 
-                };
+                }
             }
             catch (Exception e)
             {
