@@ -33,8 +33,6 @@ public partial class ItemModel
 
         assetInfo = DatabaseConns.AssetData.FetchAssetInfoFromDatabase(assetId);
         var robuxAmount = assetInfo.robux_price;
-        var creationDate = assetInfo.creation_date;
-        var updatedDate = assetInfo.updated_date;
         var creatorId = assetInfo.creator_id;
         var userInfo = DatabaseConns.GlobalUserInfo.FetchUserInfoFromDatabase(creatorId);
 
