@@ -19,8 +19,8 @@ public partial class RobloxApiFramework : ControllerBase {
     #region AssetApi
     [HttpGet("/Asset/BodyColors.ashx")]
     public async Task<IActionResult> RCC_GetBodyColours(long userId, string guid) {
-        var asset = await PlayerStatus.GetBodyColoursAsync(userId);
-        return Content(asset.ToString(), "text/xml");
+        var bodyColors = await PlayerStatus.GetBodyColoursAsync(userId);
+        return Content(bodyColors.ToString(), "text/xml");
     }
 
     [HttpGet("/Asset/CharacterFetch.ashx")]
