@@ -7,8 +7,7 @@ public partial class MoreResultsCached
     public dynamic GameList;
     private async Task OnGet003()
     {
-        var assetData = DatabaseConns.AssetData.FetchData();
-        GameList = await assetData;
+        GameList = await DatabaseConns.AssetData.FetchData();
     }
 
     private string GetGameImage003(long assetId)
@@ -16,9 +15,9 @@ public partial class MoreResultsCached
         var physicalPath = Web.Settings.WebPath + Web.Settings.ThumbnailsPath + $"/{assetId}.txt";
         try 
 		{
-			using (StreamReader SampleFile = System.IO.File.OpenText(physicalPath))
+			using (StreamReader reader = System.IO.File.OpenText(physicalPath))
 			{
-				return SampleFile.ReadLine();
+				return reader.ReadLine();
 			}
 		}
 		catch 

@@ -26,16 +26,15 @@ namespace web_trunk.Web.Framework.Roblox
     {
         private static async Task<string> GetResizedImageFromBase64003(string base64, int newX, int newY)
         {
-            string assetTypeLogo = base64;
-            byte[] imageBytes = Convert.FromBase64String(assetTypeLogo);
+            byte[] imageBytes = Convert.FromBase64String(base64);
             MemoryStream ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
 
             Image image = await Image.LoadAsync(ms);
             image.Mutate(x => x.Resize(newX, newY));
 
-            MemoryStream ho = new MemoryStream();
-            await image.SaveAsPngAsync(ho);
-            return Convert.ToBase64String(ho.ToArray());
+            MemoryStream output = new MemoryStream();
+            await image.SaveAsPngAsync(output);
+            return Convert.ToBase64String(output.ToArray());
         }
 
         // Thumbs/gameicon.ashx
