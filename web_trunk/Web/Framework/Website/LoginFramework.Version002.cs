@@ -99,51 +99,51 @@ namespace web_trunk.Web.Framework.Website
                     methodUsed = $"argon2i:{reader["requestedpasswordargon2hashed"]}";
                     if (methodUsed == "argon2i:yes" && username.Length > 3)
                     {
-                        Argon2i argon2id = new Argon2i(System.Text.Encoding.UTF8.GetBytes(password));
-                        argon2id.DegreeOfParallelism = 1;
-                        argon2id.MemorySize = short.Parse(reader["requestedpasswordargon2memory"].ToString());
-                        argon2id.Salt = Convert.FromBase64String(reader["requestedpasswordargon2salt"].ToString());
-                        argon2id.Iterations = short.Parse(reader["requestedpasswordargon2iterations"].ToString());
-                        await argon2id.GetBytesAsync(1).ConfigureAwait(false);
-                        if (Convert.ToBase64String(await argon2id.GetBytesAsync(64)) == reader["requestedpasswordargon2hash"].ToString())
+                        Argon2i argon2i = new Argon2i(System.Text.Encoding.UTF8.GetBytes(password));
+                        argon2i.DegreeOfParallelism = 1;
+                        argon2i.MemorySize = short.Parse(reader["requestedpasswordargon2memory"].ToString());
+                        argon2i.Salt = Convert.FromBase64String(reader["requestedpasswordargon2salt"].ToString());
+                        argon2i.Iterations = short.Parse(reader["requestedpasswordargon2iterations"].ToString());
+                        await argon2i.GetBytesAsync(1).ConfigureAwait(false);
+                        if (Convert.ToBase64String(await argon2i.GetBytesAsync(64)) == reader["requestedpasswordargon2hash"].ToString())
                         {
-                            Guid g = Guid.NewGuid();
+                            Guid sessionCookie = Guid.NewGuid();
                             long userId = long.Parse(reader["id"].ToString());
                             conn.Close();
                             conn = DatabaseFramework.unsafeConnection;
-                            string query2 = "INSERT INTO sessions (cookie,userid) VALUES (@cookie, @userid);";
-                            NpgsqlCommand cmd4 = new NpgsqlCommand(query2, conn);
-                            cmd4.Parameters.AddWithValue("@cookie", g.ToString());
-                            cmd4.Parameters.AddWithValue("@userid", userId);
-                            cmd4.ExecuteNonQuery();
+                            string sessionQuery = "INSERT INTO sessions (cookie,userid) VALUES (@cookie, @userid);";
+                            NpgsqlCommand sessionCmd = new NpgsqlCommand(sessionQuery, conn);
+                            sessionCmd.Parameters.AddWithValue("@cookie", sessionCookie.ToString());
+                            sessionCmd.Parameters.AddWithValue("@userid", userId);
+                            sessionCmd.ExecuteNonQuery();
                             conn.Close();
                             var CookieOption = new CookieOptions { HttpOnly = true, Expires = DateTime.Now.AddYears(255), Domain = "www.velvotor.example",Path= "/",Secure=true};
-                            HttpContext.Response.Cookies.Append(".ROBLOSECURITY", g.ToString(), CookieOption);
-                            HttpContext.Response.Cookies.Append(".AlteDex.ROBLOSECURITY", g.ToString(), CookieOption);
-                            HttpContext.Response.Cookies.Append(".idtk", g.ToString(), CookieOption);
+                            HttpContext.Response.Cookies.Append(".ROBLOSECURITY", sessionCookie.ToString(), CookieOption);
+                            HttpContext.Response.Cookies.Append(".AlteDex.ROBLOSECURITY", sessionCookie.ToString(), CookieOption);
+                            HttpContext.Response.Cookies.Append(".idtk", sessionCookie.ToString(), CookieOption);
                             HttpContext.Response.Cookies.Append("RBXSource", "", new CookieOptions { Expires = DateTime.Now.AddDays(-1),Path = "/"});
                             HttpContext.Response.Headers.Append("Set-Cookie", ".ROBLOSECURITY"+"; SameSite=Lax; Domain=www.velvotor.example; Path=/");
                             HttpContext.Response.Headers.Append("Set-Cookie", ".AlteDex.ROBLOSECURITY" + "; SameSite=Lax; Domain=.velvotor.example; Path=/");
                             HttpContext.Response.Headers.Append("Set-Cookie", ".idtk" + "; SameSite=Lax; Domain=www.velvotor.example; Path=/");
                             HttpContext.Response.Headers.Append("Set-Cookie" ,"RBXSource=; SameSite=Lax; Domain=www.velvotor.example; Path=/");
 
-                            var conn2 = DatabaseFramework.connection;
-                            string query3 = "SELECT * FROM users WHERE id = @id";
-                            NpgsqlCommand cmd3 = new NpgsqlCommand(query3, conn2);
-                            cmd3.Parameters.AddWithValue("@id", userId);
-                            var reader4 = cmd3.ExecuteReader();
-                            while (reader4.Read())
+                            var userConn = DatabaseFramework.connection;
+                            string userQuery = "SELECT * FROM users WHERE id = @id";
+                            NpgsqlCommand userCmd = new NpgsqlCommand(userQuery, userConn);
+                            userCmd.Parameters.AddWithValue("@id", userId);
+                            var userReader = userCmd.ExecuteReader();
+                            while (userReader.Read())
                             {
-                                if (DateTime.Parse(reader4["NextWeekEvent"].ToString()) < DateTime.Now.ToUniversalTime())
+                                if (DateTime.Parse(userReader["NextWeekEvent"].ToString()) < DateTime.Now.ToUniversalTime())
                                 {
-                                    conn2.Close();
-                                    conn2 = DatabaseFramework.unsafeConnection;
-                                    string query2003111839 = "UPDATE users SET NextWeekEvent = @NextWeekEvent where id = @Id";
-                                    NpgsqlCommand cmd30122021 = new NpgsqlCommand(query2003111839, conn2);
-                                    cmd30122021.Parameters.AddWithValue("@Id", userId);
-                                    cmd30122021.Parameters.AddWithValue("@NextWeekEvent", DateTime.Now.AddDays(7));
-                                    cmd30122021.ExecuteNonQuery();
-                                    conn2.Close();
+                                    userConn.Close();
+                                    userConn = DatabaseFramework.unsafeConnection;
+                                    string nextWeekEventQuery = "UPDATE users SET NextWeekEvent = @NextWeekEvent where id = @Id";
+                                    NpgsqlCommand nextWeekEventCmd = new NpgsqlCommand(nextWeekEventQuery, userConn);
+                                    nextWeekEventCmd.Parameters.AddWithValue("@Id", userId);
+                                    nextWeekEventCmd.Parameters.AddWithValue("@NextWeekEvent", DateTime.Now.AddDays(7));
+                                    nextWeekEventCmd.ExecuteNonQuery();
+                                    userConn.Close();
                                     if (ReturnUrl.ToLower().Contains("https://www.velvotor.example/signup"))
                                     {
                                         return RedirectToAction("themefinland2003111926", "Default");
@@ -181,7 +181,7 @@ namespace web_trunk.Web.Framework.Website
                                     }
                                 }
                             }
-                            conn2.Close();
+                            userConn.Close();
                             HttpContext.Response.StatusCode = 302;
                             HttpContext.Response.Cookies.Delete("RBXSRC");
                             HttpContext.Response.Cookies.Delete("RBXSource");
