@@ -18,31 +18,31 @@ namespace web_trunk.Web.Framework.Website
             NpgsqlCommand cmd = new NpgsqlCommand(query,conn);
             var reader = cmd.ExecuteReader();
             var feeds = new List<object>();
-            var conn11 = DatabaseFramework.connection; // the senders' look-ups share one connection, each reader closed before the next
+            var senderConn = DatabaseFramework.connection; // the senders' look-ups share one connection, each reader closed before the next
             while (reader.Read())
             {
-                var query11 = "SELECT * FROM users WHERE id = @id";
-                NpgsqlCommand cmd11 = new NpgsqlCommand(query11, conn11);
-                cmd11.Parameters.AddWithValue("@id", long.Parse(reader["senderid"].ToString()));
-                var reader11 = cmd11.ExecuteReader();
-                long UserBibliL;
+                var senderQuery = "SELECT * FROM users WHERE id = @id";
+                NpgsqlCommand senderCmd = new NpgsqlCommand(senderQuery, senderConn);
+                senderCmd.Parameters.AddWithValue("@id", long.Parse(reader["senderid"].ToString()));
+                var senderReader = senderCmd.ExecuteReader();
+                long UserIdL;
                 long NumberFollowsL;
                 long NumberFollowingsL;
                 long UserPresenceTypeL;
                 string UserLastLocationL;
                 bool VerifiedBadgeL;
-                while (reader11.Read())
+                while (senderReader.Read())
                 {
-                    UserBibliL = long.Parse(reader11["id"].ToString());
-                    NumberFollowsL = long.Parse(reader11["numberfollows"].ToString());
-                    NumberFollowingsL = long.Parse(reader11["numberfollowings"].ToString());
-                    UserPresenceTypeL = long.Parse(reader11["currentuserpresence"].ToString());
-                    UserLastLocationL = reader11["currentplacename"].ToString();
-                    VerifiedBadgeL = bool.Parse(reader11["isbuildersclubmember"].ToString());
+                    UserIdL = long.Parse(senderReader["id"].ToString());
+                    NumberFollowsL = long.Parse(senderReader["numberfollows"].ToString());
+                    NumberFollowingsL = long.Parse(senderReader["numberfollowings"].ToString());
+                    UserPresenceTypeL = long.Parse(senderReader["currentuserpresence"].ToString());
+                    UserLastLocationL = senderReader["currentplacename"].ToString();
+                    VerifiedBadgeL = bool.Parse(senderReader["isbuildersclubmember"].ToString());
                     
                     feeds.Add(new
                     {
-                        UserBiblioteca=UserBibliL,
+                        UserBiblioteca=UserIdL,
                         NumberFollows=NumberFollowsL,
                         NumberFollowings=NumberFollowingsL,
                         userPresence=UserPresenceTypeL,
@@ -54,7 +54,7 @@ namespace web_trunk.Web.Framework.Website
                         Username=reader["senderusername"]
                     });
                 }
-                reader11.Close();
+                senderReader.Close();
             }
             return feeds.Count == 0 ? new NoContentResult() : new OkObjectResult(feeds);
         }
@@ -123,9 +123,9 @@ namespace web_trunk.Web.Framework.Website
             var reader = cmd.ExecuteReader();
             while (reader.Read())
             {
-                string username = reader["joindate"].ToString();
+                string joinDate = reader["joindate"].ToString();
                 conn.Close();
-                return username;
+                return joinDate;
             }
             return "[ Deleted ]";
         }
@@ -138,9 +138,9 @@ namespace web_trunk.Web.Framework.Website
             var reader = cmd.ExecuteReader();
             while (reader.Read())
             {
-                string username = reader["joindate"].ToString();
+                string joinDate = reader["joindate"].ToString();
                 conn.Close();
-                return ((DateTime.UtcNow - Convert.ToDateTime(username)).Days);
+                return ((DateTime.UtcNow - Convert.ToDateTime(joinDate)).Days);
             }
             return 1;
         }
@@ -154,8 +154,7 @@ namespace web_trunk.Web.Framework.Website
             var reader = cmd.ExecuteReader();
             while (reader.Read())
             {
-                string membership = reader["accounttype"].ToString();
-                return membership;
+                return reader["accounttype"].ToString();
             }
             conn.Close();
             return "Account Type not found";
