@@ -25,30 +25,30 @@ namespace web_trunk.Web.Framework.Website
 
         private static string FilterString002(string Text)
         {
-            string[] Filtered = Text.Split(" ");
-            string TempString = "";
+            string[] Words = Text.Split(" ");
+            string FilteredText = "";
             int i = 0;
-            foreach (var fil in Filtered)
+            foreach (var word in Words)
             {
-                if (IsFiltered(fil))
+                if (IsFiltered(word))
                 {
                     if (i == 0)
-                        TempString="####";
+                        FilteredText="####";
                     else
-                        TempString += " ##################";
+                        FilteredText += " ##################";
                     i++;
                 }
                 else
                 {
                     if (i == 0)
-                        TempString = fil.ToString();
+                        FilteredText = word;
                     else
-                        TempString += " " + fil;
+                        FilteredText += " " + word;
 
                     i++;
                 }
             }
-            return TempString;
+            return FilteredText;
         }
     }
     }
