@@ -43,18 +43,18 @@ namespace web_trunk.Web.Framework
             string query = "SELECT * FROM users WHERE id = @userId";
             NpgsqlCommand cmd = new NpgsqlCommand(query,conn);
             cmd.Parameters.AddWithValue("userId",userId);
-            var response = cmd.ExecuteReader();
-            while (response.Read()) 
+            var reader = cmd.ExecuteReader();
+            while (reader.Read()) 
             {
                 return Ok(new
                 {
-                    userId = response["id"],
+                    userId = reader["id"],
                     membershipType = "OutrageousBuildersClub",
-                    username = response["username"],
-                    blurb = response["blurb"],
-                    status = response["status"],
+                    username = reader["username"],
+                    blurb = reader["blurb"],
+                    status = reader["status"],
                     PlaceVisits = 25,
-                    created = response["joindate"],
+                    created = reader["joindate"],
                     IsBanned = false,
                 });
             }
@@ -72,14 +72,14 @@ namespace web_trunk.Web.Framework
                 string query = "SELECT * FROM users WHERE id = @userId";
                 NpgsqlCommand cmd = new NpgsqlCommand(query, conn);
                 cmd.Parameters.AddWithValue("userId", userId);
-                var response = cmd.ExecuteReader();
-                while (response.Read())
+                var reader = cmd.ExecuteReader();
+                while (reader.Read())
                 {
                     return Ok(new
                     {
-                        id = response["id"],
-                        name = response["username"],
-                        displayName = response["username"],
+                        id = reader["id"],
+                        name = reader["username"],
+                        displayName = reader["username"],
                     });
                 }
                 return Unauthorized();

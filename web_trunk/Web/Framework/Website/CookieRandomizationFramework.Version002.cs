@@ -12,12 +12,12 @@ namespace web_trunk.Web.Framework.Website
             var database = DatabaseFramework.connection;
             string query = "select * from words where chosen = false order by random() limit 4";
             NpgsqlCommand cmd = new NpgsqlCommand(query,database);
-            var response = cmd.ExecuteReader();
+            var reader = cmd.ExecuteReader();
             string GeneratedText = "<span class=\"word\">Don't</span> <span class=\"word\">Leave</span> <span class=\"word\">the</span> <span class=\"word\">Cookie</span> <span class=\"word\">Crumbling</span>";
-            while (response.Read())
+            while (reader.Read())
             {
-                var word = response["word"].ToString();
-                GeneratedText = GeneratedText += wordHtmlTags[0] + word + wordHtmlTags[1] + " ";
+                var word = reader["word"].ToString();
+                GeneratedText += wordHtmlTags[0] + word + wordHtmlTags[1] + " ";
             }
             database.Close();
             return "Randomization Required! If you don't enter these words, your computer won't know the Password: <br />" + GeneratedText + "<br /><br />Hint: These four words work together like the final key in a multi-layered puzzle. Only when all pieces come together does everything unlock!";
