@@ -44,9 +44,8 @@ namespace web_trunk.Web.Framework.Roblox
                 {
                     BaseAddress = new Uri("http://" + DesiredServer)
                 };
-                string Response = await (await Http.PostAsync("/", new StringContent(XML,
+                return await (await Http.PostAsync("/", new StringContent(XML,
                     Encoding.UTF8, "text/xml"))).Content.ReadAsStringAsync();
-                return Response;
                 
             }
             catch (Exception ex)
