@@ -52,36 +52,35 @@ namespace web_trunk.Web.Framework.Roblox
             var tx = conn.BeginTransaction(); // no other creation reads the last id until this one is inserted
             new NpgsqlCommand("LOCK TABLE assets IN EXCLUSIVE MODE;", conn).ExecuteNonQuery();
             string query = "SELECT * FROM assets ORDER BY id;";
-            NpgsqlCommand cmd2 = new NpgsqlCommand(query, conn);
-            var results = cmd2.ExecuteReader();
+            NpgsqlCommand selectCmd = new NpgsqlCommand(query, conn);
+            var results = selectCmd.ExecuteReader();
             while (results.Read())
             {
                 AssetId = long.Parse(results["id"].ToString()) + 1;
             }
             results.Close();
-            string query2;
-            query2 = "insert into assets (id,name,description,price,assettype,creatorid,createdat,updatedat,isforsale,islimited,islimitedunique,remaining,creatortype) VALUES (@id,@name,@description,@price,@assettype,@creatorid,@createdat,@updatedat,@isforsale,@islimited,@islimitedunique,@remaining,@creatortype);";
-            NpgsqlCommand cmd3 = new NpgsqlCommand(query2, conn);
-            cmd3.Parameters.AddWithValue("@id", AssetId);
-            cmd3.Parameters.AddWithValue("@name", name);
-            cmd3.Parameters.AddWithValue("@description",description);
-            cmd3.Parameters.AddWithValue("@price", robuxprice.HasValue ? robuxprice.Value : DBNull.Value);
-            cmd3.Parameters.AddWithValue("@creatorid",creatorid);
-            cmd3.Parameters.AddWithValue("@createdat",DateTime.Now);
-            cmd3.Parameters.AddWithValue("@updatedat",DateTime.Now);
-            cmd3.Parameters.AddWithValue("@isforsale", isforSale);
-            cmd3.Parameters.AddWithValue("@islimited", isLimited);
-            cmd3.Parameters.AddWithValue("@islimitedunique",isLimitedUnique);
-            cmd3.Parameters.AddWithValue("@assettype", assettype);
+            string insertQuery = "insert into assets (id,name,description,price,assettype,creatorid,createdat,updatedat,isforsale,islimited,islimitedunique,remaining,creatortype) VALUES (@id,@name,@description,@price,@assettype,@creatorid,@createdat,@updatedat,@isforsale,@islimited,@islimitedunique,@remaining,@creatortype);";
+            NpgsqlCommand insertCmd = new NpgsqlCommand(insertQuery, conn);
+            insertCmd.Parameters.AddWithValue("@id", AssetId);
+            insertCmd.Parameters.AddWithValue("@name", name);
+            insertCmd.Parameters.AddWithValue("@description",description);
+            insertCmd.Parameters.AddWithValue("@price", robuxprice.HasValue ? robuxprice.Value : DBNull.Value);
+            insertCmd.Parameters.AddWithValue("@creatorid",creatorid);
+            insertCmd.Parameters.AddWithValue("@createdat",DateTime.Now);
+            insertCmd.Parameters.AddWithValue("@updatedat",DateTime.Now);
+            insertCmd.Parameters.AddWithValue("@isforsale", isforSale);
+            insertCmd.Parameters.AddWithValue("@islimited", isLimited);
+            insertCmd.Parameters.AddWithValue("@islimitedunique",isLimitedUnique);
+            insertCmd.Parameters.AddWithValue("@assettype", assettype);
             if (isLimitedUnique && remaining.HasValue)
             {
-                cmd3.Parameters.AddWithValue("@remaining", remaining.Value);
+                insertCmd.Parameters.AddWithValue("@remaining", remaining.Value);
             } else
             {
-                cmd3.Parameters.AddWithValue("@remaining", DBNull.Value);
+                insertCmd.Parameters.AddWithValue("@remaining", DBNull.Value);
             }
-            cmd3.Parameters.AddWithValue("@creatortype", creatortype);
-            cmd3.ExecuteNonQuery();
+            insertCmd.Parameters.AddWithValue("@creatortype", creatortype);
+            insertCmd.ExecuteNonQuery();
             tx.Commit();
             return AssetId;
         }
