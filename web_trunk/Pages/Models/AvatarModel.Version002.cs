@@ -24,11 +24,11 @@ namespace web_trunk.Pages.Models
             object appearance = await new RobloxApiFramework { ControllerContext = new ControllerContext { HttpContext = HttpContext } }.RCC_GetCharacterAppearanceLatest(userId, 1818);
             string results = (appearance as OkObjectResult)?.Value as string ?? "";
 
-            var sd = new { Url = "", State = "", final = false };
+            var thumbnail = new { Url = "", State = "", final = false };
 
             if (results.Contains(Web.Settings.BaseUrl + "/asset/?userId="))
             {
-                sd = new
+                thumbnail = new
                 {
                     Url = Web.Settings.BaseUrl + "/asset/?userId=" + userId + "&t=" + UserService.GetPlayerThumbnailHash(userId),
                     State = AssetThumbnailState.InReview.ToString(),
@@ -37,7 +37,7 @@ namespace web_trunk.Pages.Models
             }
             else
             {
-                sd = new
+                thumbnail = new
                 {
                     Url = Web.Settings.BaseUrl + "/notfound",
                     State = AssetThumbnailState.Failed.ToString(),
@@ -46,7 +46,7 @@ namespace web_trunk.Pages.Models
             }
 
 
-            Response.Redirect($"{sd.Url}");
+            Response.Redirect($"{thumbnail.Url}");
         }
 
         private IActionResult OnGet002(long userId)
