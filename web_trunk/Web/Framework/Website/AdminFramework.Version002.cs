@@ -11,8 +11,8 @@ namespace web_trunk.Web.Framework.Website
     {
         private static bool IsStaff002(long userId)
         {
-            var response = UserFramework.GetUserMembership(userId);
-            if(response == "Administrator")
+            var membership = UserFramework.GetUserMembership(userId);
+            if(membership == "Administrator")
             {
                 return true;
             } else
