@@ -93,7 +93,6 @@ namespace web_trunk.Web.Framework.Website
             cmd.Parameters.AddWithValue("@legs", 210192);
             cmd.Parameters.AddWithValue("@head", 210192);
             cmd.ExecuteNonQuery();
-            return;
         }
 
         private static string GetUserAvatarImage002(long userId)

@@ -107,8 +107,6 @@ namespace web_trunk.Web.Framework.Website
             }
 
             Console.WriteLine(@"[DATABASE]: Successfully Established Connection To DB");
-
-            return;
         }
     }
 }
