@@ -28,8 +28,7 @@ namespace web_trunk.Pages.Models
             // login
             UserData Account = UserService.TakeUser(userCookie);
 
-            var currency = EconomyFramework.GetRobuxFromUserCookie(userCookie);
-            CurrentRobux = Convert.ToInt64(currency);
+            CurrentRobux = EconomyFramework.GetRobuxFromUserCookie(userCookie);
 
             // login failed, or if another case scenario exists, the user will not be logged in.
             if (Account == null)
