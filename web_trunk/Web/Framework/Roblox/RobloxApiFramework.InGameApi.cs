@@ -308,7 +308,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
             }
 
 
-            var baseUrl = HttpContext.Scheme() + "://" + HttpContext.Host();
+            var baseUrl = HttpContext.Request.Scheme + "://" + HttpContext.Request.Host.Value;
             return Content(SignatureFramework.SignJsonResponseForClientFromPrivateKey(new
             {
                 ClientPort = 0,
@@ -363,7 +363,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         [HttpGet("/game/PlaceLauncher.ashx"), HttpPost("/game/PlaceLauncher.ashx")]
         private Task<object> GetPlaceLauncherForClient004(long placeId)
         {
-            var baseUrl = HttpContext.Scheme() + "://" + HttpContext.Host();
+            var baseUrl = HttpContext.Request.Scheme + "://" + HttpContext.Request.Host.Value;
             var ticket = currentJoinTickets.FirstOrDefault(t => t.Value != null && t.Value.PlaceId == placeId);
             if (ticket.Value == null)
             {
@@ -398,7 +398,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         private bool SetClientStatusJoinJs004() => true;
 
         [HttpGet("login/RequestAuth.ashx")]
-        public string RequestAuthForStudio() => HttpContext.Scheme() + "://" + HttpContext.Host() + "/Login/Negotiate.ashx";
+        public string RequestAuthForStudio() => HttpContext.Request.Scheme + "://" + HttpContext.Request.Host.Value + "/Login/Negotiate.ashx";
 
         [HttpGet("game/GetCurrentUser.ashx")]
         private ActionResult<object> ReturnCurrentUserId004()
