@@ -12,9 +12,6 @@ public static class NpgsqlExtensions
     public static void AddVarchar(this NpgsqlCommand command, string name, string value)
         => command.Parameters.Add(new NpgsqlParameter(name, NpgsqlDbType.Varchar) { Value = (object)value ?? DBNull.Value });
 
-    // moves to the next row; false when there is none
-    public static bool Has(this NpgsqlDataReader reader) => reader.Read();
-
     public static long? GetInt64OrNull(this NpgsqlDataReader reader, string column)
         => reader[column] is DBNull ? null : Convert.ToInt64(reader[column]);
 

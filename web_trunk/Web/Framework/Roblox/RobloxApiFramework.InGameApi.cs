@@ -127,7 +127,7 @@ namespace web_trunk.Web.Framework.Roblox
                                         WHERE sessions.authticket = @ticket", TicketCheckConn);
 SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"]);
                 using var SelectionRdr = SelectionCmd.ExecuteReader();
-                if (SelectionRdr.Has())
+                if (SelectionRdr.Read())
                 {
 
                     var userid = SelectionRdr.GetInt64OrNull("id").Value;
@@ -160,7 +160,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                     cmd.AddParameter("key", type);
                     using var rdr = cmd.ExecuteReader();
                     int? entryCount = 0;
-                    while (rdr.Has())
+                    while (rdr.Read())
                     {
                         entryCount = rdr.GetInt32OrNull("count");
                         keysArray.Add(JsonObject.Create(
@@ -195,7 +195,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                     cmd.AddParameter("scope", scope);
                     cmd.AddParameter("key", type);
                     using var rdr = cmd.ExecuteReader();
-                    var hasNext = rdr.Has();
+                    var hasNext = rdr.Read();
                     using var insert = new NpgsqlCommand($@"INSERT INTO {(Settings.DataStoreDatabaseName)} (placeid, entries, key, scope) VALUES (@placeid, @entries::jsonb, @key, @scope)", Website.DatabaseFramework.connection);
                     insert.AddParameter("placeid", placeId);
                     insert.AddParameter("entries", key);
@@ -407,7 +407,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
             using var SelectionCmd = new NpgsqlCommand("SELECT userid FROM authtickets WHERE ticket = @ticket", TicketCheckConn);
             SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"]);
             using var SelectionRdr = SelectionCmd.ExecuteReader();
-            if (SelectionRdr.Has())
+            if (SelectionRdr.Read())
                 return SelectionRdr.GetInt64OrNull("userid");
             return BadRequest();
         }
