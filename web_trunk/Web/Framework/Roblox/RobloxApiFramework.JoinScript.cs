@@ -47,8 +47,6 @@ public partial class RobloxApiFramework
         return key;
     }
 
-    private ActionResult JSON(object value) => new JsonResult(value);
-
     // a Lua script for the client, signed with the site's key: "--rbxsig%<signature>%" and the script
     private ActionResult Lua(string story, string name)
     {

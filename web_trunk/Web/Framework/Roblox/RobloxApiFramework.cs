@@ -93,7 +93,7 @@ namespace web_trunk.Web.Framework.Roblox
         {
             if (RobloxServices.DisableRobloxAPIs)
             {
-                return this.JSON(new
+                return new JsonResult(new
                 {
                     PlaceId = 0,
                     UniverseId = 0,

@@ -15,7 +15,7 @@ namespace web_trunk.Web.Framework.Roblox
         [HttpGet("Thumbs/gameicon.ashx")]
         private ActionResult<object> ReturnGameIcon002(long? placeId)
         {
-            return this.JSON(new
+            return new JsonResult(new
             {
                 data =
                 new[]
@@ -47,7 +47,7 @@ namespace web_trunk.Web.Framework.Roblox
         [HttpGet("asset-thumbnail/json")]
         private ActionResult<object> ReturnJsonAssetThumbnailInfo002(long? assetId)
         {
-            return this.JSON(new
+            return new JsonResult(new
             {
                 targetId = 0,
                 state = AssetThumbnailState.Completed.ToString(),
