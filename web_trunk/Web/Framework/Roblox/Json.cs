@@ -2,12 +2,10 @@ using System.Text.Json;
 
 namespace web_trunk.Web.Framework.Roblox;
 
-// JSON text to and from plain values: an object read as object or Dictionary<string, object> gives
+// JSON text read into plain values: an object read as object or Dictionary<string, object> gives
 // dictionaries, arrays object[], whole numbers long
 public static class Json
 {
-    public static string Serialize(object value) => JsonSerializer.Serialize(value);
-
     public static T Deserialize<T>(string json)
     {
         if (typeof(T) != typeof(object) && typeof(T) != typeof(Dictionary<string, object>))
@@ -26,10 +24,4 @@ public static class Json
         JsonValueKind.False => false,
         _ => null
     };
-}
-
-// an object written as JSON text
-public static class JsonObject
-{
-    public static string Create(object value) => Json.Serialize(value);
 }

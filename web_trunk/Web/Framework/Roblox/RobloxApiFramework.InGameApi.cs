@@ -4,6 +4,7 @@ using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Services;
 using System.Net;
 using System.Runtime;
+using System.Text.Json;
 using System.Web;
 using web_trunk.Web.Framework.Roblox;
 
@@ -163,7 +164,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                     while (rdr.Read())
                     {
                         entryCount = rdr.GetInt32OrNull("count");
-                        keysArray.Add(JsonObject.Create(
+                        keysArray.Add(JsonSerializer.Serialize(
                             new
                             {
                                 Key = rdr.GetStringOrNull("key"),
@@ -171,7 +172,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                                 Value = rdr.GetStringOrNull("entries"),
                             }));
                     }
-                    return JsonObject.Create(new
+                    return JsonSerializer.Serialize(new
                     {
                         data = new
                         {
@@ -210,7 +211,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
 
                     command = !hasNext ? insert : update;
                     command.ExecuteReader();
-                    return JsonObject.Create(
+                    return JsonSerializer.Serialize(
                         new
                         {
                             data = "",
@@ -234,7 +235,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                         if (rdr.Read())
                         {
                             var count = rdr.GetInt32(0);
-                            return JsonObject.Create(new
+                            return JsonSerializer.Serialize(new
                             {
                                 success = true,
                                 count = count
@@ -242,7 +243,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                         }
                         else
                         {
-                            return JsonObject.Create(new
+                            return JsonSerializer.Serialize(new
                             {
                                 error = "Failed to get friendship count."
                             });

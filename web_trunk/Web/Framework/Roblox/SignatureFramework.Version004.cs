@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Mvc;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 
 namespace web_trunk.Web.Framework.Roblox
 {
@@ -13,7 +14,7 @@ $"{Directory.GetCurrentDirectory()}/Content/Keys/Private.pem"));
             Logger.Log(LogLevel.Information, "Successfully setup Private Key");
         }
 
-        private static string SignJsonResponseForClientFromPrivateKey004(object JSONToSign) => SignStringResponseForClientFromPrivateKey(JsonObject.Create(JSONToSign), true);
+        private static string SignJsonResponseForClientFromPrivateKey004(object JSONToSign) => SignStringResponseForClientFromPrivateKey(JsonSerializer.Serialize(JSONToSign), true);
 
         private static string SignStringResponseForClientFromPrivateKey004(string stringToSign, bool bUseRbxSig = false)
 

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Mvc;
 using System.Net;
 using System.ServiceModel;
 using System.Text;
+using System.Text.Json;
 using Npgsql;
 using RCCServiceSoap;
 using web_trunk.Web.Framework.Models;
@@ -60,7 +61,7 @@ namespace web_trunk.Web.Framework.Roblox
             {
                 default:
                 case "PlayerAvatar":
-                    return Json.Serialize(await RequestPlayer3DRender(userId, (int)JobExpiration, JobName));
+                    return JsonSerializer.Serialize(await RequestPlayer3DRender(userId, (int)JobExpiration, JobName));
                 case "Headshot":
                     return await RequestHeadRender(userId, (int)JobExpiration, JobName);
                 case "T-Shirt":
@@ -78,7 +79,7 @@ namespace web_trunk.Web.Framework.Roblox
             var baseUrl = Settings.BaseUrl;
             using (var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}")))
             {
-                var job = JsonObject.Create(new
+                var job = JsonSerializer.Serialize(new
                 {
                     script = RenderScripts.GenerateThumbnailScript("PlayerThumbnail.lua",
                     new Dictionary<string, dynamic>() {
@@ -139,7 +140,7 @@ namespace web_trunk.Web.Framework.Roblox
             };
             using (var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}")))
             {
-                return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
+                return (await soapClient.OpenJobAsync(jobName, JsonSerializer.Serialize(new
                 {
                     expirationInSeconds = (int)jobExpiration,
                     jobId = jobName,
@@ -164,7 +165,7 @@ namespace web_trunk.Web.Framework.Roblox
             };
 
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
-            return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
+            return (await soapClient.OpenJobAsync(jobName, JsonSerializer.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
                 jobId = jobName,
@@ -190,7 +191,7 @@ namespace web_trunk.Web.Framework.Roblox
             };
 
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
-            return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
+            return (await soapClient.OpenJobAsync(jobName, JsonSerializer.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
                 jobId = jobName,
@@ -220,7 +221,7 @@ namespace web_trunk.Web.Framework.Roblox
             };
 
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
-            return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
+            return (await soapClient.OpenJobAsync(jobName, JsonSerializer.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
                 jobId = jobName,
@@ -240,7 +241,7 @@ namespace web_trunk.Web.Framework.Roblox
             string jobName)
         {
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
-            return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
+            return (await soapClient.OpenJobAsync(jobName, JsonSerializer.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
                 jobId = jobName,
@@ -260,7 +261,7 @@ namespace web_trunk.Web.Framework.Roblox
             string jobName)
         {
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
-            return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
+            return (await soapClient.OpenJobAsync(jobName, JsonSerializer.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
                 jobId = jobName,
@@ -281,7 +282,7 @@ namespace web_trunk.Web.Framework.Roblox
             string jobName, string renderType)
         {
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
-            return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
+            return (await soapClient.OpenJobAsync(jobName, JsonSerializer.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
                 jobId = jobName,
@@ -302,7 +303,7 @@ namespace web_trunk.Web.Framework.Roblox
             string jobName)
         {
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
-            return (await soapClient.OpenJobAsync(jobName, Json.Serialize(new
+            return (await soapClient.OpenJobAsync(jobName, JsonSerializer.Serialize(new
             {
                 expirationInSeconds = (int)jobExpiration,
                 jobId = jobName,
@@ -326,7 +327,7 @@ namespace web_trunk.Web.Framework.Roblox
             else
                 Script = $"settings:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true)\r\nsettings.Diagnostics.LuaRamLimit = 0\r\nsettings().Network.PhysicsSend = 1 -- 1==RoundRobin\r\nsettings().Network.ExperimentalPhysicsEnabled = true\r\nsettings().Network.WaitingForCharacterLogRate = 100\r\nsettings().Diagnostics:SetFastLogEnabled(\"Network\", true)\r\npcall(function() game:GetService(\"NetworkServer\"):SetIsPlayerAuthenticationRequired(true) end)\r\npcall(function() settings().Physics.AllowSleep = true end)\r\npcall(function() game:SetPlaceID({placeId}, false) end)\r\n\r\nfunction waitForChild(parent, childName)\r\ndebugPrint(\"Waiting for child \" .. childName)\r\n\tif not parent:findFirstChild(childName) then\r\n\tdebug(\"Existing children under \" .. parent.Name .. \":\")\r\n\t\tlocal children = parent:GetChildren()\r\n\t\tfor i, v in pairs(children) do\r\n\t\tdebug(v.Name)\r\n\tend\r\n    local msg = \"Infinite yield possible while waiting for child named '\" .. childName .. \"' under '\" .. parent.Name .. \"'\"\r\n    warn(msg)\r\n\tend\r\n\tlocal res = parent:waitForChild(childName)\r\n\tif not res then error(\"Infinite yield failed\") end\t\r\n\tdebugPrint(\"Child \" .. childName .. \" found!\")\r\n\treturn res\r\nend\r\nfunction waitForProperty(instance, propertyName)\r\ndebugPrint(\"Waiting for property \" .. propertyName)\r\n\tif not instance[propertyName] then\r\n\t\tinstance.Changed:wait()\r\n\tend\r\nend\r\nnetwork = settings().Network\r\nlocal networkArgs = {{ \"udmux\", 53640, 0, \"{MaxPlayers}\", 0, \"127.0.0.1\", 64989 }}\r\nlocal PlaceId = {placeId};\r\nlocal ClientPort = {mainRCCPort};\r\nlocal MachineAddress = \"{Settings.GameBaseUrl}\";\r\nlocal UserId = game.Players.LocalPlayer.userId;\r\nlocal SuperSafeChat = false;\r\nlocal UserName = game.Players.LocalPlayer.Name;\r\nlocal CharacterAppearance = \"\";\r\nlocal ClientTicket = \"{web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Ticket}|0|{placeId}\";\r\nlocal MeasurementUrl = \"\";\r\nlocal DataCenterId = \"\";\r\nlocal UniverseId = \"\";\r\nlocal BrowserTrackerId = \"\";\r\nlocal UsePortraitMode = \"\";\r\nlocal FollowUserId = \"\";\r\nlocal characterAppearanceId = UserId;\r\nlocal guid = \"RCC_ACCESS_GUID_PLACEHOLDER\";\r\nlocal gameId = guid;\r\nlocal jobId = guid\r\nlocal baseUrl = \"{Settings.BaseUrl.Replace("http://", "")}\";\r\nlocal ServerPort = {networkServerPort}\r\nlocal VisitorId = {web_trunk.Web.Framework.Roblox.RobloxApiFramework.currentJoinTickets[""].Visitor}; -- Missing: GetVisitorId\r\n\r\nGameAnalytics = false;\r\nFlagEditor = false;\r\nFastLogsEnabled = false;\r\nGameChat = false;\r\nreturn {placeId}, \"game\", 53640, 10, 60\r\n";
             using var soapClient = new RCCServiceSoapClient(RCCServiceSoapClient.EndpointConfiguration.RCCServiceSoap, new EndpointAddress($"http://{Settings.RCCRenderServiceAddress}"));
-            return (await soapClient.OpenJobAsync(jobId, Json.Serialize(new
+            return (await soapClient.OpenJobAsync(jobId, JsonSerializer.Serialize(new
 
             {
                 expirationInSeconds = (int)jobExpiration,
