@@ -5,7 +5,7 @@ public static class Log
 {
     public static void Information(string message) => Write("INFO", message);
 
-    public static void Verbrose(string message) => Write("VERBOSE", message);
+    public static void Verbose(string message) => Write("VERBOSE", message);
 
     private static void Write(string level, string message)
         => Console.WriteLine($"[{DateTime.Now:yyyy-MM-dd HH:mm:ss}] [{level}] {message}");

@@ -37,7 +37,7 @@ namespace web_trunk.Web.Framework.Website
             
             // invalid session, goodbye!!
             Log.Information($"Client logout, Result: {(string.IsNullOrEmpty(cookieErrorMessage) ? "Success" : "Failure")}");
-            Log.Verbrose($"Logout result: {(string.IsNullOrEmpty(cookieErrorMessage) ? "Success" : cookieErrorMessage)}");
+            Log.Verbose($"Logout result: {(string.IsNullOrEmpty(cookieErrorMessage) ? "Success" : cookieErrorMessage)}");
 
 
             return LocalRedirect("/");

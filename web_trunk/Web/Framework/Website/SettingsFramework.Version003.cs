@@ -121,7 +121,7 @@ namespace web_trunk.Web.Framework.Website
             long UserID = (long)UserFramework.GetUserIdFromCookie(Request.Cookies[UserIdentifiableSettings.RobloxAuthCookieName]);
 
 
-            Log.Verbrose($"UserID {UserID}");
+            Log.Verbose($"UserID {UserID}");
 
             IEnumerable<dynamic> data = await DatabaseFramework.connection.QueryAsync("SELECT password FROM PUBLIC.users WHERE userid=@userId", new Dictionary<string, dynamic>() { { "userId", UserID } });
 
@@ -132,7 +132,7 @@ namespace web_trunk.Web.Framework.Website
             {
                 // if current password is correct
 
-                Log.Verbrose($"Current password correct");
+                Log.Verbose($"Current password correct");
 
                 // update password
 
@@ -159,7 +159,7 @@ namespace web_trunk.Web.Framework.Website
             else
             {
 
-                Log.Verbrose($"uh oh");
+                Log.Verbose($"uh oh");
 
                 Log.Information($"Failed change password attempt <password-incorrect> for account userid {UserID} from {ContextService.ConnectingIP}");
                 Response.StatusCode = 400;
