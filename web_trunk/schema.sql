@@ -38,7 +38,7 @@ CREATE TABLE users_feeds (
     timestamp timestamp NOT NULL DEFAULT now()
 );
 
--- accounts: sign-up, log-in, settings, status (issue 3)
+-- accounts: sign-up, log-in, settings, status
 
 -- invite keys: the sign-up needs an unused one and marks it used (InviteKeyFramework, SignupFramework 004)
 CREATE TABLE invitekeys (
@@ -50,7 +50,7 @@ CREATE TABLE invitekeys (
     createdby bigint
 );
 
--- friends, profiles, search, admin pages (issues 4, 9)
+-- friends, profiles, search, admin pages
 
 -- a user's friends (FriendFramework, 006)
 CREATE TABLE user_friend (
@@ -77,7 +77,7 @@ CREATE TABLE authentication_tickets (
     ticket text PRIMARY KEY
 );
 
--- avatar, body colours, thumbnails (issue 5)
+-- avatar, body colours, thumbnails
 
 -- a user's avatar (AvatarFramework, 004): worn assets, body colours (brick colour numbers), avatar type (R6/R15);
 -- the column order counts: GetPlayerAvatarType reads avatartype as the 12th column of "select *"
@@ -103,7 +103,7 @@ CREATE TABLE avatarrender (
     result text NOT NULL
 );
 
--- catalog, items, economy, assets (issue 6)
+-- catalog, items, economy, assets
 -- Robux: users.robux. An item for sale is a row with isforsale = 1, owned (sold) by owneruserid;
 -- buying one adds a row owned by the buyer (isforsale 0) whose name is the bought item's id:
 -- a user owns asset A when a row has owneruserid = user and (id = A or name = A).
@@ -137,7 +137,7 @@ CREATE TABLE groups (
     groupname text NOT NULL
 );
 
--- games and places (issue 7)
+-- games and places
 -- A place is an asset of type 9 (Place) owned by owneruserid (GameFramework: games page, the user's games,
 -- uploadplace, which also keeps its file as Settings.DataHostPath/places/data/<id>.rbxlx); hits are its visits.
 -- Asset ids under 30 are the placeholder places that the place page sends to /game/senkoengine30: new ones start at 30.
@@ -149,7 +149,7 @@ ALTER TABLE assets
     ADD COLUMN maxplayers integer NOT NULL DEFAULT 30;
 ALTER SEQUENCE assets_id_seq RESTART WITH 30;
 
--- game server and client calls (issue 8)
+-- game server and client calls
 
 -- data stores of the places' game servers: a JSON value per (place, scope, key)
 -- (004's persistence/set and persistence/getV2; the table's name is Settings.DataStoreDatabaseName)

@@ -27,7 +27,7 @@ public static partial class DbFunctions
         transaction.Commit();
     }
 
-    // asset members (catalog, items, economy: issue 6), over the assets table
+    // asset members (catalog, items, economy), over the assets table
 
     const string AssetInfoSelect = @"SELECT a.id, a.name, a.description, a.type AS assettype, a.robuxprice AS price,
         a.owneruserid AS creator, CASE a.creatortype WHEN 'Group' THEN 0 ELSE 1 END AS creatortype, u.username AS creatorname,
