@@ -12,5 +12,4 @@ public static partial class AssetService
         using var conn = DatabaseFramework.connection;
         return conn.QueryFirstOrDefault<rbx_asset>("SELECT id, name, robuxprice AS price_robux FROM assets WHERE id = @assetId", new { assetId });
     }
-
 }

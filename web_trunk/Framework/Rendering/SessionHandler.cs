@@ -1,4 +1,3 @@
-using Microsoft.AspNetCore.Http;
 using web_trunk.Web.Framework.Roblox;
 using web_trunk.Web.Framework.Website;
 

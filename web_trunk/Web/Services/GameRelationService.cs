@@ -19,7 +19,7 @@ public class GroupsService
         public int Rank { get; set; }
     }
 
-    public async Task<GroupRole> GetRoleForUser(long userId) => new GroupRole { Rank = 0 };
+    public Task<GroupRole> GetRoleForUser(long userId) => Task.FromResult(new GroupRole { Rank = 0 });
 }
 
 public class GroupResponse

@@ -35,7 +35,6 @@ public partial class RobloxApiFramework
             StartingGameServer.Release();
         }
 
-
         var username = userId == 0 ? null : UserFramework.GetUsernameByUserId(userId);
         var key = CookieRandomizationFramework.GenerateAuthTicket();
         currentJoinTickets[key] = new JoinTicket

@@ -31,12 +31,6 @@ public partial class UserFramework
         return conn.ExecuteScalar<long?>("SELECT robux FROM users WHERE id = @userId", new { userId }) ?? 0;
     }
 
-    public static void SetBalance(long userId, long robux)
-    {
-        using var conn = DatabaseFramework.connection;
-        conn.Execute("UPDATE users SET robux = @robux WHERE id = @userId", new { robux, userId });
-    }
-
     // every row the reader has left, each as its column values
     public static List<object[]> ExtractAllResults(NpgsqlDataReader reader)
     {
