@@ -1,5 +1,6 @@
 using Dapper;
 using Npgsql;
+using web_trunk.Pages.Models;
 
 namespace web_trunk.Web.Framework.Website;
 
@@ -71,15 +72,15 @@ public partial class UserFramework
 
     // how the current request's user is authenticated for the website: OnlyWebsite with a live session,
     // else OnlyLauncher (only the launcher can log them in; the log-in page shows its form)
-    public global::web_trunk.Pages.Models.UnifiedAuthType site_authtype;
+    public UnifiedAuthType site_authtype;
 
     [NonAction]
     public void AuthenticateUserForWebsite()
     {
         var request = new HttpContextAccessor().HttpContext?.Request;
         site_authtype = request != null && IsLoggedIn(request)
-            ? global::web_trunk.Pages.Models.UnifiedAuthType.OnlyWebsite
-            : global::web_trunk.Pages.Models.UnifiedAuthType.OnlyLauncher;
+            ? UnifiedAuthType.OnlyWebsite
+            : UnifiedAuthType.OnlyLauncher;
     }
 
     // the users in a game and the place each is in: GameFramework's map under the name 004's KillGameServer gives it
