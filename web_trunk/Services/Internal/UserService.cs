@@ -4,7 +4,7 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Services.Internal;
 
-public static partial class UserService
+public static class UserService
 {
     // the user whose live session the cookie is, or null
     public static UserData TakeUser(string cookie)

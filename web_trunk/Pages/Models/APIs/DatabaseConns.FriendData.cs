@@ -6,7 +6,7 @@ namespace web_trunk.Pages.Models.APIs;
 public static partial class DatabaseConns
 {
     // friendships as FriendFramework keeps them (user_friend, user_friend_request)
-    public static partial class FriendData
+    public static class FriendData
     {
         public static Task<bool> IsCurrentlyFriends(long userId, long otherUserId)
             => FriendFramework.IsFriendsWithUser(userId, otherUserId);
@@ -38,12 +38,12 @@ public static partial class DatabaseConns
     }
 
     // presence: users.lastonline, which OnlineMiddleware stamps
-    public static partial class WebSocketService
+    public static class WebSocketService
     {
         public static Task<bool> IsUserOnline(long userId) => UserFramework.IsOnline(userId);
     }
 
-    public static partial class PersonalMessages
+    public static class PersonalMessages
     {
         // the messages to userId not read yet
         public static long FetchNewCountFromDatabase(long userId)

@@ -5,7 +5,7 @@ using web_trunk.Web.Framework.Website;
 
 namespace web_trunk.Web.Framework.Roblox;
 
-public static partial class DbFunctions
+public static class DbFunctions
 {
     // a column of the user's row, or null when there is no such user or value
     public static object FetchUserDataValue(long userId, string column)

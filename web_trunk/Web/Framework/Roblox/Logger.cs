@@ -1,7 +1,7 @@
 namespace web_trunk.Web.Framework.Roblox;
 
 // messages of the frameworks, written to the program's output
-public static partial class Logger
+public static class Logger
 {
     public static void Log(LogLevel level, string message) => Console.WriteLine($"[{level}] {message}");
 
