@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Xml.Linq;
+using RCCServiceSoap;
 
 namespace web_trunk.Web.Framework.Roblox;
 
@@ -36,7 +37,7 @@ game:GetService(""RunService""):Run()";
 
     public static string GenerateOpenGame(double cores, int port, long placeId, string launcherUrl, int expirationInSeconds, string jobId, string scriptName, int maxPlayers)
         => Envelope("OpenJobEx",
-            Job(jobId, expirationInSeconds, 1, cores),
+            Job(jobId, expirationInSeconds, (int)RCCJOBCategory.GAMESERVER, cores),
             Script(scriptName, GameServerScript, placeId, port, launcherUrl, maxPlayers));
 
     public static string GenerateExecuteScript(string Script, string ScriptName, string JobId)
