@@ -4,6 +4,7 @@ using web_trunk.Web.Framework.Models;
 using web_trunk.Web.Services;
 using System.Net;
 using System.Runtime;
+using System.Text.Json;
 using System.Web;
 using web_trunk.Web.Framework.Roblox;
 
@@ -126,7 +127,7 @@ namespace web_trunk.Web.Framework.Roblox
                                         WHERE sessions.authticket = @ticket", TicketCheckConn);
 SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"]);
                 using var SelectionRdr = SelectionCmd.ExecuteReader();
-                if (SelectionRdr.Has())
+                if (SelectionRdr.Read())
                 {
 
                     var userid = SelectionRdr.GetInt64OrNull("id").Value;
@@ -159,10 +160,10 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                     cmd.AddParameter("key", type);
                     using var rdr = cmd.ExecuteReader();
                     int? entryCount = 0;
-                    while (rdr.Has())
+                    while (rdr.Read())
                     {
                         entryCount = rdr.GetInt32OrNull("count");
-                        keysArray.Add(JsonObject.Create(
+                        keysArray.Add(JsonSerializer.Serialize(
                             new
                             {
                                 Key = rdr.GetStringOrNull("key"),
@@ -170,7 +171,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                                 Value = rdr.GetStringOrNull("entries"),
                             }));
                     }
-                    return JsonObject.Create(new
+                    return JsonSerializer.Serialize(new
                     {
                         data = new
                         {
@@ -194,7 +195,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                     cmd.AddParameter("scope", scope);
                     cmd.AddParameter("key", type);
                     using var rdr = cmd.ExecuteReader();
-                    var hasNext = rdr.Has();
+                    var hasNext = rdr.Read();
                     using var insert = new NpgsqlCommand($@"INSERT INTO {(Settings.DataStoreDatabaseName)} (placeid, entries, key, scope) VALUES (@placeid, @entries::jsonb, @key, @scope)", Website.DatabaseFramework.connection);
                     insert.AddParameter("placeid", placeId);
                     insert.AddParameter("entries", key);
@@ -209,7 +210,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
 
                     command = !hasNext ? insert : update;
                     command.ExecuteReader();
-                    return JsonObject.Create(
+                    return JsonSerializer.Serialize(
                         new
                         {
                             data = "",
@@ -233,7 +234,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                         if (rdr.Read())
                         {
                             var count = rdr.GetInt32(0);
-                            return JsonObject.Create(new
+                            return JsonSerializer.Serialize(new
                             {
                                 success = true,
                                 count = count
@@ -241,7 +242,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
                         }
                         else
                         {
-                            return JsonObject.Create(new
+                            return JsonSerializer.Serialize(new
                             {
                                 error = "Failed to get friendship count."
                             });
@@ -307,7 +308,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
             }
 
 
-            var baseUrl = HttpContext.Scheme() + "://" + HttpContext.Host();
+            var baseUrl = HttpContext.Request.Scheme + "://" + HttpContext.Request.Host.Value;
             return Content(SignatureFramework.SignJsonResponseForClientFromPrivateKey(new
             {
                 ClientPort = 0,
@@ -362,7 +363,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         [HttpGet("/game/PlaceLauncher.ashx"), HttpPost("/game/PlaceLauncher.ashx")]
         private Task<object> GetPlaceLauncherForClient004(long placeId)
         {
-            var baseUrl = HttpContext.Scheme() + "://" + HttpContext.Host();
+            var baseUrl = HttpContext.Request.Scheme + "://" + HttpContext.Request.Host.Value;
             var ticket = currentJoinTickets.FirstOrDefault(t => t.Value != null && t.Value.PlaceId == placeId);
             if (ticket.Value == null)
             {
@@ -397,7 +398,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
         private bool SetClientStatusJoinJs004() => true;
 
         [HttpGet("login/RequestAuth.ashx")]
-        public string RequestAuthForStudio() => HttpContext.Scheme() + "://" + HttpContext.Host() + "/Login/Negotiate.ashx";
+        public string RequestAuthForStudio() => HttpContext.Request.Scheme + "://" + HttpContext.Request.Host.Value + "/Login/Negotiate.ashx";
 
         [HttpGet("game/GetCurrentUser.ashx")]
         private ActionResult<object> ReturnCurrentUserId004()
@@ -406,7 +407,7 @@ SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"
             using var SelectionCmd = new NpgsqlCommand("SELECT userid FROM authtickets WHERE ticket = @ticket", TicketCheckConn);
             SelectionCmd.AddVarchar("ticket", Request.Headers["RBXAuthenticationNegotiation"]);
             using var SelectionRdr = SelectionCmd.ExecuteReader();
-            if (SelectionRdr.Has())
+            if (SelectionRdr.Read())
                 return SelectionRdr.GetInt64OrNull("userid");
             return BadRequest();
         }

@@ -35,7 +35,6 @@ public partial class RobloxApiFramework
             StartingGameServer.Release();
         }
 
-
         var username = userId == 0 ? null : UserFramework.GetUsernameByUserId(userId);
         var key = CookieRandomizationFramework.GenerateAuthTicket();
         currentJoinTickets[key] = new JoinTicket
@@ -46,8 +45,6 @@ public partial class RobloxApiFramework
         };
         return key;
     }
-
-    private ActionResult JSON(object value) => new JsonResult(value);
 
     // a Lua script for the client, signed with the site's key: "--rbxsig%<signature>%" and the script
     private ActionResult Lua(string story, string name)
