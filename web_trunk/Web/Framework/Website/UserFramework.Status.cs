@@ -15,10 +15,10 @@ namespace web_trunk.Web.Framework.Website
 {
     public partial class UserFramework
     {
-        private static async Task<bool> DoesUserExist003(long assetId) {
+        private static async Task<bool> DoesUserExist003(long userId) {
 
             //Attempt to get the asset itself
-            IEnumerable<dynamic> result = await DatabaseFramework.connection.QueryAsync("SELECT * FROM users WHERE userid = @assetId LIMIT 1", new Dictionary<string, dynamic>() { { "assetId", assetId } });
+            IEnumerable<dynamic> result = await DatabaseFramework.connection.QueryAsync("SELECT * FROM users WHERE userid = @assetId LIMIT 1", new Dictionary<string, dynamic>() { { "assetId", userId } });
 
 
             return result.Count() != 0;
